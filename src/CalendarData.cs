@@ -156,6 +156,14 @@ public class AllCalendarData
 
     public bool IsFinalCase => CurrentCalenderIndex >= Calendars.Count - 1;
 
+    /// <summary>
+    /// An empty calendar with no manager that raises no event, for the debug save editor
+    /// (GenerativeCalendarSaver) and for deserializing.
+    /// </summary>
+    public AllCalendarData()
+    {
+    }
+
     public AllCalendarData(CalendarManager calendarManager, int currentCalenderIndex = 0)
     {
         this.CalendarManager = calendarManager;

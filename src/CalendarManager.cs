@@ -7,7 +7,6 @@ using PixelCrushers;
 using PixelCrushers.CustomEnum;
 using PixelCrushers.DialogueSystem;
 using Peldedex;
-using Peldedex.Customers.Debug;
 using Peldedex.Logs;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

@@ -18,7 +18,7 @@ public static class CalendarUtility
     /// "UI/WEDNESDAY", or "UI/WEDNESDAY_FULL" in the long form. A negative index falls through to
     /// the Sunday default.
     /// </summary>
-    public static string GetDayTerm(int dayIndex, bool shortVersion)
+    public static string GetDayTerm(int dayIndex, bool shortVersion = true)
     {
         string day = SUNDAY_TERM;
         switch (dayIndex % 7)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using PixelCrushers;
+using Peldedex.Logs;
 using UnityEngine;
 
 /// <summary>

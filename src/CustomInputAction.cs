@@ -32,7 +32,7 @@ public struct CustomInputAction
 
     public bool IsValid()
     {
-        if (ActionMap == EInputActionMap.None || InputActionEnum == EInputAction.None)
+        if (ActionMap == EInputActionMap.Invalid || InputActionEnum == EInputAction.Invalid)
         {
             return true;
         }

@@ -1,7 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using Dialogue;
-using Peldedex.Audio;
 using Peldedex.Logs;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

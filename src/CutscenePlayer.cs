@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using Peldedex.Audio;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

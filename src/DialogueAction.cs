@@ -1,4 +1,3 @@
-using Dialogue;
 using PixelCrushers.DialogueSystem;
 using Peldedex.Logs;
 using UnityEngine;

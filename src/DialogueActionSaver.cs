@@ -62,7 +62,7 @@ public class DialogueActionSaver : Saver
         return SaveSystem.Serialize(_visitedNodeData);
     }
 
-    public bool HasVisitedNode(string conversationTitle, int nodeID, bool action)
+    public bool HasVisitedNode(string conversationTitle, int nodeID, bool action = false)
     {
         foreach (ConversationNode conversationNode in _visitedNodeData.ConversationNodes)
         {
@@ -79,7 +79,7 @@ public class DialogueActionSaver : Saver
     /// Appends to the first entry whose title matches exactly, otherwise creates a new entry, so
     /// each title should appear once. Adding the same node twice stores it twice.
     /// </summary>
-    public void AddVisitedNode(string conversationTitle, int nodeID, bool action)
+    public void AddVisitedNode(string conversationTitle, int nodeID, bool action = false)
     {
         foreach (ConversationNode conversationNode in _visitedNodeData.ConversationNodes)
         {

@@ -1,3 +1,4 @@
+using PixelCrushers;
 using PixelCrushers.CustomEnum;
 using PixelCrushers.DialogueSystem;
 using Peldedex.Logs;

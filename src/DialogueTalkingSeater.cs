@@ -102,7 +102,7 @@ public class DialogueTalkingSeater : MonoBehaviour
         _mappedTalkingSeats[talkingPosition].SetupStartingVariables();
     }
 
-    public void CleanUpCustomerOnSeat(ETalkingSeatPosition talkingPosition)
+    public void CleanUpCustomerOnSeat(ETalkingSeatPosition talkingPosition = ETalkingSeatPosition.MainSeat)
     {
         LastTalkedCustomer = null;
         _mappedTalkingSeats[talkingPosition].CleanUpSeat();

@@ -4,5 +4,6 @@
 public enum EClueType
 {
 	Case,
-	Notebook
+	Notebook,
+	DrinkOrPerson
 }

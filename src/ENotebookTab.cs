@@ -17,5 +17,6 @@ public enum ENotebookTab
     Case,
     CaseClues,
     Clues,
-    Tips
+    Tips,
+    Locked
 }

@@ -38,7 +38,7 @@ public class GameInit : MonoBehaviour
         yield return null;
         yield return new WaitUntil(() => _donePlaying);
 
-        LoadingScreen.Open(this, force: false);
+        LoadingScreen.Open(this, resetProgress: false);
         // Loading begins only once the loading screen fully covers the view.
         yield return new WaitUntil(() => LoadingScreen.IsVisible);
 

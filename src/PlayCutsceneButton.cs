@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Peldedex.Tutorial;
 using Peldedex.Logs;
 
 /// <summary>

@@ -32,7 +32,7 @@ public class PopUpData
 
     public UIPopUpWindow CurrentPopUpWindow => _currentWindow;
 
-    public void Create(List<UnityAction> buttonActions, UnityAction closeAction, Transform parent, Vector2 position, bool localPosition)
+    public void Create(List<UnityAction> buttonActions, UnityAction closeAction = null, Transform parent = null, Vector2 position = default, bool localPosition = true)
     {
         // Copied so that later changes to the caller's list do not change the buttons.
         _buttonActions = new List<UnityAction>(buttonActions);

@@ -1,4 +1,3 @@
-using AYellowpaper.SerializedCollections;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using AYellowpaper.SerializedCollections;
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;

@@ -14,7 +14,7 @@ public class SaveSlotUI : MonoBehaviour
 	public GameObject SaveSlotButton => _saveSlotButton.gameObject;
 	public DeleteSaveSlotButton DeleteSaveSlotButton => _deleteSaveSlotButton;
 
-	public void Setup(SaveSlotPopulator saveSlotPopulator, int slotID, SaveGameInfo saveInfo, bool shouldLoad, bool setSelected)
+	public void Setup(SaveSlotPopulator saveSlotPopulator, int slotID, SaveGameInfo saveInfo, bool shouldLoad, bool setSelected = false)
 	{
 		// On the load screen an empty slot hides itself and sets up neither button.
 		if (shouldLoad && string.IsNullOrEmpty(saveInfo.Scenename))

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Cat;
 using I2.Loc;
 using PixelCrushers.DialogueSystem;
 

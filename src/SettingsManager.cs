@@ -1,8 +1,6 @@
-using Cinemachine;
 using I2.Loc;
 using PixelCrushers.DialogueSystem;
 using Peldedex.Logs;
-using Peldedex.UI;
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;

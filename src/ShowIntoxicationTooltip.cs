@@ -1,6 +1,3 @@
-using Cat;
-using int_CatParameters;
-using Peldedex.UI;
 using UnityEngine;
 
 /// <summary>

@@ -17,4 +17,23 @@ public class StartEavesdropTweenSequence : TransitionSequence
     private float _slowCamera = 1f;
     [SerializeField]
     private float _slowResetDelay = 1f;
+
+    /// <summary>
+    /// Mirrors EndEavesdropTweenSequence: everything is a callback, so the camera stops following
+    /// input, moves its target to point (keeping its depth) and startConversationCallback runs in
+    /// one step.
+    /// </summary>
+    public void StartSequence(Vector2 point, TweenCallback startConversationCallback)
+    {
+        if (!StartSequence())
+        {
+            return;
+        }
+
+        AppendCallback(_sequence, _cameraController.DisableCameraMove);
+        AppendCallback(_sequence, delegate { _cameraController.MoveCameraTarget(new Vector3(point.x, point.y, _cameraController.CameraTarget.z), false); });
+        AppendCallback(_sequence, startConversationCallback);
+
+        _sequence.Play();
+    }
 }

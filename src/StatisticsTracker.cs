@@ -256,7 +256,7 @@ public class StatisticsTracker : MonoBehaviour
         // Each call loads the database again, but only the last handle is kept for release in
         // OnDestroy.
         _recipeDatabase = recipeDatabaseLoadOp.Result;
-        yield return recipeDatabaseLoadOp.Result.LoadAll(_calendarSaver.AllCalendarData.CurrentCalenderIndex).AssistCoroutine();
+        yield return CoroutineAssistant.AssistCoroutine(recipeDatabaseLoadOp.Result.LoadAll(_calendarSaver.AllCalendarData.CurrentCalenderIndex));
 
         DrinkRecipe recipe = recipeDatabaseLoadOp.Result.GetRecipeFromId(mostServedCocktailId);
         callback?.Invoke(recipe);

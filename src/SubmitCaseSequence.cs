@@ -2,7 +2,6 @@ using DG.Tweening;
 using PixelCrushers;
 using PixelCrushers.CustomEnum;
 using PixelCrushers.DialogueSystem;
-using Peldedex.Constants;
 using System.Collections;
 using UnityEngine;
 

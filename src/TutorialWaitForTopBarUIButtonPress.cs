@@ -1,7 +1,6 @@
 using Peldedex.Logs;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// This class will await a button press from the scene bridged UI and continue on to the next step

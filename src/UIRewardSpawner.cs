@@ -122,7 +122,7 @@ public class UIRewardSpawner : MonoBehaviour
         }
     }
 
-    public void SpawnBasicReward(Sprite icon, LocalizedString title, LocalizedString descrption, UnityAction callback)
+    public void SpawnBasicReward(Sprite icon, LocalizedString title, LocalizedString descrption, UnityAction callback = null)
     {
         StartCoroutine(SpawnTitleIconDescriptionClickableReward(icon, title, descrption, _defaultRewardSpawnSlot, callback));
     }

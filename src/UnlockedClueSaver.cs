@@ -21,7 +21,8 @@ public class UnlockedClueSaver : Saver
         Invalid,        //State is invalid or an error happened
         CanNotPresent,  //The dialogue state does not allow, or there is no dialogue, you can not give a clue
         NotPresented,   //This clue was not shown to the currently speaking customer
-        WasPresented    //The clue was shown to the current customer
+        WasPresented,   //The clue was shown to the current customer
+        ShowPresentSuspectButton = NotPresented //Not a state: the lowest state that shows the give button
     }
 
     [Header("Asset References")]

@@ -109,6 +109,35 @@ namespace Stubs.Engine
             StubStateCopied?.Invoke(from, to);
         }
 
+        /// <summary>
+        /// Fills the serialized fields left null with new instances, as Unity's serializer does for a new
+        /// component: [Serializable] classes, lists and arrays.
+        /// </summary>
+        public static void InitSerializedFields(object target, int depth = 0)
+        {
+            if (target == null || depth > 7) return;
+            for (Type t = target.GetType(); t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
+            {
+                if (t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject)) continue;
+                foreach (FieldInfo f in t.GetFields(Flags))
+                {
+                    if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+                    Type ft = f.FieldType;
+                    object created = null;
+                    if (ft.IsArray && ft.GetArrayRank() == 1) created = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft == typeof(string)) created = "";
+                    else if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft)
+                             && (ft.IsDefined(typeof(SerializableAttribute), false) || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
+                             && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    {
+                        created = Activator.CreateInstance(ft, true);
+                        InitSerializedFields(created, depth + 1);
+                    }
+                    if (created != null) f.SetValue(target, created);
+                }
+            }
+        }
+
         /// <summary>Lets a stand-in copy the state it keeps in its own (non-serialized) fields.</summary>
         public static event Action<object, object> StubStateCopied;
 
@@ -124,7 +153,17 @@ namespace Stubs.Engine
                     return value;
             }
             Type type = value.GetType();
-            if (type.IsPrimitive || type.IsEnum || type.IsValueType) return value;
+            if (type.IsPrimitive || type.IsEnum) return value;
+            if (type.IsValueType)
+            {
+                if (type.Namespace == "UnityEngine" || type.Namespace == "System") return value;
+                object boxed = value;
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (IsSerialized(f)) f.SetValue(boxed, CloneValue(f.GetValue(boxed), map));
+                }
+                return boxed;
+            }
             if (value is Array array)
             {
                 Array copy = Array.CreateInstance(type.GetElementType(), array.Length);

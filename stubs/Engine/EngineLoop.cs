@@ -243,6 +243,7 @@ namespace Stubs.Engine
 
             BeforeUpdate?.Invoke();
             RunPendingStarts();
+            ForEachActive("FixedUpdate");
             ForEachActive("Update");
             RunPendingStarts();
             foreach (var s in Scheduled.Where(s => s.at <= Time.time + 1E-5f).ToList())
@@ -324,6 +325,14 @@ namespace Stubs.Engine
         /// <summary>Destroys every object and clears the stand-ins' static state.</summary>
         public static void Reset()
         {
+            ThrowOnException = false;
+            bool echo = EchoLog;
+            EchoLog = false;
+            foreach (GameObject go in Objects.ToArray())
+            {
+                if (!go._destroyed && ReferenceEquals(go.transform.parent, null)) DestroyNow(go);
+            }
+            EchoLog = echo;
             foreach (GameObject go in Objects.ToArray())
             {
                 go._destroyed = true;

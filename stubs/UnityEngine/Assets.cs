@@ -1,4 +1,4 @@
-// Stand-in for the engine's asset types: Sprite, Texture, Texture2D, Material, Shader, Font, AudioClip (they hold what is set).
+// Stand-in for the engine's asset types: Sprite, Texture, Texture2D, Shader, Font, Bounds (they hold what is set).
 namespace UnityEngine
 {
     public class Texture : Object
@@ -20,9 +20,48 @@ namespace UnityEngine
         public float pixelsPerUnit { get; set; } = 100f;
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
 
+        private System.Collections.Generic.List<Vector2[]> _physicsShapes;
+
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             return new Sprite { texture = texture, rect = rect, pivot = pivot };
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+        }
+
+        /// <summary>The outlines set by OverridePhysicsShape; without them, one outline: the sprite's rectangle.</summary>
+        public int GetPhysicsShapeCount()
+        {
+            if (_physicsShapes != null) return _physicsShapes.Count;
+            return rect.width > 0f && rect.height > 0f ? 1 : 0;
+        }
+
+        public int GetPhysicsShapePointCount(int shapeIdx) { return PhysicsShape(shapeIdx).Length; }
+
+        public int GetPhysicsShape(int shapeIdx, System.Collections.Generic.List<Vector2> physicsShape)
+        {
+            Vector2[] shape = PhysicsShape(shapeIdx);
+            physicsShape.Clear();
+            physicsShape.AddRange(shape);
+            return shape.Length;
+        }
+
+        public void OverridePhysicsShape(System.Collections.Generic.IList<Vector2[]> physicsShapes)
+        {
+            _physicsShapes = new System.Collections.Generic.List<Vector2[]>();
+            foreach (Vector2[] shape in physicsShapes) _physicsShapes.Add((Vector2[])shape.Clone());
+        }
+
+        private Vector2[] PhysicsShape(int shapeIdx)
+        {
+            if (shapeIdx < 0 || shapeIdx >= GetPhysicsShapeCount()) throw new System.IndexOutOfRangeException("shapeIdx is out of range.");
+            if (_physicsShapes != null) return _physicsShapes[shapeIdx];
+            float ppu = pixelsPerUnit > 0f ? pixelsPerUnit : 100f;
+            float x0 = -pivot.x / ppu, y0 = -pivot.y / ppu, x1 = (rect.width - pivot.x) / ppu, y1 = (rect.height - pivot.y) / ppu;
+            return new[] { new Vector2(x0, y0), new Vector2(x1, y0), new Vector2(x1, y1), new Vector2(x0, y1) };
         }
     }
 

@@ -154,6 +154,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.InitSerializedFields(so);
             so.name = "";
             Messages.Send(so, "Awake", null);
             Messages.Send(so, "OnEnable", null);

@@ -86,6 +86,7 @@ namespace UnityEngine
                 return replacement;
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
+            Cloner.InitSerializedFields(component);
             component.Attach(this);
             _components.Add(component);
             EngineLoop.ComponentAdded(component);

@@ -102,13 +102,24 @@ namespace UnityEngine
             return FindObjectsOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false, null); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Awoken(Cloner.Clone(original, null, false, null)); }
+
+        /// <summary>A cloned ScriptableObject gets Awake and OnEnable, as a new instance does in Unity.</summary>
+        private static Object Awoken(Object copy)
+        {
+            if (copy is ScriptableObject)
+            {
+                Messages.Send(copy, "Awake", null);
+                Messages.Send(copy, "OnEnable", null);
+            }
+            return copy;
+        }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
 
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
         {
-            return (T)Cloner.Clone(original, parent, instantiateInWorldSpace, null);
+            return (T)Awoken(Cloner.Clone(original, parent, instantiateInWorldSpace, null));
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
@@ -121,6 +132,6 @@ namespace UnityEngine
             return (T)Cloner.Clone(original, parent, true, t => { t.position = position; t.rotation = rotation; });
         }
 
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null); }
+        public static Object Instantiate(Object original) { return Awoken(Cloner.Clone(original, null, false, null)); }
     }
 }

@@ -326,6 +326,23 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
+        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+        {
+            Vector3 from = fromDirection.normalized, to = toDirection.normalized;
+            float dot = Vector3.Dot(from, to);
+            if (dot > 0.999999f) return identity;
+            if (dot < -0.999999f)
+            {
+                Vector3 axis = Vector3.Cross(Vector3.right, from);
+                if (axis.sqrMagnitude < 1E-6f) axis = Vector3.Cross(Vector3.up, from);
+                return AngleAxis(180f, axis);
+            }
+            Vector3 c = Vector3.Cross(from, to);
+            var q = new Quaternion(c.x, c.y, c.z, 1f + dot);
+            float m = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
+            return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
+        }
+
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
             t = Mathf.Clamp01(t);

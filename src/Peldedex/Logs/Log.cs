@@ -45,54 +45,72 @@ namespace Peldedex.Logs
             }
         }
 
+        private void Awake()
+        {
+            Application.logMessageReceived += HandleApplicationLog;
+        }
+
+        private void OnDestroy()
+        {
+            Application.logMessageReceived -= HandleApplicationLog;
+        }
+
         private void Start()
         {
-            // Removes this component on its first frame, so OnApplicationQuit only runs if the
-            // game quits before then.
-            Destroy(this);
+            // Kept across scene loads, so the whole run's log is written on quit.
+            DontDestroyOnLoad(this);
         }
 
         #region Post Logs
         [HideInCallstack]
         public static void PostLog(MonoBehaviour obj, string log, params object[] vars)
         {
+            DebugLog(GatherObjectInfo(obj) + Format(log, vars));
         }
 
         [HideInCallstack]
         public static void PostLog(string log, params object[] vars)
         {
+            DebugLog(Format(log, vars));
         }
 
         [HideInCallstack]
         public static void PostWarning(MonoBehaviour obj, string log, params object[] vars)
         {
+            WarningLog(GatherObjectInfo(obj) + Format(log, vars));
         }
 
         [HideInCallstack]
         public static void PostWarning(string log, params object[] vars)
         {
+            WarningLog(Format(log, vars));
         }
 
         [HideInCallstack]
         public static void PostError(MonoBehaviour obj, string log, params object[] vars)
         {
+            ErrorLog(GatherObjectInfo(obj) + Format(log, vars));
         }
 
         [HideInCallstack]
         public static void PostError(string log, params object[] vars)
         {
+            ErrorLog(Format(log, vars));
         }
 
         public static void PostLog(LogType type, MonoBehaviour obj, string log)
         {
+            Post(type, GatherObjectInfo(obj) + log);
         }
 
         public static void PostLog(LogType type, string log, params object[] vars)
         {
+            Post(type, Format(log, vars));
         }
 
         public static void PostLog(LogType type, MonoBehaviour obj, string log, params object[] vars)
         {
+            Post(type, GatherObjectInfo(obj) + Format(log, vars));
         }
 
         /// <summary>
@@ -119,6 +137,12 @@ namespace Peldedex.Logs
         /// </summary>
         private static string GatherObjectInfo(MonoBehaviour mono) =>
             $"{mono.gameObject.name} > {mono.GetType()} > ";
+
+        /// <summary>
+        /// Fills the message's placeholders; a message without arguments is posted as it is.
+        /// </summary>
+        private static string Format(string log, object[] vars) =>
+            vars == null || vars.Length == 0 ? log : string.Format(log, vars);
         #endregion
     
         [HideInCallstack]

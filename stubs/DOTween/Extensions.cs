@@ -1,0 +1,301 @@
+// Stand-in for DOTween's TweenSettingsExtensions and TweenExtensions: the chained settings, sequence building and control calls.
+using DG.Tweening.Core;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public static class TweenSettingsExtensions
+    {
+        private static bool Settable(Tween t)
+        {
+            if (t == null || !t.active) return false;
+            return true;
+        }
+
+        private static bool Unstarted(Tween t)
+        {
+            // DOTween locks a tween's timing once it is nested or has started.
+            return Settable(t) && !t.isSequenced && !t.startupDone;
+        }
+
+        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
+        {
+            if (Settable(t) && !t.isSequenced) t.autoKill = autoKillOnCompletion;
+            return t;
+        }
+
+        public static T SetId<T>(this T t, object objectId) where T : Tween
+        {
+            if (Settable(t)) t.id = objectId;
+            return t;
+        }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            if (Settable(t)) t.target = target;
+            return t;
+        }
+
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
+        {
+            return SetLoops(t, loops, t == null ? LoopType.Restart : t.loopType);
+        }
+
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
+        {
+            if (!Unstarted(t)) return t;
+            t.loops = loops < -1 ? -1 : (loops == 0 ? 1 : loops);
+            t.loopType = loopType;
+            return t;
+        }
+
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween
+        {
+            if (Settable(t)) t.easeType = ease;
+            return t;
+        }
+
+        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
+        {
+            if (!Settable(t)) return t;
+            t.easeType = ease;
+            t.easeOvershootOrAmplitude = overshoot;
+            return t;
+        }
+
+        public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween
+        {
+            if (!Settable(t)) return t;
+            t.easeType = ease;
+            t.easeOvershootOrAmplitude = amplitude;
+            t.easePeriod = period;
+            return t;
+        }
+
+        public static T SetDelay<T>(this T t, float delay) where T : Tween
+        {
+            if (!Unstarted(t)) return t;
+            t.delay = delay;
+            t.elapsedDelay = 0f;
+            t.delayComplete = delay <= 0f;
+            return t;
+        }
+
+        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
+        {
+            if (Unstarted(t)) t.isRelative = isRelative;
+            return t;
+        }
+
+        /// <summary>True makes the tween run on unscaled time (Time.timeScale ignored).</summary>
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
+        {
+            if (Settable(t)) t.isIndependentUpdate = isIndependentUpdate;
+            return t;
+        }
+
+        public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween
+        {
+            if (!Settable(t)) return t;
+            t.updateType = updateType;
+            t.isIndependentUpdate = isIndependentUpdate;
+            return t;
+        }
+
+        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (Settable(t)) t.onStart = action;
+            return t;
+        }
+
+        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (Settable(t)) t.onPlay = action;
+            return t;
+        }
+
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (Settable(t)) t.onUpdate = action;
+            return t;
+        }
+
+        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (Settable(t)) t.onStepComplete = action;
+            return t;
+        }
+
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (Settable(t)) t.onComplete = action;
+            return t;
+        }
+
+        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (Settable(t)) t.onKill = action;
+            return t;
+        }
+
+        /// <summary>Adds the tween at the end of the sequence.</summary>
+        public static Sequence Append(this Sequence s, Tween t)
+        {
+            if (s == null) return s;
+            s.InsertTween(s.duration, t);
+            return s;
+        }
+
+        /// <summary>Adds the tween at the start of the sequence, pushing the rest later.</summary>
+        public static Sequence Prepend(this Sequence s, Tween t)
+        {
+            if (s == null) return s;
+            s.PrependTween(t);
+            return s;
+        }
+
+        /// <summary>Adds the tween at the position of the last tween added.</summary>
+        public static Sequence Join(this Sequence s, Tween t)
+        {
+            if (s == null) return s;
+            s.InsertTween(s.lastTweenInsertTime, t);
+            return s;
+        }
+
+        public static Sequence Insert(this Sequence s, float atPosition, Tween t)
+        {
+            if (s == null) return s;
+            s.InsertTween(atPosition, t);
+            return s;
+        }
+
+        public static Sequence AppendInterval(this Sequence s, float interval)
+        {
+            if (s == null) return s;
+            s.AppendIntervalOf(interval);
+            return s;
+        }
+
+        public static Sequence PrependInterval(this Sequence s, float interval)
+        {
+            if (s == null) return s;
+            s.ShiftForward(interval);
+            return s;
+        }
+
+        public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
+        {
+            if (s == null) return s;
+            s.InsertCallbackAt(s.duration, callback);
+            return s;
+        }
+
+        public static Sequence PrependCallback(this Sequence s, TweenCallback callback)
+        {
+            if (s == null) return s;
+            s.InsertCallbackAt(0f, callback, true);
+            return s;
+        }
+
+        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
+        {
+            if (s == null) return s;
+            s.InsertCallbackAt(atPosition, callback);
+            return s;
+        }
+    }
+
+    public static class TweenExtensions
+    {
+        private static bool Controllable(Tween t)
+        {
+            if (t == null || !t.active) return false;
+            if (t.isSequenced)
+            {
+                Debug.LogWarning("DOTween: a tween nested in a Sequence can't be controlled on its own");
+                return false;
+            }
+            return true;
+        }
+
+        public static T Play<T>(this T t) where T : Tween
+        {
+            if (Controllable(t)) t.DoPlay();
+            return t;
+        }
+
+        public static T Pause<T>(this T t) where T : Tween
+        {
+            if (Controllable(t)) t.DoPause();
+            return t;
+        }
+
+        /// <summary>Kills the tween; with complete true it first jumps to the end (OnComplete fires).</summary>
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (!Controllable(t)) return;
+            if (complete) t.DoComplete(false);
+            t.DoKill();
+        }
+
+        /// <summary>Jumps to the end: OnComplete fires; callbacks inside a sequence only when withCallbacks is true.</summary>
+        public static void Complete(this Tween t)
+        {
+            Complete(t, false);
+        }
+
+        public static void Complete(this Tween t, bool withCallbacks)
+        {
+            if (Controllable(t)) t.DoComplete(withCallbacks);
+        }
+
+        public static void Rewind(this Tween t, bool includeDelay = true)
+        {
+            if (Controllable(t)) t.DoRewind(includeDelay);
+        }
+
+        public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1f)
+        {
+            if (!Controllable(t)) return;
+            if (changeDelayTo >= 0f) t.delay = changeDelayTo;
+            t.DoRestart(includeDelay);
+        }
+
+        public static bool IsActive(this Tween t) { return t != null && t.active; }
+
+        public static bool IsPlaying(this Tween t) { return t != null && t.active && t.isPlaying; }
+
+        public static bool IsComplete(this Tween t) { return t != null && t.active && t.isComplete; }
+
+        public static float Duration(this Tween t, bool includeLoops = true)
+        {
+            if (t == null || !t.active) return 0f;
+            return includeLoops ? t.FullDuration : t.duration;
+        }
+
+        public static float Elapsed(this Tween t, bool includeLoops = true)
+        {
+            if (t == null || !t.active) return 0f;
+            if (includeLoops) return t.fullPosition;
+            int cycle;
+            float position;
+            t.SplitPosition(t.fullPosition, out cycle, out position);
+            return position;
+        }
+
+        /// <summary>A yield instruction that waits until the tween completes or is killed.</summary>
+        public static CustomYieldInstruction WaitForCompletion(this Tween t)
+        {
+            return new WaitForTweenCompletion(t);
+        }
+
+        private sealed class WaitForTweenCompletion : CustomYieldInstruction
+        {
+            private readonly Tween _tween;
+
+            public WaitForTweenCompletion(Tween tween) { _tween = tween; }
+
+            public override bool keepWaiting { get { return _tween != null && _tween.active && !_tween.isComplete; } }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for PixelCrushers.CursorControl: shows, hides and locks the cursor through UnityEngine.Cursor.
+using UnityEngine;
+
+namespace PixelCrushers
+{
+    public static class CursorControl
+    {
+        public static bool isCursorActive
+        {
+            get { return Cursor.visible && Cursor.lockState != CursorLockMode.Locked; }
+        }
+
+        public static void SetCursorActive(bool value)
+        {
+            ShowCursor(value);
+            LockCursor(!value);
+        }
+
+        public static void ShowCursor(bool value)
+        {
+            Cursor.visible = value;
+        }
+
+        public static void LockCursor(bool value)
+        {
+            Cursor.lockState = value ? CursorLockMode.Locked : CursorLockMode.None;
+        }
+
+        /// <summary>Sets the cursor's lock mode as given (the project's addition).</summary>
+        public static void SetLockModeCursor(CursorLockMode mode)
+        {
+            Cursor.lockState = mode;
+        }
+    }
+}

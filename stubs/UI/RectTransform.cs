@@ -1,0 +1,420 @@
+// Stand-in for UnityEngine's UI layout core: RectTransform, RectTransformUtility, Canvas, CanvasGroup, CanvasRenderer.
+using System;
+using System.Collections.Generic;
+using Stubs.Engine;
+
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+    [Flags]
+    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+
+    /// <summary>
+    /// A Transform with a rectangle: anchors in the parent's rect, a pivot and a size. The anchored position is
+    /// the pivot's offset from the anchor point and is kept in the Transform's localPosition, as Unity does.
+    /// </summary>
+    public sealed class RectTransform : Transform
+    {
+        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
+        public enum Axis { Horizontal = 0, Vertical = 1 }
+
+        public delegate void ReapplyDrivenProperties(RectTransform driven);
+
+        public static event ReapplyDrivenProperties reapplyDrivenProperties;
+
+        private Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
+        private Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
+        private Vector2 _sizeDelta = new Vector2(100f, 100f);
+        private Vector2 _pivot = new Vector2(0.5f, 0.5f);
+
+        static RectTransform()
+        {
+            Cloner.TransformCopied += (from, to) =>
+            {
+                if (from is RectTransform src && to is RectTransform dst)
+                {
+                    dst._anchorMin = src._anchorMin;
+                    dst._anchorMax = src._anchorMax;
+                    dst._sizeDelta = src._sizeDelta;
+                    dst._pivot = src._pivot;
+                }
+            };
+        }
+
+        private Rect ParentRect
+        {
+            get
+            {
+                var p = parent as RectTransform;
+                return p != null ? p.rect : new Rect(0f, 0f, 0f, 0f);
+            }
+        }
+
+        /// <summary>The point in the parent's local space that the anchored position is measured from.</summary>
+        private Vector2 AnchorReference
+        {
+            get
+            {
+                Rect pr = ParentRect;
+                return new Vector2(
+                    pr.x + pr.width * Mathf.Lerp(_anchorMin.x, _anchorMax.x, _pivot.x),
+                    pr.y + pr.height * Mathf.Lerp(_anchorMin.y, _anchorMax.y, _pivot.y));
+            }
+        }
+
+        public Vector2 anchoredPosition
+        {
+            get
+            {
+                Vector3 lp = localPosition;
+                Vector2 reference = AnchorReference;
+                return new Vector2(lp.x - reference.x, lp.y - reference.y);
+            }
+            set
+            {
+                Vector2 reference = AnchorReference;
+                localPosition = new Vector3(reference.x + value.x, reference.y + value.y, localPosition.z);
+            }
+        }
+
+        public Vector3 anchoredPosition3D
+        {
+            get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
+            set { anchoredPosition = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
+        }
+
+        public Vector2 anchorMin
+        {
+            get { return _anchorMin; }
+            set { Vector2 a = anchoredPosition; _anchorMin = value; anchoredPosition = a; }
+        }
+
+        public Vector2 anchorMax
+        {
+            get { return _anchorMax; }
+            set { Vector2 a = anchoredPosition; _anchorMax = value; anchoredPosition = a; }
+        }
+
+        public Vector2 sizeDelta
+        {
+            get { return _sizeDelta; }
+            set { _sizeDelta = value; }
+        }
+
+        public Vector2 pivot
+        {
+            get { return _pivot; }
+            set { Vector2 a = anchoredPosition; _pivot = value; anchoredPosition = a; }
+        }
+
+        public Rect rect
+        {
+            get
+            {
+                Rect pr = ParentRect;
+                float w = pr.width * (_anchorMax.x - _anchorMin.x) + _sizeDelta.x;
+                float h = pr.height * (_anchorMax.y - _anchorMin.y) + _sizeDelta.y;
+                return new Rect(-_pivot.x * w, -_pivot.y * h, w, h);
+            }
+        }
+
+        public Vector2 offsetMin
+        {
+            get { return anchoredPosition - Vector2.Scale(_sizeDelta, _pivot); }
+            set
+            {
+                Vector2 offset = value - (anchoredPosition - Vector2.Scale(_sizeDelta, _pivot));
+                Vector2 a = anchoredPosition;
+                _sizeDelta -= offset;
+                anchoredPosition = a + Vector2.Scale(offset, Vector2.one - _pivot);
+            }
+        }
+
+        public Vector2 offsetMax
+        {
+            get { return anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot); }
+            set
+            {
+                Vector2 offset = value - (anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot));
+                Vector2 a = anchoredPosition;
+                _sizeDelta += offset;
+                anchoredPosition = a + Vector2.Scale(offset, _pivot);
+            }
+        }
+
+        public Object drivenByObject { get; internal set; }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            int i = (int)axis;
+            Vector2 parentSize = ParentRect.size;
+            Vector2 s = _sizeDelta;
+            s[i] = size - parentSize[i] * (_anchorMax[i] - _anchorMin[i]);
+            _sizeDelta = s;
+        }
+
+        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+        {
+            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
+            bool end = edge == Edge.Top || edge == Edge.Right;
+            float anchorValue = end ? 1f : 0f;
+            Vector2 min = _anchorMin, max = _anchorMax;
+            min[axis] = anchorValue;
+            max[axis] = anchorValue;
+            _anchorMin = min;
+            _anchorMax = max;
+            Vector2 s = _sizeDelta;
+            s[axis] = size;
+            _sizeDelta = s;
+            Vector2 a = anchoredPosition;
+            a[axis] = end ? -inset - size * (1f - _pivot[axis]) : inset + size * _pivot[axis];
+            anchoredPosition = a;
+        }
+
+        /// <summary>Corners in local space: bottom left, top left, top right, bottom right.</summary>
+        public void GetLocalCorners(Vector3[] fourCornersArray)
+        {
+            if (fourCornersArray == null || fourCornersArray.Length < 4)
+            {
+                Debug.LogError("Calling GetLocalCorners with an array that is null or has less than 4 elements.");
+                return;
+            }
+            Rect r = rect;
+            fourCornersArray[0] = new Vector3(r.x, r.y, 0f);
+            fourCornersArray[1] = new Vector3(r.x, r.yMax, 0f);
+            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
+            fourCornersArray[3] = new Vector3(r.xMax, r.y, 0f);
+        }
+
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            if (fourCornersArray == null || fourCornersArray.Length < 4)
+            {
+                Debug.LogError("Calling GetWorldCorners with an array that is null or has less than 4 elements.");
+                return;
+            }
+            GetLocalCorners(fourCornersArray);
+            for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
+        }
+
+        public void ForceUpdateRectTransforms() { reapplyDrivenProperties?.Invoke(this); }
+    }
+
+    /// <summary>Screen/rect conversions. Without a camera a screen point is the world point (overlay canvas).</summary>
+    public sealed class RectTransformUtility
+    {
+        private RectTransformUtility() { }
+
+        private static Vector3 ScreenToWorld(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            if (cam == null) return new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
+            float distance = Mathf.Abs(rect.position.z - cam.transform.position.z);
+            return cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, distance));
+        }
+
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = Vector3.zero;
+            if (rect == null) return false;
+            worldPoint = ScreenToWorld(rect, screenPoint, cam);
+            return true;
+        }
+
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = Vector2.zero;
+            if (rect == null) return false;
+            localPoint = rect.InverseTransformPoint(ScreenToWorld(rect, screenPoint, cam));
+            return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
+        {
+            return RectangleContainsScreenPoint(rect, screenPoint, null);
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            if (!ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local)) return false;
+            Rect r = rect.rect;
+            return local.x >= r.xMin && local.x <= r.xMax && local.y >= r.yMin && local.y <= r.yMax;
+        }
+
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+        {
+            if (cam == null) return new Vector2(worldPoint.x, worldPoint.y);
+            return cam.WorldToScreenPoint(worldPoint);
+        }
+
+        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) { return point; }
+
+        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) { return rectTransform.rect; }
+
+        public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
+        {
+            var rt = child as RectTransform;
+            if (rt == null) return new Bounds(Vector3.zero, Vector3.zero);
+            var corners = new Vector3[4];
+            rt.GetWorldCorners(corners);
+            Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+            Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
+            foreach (Vector3 c in corners)
+            {
+                Vector3 p = root.InverseTransformPoint(c);
+                min = Vector3.Min(min, p);
+                max = Vector3.Max(max, p);
+            }
+            return new Bounds((min + max) * 0.5f, max - min);
+        }
+
+        public static Bounds CalculateRelativeRectTransformBounds(Transform trans) { return CalculateRelativeRectTransformBounds(trans, trans); }
+
+        public static void FlipLayoutOnAxis(RectTransform rect, int axis, bool keepPositioning, bool recursive)
+        {
+            if (rect == null) return;
+            Vector2 p = rect.pivot;
+            p[axis] = 1f - p[axis];
+            rect.pivot = p;
+            if (keepPositioning) return;
+            Vector2 a = rect.anchoredPosition;
+            a[axis] = -a[axis];
+            rect.anchoredPosition = a;
+            Vector2 min = rect.anchorMin, max = rect.anchorMax;
+            float t = min[axis];
+            min[axis] = 1f - max[axis];
+            max[axis] = 1f - t;
+            rect.anchorMin = min;
+            rect.anchorMax = max;
+        }
+    }
+
+    /// <summary>Where UI is drawn: render mode, camera and sorting, held as set.</summary>
+    [RequireComponent(typeof(RectTransform))]
+    [DisallowMultipleComponent]
+    public sealed class Canvas : Behaviour
+    {
+        [SerializeField] private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
+        [SerializeField] private Camera m_Camera;
+        [SerializeField] private float m_PlaneDistance = 100f;
+        [SerializeField] private bool m_PixelPerfect;
+        [SerializeField] private bool m_OverrideSorting;
+        [SerializeField] private int m_SortingOrder;
+        [SerializeField] private string m_SortingLayerName = "Default";
+        [SerializeField] private int m_SortingLayerID;
+        [SerializeField] private int m_TargetDisplay;
+        [SerializeField] private float m_ScaleFactor = 1f;
+        [SerializeField] private float m_ReferencePixelsPerUnit = 100f;
+        [SerializeField] private AdditionalCanvasShaderChannels m_AdditionalShaderChannelsFlag = AdditionalCanvasShaderChannels.None;
+
+        public delegate void WillRenderCanvases();
+
+        public static event WillRenderCanvases willRenderCanvases;
+
+        public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
+        public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
+        public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
+        public bool pixelPerfect { get { return m_PixelPerfect; } set { m_PixelPerfect = value; } }
+        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
+        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
+        public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
+        public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
+        public int targetDisplay { get { return m_TargetDisplay; } set { m_TargetDisplay = value; } }
+        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value; } }
+        public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
+        public AdditionalCanvasShaderChannels additionalShaderChannels { get { return m_AdditionalShaderChannelsFlag; } set { m_AdditionalShaderChannelsFlag = value; } }
+
+        public bool isRootCanvas
+        {
+            get
+            {
+                Transform p = transform.parent;
+                return p == null || p.GetComponentInParent<Canvas>() == null;
+            }
+        }
+
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                foreach (Canvas c in GetComponentsInParent<Canvas>(true)) root = c;
+                return root;
+            }
+        }
+
+        public int renderOrder { get { return m_SortingOrder; } }
+        public Rect pixelRect { get { var rt = (RectTransform)transform; return new Rect(0f, 0f, rt.rect.width, rt.rect.height); } }
+
+        public static void ForceUpdateCanvases() { willRenderCanvases?.Invoke(); }
+    }
+
+    /// <summary>Fades and blocks a UI subtree: alpha, interactable, blocksRaycasts (read by selectables and raycasts).</summary>
+    public sealed class CanvasGroup : Behaviour
+    {
+        [SerializeField] private float m_Alpha = 1f;
+        [SerializeField] private bool m_Interactable = true;
+        [SerializeField] private bool m_BlocksRaycasts = true;
+        [SerializeField] private bool m_IgnoreParentGroups;
+
+        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
+        public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
+
+        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) { return blocksRaycasts; }
+
+        /// <summary>True when no enabled group from the object up to an ignoreParentGroups one turns the flag off.</summary>
+        internal static bool Allows(GameObject go, Func<CanvasGroup, bool> flag)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
+                {
+                    if (!g.enabled) continue;
+                    if (!flag(g)) return false;
+                    if (g.ignoreParentGroups) return true;
+                }
+            }
+            return true;
+        }
+    }
+
+    /// <summary>What a Graphic draws with: the colour and alpha that cross-fades change (over loop time).</summary>
+    public sealed class CanvasRenderer : Component
+    {
+        private Color _color = Color.white;
+        private float _alpha = 1f;
+
+        public bool cull { get; set; }
+        public bool hasMoved { get { return false; } }
+        public int materialCount { get; set; }
+        public int absoluteDepth { get; internal set; }
+        public bool cullTransparentMesh { get; set; }
+
+        public Color GetColor() { return _color; }
+        public void SetColor(Color color) { _color = color; }
+        public float GetAlpha() { return _alpha; }
+        public void SetAlpha(float alpha) { _alpha = alpha; }
+        public float GetInheritedAlpha()
+        {
+            float a = _alpha;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
+                {
+                    if (!g.enabled) continue;
+                    a *= g.alpha;
+                    if (g.ignoreParentGroups) return a;
+                }
+            }
+            return a;
+        }
+
+        public void Clear() { }
+        public void SetMaterial(Material material, int index) { }
+        public void SetTexture(Texture texture) { }
+        public void EnableRectClipping(Rect rect) { }
+        public void DisableRectClipping() { }
+    }
+}
