@@ -94,7 +94,18 @@ namespace UnityEngine
             set { _persistentDataPath = value; }
         }
 
-        public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Data");
+        private static string _dataPath = Path.Combine(AppContext.BaseDirectory, "Data");
+
+        /// <summary>The game's data folder, next to the program; it always exists, as in a built game.</summary>
+        public static string dataPath
+        {
+            get
+            {
+                Directory.CreateDirectory(_dataPath);
+                return _dataPath;
+            }
+            set { _dataPath = value; }
+        }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         public static string temporaryCachePath { get { return Path.GetTempPath(); } }
         public static string companyName { get; set; } = "DefaultCompany";

@@ -23,6 +23,7 @@ namespace Game.Tests
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
             Application.persistentDataPath = DataPath;
+            Application.dataPath = DataPath;
         }
 
         public virtual void Dispose()

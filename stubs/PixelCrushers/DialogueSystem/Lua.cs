@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -147,10 +148,32 @@ namespace PixelCrushers.DialogueSystem
             {
                 if (s_environment == null)
                 {
-                    s_environment = new Script(CoreModules.Preset_SoftSandbox);
+                    s_environment = CreateScript();
                     DialogueLua.InitializeTables(s_environment);
                 }
                 return s_environment;
+            }
+        }
+
+        private static bool s_scriptTypeReady;
+
+        /// <summary>
+        /// MoonSharp takes the UnityEngine types here for a Unity player and prints a failure to set up its Unity
+        /// script loader on first use; that line is kept out of the game's output.
+        /// </summary>
+        private static Script CreateScript()
+        {
+            if (s_scriptTypeReady) return new Script(CoreModules.Preset_SoftSandbox);
+            TextWriter output = Console.Out;
+            try
+            {
+                Console.SetOut(TextWriter.Null);
+                return new Script(CoreModules.Preset_SoftSandbox);
+            }
+            finally
+            {
+                Console.SetOut(output);
+                s_scriptTypeReady = true;
             }
         }
 
