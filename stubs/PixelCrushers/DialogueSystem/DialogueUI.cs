@@ -83,6 +83,15 @@ namespace PixelCrushers.DialogueSystem
         private StandardUIMenuPanel m_activeMenuPanel;
         private bool m_dialoguePanelHidden;
 
+        /// <summary>Starts hidden: every panel is closed until a conversation opens the UI.</summary>
+        protected virtual void Start()
+        {
+            if (isOpen) return;
+            foreach (StandardUISubtitlePanel panel in AllSubtitlePanels()) panel.Close();
+            foreach (StandardUIMenuPanel panel in AllMenuPanels()) panel.Close();
+            if (conversationUIElements.mainPanel != null) conversationUIElements.mainPanel.Close();
+        }
+
         public override void Open()
         {
             base.Open();
@@ -280,7 +289,7 @@ namespace PixelCrushers.DialogueSystem
     {
         public PixelCrushers.UITextField subtitleText = new PixelCrushers.UITextField();
         public PixelCrushers.UITextField portraitName = new PixelCrushers.UITextField();
-        /// <summary>Shown while the line waits for the player; the panel wires its click to OnContinue itself.</summary>
+        /// <summary>Shown while the line waits for the player; unless wired in the inspector, the panel wires its click to OnContinue.</summary>
         public Button continueButton;
         public bool addSpeakerName = false;
         public string addSpeakerNameFormat = "{0}: {1}";
@@ -289,7 +298,7 @@ namespace PixelCrushers.DialogueSystem
 
         protected virtual void Awake()
         {
-            if (continueButton != null) continueButton.onClick.AddListener(OnContinue);
+            if (continueButton != null && continueButton.onClick.GetPersistentEventCount() == 0) continueButton.onClick.AddListener(OnContinue);
         }
 
         public virtual void ShowSubtitle(Subtitle subtitle)
@@ -487,7 +496,7 @@ namespace PixelCrushers.DialogueSystem
         public virtual void Awake()
         {
             if (button == null) button = GetComponent<Button>();
-            if (button != null) button.onClick.AddListener(OnClick);
+            if (button != null && button.onClick.GetPersistentEventCount() == 0) button.onClick.AddListener(OnClick);
         }
 
         public virtual void Reset()
