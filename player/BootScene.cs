@@ -53,18 +53,7 @@ public static class BootScene
 
         LoadingScreenMethods loadingScreenMethods = BuildLoadingScreen();
 
-        GameObject saveSystem = Inactive("Save System");
-        saveSystem.AddComponent<SaveSystem>();
-        var storer = saveSystem.AddComponent<CustomDiskSavedGameDataStorer>();
-        var customSaveSystem = saveSystem.AddComponent<CustomSaveSystem>();
-        Inspector.Set(storer, "_customSaveSystem", customSaveSystem);
-        Inspector.Set(customSaveSystem, "_savedGameDataStorer", storer);
-        var transitions = saveSystem.AddComponent<SceneLoadTransitionManager>();
-        Inspector.Get<UnityEngine.Events.UnityEvent>(transitions, "_onLeaveStarted").AddPersistentListener(loadingScreenMethods, nameof(LoadingScreenMethods.OpenLoadingScreen));
-        Inspector.Get<UnityEngine.Events.UnityEvent>(transitions, "_onEnterComplete").AddPersistentListener(loadingScreenMethods, nameof(LoadingScreenMethods.CloseLoadingScreen));
-        Inspector.Get<UnityEngine.Events.UnityEvent<float>>(transitions, "_onProgressUpdated").AddPersistentListener(loadingScreenMethods, nameof(LoadingScreenMethods.UpdateLoadingScreenProgress));
-        Inspector.Get<UnityEngine.Events.UnityEvent<bool>>(transitions, "_onLeaveToHomeScene").AddPersistentListener(loadingScreenMethods, nameof(LoadingScreenMethods.UseNightVersionLoadingscreen));
-        saveSystem.AddComponent<SceneLoader>();
+        GameObject saveSystem = BuildSaveSystem(loadingScreenMethods);
 
         GameObject inputDevices = Inactive("InputDeviceManager");
         inputDevices.AddComponent<InputDeviceManager>();
@@ -90,9 +79,30 @@ public static class BootScene
     }
 
     /// <summary>
+    /// The persistent Save System object: the storer and the project's save system, the scene transitions
+    /// driving the loading screen through its methods, and the SceneLoader.
+    /// </summary>
+    public static GameObject BuildSaveSystem(LoadingScreenMethods loadingScreenMethods)
+    {
+        GameObject saveSystem = Inactive("Save System");
+        saveSystem.AddComponent<SaveSystem>();
+        var storer = saveSystem.AddComponent<CustomDiskSavedGameDataStorer>();
+        var customSaveSystem = saveSystem.AddComponent<CustomSaveSystem>();
+        Inspector.Set(storer, "_customSaveSystem", customSaveSystem);
+        Inspector.Set(customSaveSystem, "_savedGameDataStorer", storer);
+        var transitions = saveSystem.AddComponent<SceneLoadTransitionManager>();
+        Inspector.Get<UnityEngine.Events.UnityEvent>(transitions, "_onLeaveStarted").AddPersistentListener(loadingScreenMethods, nameof(LoadingScreenMethods.OpenLoadingScreen));
+        Inspector.Get<UnityEngine.Events.UnityEvent>(transitions, "_onEnterComplete").AddPersistentListener(loadingScreenMethods, nameof(LoadingScreenMethods.CloseLoadingScreen));
+        Inspector.Get<UnityEngine.Events.UnityEvent<float>>(transitions, "_onProgressUpdated").AddPersistentListener(loadingScreenMethods, nameof(LoadingScreenMethods.UpdateLoadingScreenProgress));
+        Inspector.Get<UnityEngine.Events.UnityEvent<bool>>(transitions, "_onLeaveToHomeScene").AddPersistentListener(loadingScreenMethods, nameof(LoadingScreenMethods.UseNightVersionLoadingscreen));
+        saveSystem.AddComponent<SceneLoader>();
+        return saveSystem;
+    }
+
+    /// <summary>
     /// The persistent loading screen: its canvas group is the black layer, the art fades in over it.
     /// </summary>
-    private static LoadingScreenMethods BuildLoadingScreen()
+    public static LoadingScreenMethods BuildLoadingScreen()
     {
         GameObject root = Inactive("LoadingScreen");
         CanvasGroup black = root.AddComponent<CanvasGroup>();
