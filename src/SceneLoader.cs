@@ -68,8 +68,7 @@ public class SceneLoader : MonoBehaviour
 
     private void SaveSystemLoadEnded(string sceneName, int sceneIndex)
     {
-        // Both mixing scenes map to DrinkMixing. Any other name, such as the main menu or case end
-        // scene, leaves the previous value unchanged.
+        // Both mixing scenes map to DrinkMixing. Any other name leaves the previous value unchanged.
         if(sceneName == MIXINGSCENE_NAME || sceneName == INTERACTIVE_MIXINGSCENE_NAME)
         {
             _activeSceneType = EScenetype.DrinkMixing;
@@ -85,6 +84,14 @@ public class SceneLoader : MonoBehaviour
         else if(sceneName == HOMESCENE_NAME)
         {
             _activeSceneType = EScenetype.Home;
+        }
+        else if(sceneName == CASEENDSCENE_NAME)
+        {
+            _activeSceneType = EScenetype.CaseEnd;
+        }
+        else if(sceneName == MAINMENUSCENE_NAME)
+        {
+            _activeSceneType = EScenetype.MainMenu;
         }
     }
 
