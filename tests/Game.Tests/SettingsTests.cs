@@ -12,6 +12,7 @@ using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -199,5 +200,174 @@ namespace Game.Tests
             Restart();
             Assert.Equal((1280, 720, FullScreenMode.FullScreenWindow), (Screen.width, Screen.height, Screen.fullScreenMode));
         }
-    }
+    
+        [Fact]
+        public void ResetPutsEachSettingBackToItsDefaultAndAppliesIt()
+        {
+            Boot();
+            UISettingSlider master = Slider(ESliderOptions.MasterVolume, 0.5f);
+            UISettingToggle autoSave = Toggle(EToggleOptions.AutoSave, true);
+            UISettingDropdown textSpeed = Dropdown(EDropdownOptions.TestSpeed, 0, "Normal", "Slow", "Instant");
+            GameObject resetButton = Inactive("ResetSettingsButton");
+            ResetSettingsButton reset = resetButton.AddComponent<ResetSettingsButton>();
+            Inspector.Get<System.Collections.Generic.List<Object>>(reset, "_resetableOptions").AddRange(new Object[] { master, autoSave, textSpeed });
+            resetButton.SetActive(true);
+            EngineLoop.RunFrame();
+            Move(master.Slider, MoveDirection.Left, 3);
+            UIInput.Click(autoSave.gameObject);
+            Choose(textSpeed, "Instant");
+            Assert.Equal((false, ETextSpeed.Instant), (SettingsManager.ShouldAutoSave, SettingsManager.TextSpeed));
+            Assert.True(Volume(SoundManager.MASTER_VOLUME) < -10f);
+
+            Assert.True(UIInput.Click(resetButton));
+
+            Assert.Equal(20f * Mathf.Log10(0.5f), Volume(SoundManager.MASTER_VOLUME), 3);
+            Assert.Equal((true, ETextSpeed.Normal), (SettingsManager.ShouldAutoSave, SettingsManager.TextSpeed));
+            Assert.Equal((0.5f, 1, 0), (PlayerPrefs.GetFloat("MasterVolume"), PlayerPrefs.GetInt("AutoSave"), PlayerPrefs.GetInt("TestSpeed")));
+        }
+
+        [Fact]
+        public void ChoosingJapaneseRelocalizesTheTextsAndSwapsTheLogo()
+        {
+            Boot();
+            GameObject play = Inactive("PlayText");
+            TMP_Text text = play.AddComponent<TextMeshProUGUI>();
+            play.AddComponent<Localize>().mTerm = "Menu/Play";
+            Sprite englishLogo = new Sprite { name = "Logo" };
+            Sprite japaneseLogo = new Sprite { name = "Logo_ja" };
+            GameObject logoObject = Inactive("Logo");
+            Image logo = logoObject.AddComponent<Image>();
+            logo.sprite = englishLogo;
+            Inspector.Set(logoObject.AddComponent<LogoSwap>(), "_japaneseLogo", AssetRegistry.NewReference<AssetReferenceT<Sprite>>(japaneseLogo));
+            play.SetActive(true);
+            logoObject.SetActive(true);
+            UISettingDropdown language = Dropdown(EDropdownOptions.LanguagePeldedex, 0);
+            EngineLoop.RunFrame();
+            Assert.Equal("Play", text.text);
+
+            Choose(language, "Japanese");
+
+            Assert.Equal("プレイ", text.text);
+            Assert.Same(japaneseLogo, logo.sprite);
+            Assert.Equal(1, PlayerPrefs.GetInt(EDropdownOptions.LanguagePeldedex.ToString()));
+        }
+
+        [Fact]
+        public void AccessibilityOptionsSwapTheFontScaleItAndLightenThePanel()
+        {
+            Boot();
+            var regular = ScriptableObject.CreateInstance<TMP_FontAsset>();
+            var dyslexic = ScriptableObject.CreateInstance<TMP_FontAsset>();
+            var fonts = ScriptableObject.CreateInstance<AccessabilityFonts>();
+            Inspector.Set(fonts, "_dyslexiaFontEN", dyslexic);
+            GameObject panel = Inactive("Panel");
+            Image background = panel.AddComponent<Image>();
+            background.color = Color.black;
+            GameObject body = new GameObject("Body");
+            body.transform.SetParent(panel.transform, false);
+            TMP_Text text = body.AddComponent<TextMeshProUGUI>();
+            text.font = regular;
+            text.fontSize = 24f;
+            text.color = Color.white;
+            Inspector.Set(body.AddComponent<TextChanger>(), "_accessabilityFonts", fonts);
+            LightModeAccessability lightMode = panel.AddComponent<LightModeAccessability>();
+            Inspector.Set(lightMode, "_background", background);
+            Inspector.Set(lightMode, "_text", text);
+            panel.SetActive(true);
+            UISettingToggle dyslexia = Toggle(EToggleOptions.DyslexiaFont, false);
+            UISettingToggle light = Toggle(EToggleOptions.LightMode, false);
+            UISettingSlider fontSize = Slider(ESliderOptions.FontSize, 100f, 50f, 150f);
+            EngineLoop.RunFrame();
+
+            UIInput.Click(dyslexia.gameObject);
+            UIInput.Click(light.gameObject);
+            Move(fontSize.Slider, MoveDirection.Right, 2);
+
+            Assert.Same(dyslexic, text.font);
+            Assert.Equal(28.8f, text.fontSize, 3);
+            Assert.Equal((Color.white, Color.black), (background.color, text.color));
+            UIInput.Click(dyslexia.gameObject);
+            UIInput.Click(light.gameObject);
+            Assert.Same(regular, text.font);
+            Assert.Equal((Color.black, Color.white), (background.color, text.color));
+        }
+
+        private static AssetReferenceT<AudioClip> Track(string name, float seconds = 120f)
+        {
+            return AssetRegistry.NewReference<AssetReferenceT<AudioClip>>(AudioClip.Create(name, (int)(44100 * seconds), 2, 44100, false));
+        }
+
+        [Fact]
+        public void SwitchingTheTrackFadesOverToItAndStoppingEndsIt()
+        {
+            Boot();
+            var tracks = new TrackEnumToMusicTrack { [ETrack.Menu] = Track("Menu"), [ETrack.Cafe] = Track("Cafe") };
+            GameObject go = Inactive("MusicPlayer");
+            MusicPlayer player = go.AddComponent<MusicPlayer>();
+            Inspector.Set(player, "_musicClips", tracks);
+            go.SetActive(true);
+            AudioSource music = Inspector.Get<AudioSource>(SoundManager.Instance, "_audioSourceMusic");
+            EngineLoop.RunSeconds(2.5f);
+            Assert.Equal(("Menu", true), (music.clip.name, music.isPlaying));
+
+            player.SetMusic(ETrack.Cafe);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal("Menu", music.clip.name);
+            EngineLoop.RunSeconds(2f);
+
+            Assert.Equal(("Cafe", true), (music.clip.name, music.isPlaying));
+            Assert.Equal(0f, Volume(SoundManager.MUSIC_VOLUME), 3);
+            player.StopMusic();
+            EngineLoop.RunSeconds(1.5f);
+            Assert.False(music.isPlaying);
+            Assert.Null(music.clip);
+        }
+
+        [Fact]
+        public void SoundEffectPlaysOnItsGroupThenFreesItsPooledSourceAndReleasesTheClip()
+        {
+            Boot();
+            AudioClip glass = AudioClip.Create("Glass", 22050, 2, 44100, false);
+            var collection = ScriptableObject.CreateInstance<AudioClipCollection>();
+            Inspector.Set(collection, "_playType", EPlayType.Simple);
+            Inspector.Set(collection, "_audioClips", new System.Collections.Generic.List<AssetReferenceT<AudioClip>> { AssetRegistry.NewReference<AssetReferenceT<AudioClip>>(glass) });
+            Inspector.Set(collection, "_group", EAudioMixerGroup.FX);
+            Inspector.Set(collection, "_shouldCleanUpAfterPlay", true);
+            GameObject go = Inactive("MusicPlayer");
+            MusicPlayer player = go.AddComponent<MusicPlayer>();
+            Inspector.Get<System.Collections.Generic.List<AudioClipCollection>>(player, "_soundEffects").Add(collection);
+            go.SetActive(true);
+
+            player.PlaySoundEffect(0);
+            EngineLoop.RunFrames(3);
+
+            AudioSource source = SoundManager.Instance.GetComponent<AudioSource>();
+            Assert.Equal((true, "FX", "Glass"), (source.isPlaying, source.outputAudioMixerGroup.name, source.clip.name));
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal((false, null, 0), (source.enabled, source.clip, AssetRegistry.ReferenceCount(glass)));
+            player.PlaySoundEffect(0);
+            player.PlaySoundEffect(1);
+            EngineLoop.RunFrames(3);
+            Assert.Equal((true, 1), (source.isPlaying, SoundManager.Instance.GetComponents<AudioSource>().Length));
+            Assert.Contains(EngineLoop.LogLines, line => line.Contains("sound effect with index 1"));
+        }
+
+        [Fact]
+        public void TutorialToggleOnSkipsTheTutorialsAlsoAfterARestart()
+        {
+            Boot();
+            UISettingToggle tutorial = Toggle(EToggleOptions.Tutorial, false);
+            EngineLoop.RunFrame();
+            Assert.True(UIInput.Click(tutorial.gameObject));
+            Restart();
+            GameObject go = Inactive("Tutorial");
+            TutorialSequence sequence = go.AddComponent<TutorialSequence>();
+            Inspector.Set(sequence, "_sections", new System.Collections.Generic.List<TutorialSection> { go.AddComponent<TutorialSection>() });
+            go.SetActive(true);
+
+            sequence.Open();
+
+            Assert.True(sequence.Completed);
+        }
+}
 }
