@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using I2.Loc;
 using PixelCrushers.CustomEnum;
@@ -210,7 +211,7 @@ namespace Game.Tests
             UISettingDropdown textSpeed = Dropdown(EDropdownOptions.TestSpeed, 0, "Normal", "Slow", "Instant");
             GameObject resetButton = Inactive("ResetSettingsButton");
             ResetSettingsButton reset = resetButton.AddComponent<ResetSettingsButton>();
-            Inspector.Get<System.Collections.Generic.List<Object>>(reset, "_resetableOptions").AddRange(new Object[] { master, autoSave, textSpeed });
+            Inspector.Get<List<Object>>(reset, "_resetableOptions").AddRange(new Object[] { master, autoSave, textSpeed });
             resetButton.SetActive(true);
             EngineLoop.RunFrame();
             Move(master.Slider, MoveDirection.Left, 3);
@@ -330,12 +331,12 @@ namespace Game.Tests
             AudioClip glass = AudioClip.Create("Glass", 22050, 2, 44100, false);
             var collection = ScriptableObject.CreateInstance<AudioClipCollection>();
             Inspector.Set(collection, "_playType", EPlayType.Simple);
-            Inspector.Set(collection, "_audioClips", new System.Collections.Generic.List<AssetReferenceT<AudioClip>> { AssetRegistry.NewReference<AssetReferenceT<AudioClip>>(glass) });
+            Inspector.Set(collection, "_audioClips", new List<AssetReferenceT<AudioClip>> { AssetRegistry.NewReference<AssetReferenceT<AudioClip>>(glass) });
             Inspector.Set(collection, "_group", EAudioMixerGroup.FX);
             Inspector.Set(collection, "_shouldCleanUpAfterPlay", true);
             GameObject go = Inactive("MusicPlayer");
             MusicPlayer player = go.AddComponent<MusicPlayer>();
-            Inspector.Get<System.Collections.Generic.List<AudioClipCollection>>(player, "_soundEffects").Add(collection);
+            Inspector.Get<List<AudioClipCollection>>(player, "_soundEffects").Add(collection);
             go.SetActive(true);
 
             player.PlaySoundEffect(0);
@@ -362,12 +363,35 @@ namespace Game.Tests
             Restart();
             GameObject go = Inactive("Tutorial");
             TutorialSequence sequence = go.AddComponent<TutorialSequence>();
-            Inspector.Set(sequence, "_sections", new System.Collections.Generic.List<TutorialSection> { go.AddComponent<TutorialSection>() });
+            Inspector.Set(sequence, "_sections", new List<TutorialSection> { go.AddComponent<TutorialSection>() });
             go.SetActive(true);
 
             sequence.Open();
 
             Assert.True(sequence.Completed);
+        }
+
+        [Fact]
+        public void PlatformModifiersApplyOnceAndOnlyOnTheirPlatform()
+        {
+            GameObject panel = Inactive("Panel");
+            TMP_Text text = panel.AddComponent<TextMeshProUGUI>();
+            text.fontSize = 24f;
+            UIModifierScale scale = panel.AddComponent<UIModifierScale>();
+            Inspector.Set(scale, "_executeOnPlatform", EPlatform.PC | EPlatform.SteamDeck);
+            Inspector.Set(scale, "_scaleFactor", 2f);
+            UIModifierTMPFontSize deckFontSize = panel.AddComponent<UIModifierTMPFontSize>();
+            Inspector.Set(deckFontSize, "_executeOnPlatform", EPlatform.SteamDeck);
+            Inspector.Set(deckFontSize, "_directFontSize", 30f);
+
+            panel.SetActive(true);
+            EngineLoop.RunFrame();
+            panel.SetActive(false);
+            panel.SetActive(true);
+            EngineLoop.RunFrame();
+
+            Assert.Equal(new Vector3(2f, 2f, 2f), panel.transform.localScale);
+            Assert.Equal(24f, text.fontSize);
         }
 }
 }
