@@ -36,7 +36,10 @@ namespace Game.Tests
         /// <summary>What a new process starts with: the settings' statics at their first values, nothing linked.</summary>
         private static void FreshStatics()
         {
-            typeof(SettingsManager).TypeInitializer.Invoke(null, null);
+            SettingsManager.Vsync = SettingsManager.ShouldAutoSave = true;
+            SettingsManager.DisableTutorials = SettingsManager.DyslexiaFont = SettingsManager.LightMode = false;
+            SettingsManager.FontSize = 100f;
+            SettingsManager.TextSpeed = ETextSpeed.Normal;
             UISettingSlider.OnSettingsValueChanged = null;
             UISettingToggle.OnSettingsValueChanged = null;
             UISettingDropdown.OnSettingsValueChanged = null;
