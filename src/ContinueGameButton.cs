@@ -56,6 +56,7 @@ public class ContinueGameButton : MonoBehaviour
             //if no other save file found, hide the the button
             if (saveFileID >= 0 && SaveSystem.HasSavedGameInSlot(saveFileID))
             {
+                _lastSaveSlot = saveFileID;
                 return;
             }
 
@@ -65,7 +66,7 @@ public class ContinueGameButton : MonoBehaviour
 
     private void ContinueGame(UIButton button)
     {
-        // Loads _lastSaveSlot as it was read by the most recent HideSelfIfNecessary.
+        // Loads the slot HideSelfIfNecessary picked: the last-used slot, else the newest save.
         SaveSystem.LoadFromSlot(_lastSaveSlot);
     }
 }
