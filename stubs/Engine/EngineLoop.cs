@@ -181,7 +181,7 @@ namespace Stubs.Engine
 
         private static void DestroyTree(GameObject go)
         {
-            foreach (Transform child in go.transform._children.ToArray()) DestroyTree(child.gameObject);
+            // OnDestroy runs parent before child, as in Unity.
             foreach (Component c in go._components.ToArray())
             {
                 if (c is MonoBehaviour mb)
@@ -193,6 +193,7 @@ namespace Stubs.Engine
                 c._destroyed = true;
                 PendingStart.Remove(c);
             }
+            foreach (Transform child in go.transform._children.ToArray()) DestroyTree(child.gameObject);
             go._destroyed = true;
             Objects.Remove(go);
         }

@@ -50,6 +50,7 @@ namespace Game.Tests
         /// <summary>The bar's savers the storer reads for saveinfo.dat, kept across scenes here.</summary>
         private void BarSavers()
         {
+            foreach (string icon in new[] { "icon-a", "icon-b" }) AssetRegistry.Register(icon, Sprite.Create(null, default, default));
             GameObject state = Inactive("State");
             _activeCustomer = state.AddComponent<ActiveCustomerSaver>();
             _activeCustomer.key = "ActiveCustomer";
@@ -102,6 +103,110 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             return button;
         }
+
+        private static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            foreach (Type type in components) go.AddComponent(type);
+            return go;
+        }
+
+        private static TextMeshProUGUI Text(GameObject parent, string name) => Child(parent, name).AddComponent<TextMeshProUGUI>();
+
+        /// <summary>The main canvas with its window stack, as the scene holds it.</summary>
+        private static void MainCanvas()
+        {
+            GameObject canvas = Inactive("Canvas", typeof(RectTransform), typeof(Canvas));
+            Inspector.Set(canvas.AddComponent<UICanvas>(), "_canvasType", ECanvasType.Main);
+            canvas.AddComponent<UIWindowStack>();
+            canvas.SetActive(true);
+        }
+
+        /// <summary>A confirmation pop-up (prefab and button prefab registered) whose first button confirms.</summary>
+        private static PopUpData Confirmation()
+        {
+            GameObject button = Inactive("PopUpButton", typeof(Button), typeof(UIElement));
+            Inspector.Set(button.AddComponent<UIPopUpButton>(), "_buttonText", Child(button, "Text").AddComponent<I2.Loc.Localize>());
+            button.SetActive(true);
+            GameObject window = Inactive("PopUp", typeof(RectTransform));
+            var popUp = window.AddComponent<UIPopUpWindow>();
+            Inspector.Set(popUp, "_title", Child(window, "Title").AddComponent<I2.Loc.Localize>());
+            GameObject message = Child(window, "Message");
+            message.AddComponent<TextMeshProUGUI>();
+            Inspector.Set(popUp, "_message", message.AddComponent<I2.Loc.Localize>());
+            Inspector.Set(popUp, "_buttonPrefab", AssetRegistry.NewReference<AssetReference>(button));
+            Inspector.Set(popUp, "_buttonParent", Child(window, "Buttons", typeof(RectTransform)).GetComponent<RectTransform>());
+            var data = new PopUpData();
+            Inspector.Set(data, "_windowAssetRef", AssetRegistry.NewReference<AssetReferenceT<GameObject>>(window));
+            Inspector.Set(data, "_title", (I2.Loc.LocalizedString)"Sure?");
+            Inspector.Set(data, "_message", (I2.Loc.LocalizedString)"Really?");
+            Inspector.Set(data, "_buttonsString", new List<I2.Loc.LocalizedString> { "Yes", "No" });
+            return data;
+        }
+
+        /// <summary>The open pop-up's buttons, once it shows them.</summary>
+        private static List<UIPopUpButton> PopUpButtons()
+        {
+            UIPopUpWindow window = null;
+            Assert.True(EngineLoop.RunUntil(() => (window = Object.FindObjectOfType<UIPopUpWindow>()) != null && window.gameObject.activeSelf, 120));
+            return window.Buttons;
+        }
+
+        /// <summary>Clicks a pop-up button and waits until the window has closed.</summary>
+        private static void Choose(UIPopUpButton button)
+        {
+            UIInput.Click(button.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<UIPopUpWindow>() == null, 120));
+        }
+
+        /// <summary>The save slot prefab: the slot button (texts, name field, indicators) and its delete button.</summary>
+        private static GameObject SlotPrefab()
+        {
+            GameObject root = Inactive("SaveSlot", typeof(RectTransform));
+            SaveSlotUI ui = root.AddComponent<SaveSlotUI>();
+            GameObject buttonObject = Child(root, "SlotButton", typeof(Button), typeof(UIElement), typeof(UIButton));
+            SaveSlotButton button = buttonObject.AddComponent<SaveSlotButton>();
+            foreach (string text in new[] { "_caseNummer", "_dayNummer", "_dateNummer", "_fileName" }) Inspector.Set(button, text, Text(buttonObject, text));
+            foreach (string part in new[] { "_autoSaveIndicator", "_manualSaveIndicator", "_saveInfo", "_saveText", "_textInputParent", "_barBackground", "_firstHomeBackground", "_secondHomeBackground" })
+            {
+                Inspector.Set(button, part, Child(buttonObject, part));
+            }
+            var nameField = Child(buttonObject, "Name").AddComponent<TMP_InputField>();
+            nameField.onEndEdit.AddPersistentListener(button, nameof(SaveSlotButton.OverrideSaveName));
+            Inspector.Set(button, "_overrideFileName", nameField);
+            Inspector.Set(button, "_editButton", Child(buttonObject, "Edit").AddComponent<EnableOnDeviceType>());
+            Inspector.Set(button, "_customerSpriteSlot", Child(buttonObject, "Customer").AddComponent<Image>());
+            Inspector.Set(button, "_overrideSaveGame", Confirmation());
+            GameObject deleteObject = Child(root, "Delete", typeof(Button), typeof(UIElement), typeof(UIButton));
+            DeleteSaveSlotButton delete = deleteObject.AddComponent<DeleteSaveSlotButton>();
+            Inspector.Set(delete, "_confirmPopUp", Confirmation());
+            Inspector.Set(ui, "_saveSlotButton", button);
+            Inspector.Set(ui, "_deleteSaveSlotButton", delete);
+            return root;
+        }
+
+        /// <summary>The save (or load) window's slot list, opened; returns the slots once spawned, in list order.</summary>
+        private static List<SaveSlotButton> SlotWindow(bool load)
+        {
+            MainCanvas();
+            GameObject window = Inactive("SaveWindow");
+            GameObject content = Child(window, "Content", typeof(RectTransform));
+            SaveSlotPopulator populator = window.AddComponent<SaveSlotPopulator>();
+            Inspector.Set(populator, "_saveSlotPrefab", AssetRegistry.NewReference<AssetReferenceT<GameObject>>(SlotPrefab()));
+            Inspector.Set(populator, "_saveSlotContent", content.transform);
+            Inspector.Set(populator, "_isLoad", load);
+            bool populated = false;
+            Inspector.Set(populator, "_onSlotsPopulated", new UnityEngine.Events.UnityEvent());
+            Inspector.Get<UnityEngine.Events.UnityEvent>(populator, "_onSlotsPopulated").AddListener(() => populated = true);
+            window.SetActive(true);
+            Assert.True(EngineLoop.RunUntil(() => populated, 120));
+            return Enumerable.Range(0, content.transform.childCount).Select(i => content.transform.GetChild(i).GetComponentInChildren<SaveSlotButton>(true)).ToList();
+        }
+
+        private static string Shown(SaveSlotButton slot, string field) => Inspector.Get<TMP_Text>(slot, field).text;
+
+        private static bool Part(SaveSlotButton slot, string field) => Inspector.Get<GameObject>(slot, field).activeSelf;
 
         private static GameObject Inactive(string name, params Type[] components)
         {
@@ -190,6 +295,61 @@ namespace Game.Tests
             Assert.True(SaveSystem.FromLoadSlot);
             Assert.True(EngineLoop.RunUntil(() => !SaveSystem.FromLoadSlot, 300));
             Assert.Equal(BarScene, SceneManager.GetActiveScene().name);
+        }
+    
+        [Fact]
+        public void SlotWindowListsTheManualSlotsToSaveAndEverySaveNewestFirstToLoad()
+        {
+            GoTo(BarScene);
+            BarSavers();
+            SaveNow(2);
+            SetState(0, 1, "icon-b");
+            CustomSaveSystem.AutoSave();
+            EngineLoop.RunFrames(3);
+
+            List<SaveSlotButton> saveSlots = SlotWindow(load: false);
+            Assert.Equal(25, saveSlots.Count);
+            SaveSlotButton two = saveSlots.Single(s => Shown(s, "_fileName") == "Save 2");
+            Assert.Equal("1", Shown(two, "_caseNummer"));
+            Assert.Equal("5", Shown(two, "_dayNummer"));
+            Assert.True(Part(two, "_saveInfo") && Part(two, "_manualSaveIndicator"));
+            Assert.True(Part(saveSlots.Single(s => Shown(s, "_fileName") == "Save 3"), "_saveText"));
+
+            Object.Destroy(Object.FindObjectOfType<SaveSlotPopulator>().gameObject);
+            EngineLoop.RunFrames(1);
+            List<SaveSlotButton> loadSlots = SlotWindow(load: true).Where(s => s.transform.parent.gameObject.activeSelf).ToList();
+            Assert.Equal(new[] { "Save 25", "Save 2" }, loadSlots.Select(s => Shown(s, "_fileName")));
+            Assert.True(Part(loadSlots[0], "_autoSaveIndicator"));
+            Assert.Equal("0", Shown(loadSlots[0], "_caseNummer"));
+        }
+    
+        [Fact]
+        public void SavingToATakenSlotAsksFirstAndANoKeepsTheOldSave()
+        {
+            GoTo(BarScene);
+            BarSavers();
+            SaveNow(2);
+            SetState(0, 7, "icon-b");
+            List<SaveSlotButton> slots = SlotWindow(load: false);
+            SaveSlotButton two = slots.Single(s => Shown(s, "_fileName") == "Save 2");
+            SaveSlotButton four = slots.Single(s => Shown(s, "_fileName") == "Save 4");
+
+            UIInput.Click(four.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => Shown(four, "_dayNummer") == "8", 30));
+            Assert.True(File.Exists(SaveFile(4)));
+            Assert.Null(Object.FindObjectOfType<UIPopUpWindow>());
+
+            UIInput.Click(two.gameObject);
+            Choose(PopUpButtons()[1]);
+            EngineLoop.RunFrames(5);
+            Assert.Equal("5", Shown(two, "_dayNummer"));
+            Assert.Contains("1;4;", SaveInfoLines()[2]);
+
+            UIInput.Click(two.gameObject);
+            Choose(PopUpButtons()[0]);
+            Assert.True(EngineLoop.RunUntil(() => Shown(two, "_dayNummer") == "8", 30));
+            Assert.StartsWith(BarScene + ";0;7;", SaveInfoLines()[2]);
+            Assert.Equal(2, PlayerPrefs.GetInt(SaveSystem.LastSavedGameSlotPlayerPrefsKey));
         }
     }
 }
