@@ -10,6 +10,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -204,6 +205,23 @@ namespace Game.Tests
             return Enumerable.Range(0, content.transform.childCount).Select(i => content.transform.GetChild(i).GetComponentInChildren<SaveSlotButton>(true)).ToList();
         }
 
+        /// <summary>The save window's shortcuts (MenuDeleteSave, MenuEditSaveName) on the open window.</summary>
+        private static (InputAction delete, InputAction rename) WindowInput()
+        {
+            var input = Inactive("SaveWindowInput").AddComponent<SaveWindowInput>();
+            var delete = new InputAction("MenuDeleteSave", InputActionType.Button);
+            var rename = new InputAction("MenuEditSaveName", InputActionType.Button);
+            Inspector.Set(input, "_deleteSaveInput", InputActionReference.Create(delete));
+            Inspector.Set(input, "_renameSaveInput", InputActionReference.Create(rename));
+            Inspector.Set(input, "_togglesToCycle", new List<Toggle>());
+            Inspector.Set(input, "_leaveRenameAlternateInputs", new List<InputActionReference>());
+            Inspector.Set(input, "_triggersToDisableDuringRename", new List<UIButtonInputTrigger>());
+            Activate(input);
+            return (delete, rename);
+        }
+
+        private static void Select(Component slot) => EventSystem.current.SetSelectedGameObject(slot.gameObject);
+
         private static string Shown(SaveSlotButton slot, string field) => Inspector.Get<TMP_Text>(slot, field).text;
 
         private static bool Part(SaveSlotButton slot, string field) => Inspector.Get<GameObject>(slot, field).activeSelf;
@@ -350,6 +368,63 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => Shown(two, "_dayNummer") == "8", 30));
             Assert.StartsWith(BarScene + ";0;7;", SaveInfoLines()[2]);
             Assert.Equal(2, PlayerPrefs.GetInt(SaveSystem.LastSavedGameSlotPlayerPrefsKey));
+        }
+    
+        [Fact]
+        public void RenameShortcutEditsTheSaveNameIntoSaveInfoButDeleteOnAnEmptySlotDoesNothing()
+        {
+            GoTo(BarScene);
+            BarSavers();
+            SaveNow(2);
+            List<SaveSlotButton> slots = SlotWindow(load: false);
+            SaveSlotButton two = slots.Single(s => Shown(s, "_fileName") == "Save 2");
+            (InputAction delete, InputAction rename) = WindowInput();
+
+            Select(two);
+            InputSimulator.Perform(rename);
+            Assert.Same(two.OverrideNameField.gameObject, EventSystem.current.currentSelectedGameObject);
+            two.OverrideNameField.ProcessTyping("Before the storm");
+            InputSimulator.Perform(rename);
+
+            Assert.Same(two.gameObject, EventSystem.current.currentSelectedGameObject);
+            Assert.EndsWith(";icon-a;Before the storm", SaveInfoLines()[2]);
+
+            Select(slots.Single(s => Shown(s, "_fileName") == "Save 3"));
+            InputSimulator.Perform(delete);
+            EngineLoop.RunFrames(10);
+            Assert.Null(Object.FindObjectOfType<UIPopUpWindow>());
+        }
+
+        [Fact]
+        public void DeleteAsksFirstThenRemovesTheSaveAndTheContinueButtonFollows()
+        {
+            GoTo(BarScene);
+            BarSavers();
+            SaveNow(2);
+            SaveNow(4);
+            GoTo("MainMenu");
+            ContinueGameButton continueButton = ContinueButton();
+            List<SaveSlotButton> slots = SlotWindow(load: true);
+            (InputAction delete, InputAction _) = WindowInput();
+            SaveSlotUI four = slots.Single(s => Shown(s, "_fileName") == "Save 4").GetComponentInParent<SaveSlotUI>();
+
+            UIInput.Click(four.DeleteSaveSlotButton.gameObject);
+            Choose(PopUpButtons()[1]);
+            Assert.True(File.Exists(SaveFile(4)));
+            Assert.Same(four.SaveSlotButton, EventSystem.current.currentSelectedGameObject);
+
+            UIInput.Click(four.DeleteSaveSlotButton.gameObject);
+            Choose(PopUpButtons()[0]);
+            Assert.False(File.Exists(SaveFile(4)));
+            Assert.False(four.gameObject.activeSelf);
+            Assert.Equal(2, PlayerPrefs.GetInt(SaveSystem.LastSavedGameSlotPlayerPrefsKey));
+            Assert.True(continueButton.gameObject.activeSelf);
+
+            Select(slots.Single(s => Shown(s, "_fileName") == "Save 2"));
+            InputSimulator.Perform(delete);
+            Choose(PopUpButtons()[0]);
+            Assert.False(File.Exists(SaveFile(2)));
+            Assert.False(continueButton.gameObject.activeSelf);
         }
     }
 }
