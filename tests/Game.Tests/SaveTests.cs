@@ -220,6 +220,39 @@ namespace Game.Tests
             return (delete, rename);
         }
 
+        /// <summary>The top bar's quick save button with its reward spawner ("saving", "saved"), as the bar scene holds them.</summary>
+        private static (UIButton button, Transform rewards) QuickSaveButton()
+        {
+            GameObject reward = Inactive("Reward", typeof(RectTransform));
+            var popUp = reward.AddComponent<UIRewardPopUp>();
+            Inspector.Set(popUp, "_title", Child(reward, "Title").AddComponent<I2.Loc.Localize>());
+            Inspector.Set(popUp, "_description", Child(reward, "Description").AddComponent<I2.Loc.Localize>());
+            Inspector.Set(popUp, "_icon", Child(reward, "Icon").AddComponent<Image>());
+            var move = reward.AddComponent<TweenMove>();
+            Inspector.Set(move, "_targetPosition", Child(reward, "Target").transform);
+            Inspector.Set(popUp, "_moveTween", move);
+            Inspector.Set(reward.AddComponent<UIPushable>(), "_targetTransform", reward.GetComponent<RectTransform>());
+            reward.SetActive(true);
+
+            GameObject topBar = Inactive("TopBar");
+            Transform slot = Child(topBar, "RewardSlot", typeof(RectTransform)).transform;
+            var spawner = topBar.AddComponent<UIRewardSpawner>();
+            Inspector.Set(spawner, "_unlockedClues", topBar.AddComponent<UnlockedClues>());
+            Inspector.Set(spawner, "_titleDescriptionIconClickableReward", AssetRegistry.NewReference<AssetReferenceGameObject>(reward));
+            Inspector.Set(spawner, "_defaultRewardSpawnSlot", slot);
+            GameObject buttonObject = Child(topBar, "QuickSave", typeof(Button), typeof(UIElement), typeof(UIButton));
+            var quickSave = buttonObject.AddComponent<AutoSaveButton>();
+            Inspector.Set(quickSave, "_referenceImage", buttonObject.AddComponent<Image>());
+            Inspector.Set(quickSave, "_rewardSpawner", spawner);
+            Inspector.Set(quickSave, "_saveStartedTitle", (I2.Loc.LocalizedString)"Saving");
+            Inspector.Set(quickSave, "_saveCompletedTitle", (I2.Loc.LocalizedString)"Saved");
+            var pressed = new UnityEngine.Events.UnityEvent();
+            pressed.AddPersistentListener(quickSave, nameof(AutoSaveButton.AutoSave));
+            Inspector.Set(buttonObject.GetComponent<UIButton>(), "_onPressed", pressed);
+            topBar.SetActive(true);
+            return (buttonObject.GetComponent<UIButton>(), slot);
+        }
+
         private static void Select(Component slot) => EventSystem.current.SetSelectedGameObject(slot.gameObject);
 
         private static string Shown(SaveSlotButton slot, string field) => Inspector.Get<TMP_Text>(slot, field).text;
@@ -425,6 +458,42 @@ namespace Game.Tests
             Choose(PopUpButtons()[0]);
             Assert.False(File.Exists(SaveFile(2)));
             Assert.False(continueButton.gameObject.activeSelf);
+        }
+    
+        [Fact]
+        public void AutosaveFollowsTheSettingQuickSaveDoesNotAndBothRotateThroughTheAutosaveSlots()
+        {
+            GoTo(BarScene);
+            BarSavers();
+            SettingsManager.ShouldAutoSave = false;
+            CustomSaveSystem.AutoSave();
+            EngineLoop.RunFrames(3);
+            Assert.False(File.Exists(SaveFile(25)));
+
+            SettingsManager.ShouldAutoSave = true;
+            CustomSaveSystem.AutoSave();
+            EngineLoop.RunFrames(3);
+            Assert.True(File.Exists(SaveFile(25)));
+
+            SettingsManager.ShouldAutoSave = false;
+            (UIButton quickSave, Transform rewards) = QuickSaveButton();
+            UIInput.Click(quickSave.gameObject);
+            UIInput.Click(quickSave.gameObject);
+            Func<string[]> shown = () => Enumerable.Range(0, rewards.childCount).Select(i => rewards.GetChild(i).Find("Title").GetComponent<I2.Loc.Localize>().Term).ToArray();
+            Assert.True(EngineLoop.RunUntil(() => shown().SequenceEqual(new[] { "Saving", "Saved" }), 120));
+            Assert.True(File.Exists(SaveFile(26)));
+            EngineLoop.RunFrames(30);
+            Assert.False(File.Exists(SaveFile(27)));
+
+            var slots = new List<int>();
+            SaveSystem.saveEnded += () => slots.Add(PlayerPrefs.GetInt(SaveSystem.LastSavedGameSlotPlayerPrefsKey));
+            EngineLoop.RunSeconds(3f);
+            for (int i = 0; i < 4; i++)
+            {
+                UIInput.Click(quickSave.gameObject);
+                EngineLoop.RunSeconds(3.5f);
+            }
+            Assert.Equal(new[] { 27, 28, 29, 25 }, slots);
         }
     }
 }
