@@ -253,6 +253,72 @@ namespace Game.Tests
             return (buttonObject.GetComponent<UIButton>(), slot);
         }
 
+        /// <summary>What the bar scene holds of the game state: every saver and the objects they keep state in.</summary>
+        private sealed class Bar
+        {
+            public CalendarSaver Calendar;
+            public ActiveCustomerSaver ActiveCustomer;
+            public DialogueActionSaver DialogueActions;
+            public UnlockedClueSaver ClueSaver;
+            public UnlockedClues Clues;
+            public StatisticsTracker Statistics;
+            public TutorialSequence Tutorial;
+            public CustomerLoader Customers;
+        }
+
+        /// <summary>Registers the bar scene with its savers (keys as the inspector sets them), a clue and a customer in their databases.</summary>
+        private static Func<Bar> BarScene_WithSavers(out string clueKey)
+        {
+            var clue = ScriptableObject.CreateInstance<Clue>();
+            Inspector.Set(clue, "<Id>k__BackingField", 3);
+            var clueRef = AssetRegistry.NewReference<AssetReferenceT<Clue>>(clue);
+            clueKey = clueRef.RuntimeKey.ToString();
+            var clueDatabase = ScriptableObject.CreateInstance<ClueDatabase>();
+            clueDatabase.Objects = new IndexToClueAssetReferenceDictionary { [3] = clueRef };
+            var customer = ScriptableObject.CreateInstance<Customer>();
+            Inspector.Set(customer, "_customerID", 4);
+            var customerDatabase = ScriptableObject.CreateInstance<CustomerDatabase>();
+            customerDatabase.Objects = new IndexToCustomerAssetReferenceDictionary { [4] = AssetRegistry.NewReference<AssetReferenceT<Customer>>(customer) };
+            var clueDatabaseRef = AssetRegistry.NewReference<AssetReferenceT<ClueDatabase>>(clueDatabase);
+            var customerDatabaseRef = AssetRegistry.NewReference<AssetReferenceT<CustomerDatabase>>(customerDatabase);
+
+            Bar bar = null;
+            AssetRegistry.RegisterScene(BarScene, scene =>
+            {
+                bar = new Bar();
+                GameObject root = Inactive("Bar");
+                bar.Customers = root.AddComponent<CustomerLoader>();
+                Inspector.Set(bar.Customers, "_customerDatabaseAssetRef", customerDatabaseRef);
+                bar.Clues = root.AddComponent<UnlockedClues>();
+                bar.Clues.Value = new List<Clue>();
+                T Saver<T>(string key) where T : Saver
+                {
+                    T saver = Child(root, key).AddComponent<T>();
+                    saver.key = key;
+                    return saver;
+                }
+                bar.Calendar = Saver<CalendarSaver>(nameof(CalendarSaver));
+                bar.ActiveCustomer = Saver<ActiveCustomerSaver>("ActiveCustomer");
+                bar.DialogueActions = Saver<DialogueActionSaver>("DialogueActions");
+                bar.ClueSaver = Saver<UnlockedClueSaver>("UnlockedClues");
+                Inspector.Set(bar.ClueSaver, "_unlockedClues", bar.Clues);
+                Inspector.Set(bar.ClueSaver, "_clueDatabase", clueDatabaseRef);
+                Inspector.Set(Saver<CustomerSaver>("Customers"), "_customerLoader", bar.Customers);
+                bar.Statistics = root.AddComponent<StatisticsTracker>();
+                bar.Statistics.TrackedStatistics = new Statistics();
+                Inspector.Set(bar.Statistics, "_unlockedClues", bar.Clues);
+                Inspector.Set(bar.Statistics, "_clueSaver", bar.ClueSaver);
+                Inspector.Set(bar.Statistics, "_affectionEvents", root.AddComponent<ActiveCustomerEvents>());
+                Inspector.Set(Saver<StatisticsSaver>("Statistics"), "_tracker", bar.Statistics);
+                TutorialSaver tutorial = Saver<TutorialSaver>("Tutorial");
+                bar.Tutorial = Child(tutorial.gameObject, "FirstSequence").AddComponent<TutorialSequence>();
+                Inspector.Set(bar.Tutorial, "_sections", new List<TutorialSection> { null, null });
+                Inspector.Set(tutorial.GetComponent<TutorialSequenceSharedParameters>(), "_childSequences", new List<TutorialSequence> { bar.Tutorial });
+                root.SetActive(true);
+            });
+            return () => bar;
+        }
+
         private static void Select(Component slot) => EventSystem.current.SetSelectedGameObject(slot.gameObject);
 
         private static string Shown(SaveSlotButton slot, string field) => Inspector.Get<TMP_Text>(slot, field).text;
@@ -494,6 +560,51 @@ namespace Game.Tests
                 EngineLoop.RunSeconds(3.5f);
             }
             Assert.Equal(new[] { 27, 28, 29, 25 }, slots);
+        }
+    
+        [Fact]
+        public void EverySaverRecordsItsStateAndGetsItBackWhenTheSaveIsQuickLoaded()
+        {
+            Func<Bar> bar = BarScene_WithSavers(out string clueKey);
+            GoTo(BarScene);
+            Bar played = bar();
+            played.Calendar.AllCalendarData = new AllCalendarData { CurrentCalenderIndex = 1, CurrentDay = 4 };
+            played.ActiveCustomer.CurrentActiveCustomerData = new ActiveCustomerData { CustomerID = 4, CurrentNodeID = 12, InDrinkMixingMenu = true };
+            played.DialogueActions.AddVisitedNode("Case1Anna", 12, true);
+            played.DialogueActions.UpdateSavedActionCount(3);
+            played.Clues.UnlockAsync(clueKey);
+            Assert.True(EngineLoop.RunUntil(() => played.Clues.Value.Count == 1, 30));
+            played.ClueSaver.SetGridPositionForClue(played.Clues.Value[0], new Vector2(2, 1));
+            played.Statistics.TrackedStatistics.ServedAlcohol = 2.5f;
+            played.Tutorial.Completed = true;
+            played.Customers.StartCoroutine(played.Customers.LoadCustomerWithID(4, true));
+            Assert.True(EngineLoop.RunUntil(() => played.Customers.Customers.ContainsKey(4), 30));
+            played.Customers.MeetCustomer(played.Customers.Customers[4], false);
+            played.Customers.Customers[4].SaveData.CustomerAffection = 12;
+            SaveNow(5);
+
+            played.Calendar.AllCalendarData = new AllCalendarData { CurrentDay = 6 };
+            played.Statistics.TrackedStatistics.ServedAlcohol = 9f;
+            int applied = 0;
+            SaveSystem.saveDataApplied += () => applied++;
+            Inactive("QuickLoad").AddComponent<QuickLoadButton>().QuickLoad();
+            Assert.True(EngineLoop.RunUntil(() => !SaveSystem.FromLoadSlot, 300));
+            Bar loaded = bar();
+            Assert.NotSame(played, loaded);
+            Assert.True(EngineLoop.RunUntil(() => !loaded.ClueSaver.InitializationWait.keepWaiting && loaded.Customers.AllMetCustomers.Count == 1, 60));
+
+            Assert.Equal(1, applied);
+            Assert.False(loaded.Statistics.InitializationWait.keepWaiting);
+            Assert.Equal((1, 4), (CalendarSaver.CurrentCalendar, CalendarSaver.CurrentDay));
+            Assert.Equal((4, 12, true), (loaded.ActiveCustomer.CurrentActiveCustomerData.CustomerID, loaded.ActiveCustomer.CurrentActiveCustomerData.CurrentNodeID, loaded.ActiveCustomer.CurrentActiveCustomerData.InDrinkMixingMenu));
+            Assert.True(loaded.DialogueActions.HasVisitedNode("Case1Anna", 12, true));
+            Assert.Equal(3, loaded.DialogueActions.SaveActionCount);
+            Assert.Equal(3, Assert.Single(loaded.Clues.Value).Id);
+            Assert.True(loaded.ClueSaver.TryGetGridPositionForClue(loaded.Clues.Value[0], out Vector2 position));
+            Assert.Equal(new Vector2(2, 1), position);
+            Assert.Equal(2.5f, loaded.Statistics.TrackedStatistics.ServedAlcohol);
+            Assert.True(loaded.Tutorial.Completed);
+            Assert.Equal(12, loaded.Customers.AllMetCustomers[0].SaveData.CustomerAffection);
         }
     }
 }
