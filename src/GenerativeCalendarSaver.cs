@@ -139,7 +139,8 @@ public class GenerativeCalendarSaver : PixelCrushers.Saver
 		_allCalendarData = SaveSystem.Deserialize<AllCalendarData>(data, null);
 		_chapterDropdown.SetValueWithoutNotify(_allCalendarData.CurrentCalenderIndex);
 		_chapterDropdown.RefreshShownValue();
-		_daySlider.SetValueWithoutNotify(_allCalendarData.CurrentDay);
+		// The slider is one-based, as in SetCurrentDay.
+		_daySlider.SetValueWithoutNotify(_allCalendarData.CurrentDay + 1);
 		if (_daySlider.TryGetComponent(out UISlider sliderFiller))
 		{
 			sliderFiller.Regenerate();

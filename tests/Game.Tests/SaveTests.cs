@@ -319,6 +319,71 @@ namespace Game.Tests
             return () => bar;
         }
 
+        private static Slider NewSlider(GameObject parent, string name, float max)
+        {
+            var slider = Child(parent, name).AddComponent<Slider>();
+            slider.wholeNumbers = true;
+            slider.maxValue = max;
+            return slider;
+        }
+
+        /// <summary>
+        /// The debug save editor scene: calendar (one case, customer 4 visits on its first day), found
+        /// customers, the slot slider with the generate and import buttons.
+        /// </summary>
+        private static (GenerativeCalendarSaver calendar, Slider day, Slider slot, Button generate, Button import, Transform customers) SaveEditor()
+        {
+            var customer = ScriptableObject.CreateInstance<Customer>();
+            Inspector.Set(customer, "_customerID", 4);
+            Inspector.Set(customer, "_shouldSaveCustomer", true);
+            var customerRef = AssetRegistry.NewReference<AssetReferenceT<Customer>>(customer);
+            var customerDatabase = ScriptableObject.CreateInstance<CustomerDatabase>();
+            customerDatabase.Objects = new IndexToCustomerAssetReferenceDictionary { [4] = customerRef };
+            var firstDay = new DefaultDay();
+            firstDay.CustomerEventAssetRefs[customerRef] = new EventInfo();
+            var caseCalendar = ScriptableObject.CreateInstance<DefaultCalendar>();
+            caseCalendar.name = "Case1";
+            caseCalendar.Days = new List<DefaultDay> { firstDay, new DefaultDay(), new DefaultDay() };
+
+            GameObject editor = Inactive("SaveEditor");
+            var loader = editor.AddComponent<CustomerLoader>();
+            Inspector.Set(loader, "_customerDatabaseAssetRef", AssetRegistry.NewReference<AssetReferenceT<CustomerDatabase>>(customerDatabase));
+            var chapter = Child(editor, "Chapter").AddComponent<TMP_Dropdown>();
+            var location = Child(editor, "Location").AddComponent<TMP_Dropdown>();
+            location.options = new List<TMP_Dropdown.OptionData> { new TMP_Dropdown.OptionData(BarScene), new TMP_Dropdown.OptionData("HomePhaseDemo") };
+            location.captionText = Text(editor, "LocationCaption");
+            Slider day = NewSlider(editor, "Day", 1);
+            GameObject savers = Child(editor, "Savers");
+            var calendar = savers.AddComponent<GenerativeCalendarSaver>();
+            calendar.key = nameof(CalendarSaver);
+            Inspector.Set(calendar, "_availableCalendars", new List<AssetReferenceT<DefaultCalendar>> { AssetRegistry.NewReference<AssetReferenceT<DefaultCalendar>>(caseCalendar) });
+            Inspector.Set(calendar, "_chapterDropdown", chapter);
+            Inspector.Set(calendar, "_locationDropdown", location);
+            Inspector.Set(calendar, "_daySlider", day);
+            Inspector.Set(calendar, "_customerLoader", loader);
+            GameObject customers = Child(editor, "Customers");
+            GameObject template = Child(customers, "Template");
+            var row = template.AddComponent<GenerativeCustomerData>();
+            Inspector.Set(row, "_affectionSlider", NewSlider(template, "Affection", 100));
+            Inspector.Set(row, "_badMoodToggle", Child(template, "BadMood").AddComponent<Toggle>());
+            Inspector.Set(row, "_foundToggle", Child(template, "Found").AddComponent<Toggle>());
+            Inspector.Set(row, "_characterName", Text(template, "Name"));
+            template.SetActive(false);
+            var found = Child(savers, "Found").AddComponent<GenerativeCustomerSaver>();
+            found.key = "Customers";
+            Inspector.Set(found, "_calendarSaver", calendar);
+            Inspector.Set(found, "_affectionSliderTemplate", row);
+            Inspector.Set(found, "_customerLoader", loader);
+            Slider slot = NewSlider(editor, "Slot", 29);
+            Button generate = Child(editor, "Generate", typeof(Button)).GetComponent<Button>();
+            generate.onClick.AddPersistentListener(generate.gameObject.AddComponent<GenerateSaveButton>(), nameof(GenerateSaveButton.GenerateSave));
+            Inspector.Set(generate.GetComponent<GenerateSaveButton>(), "_slotSlider", slot);
+            GameObject importObject = Child(editor, "Import", typeof(Button));
+            Inspector.Set(importObject.AddComponent<ImportSaveButton>(), "_slotSlider", slot);
+            editor.SetActive(true);
+            return (calendar, day, slot, generate, importObject.GetComponent<Button>(), customers.transform);
+        }
+
         private static void Select(Component slot) => EventSystem.current.SetSelectedGameObject(slot.gameObject);
 
         private static string Shown(SaveSlotButton slot, string field) => Inspector.Get<TMP_Text>(slot, field).text;
@@ -605,6 +670,40 @@ namespace Game.Tests
             Assert.Equal(2.5f, loaded.Statistics.TrackedStatistics.ServedAlcohol);
             Assert.True(loaded.Tutorial.Completed);
             Assert.Equal(12, loaded.Customers.AllMetCustomers[0].SaveData.CustomerAffection);
+        }
+    
+        [Fact]
+        public void SaveEditorGeneratesASaveFromItsSettingsAndImportsItBack()
+        {
+            var editor = SaveEditor();
+            Assert.True(EngineLoop.RunUntil(() => editor.customers.childCount == 2 && editor.day.maxValue == 3, 30));
+            GenerativeCustomerData row = editor.customers.GetChild(1).GetComponent<GenerativeCustomerData>();
+            Toggle found = Inspector.Get<Toggle>(row, "_foundToggle");
+            Slider affection = Inspector.Get<Slider>(row, "_affectionSlider");
+
+            editor.day.value = 2;
+            Assert.True(found.isOn);
+            affection.value = 7;
+            editor.slot.value = 6;
+            int ended = 0;
+            SaveSystem.saveEnded += () => ended++;
+            UIInput.Click(editor.generate.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => ended == 1, 10));
+
+            Assert.StartsWith(BarScene + ";0;1;", SaveInfoLines()[6]);
+            Assert.Contains("\"CustomerAffection\":7", SaveSystem.Deserialize<SavedGameData>(File.ReadAllText(SaveFile(6))).GetData("Customers"));
+
+            editor.day.value = 1;
+            Assert.False(found.isOn);
+            editor.slot.value = 7;
+            Assert.False(editor.import.interactable);
+            editor.slot.value = 6;
+            UIInput.Click(editor.import.gameObject);
+
+            Assert.Equal(2, editor.day.value);
+            Assert.Equal(1, editor.calendar.GetCurrentDay());
+            Assert.True(found.isOn);
+            Assert.Equal(7, affection.value);
         }
     }
 }
