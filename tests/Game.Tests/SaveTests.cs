@@ -25,7 +25,6 @@ namespace Game.Tests
     public class SaveTests : EngineTest
     {
         private const string BarScene = "BarPhase";
-        private readonly CustomSaveSystem _saves;
         private readonly CustomDiskSavedGameDataStorer _storer;
         private ActiveCustomerSaver _activeCustomer;
         private CalendarSaver _calendar;
@@ -36,9 +35,9 @@ namespace Game.Tests
             GameObject system = Inactive("Save System");
             system.AddComponent<SaveSystem>();
             _storer = system.AddComponent<CustomDiskSavedGameDataStorer>();
-            _saves = system.AddComponent<CustomSaveSystem>();
-            Inspector.Set(_storer, "_customSaveSystem", _saves);
-            Inspector.Set(_saves, "_savedGameDataStorer", _storer);
+            var saves = system.AddComponent<CustomSaveSystem>();
+            Inspector.Set(_storer, "_customSaveSystem", saves);
+            Inspector.Set(saves, "_savedGameDataStorer", _storer);
             system.SetActive(true);
             GameObject events = Inactive("EventSystem");
             events.AddComponent<EventSystem>();
@@ -246,9 +245,7 @@ namespace Game.Tests
             Inspector.Set(quickSave, "_rewardSpawner", spawner);
             Inspector.Set(quickSave, "_saveStartedTitle", (I2.Loc.LocalizedString)"Saving");
             Inspector.Set(quickSave, "_saveCompletedTitle", (I2.Loc.LocalizedString)"Saved");
-            var pressed = new UnityEngine.Events.UnityEvent();
-            pressed.AddPersistentListener(quickSave, nameof(AutoSaveButton.AutoSave));
-            Inspector.Set(buttonObject.GetComponent<UIButton>(), "_onPressed", pressed);
+            OnPressed(buttonObject, (quickSave, nameof(AutoSaveButton.AutoSave)));
             topBar.SetActive(true);
             return (buttonObject.GetComponent<UIButton>(), slot);
         }
@@ -384,6 +381,15 @@ namespace Game.Tests
             return (calendar, day, slot, generate, importObject.GetComponent<Button>(), customers.transform);
         }
 
+        /// <summary>Sets a button's inspector event to call the methods, as the menu and top bar buttons are wired.</summary>
+        private static GameObject OnPressed(GameObject button, params (Component target, string method)[] calls)
+        {
+            var pressed = new UnityEngine.Events.UnityEvent();
+            foreach ((Component target, string method) in calls) pressed.AddPersistentListener(target, method);
+            Inspector.Set(button.GetComponent<UIButton>(), "_onPressed", pressed);
+            return button;
+        }
+
         private static void Select(Component slot) => EventSystem.current.SetSelectedGameObject(slot.gameObject);
 
         private static string Shown(SaveSlotButton slot, string field) => Inspector.Get<TMP_Text>(slot, field).text;
@@ -485,6 +491,8 @@ namespace Game.Tests
             GoTo(BarScene);
             BarSavers();
             SaveNow(2);
+            // Read back as the next start reads saveinfo.dat (case and day are crossed twice: broken join 21).
+            _storer.LoadSavedGameInfoFromFile();
             SetState(0, 1, "icon-b");
             CustomSaveSystem.AutoSave();
             EngineLoop.RunFrames(3);
@@ -704,6 +712,89 @@ namespace Game.Tests
             Assert.Equal(1, editor.calendar.GetCurrentDay());
             Assert.True(found.isOn);
             Assert.Equal(7, affection.value);
+        }
+    
+        [Fact]
+        public void MainMenuButtonChangesSceneWithoutSaving()
+        {
+            GoTo(BarScene);
+            BarSavers();
+            GameObject button = Inactive("MainMenuButton", typeof(Button), typeof(UIElement), typeof(UIButton));
+            var menu = button.AddComponent<MainMenuButton>();
+            var sceneLoad = button.AddComponent<SceneLoadButton>();
+            Inspector.Set(sceneLoad, "_sceneType", EScenetype.MainMenu);
+            OnPressed(button, (menu, nameof(MainMenuButton.GoToMainMenu)), (sceneLoad, nameof(SceneLoadButton.OpenScene))).SetActive(true);
+
+            UIInput.Click(button);
+            Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !SaveSystem.isLoadingScene, 300));
+
+            Assert.True(button == null);
+            Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "save_*.dat", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void QuitButtonQuitsTheApplication()
+        {
+            Activate(Inactive("ApplicationState").AddComponent<ApplicationState>());
+            GameObject button = Inactive("Quit", typeof(Button), typeof(UIElement), typeof(UIButton));
+            OnPressed(button, (button.AddComponent<QuitGameButton>(), nameof(QuitGameButton.QuitGame))).SetActive(true);
+            EngineLoop.RunFrames(1);
+
+            UIInput.Click(button);
+
+            Assert.True(EngineLoop.QuitRequested);
+            Assert.True(ApplicationState.IsInShutdown);
+        }
+
+        [Fact]
+        public void ASecondSlotClickWhileALoadRunsIsIgnored()
+        {
+            GoTo(BarScene);
+            BarSavers();
+            SaveNow(2);
+            SetState(0, 7, "icon-b");
+            SaveNow(4);
+            GoTo("MainMenu");
+            List<SaveSlotButton> slots = SlotWindow(load: true);
+
+            UIInput.Click(slots.Single(s => Shown(s, "_fileName") == "Save 2").gameObject);
+            UIInput.Click(slots.Single(s => Shown(s, "_fileName") == "Save 4").gameObject);
+            Assert.True(EngineLoop.RunUntil(() => !SaveSystem.FromLoadSlot, 300));
+            EngineLoop.RunFrames(5);
+
+            Assert.Equal(BarScene, SceneManager.GetActiveScene().name);
+            Assert.Equal(4, _calendar.AllCalendarData.CurrentDay);
+        }
+
+        [Fact]
+        public void QuickSaveAndQuickLoadDoNothingWhileTheLoadingScreenIsOpenOrTheSlotIsEmpty()
+        {
+            GoTo(BarScene);
+            BarSavers();
+            GameObject screen = Inactive("LoadingScreen");
+            var loading = screen.AddComponent<LoadingScreen>();
+            Inspector.Set(loading, "_canvasGroup", screen.AddComponent<CanvasGroup>());
+            Inspector.Set(loading, "_parent", Child(screen, "Content"));
+            screen.SetActive(true);
+            (UIButton quickSave, Transform rewards) = QuickSaveButton();
+            var quickLoad = Inactive("QuickLoad").AddComponent<QuickLoadButton>();
+            Inspector.Set(quickLoad, "_saveButton", quickSave);
+
+            quickLoad.QuickLoad();
+            Assert.False(SaveSystem.FromLoadSlot);
+            Assert.False(quickSave.Interactable);
+
+            quickSave.Interactable = true;
+            LoadingScreen.Open(screen);
+            UIInput.Click(quickSave.gameObject);
+            SaveNow(2);
+            quickLoad.QuickLoad();
+            EngineLoop.RunFrames(10);
+            LoadingScreen.Close(screen);
+
+            Assert.False(SaveSystem.FromLoadSlot);
+            Assert.Equal(0, rewards.childCount);
+            Assert.False(File.Exists(SaveFile(25)));
         }
     }
 }
