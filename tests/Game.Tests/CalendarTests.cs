@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using PixelCrushers;
+using PixelCrushers.DialogueSystem;
+using Stubs.Engine;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CalendarTests : EngineTest
+    {
+        [Fact]
+        public void AFreshGameSeatsTheFirstDaysCustomersAndTheSaverKeepsTheCalendar()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann", ESeat.SeatOne);
+            scene.AddCustomer(2, "Bob", ESeat.SeatTwo);
+            scene.AddCustomer(3, "Cat", ESeat.SeatThree);
+            var gated = new DayInfo { Seat = ESeat.DefaultSeat, EnabledDialogueFlags = new List<DialogueFlags> { new DialogueFlags { DialogueFlag = "CatInvited" } } };
+            scene.AddCalendar(
+                scene.Day((1, new DayInfo { Seat = ESeat.SeatThree }), (2, new DayInfo()), (3, gated)),
+                scene.Day((3, new DayInfo())));
+
+            scene.Load();
+
+            Assert.Same(scene.SeatSprites[1], scene.Seats[2].GetComponent<SpriteRenderer>().sprite);
+            Assert.Equal("Ann", scene.Seats[2].LinkedCustomer.CustomerNameID);
+            Assert.Equal("Bob", scene.Seats[1].LinkedCustomer.CustomerNameID);
+            Assert.Null(scene.Seats[0].LinkedCustomer);
+            Assert.Equal(0, CalendarSaver.CurrentDay);
+            Assert.Contains("\"Customers\":[1,2,3]", scene.Saver.RecordData());
+        }
+    }
+}
