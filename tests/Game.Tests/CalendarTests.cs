@@ -31,5 +31,33 @@ namespace Game.Tests
             Assert.Equal(0, CalendarSaver.CurrentDay);
             Assert.Contains("\"Customers\":[1,2,3]", scene.Saver.RecordData());
         }
+    
+        [Fact]
+        public void AMorningEventTalksBeforeTheBarFillsThenTheBellEndsTheDayInTheHomePhase()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann", ESeat.SeatOne);
+            scene.AddCustomer(4, "Eve");
+            scene.AddConversation(4, ("Morning, bartender.", default));
+            scene.AddCalendar(scene.Day((1, new DayInfo()), (4, new EventInfo())), scene.Day((1, new DayInfo())));
+
+            scene.Load();
+Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
+
+            Assert.Equal("Morning, bartender.", scene.ShownLine);
+            Assert.Null(scene.Seats[0].LinkedCustomer);
+            scene.RingBell();
+            EngineLoop.RunFrames(2);
+            Assert.Equal(SceneLoader.DIALOGUESCENE_NAME, EngineLoop.ActiveSceneName);
+
+            DialogueManager.standardDialogueUI.OnContinue();
+            Assert.True(EngineLoop.RunUntil(() => scene.Seats[0].LinkedCustomer != null, 600));
+            Assert.Empty(scene.Saver.AllCalendarData.CurrentDayData.EventCustomers);
+            EngineLoop.RunSeconds(1.5f);
+            scene.RingBell();
+
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+        }
     }
 }

@@ -71,6 +71,42 @@ namespace Game.Tests
             return customer;
         }
 
+        /// <summary>
+        /// The customer's conversation for case 0, where DialogueLoader looks for it: START, then the
+        /// given lines in a chain (each line's node type as given), ending after the last one.
+        /// </summary>
+        public Conversation AddConversation(int id, params (string text, PixelCrushers.CustomEnum.ENodeType type)[] lines)
+        {
+            string nameId = Customers[id].CustomerNameID;
+            var database = ScriptableObject.CreateInstance<DialogueDatabase>();
+            database.actors.Add(new Actor { id = 1, Name = "Player", IsPlayer = true });
+            database.actors.Add(new Actor { id = 2, Name = nameId });
+            var conversation = new Conversation { id = id, Title = nameId, ActorID = 1, ConversantID = 2 };
+            var start = new DialogueEntry { id = 0, conversationID = id, ActorID = 1, ConversantID = 2, Sequence = "None()" };
+            conversation.dialogueEntries.Add(start);
+            DialogueEntry previous = start;
+            for (int i = 0; i < lines.Length; i++)
+            {
+                var entry = new DialogueEntry { id = i + 1, conversationID = id, ActorID = 2, ConversantID = 1, DialogueText = lines[i].text, nodeType = lines[i].type };
+                previous.outgoingLinks.Add(new Link(id, previous.id, id, entry.id));
+                conversation.dialogueEntries.Add(entry);
+                previous = entry;
+            }
+            database.conversations.Add(conversation);
+            string path = $"Assets/Data/Data_Case0/Data_Case0{nameId}/Case0{nameId}.";
+            AssetRegistry.Register(path + "asset", database);
+            AssetRegistry.Register(path + "prefab", new GameObject(nameId + "Localization"));
+            return conversation;
+        }
+
+        /// <summary>The player rings the bell (the selector's interaction with it).</summary>
+        public void RingBell() => Bell.GetComponent<GameObjectSelectable>().Interact();
+
+        /// <summary>The line the dialogue UI shows now, or null.</summary>
+        public string ShownLine => Subtitles.isOpen ? Subtitles.subtitleText.text : null;
+
+        public StandardUISubtitlePanel Subtitles;
+
         /// <summary>A calendar whose days list, per day, the bar customers (id, day info) and the events (id, event info).</summary>
         public DefaultCalendar AddCalendar(params DefaultDay[] days)
         {
@@ -122,6 +158,13 @@ namespace Game.Tests
             var controller = dialogueManager.AddComponent<DialogueSystemController>();
             controller.initialDatabase = Dialogue;
             controller.displaySettings.subtitleSettings.continueButton = ContinueButtonMode.Always;
+            GameObject ui = Child(dialogueManager, "Dialogue UI");
+            var dialogueUI = ui.AddComponent<StandardDialogueUI>();
+            GameObject panel = Child(ui, "Subtitle");
+            Subtitles = panel.AddComponent<StandardUISubtitlePanel>();
+            Subtitles.subtitleText = new UITextField(Child(panel, "Text").AddComponent<TMPro.TextMeshProUGUI>());
+            dialogueUI.conversationUIElements.defaultNPCSubtitlePanel = Subtitles;
+            dialogueUI.conversationUIElements.defaultPCSubtitlePanel = Subtitles;
 
             GameObject savers = Inactive("Savers");
             Saver = Child(savers, "Calendar").AddComponent<CalendarSaver>();
@@ -166,6 +209,39 @@ namespace Game.Tests
             Inspector.Set(Starter, "_customerLoader", Loader);
             Inspector.Set(Events, "_dialogueStarter", Starter);
 
+            GameObject stage = Inactive("Talking");
+            var camera = Child(stage, "Camera").AddComponent<Camera>();
+            var cameraController = stage.AddComponent<CameraController>();
+            Inspector.Set(cameraController, "_camera", camera);
+            var music = stage.AddComponent<MusicPlayer>();
+            var clues = stage.AddComponent<ClueLoader>();
+            Inspector.Set(clues, "_dialogueStarter", Starter);
+            Inspector.Set(clues, "_calendarSaver", Saver);
+            GameObject talkingSeatObject = Child(stage, "TalkingSeat");
+            talkingSeatObject.AddComponent<SpriteRenderer>();
+            Inspector.Set(talkingSeatObject.AddComponent<DialogueTalkingSeat>(), "_dialogueStarter", Starter);
+            var talkingSeater = stage.AddComponent<DialogueTalkingSeater>();
+            Inspector.Set(talkingSeater, "_talkingSeats", new List<DialogueTalkingSeat> { talkingSeatObject.GetComponent<DialogueTalkingSeat>() });
+            Inspector.Set(talkingSeater, "_drinkVisual", Child(stage, "Drink").AddComponent<SpriteRenderer>());
+            var endSequence = stage.AddComponent<EndConversationTweenSequence>();
+            Inspector.Set(endSequence, "_stoolScrapeSfx", Sound("StoolScrape"));
+            Inspector.Set(endSequence, "_talkingSeater", talkingSeater);
+            var startSequence = stage.AddComponent<StartConversationTweenSequence>();
+            Inspector.Set(startSequence, "_cameraController", cameraController);
+            Inspector.Set(startSequence, "_walkSfx", Sound("Walk"));
+            Inspector.Set(startSequence, "_stoolScrapeSfx", Sound("StoolScrape"));
+            Inspector.Set(startSequence, "_talkingSeater", talkingSeater);
+            Inspector.Set(startSequence, "_clueLoader", clues);
+            Inspector.Set(startSequence, "_customerLoader", Loader);
+            Inspector.Set(Starter, "_musicPlayer", music);
+            Inspector.Set(Starter, "_clueLoader", clues);
+            Inspector.Set(Starter, "_dialogueTalkingSeater", talkingSeater);
+            Inspector.Set(Starter, "_startConversationSequence", startSequence);
+            Inspector.Set(Starter, "_endConversationSequence", endSequence);
+            Inspector.Set(Events, "_startConversationSequence", startSequence);
+            Inspector.Set(dialogue.GetComponent<DialogueEntryHelper>(), "_clueLoader", clues);
+            Inspector.Set(dialogue.GetComponent<DialogueEntryHelper>(), "_dialogueStarter", Starter);
+
             GameObject seaterObject = Inactive("Seater");
             Seater = seaterObject.AddComponent<CustomerSeater>();
             var seats = new List<Seat>();
@@ -187,13 +263,33 @@ namespace Game.Tests
             Inspector.Set(Seater, "_dialogueStarter", Starter);
             Inspector.Set(Seater, "_calendarManager", Manager);
             Inspector.Set(Seater, "_activeCustomerSaver", activeSaver);
+            Inspector.Set(startSequence, "_barSeater", Seater);
             foreach (string field in new[] { "_barAmbience", "_highActivityBarAmbience", "_mediumActivityBarAmbience", "_lowActivityBarAmbience" })
             {
                 Inspector.Set(Seater, field, Sound(field));
             }
             Inspector.Set(Starter, "_customerSeater", Seater);
 
-            foreach (GameObject root in new[] { canvas, dialogueManager, savers, loaderObject, fadeObject, calendar, selectorObject, dialogue, seaterObject })
+            GameObject bell = Inactive("Bell");
+            bell.AddComponent<SpriteRenderer>();
+            bell.AddComponent<GameObjectSelectable>();
+            bell.AddComponent<SwapMaterialOnSelected>();
+            var toHome = bell.AddComponent<SceneLoadSequencer>();
+            Inspector.Set(toHome, "_sceneToLoad", EScenetype.Home);
+            Inspector.Set(toHome, "_fireOnStart", false);
+            Inspector.Set(toHome, "_loadSequences", new List<Object>());
+            Bell = bell.AddComponent<FinishUpDay>();
+            Inspector.Set(Bell, "_loadHomePhaseScene", toHome);
+            bell.GetComponent<GameObjectSelectable>().OnInteract = new UnityEngine.Events.UnityEvent();
+            bell.GetComponent<GameObjectSelectable>().OnInteract.AddPersistentListener(Bell, nameof(FinishUpDay.FinishDay));
+            Inspector.Set(Bell, "_calendarSaver", Saver);
+            Inspector.Set(Bell, "_customerSeater", Seater);
+            Inspector.Set(Bell, "_customerEventStarter", Events);
+            Inspector.Set(Bell, "_customerLoader", Loader);
+            Inspector.Set(Bell, "_calendarManager", Manager);
+            Inspector.Set(Bell, "_customerSeatingFade", fade);
+
+            foreach (GameObject root in new[] { bell,  canvas, dialogueManager, savers, loaderObject, fadeObject, calendar, selectorObject, dialogue, stage, seaterObject })
             {
                 root.SetActive(true);
             }
