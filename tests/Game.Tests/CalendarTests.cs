@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using PixelCrushers;
 using PixelCrushers.DialogueSystem;
 using Stubs.Engine;
@@ -58,6 +59,39 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             scene.RingBell();
 
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+        }
+    
+        [Fact]
+        public void TheNextDayShowsItsCardAndPastTheLastDayTheNextCaseBegins()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann", ESeat.SeatOne);
+            scene.AddCustomer(2, "Bob", ESeat.SeatTwo);
+            scene.AddCalendar(scene.Day((1, new DayInfo())), scene.Day((2, new DayInfo())));
+            scene.AddCalendar(scene.Day((1, new DayInfo()), (2, new DayInfo())));
+            scene.Load();
+
+            scene.RingBell();
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+            scene.Load();
+
+            Assert.Equal(1, CalendarSaver.CurrentDay);
+            Assert.Equal("Bob", scene.Seats[1].LinkedCustomer.CustomerNameID);
+            Assert.Null(scene.Seats[0].LinkedCustomer);
+            Assert.Equal("2", Inspector.Get<TMPro.TMP_Text>(scene.DayCard, "_currentDayIndexText").text);
+            Assert.Equal("UI/TUESDAY", Inspector.Get<I2.Loc.Localize>(scene.DayCard, "_currentDayNameLoc").mTerm);
+            Assert.Equal("UI/MONDAY", Inspector.Get<I2.Loc.Localize>(scene.DayCard, "_previousDayNameLoc").mTerm);
+            int autoSaves = CustomSaveSystem.Instance.AmountOfSaves;
+            Assert.True(EngineLoop.RunUntil(() => System.Linq.Enumerable.Range(autoSaves, 5).Any(PixelCrushers.SaveSystem.HasSavedGameInSlot), 60));
+
+            scene.RingBell();
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+            scene.Load();
+
+            Assert.Equal((1, 0), (CalendarSaver.CurrentCalendar, CalendarSaver.CurrentDay));
+            Assert.Equal("Ann", scene.Seats[0].LinkedCustomer.CustomerNameID);
+            Assert.Equal("Bob", scene.Seats[1].LinkedCustomer.CustomerNameID);
         }
     }
 }

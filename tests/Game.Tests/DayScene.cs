@@ -23,6 +23,8 @@ namespace Game.Tests
         public readonly List<DefaultCalendar> Calendars = new List<DefaultCalendar>();
         public readonly DialogueDatabase Dialogue = ScriptableObject.CreateInstance<DialogueDatabase>();
         public readonly CustomerDatabase Database = ScriptableObject.CreateInstance<CustomerDatabase>();
+        public readonly QuestionnaireDatabase Questionnaires = ScriptableObject.CreateInstance<QuestionnaireDatabase>();
+        public Questionnaire Questionnaire;
 
         public CalendarManager Manager;
         public CalendarSaver Saver;
@@ -112,6 +114,9 @@ namespace Game.Tests
         {
             var calendar = ScriptableObject.CreateInstance<DefaultCalendar>();
             calendar.Days = new List<DefaultDay>(days);
+            var questionnaire = ScriptableObject.CreateInstance<QuestionnaireData>();
+            questionnaire.name = "Case" + Calendars.Count;
+            Questionnaires.QuestionnairePerCase.Add(AssetRegistry.NewReference<AssetReferenceT<QuestionnaireData>>(questionnaire));
             Calendars.Add(calendar);
             return calendar;
         }
@@ -289,7 +294,39 @@ namespace Game.Tests
             Inspector.Set(Bell, "_calendarManager", Manager);
             Inspector.Set(Bell, "_customerSeatingFade", fade);
 
-            foreach (GameObject root in new[] { bell,  canvas, dialogueManager, savers, loaderObject, fadeObject, calendar, selectorObject, dialogue, stage, seaterObject })
+            GameObject card = Inactive("DayCard");
+            GameObject cardPanel = Child(card, "Panel");
+            DayCard = card.AddComponent<StartDayTweenSequence>();
+            Inspector.Set(DayCard, "_calendarSaver", Saver);
+            Inspector.Set(DayCard, "_musicPlayer", music);
+            Inspector.Set(DayCard, "_cameraController", cameraController);
+            Questionnaire = stage.AddComponent<Questionnaire>();
+            Inspector.Set(Questionnaire, "_questionnaireDatabase", AssetRegistry.NewReference<AssetReferenceT<QuestionnaireDatabase>>(Questionnaires));
+            Inspector.Set(Questionnaire, "_calendarSaver", Saver);
+            var titleCard = card.AddComponent<StartCaseTweenSequence>();
+            Inspector.Set(titleCard, "_questionnaire", Questionnaire);
+            Inspector.Set(titleCard, "_calendarSaver", Saver);
+            Inspector.Set(titleCard, "_cameraController", cameraController);
+            Inspector.Set(titleCard, "_caseNumber", Child(cardPanel, "CaseNumber").AddComponent<I2.Loc.Localize>());
+            Inspector.Set(titleCard, "_caseTitle", Child(cardPanel, "CaseTitle").AddComponent<I2.Loc.Localize>());
+            Inspector.Set(DayCard, "_startCaseSequence", titleCard);
+            Inspector.Set(DayCard, "_dayTransitionGroup", new ObjectDuration<CanvasGroup> { Object = cardPanel.AddComponent<CanvasGroup>() });
+            Inspector.Set(DayCard, "_dayIndexLayout", new ObjectDuration<RectTransform> { Object = Child(cardPanel, "Index").AddComponent<RectTransform>() });
+            Inspector.Set(DayCard, "_dayNameLayout", new ObjectDuration<RectTransform> { Object = Child(cardPanel, "Name").AddComponent<RectTransform>() });
+            Inspector.Set(DayCard, "_currentDayIndexText", Child(cardPanel, "Today").AddComponent<TMPro.TextMeshProUGUI>());
+            Inspector.Set(DayCard, "_previousDayIndexText", Child(cardPanel, "Yesterday").AddComponent<TMPro.TextMeshProUGUI>());
+            Inspector.Set(DayCard, "_currentDayNameLoc", Child(cardPanel, "TodayName").AddComponent<I2.Loc.Localize>());
+            Inspector.Set(DayCard, "_previousDayNameLoc", Child(cardPanel, "YesterdayName").AddComponent<I2.Loc.Localize>());
+
+            // Coming in from the home phase starts the next day, as the bar's load sequence does.
+            GameObject picker = Inactive("LoadSequencePicker");
+            var fromHome = picker.AddComponent<LoadSequencer>();
+            Inspector.Set(fromHome, "_fireOnStart", false);
+            Inspector.Set(fromHome, "_loadSequences", new List<Object>());
+            Inspector.Get<UnityEngine.Events.UnityEvent>(fromHome, "_onBeforeLoad").AddPersistentListener(Manager, nameof(CalendarManager.GoNextDay));
+            Inspector.Set(picker.AddComponent<SceneLoadSequencePicker>(), "_fromHome", fromHome);
+
+            foreach (GameObject root in new[] { picker, card, bell,  canvas, dialogueManager, savers, loaderObject, fadeObject, calendar, selectorObject, dialogue, stage, seaterObject })
             {
                 root.SetActive(true);
             }
