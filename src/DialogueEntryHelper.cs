@@ -24,6 +24,7 @@ public class DialogueEntryHelper : MonoBehaviour
     private DialogueEntry _reviewEntry;
     private DialogueEntry _hubEntry;
     private DialogueEntry _introMixingEntry;
+    private DialogueEntry _retryEntry;
 
     private List<DialogueEntry> _clueEntries = new List<DialogueEntry>();
 
@@ -77,6 +78,7 @@ public class DialogueEntryHelper : MonoBehaviour
         _reviewEntry = null;
         _hubEntry = null;
         _introMixingEntry = null;
+        _retryEntry = null;
     }
 
     /// <summary>
@@ -125,6 +127,9 @@ public class DialogueEntryHelper : MonoBehaviour
                     break;
                 case ENodeType.IntroMixing:
                     _introMixingEntry = dialogueEntry;
+                    break;
+                case ENodeType.StartConversationOnRetry:
+                    _retryEntry = dialogueEntry;
                     break;
                 default:
                     break;
@@ -187,6 +192,8 @@ public class DialogueEntryHelper : MonoBehaviour
                 return _hubEntry;
             case ENodeType.IntroMixing:
                 return _introMixingEntry;
+            case ENodeType.StartConversationOnRetry:
+                return _retryEntry;
         }
 
         return null;

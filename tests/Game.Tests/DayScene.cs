@@ -25,6 +25,21 @@ namespace Game.Tests
         public readonly CustomerDatabase Database = ScriptableObject.CreateInstance<CustomerDatabase>();
         public readonly QuestionnaireDatabase Questionnaires = ScriptableObject.CreateInstance<QuestionnaireDatabase>();
         public Questionnaire Questionnaire;
+        public const int DetectiveID = 9;
+
+        /// <summary>The "submit the case anytime" button of the bar's menu, with its confirmation wired to it.</summary>
+        public SubmitCaseAnytimeButton AddSubmitAnytimeButton(out UnityEngine.Events.UnityEvent confirm)
+        {
+            GameObject go = Inactive("SubmitCaseAnytime");
+            go.AddComponent<UIButton>();
+            var popUp = go.AddComponent<OpenPopUpButton>();
+            var button = go.AddComponent<SubmitCaseAnytimeButton>();
+            confirm = Inspector.Get<UnityEngine.Events.UnityEvent>(popUp, "_onConfirm") ?? new UnityEngine.Events.UnityEvent();
+            Inspector.Set(popUp, "_onConfirm", confirm);
+            confirm.AddPersistentListener(button, nameof(SubmitCaseAnytimeButton.SubmitCase));
+            go.SetActive(true);
+            return button;
+        }
 
         public CalendarManager Manager;
         public CalendarSaver Saver;
@@ -115,6 +130,7 @@ namespace Game.Tests
             var calendar = ScriptableObject.CreateInstance<DefaultCalendar>();
             calendar.Days = new List<DefaultDay>(days);
             var questionnaire = ScriptableObject.CreateInstance<QuestionnaireData>();
+            Inspector.Set(questionnaire, "_detectiveID", DetectiveID);
             questionnaire.name = "Case" + Calendars.Count;
             Questionnaires.QuestionnairePerCase.Add(AssetRegistry.NewReference<AssetReferenceT<QuestionnaireData>>(questionnaire));
             Calendars.Add(calendar);
@@ -165,7 +181,9 @@ namespace Game.Tests
             controller.displaySettings.subtitleSettings.continueButton = ContinueButtonMode.Always;
             GameObject ui = Child(dialogueManager, "Dialogue UI");
             var dialogueUI = ui.AddComponent<StandardDialogueUI>();
-            GameObject panel = Child(ui, "Subtitle");
+            GameObject main = Child(ui, "Main");
+            dialogueUI.conversationUIElements.mainPanel = main.AddComponent<UIPanel>();
+            GameObject panel = Child(main, "Subtitle");
             Subtitles = panel.AddComponent<StandardUISubtitlePanel>();
             Subtitles.subtitleText = new UITextField(Child(panel, "Text").AddComponent<TMPro.TextMeshProUGUI>());
             dialogueUI.conversationUIElements.defaultNPCSubtitlePanel = Subtitles;
@@ -300,6 +318,12 @@ namespace Game.Tests
             Inspector.Set(DayCard, "_calendarSaver", Saver);
             Inspector.Set(DayCard, "_musicPlayer", music);
             Inspector.Set(DayCard, "_cameraController", cameraController);
+            GameObject clueSaverObject = Child(savers, "UnlockedClues");
+            var unlockedClues = clueSaverObject.AddComponent<UnlockedClues>();
+            unlockedClues.Value = new List<Clue>();
+            var clueSaver = clueSaverObject.AddComponent<UnlockedClueSaver>();
+            Inspector.Set(clueSaver, "_unlockedClues", unlockedClues);
+            Inspector.Set(clueSaver, "_dialogueStarter", Starter);
             Questionnaire = stage.AddComponent<Questionnaire>();
             Inspector.Set(Questionnaire, "_questionnaireDatabase", AssetRegistry.NewReference<AssetReferenceT<QuestionnaireDatabase>>(Questionnaires));
             Inspector.Set(Questionnaire, "_calendarSaver", Saver);
