@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Linq;
+using PixelCrushers;
+using PixelCrushers.DialogueSystem;
+using Stubs.Engine;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CalendarTests : EngineTest
+    {
+        [Fact]
+        public void AFreshGameSeatsTheFirstDaysCustomersAndTheSaverKeepsTheCalendar()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann", ESeat.SeatOne);
+            scene.AddCustomer(2, "Bob", ESeat.SeatTwo);
+            scene.AddCustomer(3, "Cat", ESeat.SeatThree);
+            var gated = new DayInfo { Seat = ESeat.DefaultSeat, EnabledDialogueFlags = new List<DialogueFlags> { new DialogueFlags { DialogueFlag = "CatInvited" } } };
+            scene.AddCalendar(
+                scene.Day((1, new DayInfo { Seat = ESeat.SeatThree }), (2, new DayInfo()), (3, gated)),
+                scene.Day((3, new DayInfo())));
+
+            scene.Load();
+
+            Assert.Same(scene.SeatSprites[1], scene.Seats[2].GetComponent<SpriteRenderer>().sprite);
+            Assert.Equal("Ann", scene.Seats[2].LinkedCustomer.CustomerNameID);
+            Assert.Equal("Bob", scene.Seats[1].LinkedCustomer.CustomerNameID);
+            Assert.Null(scene.Seats[0].LinkedCustomer);
+            Assert.Equal(0, CalendarSaver.CurrentDay);
+            Assert.Contains("\"Customers\":[1,2,3]", scene.Saver.RecordData());
+        }
+    
+        [Fact]
+        public void AMorningEventTalksBeforeTheBarFillsThenTheBellEndsTheDayInTheHomePhase()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann", ESeat.SeatOne);
+            scene.AddCustomer(4, "Eve");
+            scene.AddConversation(4, ("Morning, bartender.", default));
+            scene.AddCalendar(scene.Day((1, new DayInfo()), (4, new EventInfo())), scene.Day((1, new DayInfo())));
+
+            scene.Load();
+Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
+
+            Assert.Equal("Morning, bartender.", scene.ShownLine);
+            Assert.Null(scene.Seats[0].LinkedCustomer);
+            scene.RingBell();
+            EngineLoop.RunFrames(2);
+            Assert.Equal(SceneLoader.DIALOGUESCENE_NAME, EngineLoop.ActiveSceneName);
+
+            DialogueManager.standardDialogueUI.OnContinue();
+            Assert.True(EngineLoop.RunUntil(() => scene.Seats[0].LinkedCustomer != null, 600));
+            Assert.Empty(scene.Saver.AllCalendarData.CurrentDayData.EventCustomers);
+            EngineLoop.RunSeconds(1.5f);
+            scene.RingBell();
+
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+        }
+    
+        [Fact]
+        public void TheNextDayShowsItsCardAndPastTheLastDayTheNextCaseBegins()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann", ESeat.SeatOne);
+            scene.AddCustomer(2, "Bob", ESeat.SeatTwo);
+            scene.AddCalendar(scene.Day((1, new DayInfo())), scene.Day((2, new DayInfo())));
+            scene.AddCalendar(scene.Day((1, new DayInfo()), (2, new DayInfo())));
+            scene.Load();
+
+            scene.RingBell();
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+            scene.Load();
+
+            Assert.Equal(1, CalendarSaver.CurrentDay);
+            Assert.Equal("Bob", scene.Seats[1].LinkedCustomer.CustomerNameID);
+            Assert.Null(scene.Seats[0].LinkedCustomer);
+            Assert.Equal("2", Inspector.Get<TMPro.TMP_Text>(scene.DayCard, "_currentDayIndexText").text);
+            Assert.Equal("UI/TUESDAY", Inspector.Get<I2.Loc.Localize>(scene.DayCard, "_currentDayNameLoc").mTerm);
+            Assert.Equal("UI/MONDAY", Inspector.Get<I2.Loc.Localize>(scene.DayCard, "_previousDayNameLoc").mTerm);
+            int autoSaves = CustomSaveSystem.Instance.AmountOfSaves;
+            Assert.True(EngineLoop.RunUntil(() => System.Linq.Enumerable.Range(autoSaves, 5).Any(PixelCrushers.SaveSystem.HasSavedGameInSlot), 60));
+
+            scene.RingBell();
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+            scene.Load();
+
+            Assert.Equal((1, 0), (CalendarSaver.CurrentCalendar, CalendarSaver.CurrentDay));
+            Assert.Equal("Ann", scene.Seats[0].LinkedCustomer.CustomerNameID);
+            Assert.Equal("Bob", scene.Seats[1].LinkedCustomer.CustomerNameID);
+        }
+    }
+}
