@@ -179,9 +179,9 @@ namespace Stubs.Engine
             }
         }
 
+        /// <summary>As in Unity, a parent's OnDestroy runs before its children's, while they still exist.</summary>
         private static void DestroyTree(GameObject go)
         {
-            foreach (Transform child in go.transform._children.ToArray()) DestroyTree(child.gameObject);
             foreach (Component c in go._components.ToArray())
             {
                 if (c is MonoBehaviour mb)
@@ -193,6 +193,7 @@ namespace Stubs.Engine
                 c._destroyed = true;
                 PendingStart.Remove(c);
             }
+            foreach (Transform child in go.transform._children.ToArray()) DestroyTree(child.gameObject);
             go._destroyed = true;
             Objects.Remove(go);
         }

@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using I2.Loc;
+using Stubs.Addressables;
+using Stubs.Engine;
+using Stubs.UI;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Jobs 4 (windows, pop-ups, back), 56 (feedback form) and 57 (web page, Steam overlay).</summary>
+    public class WindowTests : EngineTest
+    {
+        private static GameObject Inactive(string name)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            return go;
+        }
+
+        /// <summary>The main canvas with its window stack, as every UI scene holds it.</summary>
+        private static UIWindowStack MainCanvas()
+        {
+            GameObject canvas = Inactive("Main Canvas");
+            Inspector.Set(canvas.AddComponent<UICanvas>(), "_canvasType", ECanvasType.Main);
+            UIWindowStack stack = canvas.AddComponent<UIWindowStack>();
+            canvas.SetActive(true);
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            return stack;
+        }
+
+        private static AssetReferenceT<GameObject> Prefab(GameObject prefab)
+        {
+            return AssetRegistry.NewReference<AssetReferenceT<GameObject>>(prefab);
+        }
+
+        /// <summary>A button object holding T (which requires UIButton), its fields set before Awake.</summary>
+        private static T Button<T>(string name, params (string field, object value)[] fields) where T : Component
+        {
+            GameObject go = Inactive(name);
+            T component = go.AddComponent<T>();
+            foreach (var (field, value) in fields) Inspector.Set(component, field, value);
+            go.SetActive(true);
+            return component;
+        }
+
+        private static void Click(Component button)
+        {
+            Assert.True(UIInput.Click(button.gameObject));
+        }
+
+        [Fact]
+        public void OpenedWindowsStackAndBackReturnsToTheOneBelow()
+        {
+            UIWindowStack stack = MainCanvas();
+            var menuRef = Prefab(new GameObject("Menu", typeof(UIWindow), typeof(TopWindowEvent)));
+            var settingsRef = Prefab(new GameObject("Settings", typeof(UIWindow)));
+            var openMenu = Button<UIWindowOpenButton>("OpenMenu", ("_windowReference", menuRef));
+            var openSettings = Button<UIWindowOpenCloseButton>("OpenSettings", ("_windowReference", settingsRef), ("_hideOtherWindows", true));
+            var back = Button<UIWindowBackButton>("Back");
+
+            Click(openMenu);
+            Assert.True(EngineLoop.RunUntil(() => stack.TopWindow != null && !stack.HasOperation(), 60));
+            UIWindow menu = stack.TopWindow;
+            Assert.Equal("Menu(Clone)", menu.gameObject.name);
+            int menuOnTop = 0;
+            Inspector.Get<UnityEvent>(menu.GetComponent<TopWindowEvent>(), "_onTopWindow").AddListener(() => menuOnTop++);
+
+            Click(openSettings);
+            Assert.True(EngineLoop.RunUntil(() => stack.TopWindow != menu && !stack.HasOperation(), 60));
+            UIWindow settings = stack.TopWindow;
+            Assert.Equal("Settings(Clone)", settings.gameObject.name);
+            Assert.False(menu.gameObject.activeSelf);
+
+            Click(back);
+            Assert.True(EngineLoop.RunUntil(() => settings == null, 60));
+            Assert.Same(menu, stack.TopWindow);
+            Assert.True(menu.gameObject.activeSelf);
+            Assert.Equal(1, menuOnTop);
+        }
+
+        [Fact]
+        public void OpenCloseButtonClosesItsWindowOnlyWhenOnTopAndABusyStackDropsRequests()
+        {
+            UIWindowStack stack = MainCanvas();
+            var otherRef = Prefab(new GameObject("Notebook", typeof(UIWindow)));
+            var toggle = Button<UIWindowOpenCloseButton>("Toggle", ("_windowReference", Prefab(new GameObject("Settings", typeof(UIWindow)))));
+
+            Click(toggle);
+            Assert.True(EngineLoop.RunUntil(() => stack.TopWindow != null && !stack.HasOperation(), 60));
+            UIWindow own = stack.TopWindow;
+            UIWindow.Open(otherRef);
+            UIWindow.Open(otherRef);
+            Assert.Contains("Warning: Attempting to open a window while the window stack is being modified, aborting", EngineLoop.LogLines);
+            Assert.True(EngineLoop.RunUntil(() => stack.TopWindow != own && !stack.HasOperation(), 60));
+            UIWindow other = stack.TopWindow;
+
+            Click(toggle);
+            EngineLoop.RunFrames(10);
+            Assert.Same(other, stack.TopWindow);
+
+            UIWindow.Back();
+            Assert.True(EngineLoop.RunUntil(() => other == null, 60));
+            Assert.Same(own, stack.TopWindow);
+            Click(toggle);
+            Assert.True(EngineLoop.RunUntil(() => own == null, 60));
+            Assert.Null(stack.TopWindow);
+        }
+
+        [Fact]
+        public void PopUpButtonsCloseThePopUpAndCallTheirActionsInOrder()
+        {
+            UIWindowStack stack = MainCanvas();
+            GameObject buttonPrefab = new GameObject("PopUpButton");
+            Inspector.Set(buttonPrefab.AddComponent<UIPopUpButton>(), "_buttonText", buttonPrefab.AddComponent<Localize>());
+            GameObject popUpPrefab = new GameObject("PopUp", typeof(RectTransform));
+            popUpPrefab.SetActive(false);
+            var buttonRow = new GameObject("Buttons", typeof(RectTransform));
+            buttonRow.transform.SetParent(popUpPrefab.transform);
+            Inspector.Set(popUpPrefab.AddComponent<UIPopUpWindow>(), "_buttonPrefab", Prefab(buttonPrefab));
+            Inspector.Set(popUpPrefab.GetComponent<UIPopUpWindow>(), "_buttonParent", buttonRow.GetComponent<RectTransform>());
+
+            var opener = Inactive("DeleteButton").AddComponent<OpenPopUpButton>();
+            PopUpData data = Inspector.Get<PopUpData>(opener, "_popUpData");
+            Inspector.Set(data, "_windowAssetRef", Prefab(popUpPrefab));
+            Inspector.Set(data, "_buttonsString", new List<LocalizedString> { "Confirm", "Decline" });
+            var calls = new List<string>();
+            Inspector.Get<UnityEvent>(opener, "_onConfirm").AddListener(() => calls.Add("confirm"));
+            Inspector.Get<UnityEvent>(opener, "_onDecline").AddListener(() => calls.Add("decline"));
+            UIButton uiButton = opener.gameObject.AddComponent<UIButton>();
+            Inspector.Get<UnityEvent>(uiButton, "_onPressed").AddPersistentListener(opener, nameof(OpenPopUpButton.OpenPopUp));
+            opener.gameObject.SetActive(true);
+
+            Click(uiButton);
+            Assert.True(EngineLoop.RunUntil(() => data.CurrentPopUpWindow != null && data.CurrentPopUpWindow.gameObject.activeSelf, 60));
+            UIPopUpWindow popUp = data.CurrentPopUpWindow;
+            Assert.Same(popUp, stack.TopWindow);
+            Assert.Equal(new[] { "Confirm", "Decline" }, popUp.Buttons.ConvertAll(b => Inspector.Get<Localize>(b, "_buttonText").Term));
+            Assert.Same(popUp.Buttons[0].gameObject, EventSystem.current.currentSelectedGameObject);
+
+            Click(popUp.Buttons[1]);
+            Assert.True(EngineLoop.RunUntil(() => popUp == null, 60));
+            Assert.Null(stack.TopWindow);
+            Assert.Equal(new[] { "decline" }, calls);
+        }
+    }
+}
