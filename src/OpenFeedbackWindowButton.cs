@@ -18,6 +18,13 @@ public class OpenFeedbackWindowButton : MonoBehaviour
     private void Awake()
     {
         _linkedButton.onClick.AddListener(TryOpenFeedbackWindow);
+        // The autosave is written a frame after it starts, so the path is taken again once it ends.
+        SaveSystem.saveEnded += SetLastSaveFilePath;
+    }
+
+    private void OnDestroy()
+    {
+        SaveSystem.saveEnded -= SetLastSaveFilePath;
     }
 
     private void TryOpenFeedbackWindow()
@@ -35,14 +42,18 @@ public class OpenFeedbackWindowButton : MonoBehaviour
 
         // Autosaving first means the attached file is the latest state.
         CustomSaveSystem.AutoSave();
+        SetLastSaveFilePath();
 
+        _feedbackForm.Toggle();
+    }
+
+    private void SetLastSaveFilePath()
+    {
         var diskUntypedStorer = SaveSystem.storer as CustomDiskSavedGameDataStorer;
         // A different storer type provides no file path, so the form opens without one.
-        if(diskUntypedStorer != null)
+        if(_feedbackForm != null && diskUntypedStorer != null)
         {
             _feedbackForm.LastSaveFilePath = diskUntypedStorer.GetSaveGameFilename(PlayerPrefs.GetInt("savedgame_lastSlotNum"));
         }
-
-        _feedbackForm.Toggle();
     }
 }

@@ -147,5 +147,76 @@ namespace Game.Tests
             Assert.Null(stack.TopWindow);
             Assert.Equal(new[] { "decline" }, calls);
         }
+            /// <summary>The save system object of every scene: PC SaveSystem, the project's storer and CustomSaveSystem.</summary>
+        private static CustomDiskSavedGameDataStorer SaveSystemObject()
+        {
+            GameObject go = Inactive("Save System");
+            go.AddComponent<PixelCrushers.SaveSystem>();
+            var storer = go.AddComponent<CustomDiskSavedGameDataStorer>();
+            var customSaveSystem = go.AddComponent<CustomSaveSystem>();
+            Inspector.Set(storer, "_customSaveSystem", customSaveSystem);
+            Inspector.Set(customSaveSystem, "_savedGameDataStorer", storer);
+            go.SetActive(true);
+            EngineLoop.RunUntil(() => storer.IsSavedGameInfoLoaded, 60);
+            return storer;
+        }
+
+        [Fact]
+        public void FeedbackButtonAutosavesAndTogglesTheFormWithThatSavesFile()
+        {
+            SettingsManager.ShouldAutoSave = true;
+            CustomDiskSavedGameDataStorer storer = SaveSystemObject();
+            PixelCrushers.SaveSystem.SaveToSlotImmediate(3);
+            var form = new GameObject("FeedbackForm").AddComponent<AeLa.EasyFeedback.FeedbackForm>();
+            GameObject button = Inactive("FeedbackButton");
+            Inspector.Set(button.AddComponent<OpenFeedbackWindowButton>(), "_linkedButton", button.GetComponent<UnityEngine.UI.Button>());
+            button.SetActive(true);
+
+            Assert.True(UIInput.Click(button));
+            Assert.True(form.IsOpen);
+            EngineLoop.RunFrames(2);
+            Assert.True(System.IO.File.Exists(storer.GetSaveGameFilename(25)));
+            Assert.Equal(storer.GetSaveGameFilename(25), form.LastSaveFilePath);
+
+            Assert.True(UIInput.Click(button));
+            Assert.False(form.IsOpen);
+        }
+
+        [Fact]
+        public void FeedbackButtonWithoutAFormWarnsAndDoesNotSave()
+        {
+            CustomDiskSavedGameDataStorer storer = SaveSystemObject();
+            GameObject button = Inactive("FeedbackButton");
+            Inspector.Set(button.AddComponent<OpenFeedbackWindowButton>(), "_linkedButton", button.GetComponent<UnityEngine.UI.Button>());
+            button.SetActive(true);
+
+            Assert.True(UIInput.Click(button));
+            EngineLoop.RunFrames(2);
+
+            Assert.Contains("Warning: FeedbackButton > OpenFeedbackWindowButton > No feedback form found by the button that opens the feedback form!", EngineLoop.LogLines);
+            Assert.False(System.IO.File.Exists(storer.GetSaveGameFilename(25)));
+        }
+
+        [Fact]
+        public void LinkOpensInTheBrowserAndTheSteamOverlayNeverEnablesWithoutSteam()
+        {
+            GameObject links = Inactive("Links");
+            links.AddComponent<SteamManager>();
+            OpenUrl openUrl = links.AddComponent<OpenUrl>();
+            SteamOverlay overlay = links.AddComponent<SteamOverlay>();
+            bool overlayEvent = false;
+            Inspector.Get<UnityEvent>(overlay, "_enabledOverlay").AddListener(() => overlayEvent = true);
+            UIButton link = Inactive("DiscordButton").AddComponent<UIButton>();
+            Inspector.Get<UnityEvent>(link, "_onPressed").AddPersistentListener(openUrl, nameof(OpenUrl.CallUrl), "https://example.org/discord");
+            links.SetActive(true);
+            link.gameObject.SetActive(true);
+
+            Click(link);
+            EngineLoop.RunSeconds(1f);
+
+            Assert.Equal("https://example.org/discord", Application.LastOpenedUrl);
+            Assert.Null(Inspector.Get<object>(overlay, "_overlayActivated"));
+            Assert.False(overlayEvent);
+        }
     }
 }
