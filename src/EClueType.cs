@@ -4,6 +4,5 @@
 public enum EClueType
 {
 	Case,
-	Notebook,
-	DrinkOrPerson
+	Notebook
 }

@@ -301,8 +301,9 @@ public class StatisticsTracker : MonoBehaviour
     /// <param name="clue"></param>
     private void AddClueUnlocked(Clue clue)
     {
-        // Only DrinkOrPerson clues count toward CluesFound and its achievement.
-        if(clue.Type == EClueType.DrinkOrPerson)
+        // Only case clues count toward CluesFound and its achievement, as the case's clue total
+        // (QuestionnaireData.AmountOfClues) counts only those.
+        if(clue.Type == EClueType.Case)
         {
             TrackedStatistics.CluesFound++;
             TrackedStatistics.CluesFoundTotal++;

@@ -148,7 +148,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "decline" }, calls);
         }
             /// <summary>The save system object of every scene: PC SaveSystem, the project's storer and CustomSaveSystem.</summary>
-        private static CustomDiskSavedGameDataStorer SaveSystemObject()
+        internal static CustomDiskSavedGameDataStorer SaveSystemObject()
         {
             GameObject go = Inactive("Save System");
             go.AddComponent<PixelCrushers.SaveSystem>();
