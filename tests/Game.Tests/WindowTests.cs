@@ -218,5 +218,61 @@ namespace Game.Tests
             Assert.Null(Inspector.Get<object>(overlay, "_overlayActivated"));
             Assert.False(overlayEvent);
         }
+            [Fact]
+        public void RewardPopUpsStackInTheirSlotPushingOlderOnesAndAreReleasedAfterFading()
+        {
+            GameObject prefab = new GameObject("Reward", typeof(RectTransform), typeof(CanvasGroup));
+            GameObject panel = new GameObject("Panel", typeof(RectTransform));
+            panel.transform.SetParent(prefab.transform);
+            GameObject target = new GameObject("Target", typeof(RectTransform));
+            target.transform.SetParent(prefab.transform);
+            target.transform.localPosition = new Vector3(0, 50, 0);
+            TweenMove move = prefab.AddComponent<TweenMove>();
+            Inspector.Set(move, "_moveTransform", panel.transform);
+            Inspector.Set(move, "_targetPosition", target.transform);
+            Inspector.Set(move, "_local", true);
+            UIRewardPopUp popUp = prefab.AddComponent<UIRewardPopUp>();
+            Inspector.Set(popUp, "_title", new GameObject("Title").AddComponent<Localize>());
+            Inspector.Get<Localize>(popUp, "_title").transform.SetParent(prefab.transform);
+            Inspector.Set(popUp, "_description", Inspector.Get<Localize>(popUp, "_title").gameObject.AddComponent<Localize>());
+            Inspector.Set(popUp, "_icon", prefab.AddComponent<UnityEngine.UI.Image>());
+            Inspector.Set(popUp, "_moveTween", move);
+            Inspector.Set(popUp, "_clickableButton", prefab.AddComponent<UnityEngine.UI.Button>());
+            Inspector.Set(prefab.AddComponent<UIPushable>(), "_targetTransform", prefab.GetComponent<RectTransform>());
+            Inspector.Set(prefab.AddComponent<UIFadeOutAfterDelay>(), "_fadeGroup", prefab.GetComponent<CanvasGroup>());
+            Inspector.Set(prefab.GetComponent<UIFadeOutAfterDelay>(), "_delayBeforeFade", 3f);
+
+            GameObject rewards = Inactive("Rewards");
+            var clues = rewards.AddComponent<UnlockedClues>();
+            var spawner = rewards.AddComponent<UIRewardSpawner>();
+            Inspector.Set(spawner, "_unlockedClues", clues);
+            Inspector.Set(spawner, "_titleDescriptionIconClickableReward", AssetRegistry.NewReference<AssetReferenceGameObject>(prefab));
+            Inspector.Set(spawner, "_defaultRewardSpawnSlot", rewards.transform);
+            Inspector.Set(spawner, "_clueObtainedTitle", (LocalizedString)"ClueObtained");
+            Inspector.Set(spawner, "_offsetPerOverlappingSpawn", new Vector2(0, -100));
+            rewards.SetActive(true);
+            var clue = ScriptableObject.CreateInstance<Clue>();
+            Inspector.Set(clue, "_name", (LocalizedString)"Knife");
+            AssetRegistry.Register("Knife", clue);
+            int clicked = 0;
+
+            clues.UnlockAsync("Knife");
+            spawner.SpawnBasicReward(null, "Saved", "AutoSave", () => clicked++);
+            Assert.True(EngineLoop.RunUntil(() => rewards.transform.childCount == 2, 60));
+            UIRewardPopUp saved = rewards.transform.GetChild(0).GetComponent<UIRewardPopUp>();
+            UIRewardPopUp clueReward = rewards.transform.GetChild(1).GetComponent<UIRewardPopUp>();
+            // The clue's pop-up waits for the first to finish moving in, then pushes it aside.
+            EngineLoop.RunSeconds(2.2f);
+            Assert.Equal("ClueObtained", Inspector.Get<Localize>(clueReward, "_title").Term);
+            Assert.Equal("Knife", Inspector.Get<Localize>(clueReward, "_description").Term);
+            Assert.Equal(new Vector2(0, -100), saved.GetComponent<RectTransform>().anchoredPosition);
+            Assert.Equal(Vector2.zero, clueReward.GetComponent<RectTransform>().anchoredPosition);
+
+            Click(saved);
+            Click(saved);
+            Assert.Equal(1, clicked);
+            EngineLoop.RunSeconds(5f);
+            Assert.Equal(0, rewards.transform.childCount);
+        }
     }
 }
