@@ -112,7 +112,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PopUpButtonsCloseThePopUpAndCallTheirActionsInOrder()
+        public void PopUpButtonClosesThePopUpAndCallsOnlyItsOwnAction()
         {
             UIWindowStack stack = MainCanvas();
             GameObject buttonPrefab = new GameObject("PopUpButton");
