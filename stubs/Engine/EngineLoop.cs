@@ -179,9 +179,9 @@ namespace Stubs.Engine
             }
         }
 
+        /// <summary>As in Unity, a parent's OnDestroy runs before its children's, while they still exist.</summary>
         private static void DestroyTree(GameObject go)
         {
-            // OnDestroy runs parent before child, as in Unity.
             foreach (Component c in go._components.ToArray())
             {
                 if (c is MonoBehaviour mb)
