@@ -22,8 +22,12 @@ namespace UnityEngine
 
         public string name
         {
-            get { return _name; }
-            set { _name = value ?? ""; }
+            get { return this is Component c && !ReferenceEquals(c.gameObject, null) ? c.gameObject.name : _name; }
+            set
+            {
+                if (this is Component c && !ReferenceEquals(c.gameObject, null)) c.gameObject.name = value;
+                else _name = value ?? "";
+            }
         }
 
         public HideFlags hideFlags { get; set; }
