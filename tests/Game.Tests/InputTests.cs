@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using Stubs.Engine;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.DualShock;
+using UnityEngine.InputSystem.XInput;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Jobs 53-55: which device is in use, action maps, world selection, the camera, gamepad shortcuts.</summary>
+    public class InputTests : EngineTest
+    {
+        private static GameObject Inactive(string name)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            return go;
+        }
+
+        private static InputActionReference Action(string name, InputActionType type = InputActionType.Button)
+        {
+            return InputActionReference.Create(new InputAction(name, type));
+        }
+
+        private static InputDeviceManager DeviceManager()
+        {
+            var manager = new GameObject("InputDeviceManager").AddComponent<InputDeviceManager>();
+            EngineLoop.RunFrame();
+            return manager;
+        }
+
+        // ---- job 53: switching between mouse/keyboard and gamepad ----
+
+        [Fact]
+        public void DeviceTypeFollowsTheLastDeviceUsedAndTheGlyphFollowsThePad()
+        {
+            DeviceManager();
+            GameObject glyphObject = Inactive("SubmitGlyph");
+            Image glyph = glyphObject.AddComponent<Image>();
+            var button = glyphObject.AddComponent<UIControllerButton>();
+            Sprite cross = new Sprite { name = "Cross" }, a = new Sprite { name = "A" };
+            Inspector.Set(button, "_playsationButton", cross);
+            Inspector.Set(button, "_xboxButton", a);
+            glyphObject.SetActive(true);
+            GameObject padHint = new GameObject("PadHint");
+            padHint.AddComponent<EnableOnGamepad>();
+            EngineLoop.RunFrame();
+            InputAction any = Action("Any").action;
+            any.Enable();
+
+            InputSimulator.Perform(any, Keyboard.current);
+            Assert.Equal(EDeviceType.Keyboard, InputDeviceManager.ActiveDeviceType);
+            Assert.Equal(0f, glyph.color.a);
+            Assert.False(padHint.activeSelf);
+
+            InputSimulator.Perform(any, InputSimulator.AddDevice<DualShockGamepad>());
+            Assert.Equal(EDeviceType.Gamepad, InputDeviceManager.ActiveDeviceType);
+            Assert.Equal(EGamepadType.Playstation, InputDeviceManager.ActiveGamepadType);
+            Assert.Equal((1f, cross), (glyph.color.a, glyph.sprite));
+            Assert.True(padHint.activeSelf);
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+
+            InputSimulator.Perform(any, InputSimulator.AddDevice<XInputController>());
+            Assert.Equal(a, glyph.sprite);
+
+            InputSimulator.Perform(any, Mouse.current);
+            Assert.Equal(EDeviceType.Mouse, InputDeviceManager.ActiveDeviceType);
+            Assert.Equal(0f, glyph.color.a);
+            Assert.False(padHint.activeSelf);
+        }
+
+        [Fact]
+        public void InputThatDoesNotClaimTheDeviceLeavesTheTypeAlone()
+        {
+            DeviceManager();
+            InputAction press = Action("Any").action;
+            InputAction stick = Action("Move", InputActionType.PassThrough).action;
+            InputAction point = Action("Point", InputActionType.Value).action;
+            press.Enable();
+            stick.Enable();
+            point.Enable();
+            Mouse mouse = Mouse.current;
+            Gamepad pad = InputSimulator.AddDevice<XInputController>();
+            InputSimulator.Perform(press, pad);
+
+            // The virtual mouse is moved by the gamepad, and moving a pointer is not a click.
+            InputSimulator.Perform(press, InputSimulator.AddDevice<Mouse>("VirtualMouse"));
+            InputSimulator.Perform(point, new Vector2(5f, 5f), mouse);
+            Assert.Equal(EDeviceType.Gamepad, InputDeviceManager.ActiveDeviceType);
+
+            // A stick at rest still performs a pass-through action, with zero.
+            InputSimulator.Perform(press, Keyboard.current);
+            InputSimulator.Press(stick, Vector2.zero, pad);
+            Assert.Equal(EDeviceType.Keyboard, InputDeviceManager.ActiveDeviceType);
+        }
+
+        [Fact]
+        public void EnabledMapAnswersAndTheOtherMapDoesNot()
+        {
+            var maps = new InputActionMapToInputActionDictionary
+            {
+                [EInputActionMap.Dialogue] = new InputActionsToInputDictionary { [EInputAction.DialogueToggleLog] = Action("ToggleLog") },
+                [EInputActionMap.Menu] = new InputActionsToInputDictionary { [EInputAction.MenuCancel] = Action("Cancel") },
+            };
+            GameObject managerObject = Inactive("InputManager");
+            Inspector.Set(managerObject.AddComponent<InputManager>(), "_actionMaps", maps);
+            Inspector.Set(managerObject.AddComponent<EnableInputMap>(), "_actionMaps", new List<EInputActionMap> { EInputActionMap.Dialogue });
+            var cancel = new CustomInputAction { ActionMap = EInputActionMap.Menu, InputActionEnum = EInputAction.MenuCancel };
+            Inspector.Set(managerObject.AddComponent<EnableSpecificInput>(), "_specificInputAction", new List<CustomInputAction> { cancel });
+            managerObject.AddComponent<EnableAllInputs>();
+            managerObject.SetActive(true);
+            var heard = new List<string>();
+            var mapEvents = new List<(EInputActionMap, bool)>();
+            InputManager.SubscribeToEnableActionMap((map, on) => mapEvents.Add((map, on)));
+            InputAction toggleLog = InputManager.GetActionReference(EInputActionMap.Dialogue, EInputAction.DialogueToggleLog).action;
+            InputAction cancelAction = cancel.GetActionReference().action;
+            toggleLog.performed += c => heard.Add("log");
+            cancelAction.performed += c => heard.Add("cancel");
+
+            managerObject.GetComponent<EnableInputMap>().EnableActionMaps(true);
+            InputSimulator.Perform(toggleLog);
+            InputSimulator.Perform(cancelAction);
+            Assert.Equal(new[] { "log" }, heard);
+            Assert.Equal(new[] { (EInputActionMap.Dialogue, true) }, mapEvents);
+
+            managerObject.GetComponent<EnableSpecificInput>().EnableInputActions(true);
+            managerObject.GetComponent<EnableAllInputs>().EnableAll(false);
+            InputSimulator.Perform(toggleLog);
+            InputSimulator.Perform(cancelAction);
+            Assert.Equal(new[] { "log" }, heard);
+
+            managerObject.GetComponent<EnableSpecificInput>().EnableInputActions(true);
+            InputSimulator.Perform(cancelAction);
+            Assert.Equal(new[] { "log", "cancel" }, heard);
+        }
+    }
+}
