@@ -3,9 +3,10 @@ using UnityEngine;
 
 /// <summary>
 /// Moves the bar camera towards its target within MaxCameraOffset of where it started, centres it,
-/// zooms back and shakes it. Movement is switched with ToggleCameraMove; while any owner holds a
-/// control lock it stays off, and it returns to the last requested state once the last lock is
-/// released. OnCameraMoveEnabled reports every switch, the input events only real changes.
+/// zooms back and shakes it. Both start on. ToggleCameraMove switches movement (the player holding
+/// the camera still); DisableCameraMove (a sequence taking the camera) also takes camera input away
+/// until the next ToggleCameraMove(true), and so does any control lock until the last is released.
+/// OnCameraMoveEnabled reports every switch, the input events only real changes of input.
 /// </summary>
 public class CameraController : MonoBehaviour
 {
@@ -26,8 +27,10 @@ public class CameraController : MonoBehaviour
     private Vector3 _worldCenter;
     private Vector3 _cameraTarget;
     private float _defaultSize;
-    private bool _moveRequested;
-    private bool _moveEnabled;
+    private bool _moveRequested = true;
+    private bool _moveEnabled = true;
+    private bool _inputRequested = true;
+    private bool _inputEnabled = true;
     private bool _duringGameTime;
     private float _shakeTimeLeft;
     private float _shakeMagnitude;
@@ -53,11 +56,13 @@ public class CameraController : MonoBehaviour
     public void ToggleCameraMove(bool enable)
     {
         _moveRequested = enable;
+        _inputRequested |= enable;
         ApplyCameraMove();
     }
 
     public void DisableCameraMove()
     {
+        _inputRequested = false;
         ToggleCameraMove(false);
     }
 
@@ -73,11 +78,12 @@ public class CameraController : MonoBehaviour
     }
 
     /// <summary>
-    /// Ignored while movement is off. duringGameTime follows scaled time, otherwise unscaled time.
+    /// Ignored while the player holds the camera still (movement off, input on); a sequence that
+    /// took the camera still moves it. duringGameTime follows scaled time, otherwise unscaled time.
     /// </summary>
     public void MoveCameraTarget(Vector3 target, bool duringGameTime)
     {
-        if (!_moveEnabled)
+        if (!_moveEnabled && _inputEnabled)
         {
             return;
         }
@@ -113,18 +119,19 @@ public class CameraController : MonoBehaviour
 
     private void ApplyCameraMove()
     {
-        bool enable = _moveRequested && _controlLocks.Count == 0;
-        bool changed = enable != _moveEnabled;
-        _moveEnabled = enable;
+        bool input = _inputRequested && _controlLocks.Count == 0;
+        bool changed = input != _inputEnabled;
+        _inputEnabled = input;
+        _moveEnabled = _moveRequested && input;
 
-        OnCameraMoveEnabled?.Invoke(enable);
+        OnCameraMoveEnabled?.Invoke(_moveEnabled);
 
         if (!changed)
         {
             return;
         }
 
-        if (enable)
+        if (input)
         {
             OnCameraInputEnabled?.Invoke();
         }

@@ -135,5 +135,88 @@ namespace Game.Tests
             InputSimulator.Perform(cancelAction);
             Assert.Equal(new[] { "log", "cancel" }, heard);
         }
+
+        // ---- job 54: the virtual mouse, edge panning and world selection ----
+
+        [Fact]
+        public void PointerPansTheCameraWithinItsLimitsAndHoldingStillFreezesIt()
+        {
+            DeviceManager();
+            Mouse mouse = Mouse.current;
+            InputAction click = Action("Click").action;
+            click.Enable();
+            InputSimulator.Perform(click, mouse);
+            InputAction hold = Action("DisableCameraMovement").action;
+
+            GameObject cameraObject = Inactive("Main Camera");
+            cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+            Camera camera = cameraObject.AddComponent<Camera>();
+            CameraController cameraController = cameraObject.AddComponent<CameraController>();
+            var pointer = cameraObject.AddComponent<PointerCameraController>();
+            GameObject cursorObject = Inactive("VirtualMouse");
+            var virtualMouse = cursorObject.AddComponent<VirtualMouseControl>();
+            Inspector.Set(virtualMouse, "_canvasRectTransform", new GameObject("Canvas", typeof(RectTransform)).GetComponent<RectTransform>());
+            Inspector.Set(virtualMouse, "_mouseVisual", new GameObject("Visual").transform);
+            Inspector.Set(virtualMouse, "_cameraController", cameraController);
+            Inspector.Set(virtualMouse, "_gamepadMovement", Action("Stick", InputActionType.Value));
+            Inspector.Set(pointer, "_virtualMouse", virtualMouse);
+            Inspector.Set(pointer, "_camera", camera);
+            Inspector.Set(pointer, "_disableMovementInput", InputActionReference.Create(hold));
+            Inspector.Set(pointer, "_controllerMovementInput", Action("Stick", InputActionType.Value));
+            cameraObject.SetActive(true);
+            cursorObject.SetActive(true);
+            EngineLoop.RunFrame();
+
+            // The start-of-day sequence takes the camera away, then hands it back.
+            cameraController.DisableCameraMove();
+            Assert.True(Cursor.visible);
+            Assert.False(pointer.enabled);
+            cameraController.ToggleCameraMove(true);
+            Assert.False(Cursor.visible);
+
+            for (int i = 0; i < 120; i++)
+            {
+                InputSimulator.MoveMouse(mouse.position.ReadValue() + new Vector2(20f, 10f));
+                EngineLoop.RunFrame();
+            }
+            Assert.Equal(4f, camera.transform.position.x, 2);
+            Assert.Equal(1f, camera.transform.position.y, 2);
+
+            InputSimulator.Press(hold, mouse);
+            Assert.True(Cursor.visible);
+            for (int i = 0; i < 30; i++)
+            {
+                InputSimulator.MoveMouse(mouse.position.ReadValue() - new Vector2(100f, 0f));
+                EngineLoop.RunFrame();
+            }
+            Assert.Equal(4f, camera.transform.position.x, 2);
+
+            InputSimulator.Release(hold, mouse);
+            EngineLoop.RunFrames(2);
+            for (int i = 0; i < 240; i++)
+            {
+                InputSimulator.MoveMouse(mouse.position.ReadValue() - new Vector2(20f, 10f));
+                EngineLoop.RunFrame();
+            }
+            Assert.Equal(-4f, camera.transform.position.x, 2);
+            Assert.Equal(-1f, camera.transform.position.y, 2);
+        }
+
+        [Fact]
+        public void EavesdropSequenceTakesTheCameraToThePointWithinItsLimits()
+        {
+            GameObject cameraObject = Inactive("Main Camera");
+            Camera camera = cameraObject.AddComponent<Camera>();
+            CameraController cameraController = cameraObject.AddComponent<CameraController>();
+            Inspector.Set(cameraObject.AddComponent<StartEavesdropTweenSequence>(), "_cameraController", cameraController);
+            cameraObject.SetActive(true);
+            bool started = false;
+
+            cameraObject.GetComponent<StartEavesdropTweenSequence>().StartSequence(new Vector2(2f, 9f), () => started = true);
+            EngineLoop.RunSeconds(3f);
+
+            Assert.True(started);
+            Assert.Equal((2f, 1f), ((float)System.Math.Round(camera.transform.position.x, 2), (float)System.Math.Round(camera.transform.position.y, 2)));
+        }
     }
 }
