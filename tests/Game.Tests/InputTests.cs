@@ -218,5 +218,96 @@ namespace Game.Tests
             Assert.True(started);
             Assert.Equal((2f, 1f), ((float)System.Math.Round(camera.transform.position.x, 2), (float)System.Math.Round(camera.transform.position.y, 2)));
         }
+
+        private static GameObjectSelectable[] SeatRow(GameObjectSelector selector, List<string> seen)
+        {
+            var seats = new GameObjectSelectable[3];
+            for (int i = 0; i < seats.Length; i++)
+            {
+                GameObject seat = Inactive("Seat" + i);
+                seat.transform.position = new Vector3(i * 3f, 0f, 0f);
+                seat.AddComponent<SpriteRenderer>();
+                seat.AddComponent<BoxCollider2D>();
+                seats[i] = seat.AddComponent<GameObjectSelectable>();
+                Inspector.Set(seats[i], "_groupId", "Seats");
+                Inspector.Set(seats[i], "_gameObjectSelector", selector);
+                Inspector.Set(seats[i], "_isOccupied", true);
+                string name = seat.name;
+                seats[i].OnSelectionChanged = new UnityEngine.Events.UnityEvent<bool>();
+                seats[i].OnSelectionChanged.AddListener(on => seen.Add((on ? "+" : "-") + name));
+                seats[i].OnInteract = new UnityEngine.Events.UnityEvent();
+                seats[i].OnInteract.AddListener(() => seen.Add("use " + name));
+            }
+            Inspector.Set(seats[0], "_firstSelectedInGroup", true);
+            Inspector.Set(seats[0], "_firstSelectedGroup", true);
+            for (int i = 0; i < seats.Length; i++)
+            {
+                Inspector.Set(seats[i], "_left", i > 0 ? seats[i - 1] : null);
+                Inspector.Set(seats[i], "_right", i < seats.Length - 1 ? seats[i + 1] : null);
+                seats[i].gameObject.SetActive(true);
+            }
+            return seats;
+        }
+
+        [Fact]
+        public void GamepadMovesTheSelectionAndThePointerPicksTheSeatUnderItUnlessUICoversIt()
+        {
+            DeviceManager();
+            GameObject mainCanvas = Inactive("MainCanvas");
+            Inspector.Set(mainCanvas.AddComponent<UICanvas>(), "_canvasType", ECanvasType.Main);
+            mainCanvas.AddComponent<UIWindowStack>();
+            mainCanvas.SetActive(true);
+            GameObject cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
+            cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+            Camera camera = cameraObject.AddComponent<Camera>();
+            InputAction interact = Action("Interact").action, move = Action("Move", InputActionType.Value).action;
+            GameObject selectorObject = Inactive("Selector");
+            var selector = selectorObject.AddComponent<GameObjectSelector>();
+            Inspector.Set(selector, "_interactInputAction", InputActionReference.Create(interact));
+            Inspector.Set(selector, "_moveInputAction", InputActionReference.Create(move));
+            Inspector.Set(selector, "_overrideInputActions", new SelectorGroupIdToInputOverrideDictionary());
+            Inspector.Set(selector, "_toggleGroupInputActions", new List<ToggleGroupInputActions>());
+            GameObject overlay = Inactive("Overlay");
+            overlay.AddComponent<Canvas>();
+            var obstruction = overlay.AddComponent<UIObstruction>();
+            var mouseSelector = selectorObject.AddComponent<MouseGameObjectSelector>();
+            Inspector.Set(mouseSelector, "_gameObjectSelector", selector);
+            Inspector.Set(mouseSelector, "_uiObstructor", obstruction);
+            var seen = new List<string>();
+            GameObjectSelectable[] seats = SeatRow(selector, seen);
+            overlay.SetActive(true);
+            selectorObject.SetActive(true);
+            EngineLoop.RunFrame();
+            Assert.Equal(seats[0], selector.ActiveSelection);
+
+            Gamepad pad = InputSimulator.AddDevice<XInputController>();
+            InputSimulator.Perform(move, Vector2.right, pad);
+            InputSimulator.Perform(interact, pad);
+            Assert.Equal(seats[1], selector.ActiveSelection);
+            Assert.Equal(new[] { "+Seat1", "use Seat1" }, seen.GetRange(seen.Count - 2, 2));
+
+            InputSimulator.Perform(interact, Mouse.current);
+            InputSimulator.MoveMouse(camera.WorldToScreenPoint(seats[2].transform.position));
+            EngineLoop.RunFrame();
+            Assert.Equal(seats[2], selector.ActiveSelection);
+
+            InputSimulator.MoveMouse(new Vector2(10f, 10f));
+            EngineLoop.RunFrame();
+            Assert.Null(selector.ActiveSelection);
+            Assert.Equal("-Seat2", seen[seen.Count - 1]);
+
+            Vector3 seat2 = camera.WorldToScreenPoint(seats[2].transform.position);
+            var panel = new GameObject("Panel", typeof(RectTransform)).AddComponent<Image>();
+            panel.transform.SetParent(overlay.transform, false);
+            panel.rectTransform.sizeDelta = new Vector2(200f, 200f);
+            panel.rectTransform.position = seat2;
+            InputSimulator.MoveMouse(seat2);
+            EngineLoop.RunFrames(2);
+            Assert.Null(selector.ActiveSelection);
+
+            panel.gameObject.SetActive(false);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(seats[2], selector.ActiveSelection);
+        }
     }
 }
