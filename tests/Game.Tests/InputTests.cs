@@ -309,5 +309,74 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             Assert.Equal(seats[2], selector.ActiveSelection);
         }
+
+        // ---- job 55: gamepad menu helpers ----
+
+        private static UIButton Button(string name, List<string> presses)
+        {
+            GameObject go = Inactive(name);
+            var button = go.AddComponent<UIButton>();
+            button.OnPressed += pressed => presses.Add(pressed.name);
+            return button;
+        }
+
+        [Fact]
+        public void ButtonIsPressedByItsActionAndTheHoldButtonOnlyByAFullHold()
+        {
+            var presses = new List<string>();
+            InputAction submit = Action("Submit").action, skip = Action("Skip").action;
+            UIButton log = Button("Log", presses);
+            Inspector.Set(log.gameObject.AddComponent<UIButtonInputTrigger>(), "_inputTrigger", InputActionReference.Create(submit));
+            UIButton skipButton = Button("Skip", presses);
+            var holdTrigger = skipButton.gameObject.AddComponent<UIHoldButtonInputTrigger>();
+            Image fill = new GameObject("Fill").AddComponent<Image>();
+            Inspector.Set(holdTrigger, "_inputTrigger", InputActionReference.Create(skip));
+            Inspector.Set(holdTrigger, "_skipProgressIndicator", fill);
+            log.gameObject.SetActive(true);
+            skipButton.gameObject.SetActive(true);
+            EngineLoop.RunFrame();
+            Gamepad pad = InputSimulator.AddDevice<XInputController>();
+
+            InputSimulator.Perform(submit, pad);
+            Assert.Equal(new[] { "Log" }, presses);
+
+            InputSimulator.Press(skip, pad);
+            EngineLoop.RunSeconds(1.5f);
+            Assert.InRange(fill.fillAmount, 0.1f, 0.9f);
+            InputSimulator.Release(skip, pad);
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(new[] { "Log" }, presses);
+
+            InputSimulator.Press(skip, pad);
+            EngineLoop.RunSeconds(3.1f);
+            Assert.Equal(new[] { "Log", "Skip" }, presses);
+            Assert.Equal(1f, fill.fillAmount);
+
+            log.Interactable = false;
+            InputSimulator.Perform(submit, pad);
+            Assert.Equal(new[] { "Log", "Skip" }, presses);
+        }
+
+        [Fact]
+        public void LosingTheGamepadPressesPauseUnlessPauseCannotBePressed()
+        {
+            var presses = new List<string>();
+            UIButton pause = Button("Pause", presses);
+            pause.gameObject.AddComponent<PauseOnDisconnect>();
+            pause.gameObject.SetActive(true);
+            EngineLoop.RunFrame();
+            Gamepad pad = InputSimulator.AddDevice<DualShockGamepad>();
+
+            InputSimulator.RemoveDevice(pad);
+            Assert.Empty(presses);
+            InputSystem.AddDevice(pad);
+            InputSimulator.Disconnect(pad);
+            Assert.Equal(new[] { "Pause" }, presses);
+
+            InputSimulator.Reconnect(pad);
+            pause.Interactable = false;
+            InputSimulator.Disconnect(pad);
+            Assert.Equal(new[] { "Pause" }, presses);
+        }
     }
 }
