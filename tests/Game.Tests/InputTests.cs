@@ -310,6 +310,34 @@ namespace Game.Tests
             Assert.Equal(seats[2], selector.ActiveSelection);
         }
 
+        [Fact]
+        public void VirtualCursorShowsOnGamepadFollowsTheStickAndStaysOnScreen()
+        {
+            DeviceManager();
+            InputActionReference stick = Action("Stick", InputActionType.Value);
+            GameObject cursorObject = Inactive("VirtualMouse");
+            var virtualMouse = cursorObject.AddComponent<VirtualMouseControl>();
+            Transform visual = new GameObject("Visual").transform;
+            Inspector.Set(virtualMouse, "_canvasRectTransform", new GameObject("Canvas", typeof(RectTransform)).GetComponent<RectTransform>());
+            Inspector.Set(virtualMouse, "_mouseVisual", visual);
+            Inspector.Set(virtualMouse, "_gamepadMovement", stick);
+            cursorObject.SetActive(true);
+            EngineLoop.RunFrame();
+            Assert.False(cursorObject.activeSelf);
+
+            InputSimulator.Press(stick.action, new Vector2(1f, 0f), InputSimulator.AddDevice<XInputController>());
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(cursorObject.activeSelf);
+            Assert.InRange(visual.localPosition.x, 1400f, 1500f);
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(new Vector3(1920f, 540f, 0f), visual.localPosition);
+
+            InputAction click = Action("Click").action;
+            click.Enable();
+            InputSimulator.Perform(click, Mouse.current);
+            Assert.False(cursorObject.activeSelf);
+        }
+
         // ---- job 55: gamepad menu helpers ----
 
         private static UIButton Button(string name, List<string> presses)
