@@ -24,6 +24,9 @@ public class DialogueEntryHelper : MonoBehaviour
     private DialogueEntry _reviewEntry;
     private DialogueEntry _hubEntry;
     private DialogueEntry _introMixingEntry;
+    private DialogueEntry _returnToAfterDrinkMixingEntry;
+    private DialogueEntry _wastedEntry;
+    private DialogueEntry _servedEntry;
 
     private List<DialogueEntry> _clueEntries = new List<DialogueEntry>();
 
@@ -77,6 +80,9 @@ public class DialogueEntryHelper : MonoBehaviour
         _reviewEntry = null;
         _hubEntry = null;
         _introMixingEntry = null;
+        _returnToAfterDrinkMixingEntry = null;
+        _wastedEntry = null;
+        _servedEntry = null;
     }
 
     /// <summary>
@@ -125,6 +131,15 @@ public class DialogueEntryHelper : MonoBehaviour
                     break;
                 case ENodeType.IntroMixing:
                     _introMixingEntry = dialogueEntry;
+                    break;
+                case ENodeType.ReturnToAfterDrinkMixing:
+                    _returnToAfterDrinkMixingEntry = dialogueEntry;
+                    break;
+                case ENodeType.Wasted:
+                    _wastedEntry = dialogueEntry;
+                    break;
+                case ENodeType.Served:
+                    _servedEntry = dialogueEntry;
                     break;
                 default:
                     break;
@@ -187,6 +202,12 @@ public class DialogueEntryHelper : MonoBehaviour
                 return _hubEntry;
             case ENodeType.IntroMixing:
                 return _introMixingEntry;
+            case ENodeType.ReturnToAfterDrinkMixing:
+                return _returnToAfterDrinkMixingEntry;
+            case ENodeType.Wasted:
+                return _wastedEntry;
+            case ENodeType.Served:
+                return _servedEntry;
         }
 
         return null;

@@ -184,7 +184,9 @@ namespace Stubs.Engine
             }
             if (type.IsDefined(typeof(SerializableAttribute), false))
             {
-                object copy = Activator.CreateInstance(type, true);
+                // Unity's serializer also copies classes that have no parameterless constructor.
+                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
                 CopyFields(value, copy, map);
                 return copy;
             }
