@@ -32,6 +32,8 @@ namespace Game.Tests
 
             Assert.Equal("Perfect", DialogueLua.GetVariable("Quality").asString);
             Assert.Equal(3, _bar.Customer.CurrentAffection);
+            Assert.Equal(3 + 2, _bar.Customer.ActionCount);
+            Assert.Contains(_bar.Customer.CustomerID, _bar.Stats.TrackedStatistics.SavedCustomersFavouriteDrinkFound);
             Assert.Equal(MixingScene.RecipeId, _bar.ActiveData.DrinkID);
             Assert.Same(_bar.Glass, _bar.Slot.Sprite.sprite);
             Assert.Equal(1f, _bar.Slot.Sprite.color.a);
@@ -41,14 +43,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ACaughtShakerRuinsTheDrinkAndItsAlcoholStillCountsOnce()
+        public void ACaughtShakerRuinsTheDrinkWhoseAlcoholStillLeavesTheCustomerWasted()
         {
             _bar.Customer.CurrentAlcoholLevel = 8;
             _bar.TalkUntilMixing();
             _bar.ChooseRecipe();
             _bar.Drag(1f, 10);
             Assert.True(EngineLoop.RunUntil(() => _bar.Slot.Sprite.sprite == _bar.RuinedGlass, 600));
-            _bar.ClickSkip();
+            _bar.ClickSkip(); // skips the pour; the drink is still given once
             Assert.True(EngineLoop.RunUntil(() => _bar.CurrentNode == MixingScene.WastedNode, 120));
             EngineLoop.RunSeconds(2);
 
@@ -78,6 +80,43 @@ namespace Game.Tests
             Assert.False(_bar.ActiveData.InDrinkMixingMenu);
             Assert.Equal(int.MinValue, _bar.ActiveData.DrinkID);
             Assert.False(_bar.Customer.Served);
+        }
+
+        [Fact]
+        public void WithNoRecipeTheConversationReturnsWithoutADrink()
+        {
+            _bar.TalkUntilMixing();
+            _bar.Starter.GiveCreatedRecipe(null, true);
+            Assert.Equal(MixingScene.ReturnNode, _bar.ActiveData.CurrentNodeID);
+
+            UIWindow.Back();
+            Assert.True(EngineLoop.RunUntil(() => _bar.CurrentNode == MixingScene.ReturnNode, 120));
+            Assert.False(_bar.Customer.Served);
+            Assert.Equal(int.MinValue, _bar.ActiveData.DrinkID);
+        }
+
+        [Fact]
+        public void InTheTutorialTheMinigameCannotBeCancelledAndRepeatsUntilWon()
+        {
+            TutorialSection section = _bar.BuildTutorialSection();
+            _bar.TalkUntilMixing();
+            _bar.ChooseRecipe();
+            section.EnterSection();
+            _bar.ClickSkip();
+            EngineLoop.RunSeconds(2);
+            Assert.True(_bar.MiniGame != null);
+
+            _bar.Drag(1f, 10);
+            EngineLoop.RunSeconds(3);
+            InputSimulator.Release(_bar.Hold);
+            Assert.True(_bar.MiniGame != null);
+            Assert.False(_bar.MiniGame.transform.Find("Chaser").gameObject.activeSelf);
+            Assert.False(_bar.Customer.Served);
+
+            _bar.Drag(8f, 40);
+            InputSimulator.Release(_bar.Hold);
+            Assert.True(EngineLoop.RunUntil(() => _bar.CurrentNode == MixingScene.ServedNode, 60 * 20));
+            Assert.Same(_bar.Glass, _bar.Slot.Sprite.sprite);
         }
     }
 }

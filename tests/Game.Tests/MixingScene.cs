@@ -145,6 +145,18 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>The tutorial section shown over the minigame, with its cancel lock and repeat-until-success.</summary>
+        public TutorialSection BuildTutorialSection()
+        {
+            GameObject go = Inactive("MinigameTutorialSection", Bar, true);
+            go.SetActive(false);
+            var section = go.AddComponent<TutorialSection>();
+            Set(go.AddComponent<RepeatMixingMinigameUntilSuccess>(), ("_linkedSection", section), ("_miniGameGenerator", Generator));
+            Set(go.AddComponent<TutorialPreventDrinkMixingCancel>(), ("_linkedSection", section), ("_minigameGenerator", Generator), ("_bridgedObjectName", "Skip"));
+            go.SetActive(true);
+            return section;
+        }
+
         public void ClickSkip()
         {
             UIInput.Click(MiniGame.transform.Find("Skip").gameObject);
