@@ -25,6 +25,9 @@ public class DialogueEntryHelper : MonoBehaviour
     private DialogueEntry _hubEntry;
     private DialogueEntry _introMixingEntry;
     private DialogueEntry _retryEntry;
+    private DialogueEntry _returnToAfterDrinkMixingEntry;
+    private DialogueEntry _wastedEntry;
+    private DialogueEntry _servedEntry;
 
     private List<DialogueEntry> _clueEntries = new List<DialogueEntry>();
 
@@ -79,6 +82,9 @@ public class DialogueEntryHelper : MonoBehaviour
         _hubEntry = null;
         _introMixingEntry = null;
         _retryEntry = null;
+        _returnToAfterDrinkMixingEntry = null;
+        _wastedEntry = null;
+        _servedEntry = null;
     }
 
     /// <summary>
@@ -130,6 +136,15 @@ public class DialogueEntryHelper : MonoBehaviour
                     break;
                 case ENodeType.StartConversationOnRetry:
                     _retryEntry = dialogueEntry;
+                    break;
+                case ENodeType.ReturnToAfterDrinkMixing:
+                    _returnToAfterDrinkMixingEntry = dialogueEntry;
+                    break;
+                case ENodeType.Wasted:
+                    _wastedEntry = dialogueEntry;
+                    break;
+                case ENodeType.Served:
+                    _servedEntry = dialogueEntry;
                     break;
                 default:
                     break;
@@ -194,6 +209,12 @@ public class DialogueEntryHelper : MonoBehaviour
                 return _introMixingEntry;
             case ENodeType.StartConversationOnRetry:
                 return _retryEntry;
+            case ENodeType.ReturnToAfterDrinkMixing:
+                return _returnToAfterDrinkMixingEntry;
+            case ENodeType.Wasted:
+                return _wastedEntry;
+            case ENodeType.Served:
+                return _servedEntry;
         }
 
         return null;
