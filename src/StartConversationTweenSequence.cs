@@ -116,9 +116,10 @@ public class StartConversationTweenSequence : TransitionSequence
 
         _shouldOpenDialogue = shouldOpenDialogue;
 
-        // Customers are seated on talking seats before the conversation callback, so they are
-        // present when the first line shows.
+        // Customers are seated on talking seats, with their starting colour and expression, before
+        // the conversation callback, so they are present when the first line shows.
         SetCustomerOnTalkingSeat();
+        SetStartingVariablesTalkingSeat();
 
         startConversationCallback.Invoke();
     }
