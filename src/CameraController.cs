@@ -73,15 +73,12 @@ public class CameraController : MonoBehaviour
     }
 
     /// <summary>
-    /// Ignored while movement is off. duringGameTime follows scaled time, otherwise unscaled time.
+    /// Taken even while movement is off, so a sequence can aim the camera (the eavesdrop table);
+    /// the player's pointer stops calling this while camera input is off. duringGameTime follows
+    /// scaled time, otherwise unscaled time.
     /// </summary>
     public void MoveCameraTarget(Vector3 target, bool duringGameTime)
     {
-        if (!_moveEnabled)
-        {
-            return;
-        }
-
         target.x = Mathf.Clamp(target.x, _worldCenter.x - _maxCameraOffset.x, _worldCenter.x + _maxCameraOffset.x);
         target.y = Mathf.Clamp(target.y, _worldCenter.y - _maxCameraOffset.y, _worldCenter.y + _maxCameraOffset.y);
         target.z = _worldCenter.z;

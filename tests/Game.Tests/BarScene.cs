@@ -45,6 +45,10 @@ namespace Game.Tests
         public InputAction Interact;
         public List<Seat> Seats = new List<Seat>();
         public AudioClipCollection Sfx;
+        public StatisticsTracker Statistics;
+        public UnlockedClues UnlockedClues;
+        public UnlockedClueSaver ClueSaver;
+        public int ComputerUnlockDay = 99;
 
         private readonly DialogueDatabase _defaultDatabase = ScriptableObject.CreateInstance<DialogueDatabase>();
         private readonly CustomerDatabase _customerDatabase = ScriptableObject.CreateInstance<CustomerDatabase>();
@@ -149,7 +153,7 @@ namespace Game.Tests
                 root.SetActive(true);
             }
             CalendarSaver.AllCalendarData = new AllCalendarData(CalendarManager, CalendarIndex);
-            CalendarSaver.AllCalendarData.Calendars.Add(new CalendarData { ComputerUnlockDay = 99, Days = new List<DayData> { _day } });
+            CalendarSaver.AllCalendarData.Calendars.Add(new CalendarData { ComputerUnlockDay = ComputerUnlockDay, Days = new List<DayData> { _day } });
             EngineLoop.RunFrame();
             SaveSystem.ApplySavedGameData(new SavedGameData());
             EngineLoop.RunUntil(() => ClueLoader.IsLoadFinished() && _day.Customers.TrueForAll(id => CustomerLoader.Customers.ContainsKey(id)), 600);
@@ -171,6 +175,55 @@ namespace Game.Tests
             GameObject leave = new GameObject("Leave");
             leave.AddComponent<LeaveButton>();
             return leave.GetComponent<UIButton>();
+        }
+
+        /// <summary>
+        /// The bar computer: its own customer (not in the database) and dialogue, its start and
+        /// end sequences with the computer background and the fade screen.
+        /// </summary>
+        public DialogueComputer AddComputer(Customer customer, DialogueDatabase dialogue, out GameObject background)
+        {
+            RegisterDialogue(customer.CustomerNameID, dialogue);
+            GameObject root = Root("Computer");
+            background = Child(root, "ComputerBackground");
+            background.SetActive(false);
+            GameObject fade = Child(root, "Fade");
+            var fadeScreen = fade.AddComponent<CustomerSeatingFade>();
+            Inspector.Set(fadeScreen, "_fadeIOImage", fade.AddComponent<Image>());
+            var start = root.AddComponent<StartComputerConversationTweenSequence>();
+            Set(start, ("_computerBackground", background), ("_fadeScreen", fadeScreen), ("_cameraController", Camera), ("_walkSfx", Sfx));
+            var end = root.AddComponent<EndComputerConversationTweenSequence>();
+            Set(end, ("_computerBackground", background), ("_fadeScreen", fadeScreen), ("_walkSfx", Sfx));
+            var computer = root.AddComponent<DialogueComputer>();
+            Set(computer, ("_dialogueStarter", Starter), ("_dialogueLoader", Starter.GetComponent<DialogueLoader>()), ("_startComputerConversationSequence", start),
+                ("_endComputerConversationSequence", end), ("_gameobjectSelector", Selector), ("_customerRef", AssetRegistry.NewReference<AssetReferenceT<Customer>>(customer)));
+            Inspector.Set(root.GetComponent<GameObjectSelectable>(), "_groupId", "Computer");
+            Inspector.Set(Starter, "_dialogueComputer", computer);
+            return computer;
+        }
+
+        /// <summary>Turns the bar seat at this index into a group table's eavesdrop seat over the given seats.</summary>
+        public EavesdropSeat AddEavesdropSeat(ESeat seatNumber, params int[] linkedSeats)
+        {
+            GameObject seatObject = Child(Seater.gameObject, seatNumber.ToString());
+            var seat = seatObject.AddComponent<EavesdropSeat>();
+            var layer = Root("Layer").AddComponent<ParallaxLayer>();
+            seatObject.transform.SetParent(layer.transform, false);
+            seatObject.transform.position = new Vector3(6f, 0f, 0f);
+            var start = seatObject.AddComponent<StartEavesdropTweenSequence>();
+            Inspector.Set(start, "_cameraController", Camera);
+            var end = seatObject.AddComponent<EndEavesdropTweenSequence>();
+            Set(end, ("_cameraController", Camera), ("_barSeater", Seater));
+            Set(seat, ("_seatNumber", seatNumber), ("_calendarManager", CalendarManager), ("_customerEventStarter", EventStarter), ("_dialogueStarter", Starter),
+                ("_linkedSeats", System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(linkedSeats, i => (CustomerSeat)Seats[i]))),
+                ("_startEavesdropSequence", start), ("_endEavesdropSequence", end), ("_layer", layer), ("_statisticsTracker", Statistics), ("_yOffset", 0.5f));
+            Set(seatObject.GetComponent<GameObjectSelectable>(), ("_groupId", "Eavesdrop"), ("_gameObjectSelector", Selector));
+            while (Seats.Count <= (int)seatNumber)
+            {
+                Seats.Add(null);
+            }
+            Seats[(int)seatNumber] = seat;
+            return seat;
         }
 
         /// <summary>Selects the seat and presses the interact action, as the player does with a gamepad.</summary>
@@ -245,6 +298,18 @@ namespace Game.Tests
             var customerLua = dialogue.AddComponent<CustomerLuaMethods>();
             var music = dialogue.AddComponent<MusicPlayer>();
             ClueLoader = dialogue.AddComponent<ClueLoader>();
+            UnlockedClues = dialogue.AddComponent<UnlockedClues>();
+            UnlockedClues.Value = new List<Clue>();
+            GameObject clueSaver = Root("UnlockedClueSaver");
+            clueSaver.SetActive(false);
+            ClueSaver = clueSaver.AddComponent<UnlockedClueSaver>();
+            Set(ClueSaver, ("_unlockedClues", UnlockedClues), ("_dialogueStarter", Starter));
+            // The statistics tracker's own chain (affection events, questionnaire, recipes) is not
+            // built: it stays asleep and only keeps what is added to its statistics.
+            Statistics = Child(dialogue, "Statistics").AddComponent<StatisticsTracker>();
+            Statistics.gameObject.SetActive(false);
+            Statistics.TrackedStatistics = new Statistics();
+            Inspector.Set(Starter, "_statisticsTracker", Statistics);
 
             Selector = Root("Selector").AddComponent<GameObjectSelector>();
             Interact = new InputAction("Interact", InputActionType.Button);

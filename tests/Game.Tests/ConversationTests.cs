@@ -3,6 +3,7 @@ using PixelCrushers.CustomEnum;
 using PixelCrushers.DialogueSystem;
 using Stubs.Engine;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using Xunit;
 
 namespace Game.Tests
@@ -37,6 +38,14 @@ namespace Game.Tests
             return bar;
         }
 
+        /// <summary>Presses Bob's seat and waits for his first line and the walk to the talking seat.</summary>
+        private static void TalkToBob(BarScene bar)
+        {
+            bar.Talk(bar.Seats[0]);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "Hello there.", 600));
+            EngineLoop.RunSeconds(1f);
+        }
+
         [Fact]
         public void PressingASeatedCustomerStartsTheirConversationWithTheCustomerOnTheTalkingSeat()
         {
@@ -59,8 +68,7 @@ namespace Game.Tests
         public void ChoosingAResponseSpendsAnActionAndMarksTheChoiceVisitedWhenTheMenuComesBack()
         {
             BarScene bar = BarWithBob(out Customer bob);
-            bar.Talk(bar.Seats[0]);
-            EngineLoop.RunUntil(() => bar.SubtitleText == "Hello there.", 600);
+            TalkToBob(bar);
             bar.Continue();
 
             bar.Choose("Ask about the night");
@@ -100,6 +108,122 @@ namespace Game.Tests
             Assert.Equal(5, bar.ActiveSaver.CurrentActiveCustomerData.CurrentNodeID);
             Assert.False(serve.Interactable);
             Assert.False(leave.Interactable);
+        }
+    
+        [Fact]
+        public void TheEndOfTheConversationKeepsItsOutcomeAndSeatsTheCustomerBack()
+        {
+            BarScene bar = BarWithBob(out Customer bob);
+            TalkToBob(bar);
+            bar.Continue();
+            bar.Choose("Ask about the night");
+            bar.Continue();
+            bar.Choose("Goodbye");
+
+            Assert.False(DialogueManager.isConversationActive);
+            Assert.True(EngineLoop.RunUntil(() => bar.Seats[0].LinkedCustomer == bob, 600));
+            Assert.Null(bar.TalkingSeat.LinkedCustomer);
+            Assert.Equal(int.MinValue, bar.ActiveSaver.CurrentActiveCustomerData.CustomerID);
+            Assert.Equal(2, bar.CalendarSaver.AllCalendarData.CurrentDayData.DayMoodSeat[0].ActionCount);
+            Assert.False(bar.Selector.CheckLock(null));
+        }
+
+        [Fact]
+        public void PressingACustomerWhoCantBeSpokenToOrWhileAConversationRunsStartsNothing()
+        {
+            BarScene bar = BarScene.Build(seatCount: 3);
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, BobDialogue());
+            foreach ((int id, string name, bool speaks) in new[] { (2, "Ann", false), (3, "Cid", true) })
+            {
+                DialogueDatabase dialogue = BarScene.NewDialogue(name);
+                BarScene.Line(dialogue, 1, false, "Hi, I'm " + name + ".");
+                bar.AddCustomer(id, name, (ESeat)(id - 1), dialogue, speaks);
+            }
+            bar.Start();
+
+            bar.Talk(bar.Seats[1]);
+            EngineLoop.RunSeconds(1f);
+            Assert.False(DialogueManager.isConversationActive);
+
+            TalkToBob(bar);
+            bar.Talk(bar.Seats[2]);
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal("Bob", DialogueManager.conversationModel.conversationTitle);
+            Assert.Equal("Hello there.", bar.SubtitleText);
+        }
+    
+        [Fact]
+        public void TheDialoguesLuaChangesTheCustomerAndTheAffectionOfANodeIsGivenOnce()
+        {
+            BarScene bar = BarScene.Build();
+            DialogueDatabase db = BarScene.NewDialogue("Bob");
+            BarScene.Line(db, 1, false, "Hello there.", 2);
+            BarScene.Line(db, 2, true, "Compliment his hat", 3);
+            BarScene.Line(db, 3, false, "Thanks, I guess.", 2).userScript =
+                "AddCurrentCustomerAffection(15); SetBadMood(true); AddCurrentCustomerIntoxication(2); SetExpression(0)";
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
+            bar.Start();
+            Customer bob = bar.CustomerLoader.Customers[1];
+
+            TalkToBob(bar);
+            Assert.NotNull(bar.TalkingSeat.SeatSpriteRenderer.sprite);
+            bar.Continue();
+            bar.Choose("Compliment his hat");
+            Assert.Equal(15, bob.CurrentAffection);
+            Assert.True(bar.ActiveSaver.CurrentActiveCustomerData.BadMood);
+            Assert.Equal(2, bar.ActiveSaver.CurrentActiveCustomerData.CurrentAlcoholLevel);
+            Assert.Null(bar.TalkingSeat.SeatSpriteRenderer.sprite);
+
+            bar.Continue();
+            bar.Choose("Compliment his hat");
+            Assert.Equal(15, bob.CurrentAffection);
+            Assert.Equal(4, bob.CurrentAlcoholLevel);
+        }
+
+        [Fact]
+        public void TheBarComputerOpensOnItsDayAndRunsItsOwnConversation()
+        {
+            BarScene bar = BarScene.Build();
+            bar.ComputerUnlockDay = 0;
+            DialogueDatabase db = BarScene.NewDialogue("Computer");
+            BarScene.Line(db, 1, false, "3 new messages.");
+            DialogueComputer computer = bar.AddComputer(BarScene.NewCustomer(50, "Computer"), db, out GameObject background);
+            bar.Start();
+
+            bar.Selector.SetSelected(computer.GetComponent<GameObjectSelectable>());
+            InputSimulator.Perform(bar.Interact);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "3 new messages.", 600));
+            EngineLoop.RunSeconds(1f);
+            Assert.True(background.activeSelf);
+
+            bar.Continue();
+            Assert.False(DialogueManager.isConversationActive);
+            Assert.True(EngineLoop.RunUntil(() => !background.activeSelf, 600));
+            Assert.False(bar.Selector.CheckLock(null));
+        }
+
+        [Fact]
+        public void EavesdroppingMovesTheCameraToTheTableAndTheCustomersLeaveAfterwards()
+        {
+            BarScene bar = BarScene.Build(seatCount: 16);
+            EavesdropSeat table = bar.AddEavesdropSeat(ESeat.EavesdropOne, 0);
+            DialogueDatabase db = BarScene.NewDialogue("Pair");
+            BarScene.Line(db, 1, false, "Did you hear that?");
+            Customer pair = bar.AddCustomer(7, "Pair", ESeat.EavesdropOne, db);
+            Inspector.Set(pair, "_isEavesConvo", true);
+            bar.Start();
+            Assert.NotNull(table.LinkedCustomer);
+
+            bar.Talk(table);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "Did you hear that?", 600));
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(new Vector3(3f, 0.5f, 0f), bar.Camera.CameraTarget);
+            Assert.Contains(7, bar.Statistics.TrackedStatistics.SavedEavesdrops);
+
+            bar.Continue();
+            Assert.True(EngineLoop.RunUntil(() => table.LinkedCustomer == null, 600));
+            Assert.Equal(bar.Camera.WorldCenter, bar.Camera.CameraTarget);
+            Assert.False(bar.CalendarSaver.AllCalendarData.CurrentDayData.DayMoodSeat[0].CanBeSpokenTo);
         }
     }
 }
