@@ -45,6 +45,7 @@ namespace Game.Tests
         public InputAction Interact;
         public List<Seat> Seats = new List<Seat>();
         public AudioClipCollection Sfx;
+        public LanguageSource Languages;
         public StatisticsTracker Statistics;
         public UnlockedClues UnlockedClues;
         public UnlockedClueSaver ClueSaver;
@@ -109,6 +110,7 @@ namespace Game.Tests
             var clue = ScriptableObject.CreateInstance<Clue>();
             clue.name = itemName;
             Inspector.Set(clue, "<Id>k__BackingField", id);
+            Inspector.Set(clue, "_name", new LocalizedString { mTerm = itemName });
             var item = new Item { id = _defaultDatabase.items.Count + 1 };
             item.fields.Add(new Field("Name", itemName, FieldType.Text));
             item.fields.Add(new Field(ClueLoader.CLUE_REFERENCE_ITEM_FIELD_NAME, AssetRegistry.RegisterWithNewGuid(clue), FieldType.Text));
@@ -226,6 +228,33 @@ namespace Game.Tests
             return seat;
         }
 
+        /// <summary>The handout window the dialogue shows its handouts in.</summary>
+        public HandoutLoader AddHandoutLoader(out Image image)
+        {
+            GameObject root = Root("Handout");
+            GameObject window = Child(root, "HandoutWindow");
+            window.SetActive(false);
+            image = Child(window, "Image").AddComponent<Image>();
+            var loader = root.AddComponent<HandoutLoader>();
+            Set(loader, ("_dialogueStarter", Starter), ("_handoutObject", window), ("_handoutImage", image));
+            return loader;
+        }
+
+        /// <summary>The notebook's clue page, with its give-clue pop-up (a window prefab on the main canvas).</summary>
+        public NotebookClues AddNotebook()
+        {
+            GameObject popup = new GameObject("GiveCluePopUp");
+            popup.AddComponent<UIWindow>();
+            var popUpData = new PopUpData();
+            Set(popUpData, ("_windowAssetRef", AssetRegistry.NewReference<AssetReferenceT<GameObject>>(popup)),
+                ("_title", new LocalizedString { mTerm = "Give clue" }), ("_message", new LocalizedString { mTerm = "Show <clue> to <customer>?" }));
+            GameObject notebook = new GameObject("NotebookClues");
+            notebook.SetActive(false);
+            var clues = notebook.AddComponent<NotebookClues>();
+            Inspector.Set(clues, "_giveCluePopup", popUpData);
+            return clues;
+        }
+
         /// <summary>Selects the seat and presses the interact action, as the player does with a gamepad.</summary>
         public void Talk(Seat seat)
         {
@@ -259,10 +288,13 @@ namespace Game.Tests
             Camera = cameraObject.AddComponent<CameraController>();
             Inspector.Set(Camera, "_camera", cameraObject.AddComponent<UnityEngine.Camera>());
 
+            Languages = Root("I2Languages").AddComponent<LanguageSource>();
+            Languages.mSource.AddLanguage("English", "en");
             BuildSound();
             BuildDialogueManager();
 
             GameObject canvas = Root("Main Canvas");
+            canvas.AddComponent<Canvas>();
             Inspector.Set(canvas.AddComponent<UICanvas>(), "_canvasType", ECanvasType.Main);
             canvas.AddComponent<UIWindowStack>();
 

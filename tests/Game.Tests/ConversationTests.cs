@@ -225,5 +225,66 @@ namespace Game.Tests
             Assert.Equal(bar.Camera.WorldCenter, bar.Camera.CameraTarget);
             Assert.False(bar.CalendarSaver.AllCalendarData.CurrentDayData.DayMoodSeat[0].CanBeSpokenTo);
         }
+    
+        [Fact]
+        public void AHandoutOfTheRunningDialogueFadesIn()
+        {
+            BarScene bar = BarScene.Build();
+            DialogueDatabase db = BobDialogue();
+            var letter = new Location { id = 1, Name = "Letter" };
+            letter.fields.Add(new Field("HandoutReference", Stubs.Addressables.AssetRegistry.RegisterWithNewGuid(new Sprite { name = "LetterSprite" }), FieldType.Text));
+            db.locations.Add(letter);
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
+            HandoutLoader handouts = bar.AddHandoutLoader(out UnityEngine.UI.Image image);
+            bar.Start();
+            TalkToBob(bar);
+
+            handouts.ShowHandout("Letter");
+            EngineLoop.RunSeconds(2.1f);
+
+            Assert.True(image.gameObject.activeInHierarchy);
+            Assert.Equal("LetterSprite", image.sprite.name);
+            Assert.Equal(1f, image.color.a);
+        }
+
+        [Fact]
+        public void PresentingAClueJumpsToItsNodeAndKeepsWhoItWasShownToAndAWrongClueGetsTheFallback()
+        {
+            BarScene bar = BarScene.Build();
+            DialogueDatabase db = BobDialogue();
+            db.conversations[0].GetDialogueEntry(1).canGiveClues = true;
+            DialogueEntry knifeNode = BarScene.Line(db, 7, false, "That's my knife!");
+            knifeNode.nodeType = ENodeType.PresentClue;
+            knifeNode.clueName = "Case0Knife";
+            BarScene.Line(db, 8, false, "Never seen it.").nodeType = ENodeType.PresentClue;
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
+            Clue knife = bar.AddClue("Case0Knife", 40), letter = bar.AddClue("Case0Letter", 41);
+            NotebookClues notebook = bar.AddNotebook();
+            foreach (string term in new[] { "Show <clue> to <customer>?", "Bob", "Case0Knife", "Case0Letter" })
+            {
+                bar.Languages.mSource.AddTerm(term, term);
+            }
+            bar.Start();
+            bar.UnlockedClues.UnlockAsync(bar.ClueLoader.GetLoadedClueKey("Case0Knife"));
+            bar.UnlockedClues.UnlockAsync(bar.ClueLoader.GetLoadedClueKey("Case0Letter"));
+            TalkToBob(bar);
+
+            notebook.gameObject.SetActive(true);
+            notebook.OpenClueDialogue(knife);
+            EngineLoop.RunFrames(3);
+            notebook.GiveClue();
+            EngineLoop.RunFrames(3);
+
+            Assert.Equal("That's my knife!", bar.SubtitleText);
+            UnlockedClueData kept = PixelCrushers.SaveSystem.Deserialize<UnlockedClueData>(bar.ClueSaver.RecordData());
+            Assert.Equal(new[] { 1 }, kept.UnlockedClues.Find(entry => entry.ClueId == 40).CustomersShownTo);
+            Assert.Empty(kept.UnlockedClues.Find(entry => entry.ClueId == 41).CustomersShownTo);
+
+            notebook.OpenClueDialogue(letter);
+            EngineLoop.RunFrames(3);
+            notebook.GiveClue();
+            EngineLoop.RunFrames(3);
+            Assert.Equal("Never seen it.", bar.SubtitleText);
+        }
     }
 }
