@@ -26,6 +26,9 @@ public class DialogueEntryHelper : MonoBehaviour
     private DialogueEntry _introMixingEntry;
 
     private List<DialogueEntry> _clueEntries = new List<DialogueEntry>();
+    // The other node types the game jumps to (ReturnToAfterDrinkMixing, Wasted, Served,
+    // StartConversationOnRetry).
+    private Dictionary<ENodeType, DialogueEntry> _otherEntries = new Dictionary<ENodeType, DialogueEntry>();
 
     public delegate void EnteredEntryEvent(int nodeID);
     public static event EnteredEntryEvent OnEntryEntered;
@@ -66,6 +69,7 @@ public class DialogueEntryHelper : MonoBehaviour
     private void ResetDialogueEntries()
     {
         _clueEntries.Clear();
+        _otherEntries.Clear();
 
         _drunkEntry = null;
         _timeEntry = null;
@@ -127,6 +131,7 @@ public class DialogueEntryHelper : MonoBehaviour
                     _introMixingEntry = dialogueEntry;
                     break;
                 default:
+                    _otherEntries[dialogueEntry.nodeType] = dialogueEntry;
                     break;
             }
         }
@@ -159,8 +164,7 @@ public class DialogueEntryHelper : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns null for PresentClue, for any unlisted type, and for types the current conversation
-    /// lacks.
+    /// Returns null for PresentClue and for types the current conversation lacks.
     /// </summary>
     public DialogueEntry GetDialogueEntryFromType(ENodeType nodeType)
     {
@@ -189,7 +193,7 @@ public class DialogueEntryHelper : MonoBehaviour
                 return _introMixingEntry;
         }
 
-        return null;
+        return _otherEntries.TryGetValue(nodeType, out DialogueEntry entry) ? entry : null;
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using I2.Loc;
 using PixelCrushers;
 using PixelCrushers.CustomEnum;
@@ -148,7 +149,7 @@ namespace Game.Tests
         }
 
         /// <summary>Wakes the scene, then applies empty save data as a scene load does: the day starts and its customers sit down.</summary>
-        public void Start()
+        public void Start(SavedGameData saved = null)
         {
             foreach (GameObject root in _roots)
             {
@@ -157,7 +158,7 @@ namespace Game.Tests
             CalendarSaver.AllCalendarData = new AllCalendarData(CalendarManager, CalendarIndex);
             CalendarSaver.AllCalendarData.Calendars.Add(new CalendarData { ComputerUnlockDay = ComputerUnlockDay, Days = new List<DayData> { _day } });
             EngineLoop.RunFrame();
-            SaveSystem.ApplySavedGameData(new SavedGameData());
+            SaveSystem.ApplySavedGameData(saved ?? new SavedGameData());
             EngineLoop.RunUntil(() => ClueLoader.IsLoadFinished() && _day.Customers.TrueForAll(id => CustomerLoader.Customers.ContainsKey(id)), 600);
             EngineLoop.RunSeconds(1f);
         }
@@ -204,7 +205,7 @@ namespace Game.Tests
             return computer;
         }
 
-        /// <summary>Turns the bar seat at this index into a group table's eavesdrop seat over the given seats.</summary>
+        /// <summary>A group table's eavesdrop seat over the given bar seats; it goes next in the seat list, so build the seats before its number.</summary>
         public EavesdropSeat AddEavesdropSeat(ESeat seatNumber, params int[] linkedSeats)
         {
             GameObject seatObject = Child(Seater.gameObject, seatNumber.ToString());
@@ -217,14 +218,10 @@ namespace Game.Tests
             var end = seatObject.AddComponent<EndEavesdropTweenSequence>();
             Set(end, ("_cameraController", Camera), ("_barSeater", Seater));
             Set(seat, ("_seatNumber", seatNumber), ("_calendarManager", CalendarManager), ("_customerEventStarter", EventStarter), ("_dialogueStarter", Starter),
-                ("_linkedSeats", System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(linkedSeats, i => (CustomerSeat)Seats[i]))),
+                ("_linkedSeats", linkedSeats.Select(i => (CustomerSeat)Seats[i]).ToList()),
                 ("_startEavesdropSequence", start), ("_endEavesdropSequence", end), ("_layer", layer), ("_statisticsTracker", Statistics), ("_yOffset", 0.5f));
             Set(seatObject.GetComponent<GameObjectSelectable>(), ("_groupId", "Eavesdrop"), ("_gameObjectSelector", Selector));
-            while (Seats.Count <= (int)seatNumber)
-            {
-                Seats.Add(null);
-            }
-            Seats[(int)seatNumber] = seat;
+            Seats.Add(seat);
             return seat;
         }
 
@@ -332,9 +329,7 @@ namespace Game.Tests
             ClueLoader = dialogue.AddComponent<ClueLoader>();
             UnlockedClues = dialogue.AddComponent<UnlockedClues>();
             UnlockedClues.Value = new List<Clue>();
-            GameObject clueSaver = Root("UnlockedClueSaver");
-            clueSaver.SetActive(false);
-            ClueSaver = clueSaver.AddComponent<UnlockedClueSaver>();
+            ClueSaver = Root("UnlockedClueSaver").AddComponent<UnlockedClueSaver>();
             Set(ClueSaver, ("_unlockedClues", UnlockedClues), ("_dialogueStarter", Starter));
             // The statistics tracker's own chain (affection events, questionnaire, recipes) is not
             // built: it stays asleep and only keeps what is added to its statistics.

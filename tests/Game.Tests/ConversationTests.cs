@@ -286,5 +286,66 @@ namespace Game.Tests
             EngineLoop.RunFrames(3);
             Assert.Equal("Never seen it.", bar.SubtitleText);
         }
+    
+        [Fact]
+        public void WithNoActionLeftTheDialogueTakesItsOutOfActionsBranch()
+        {
+            BarScene bar = BarScene.Build();
+            DialogueDatabase db = BobDialogue();
+            DialogueEntry quiet = db.conversations[0].GetDialogueEntry(4);
+            quiet.outgoingLinks.Insert(0, new Link(1, 4, 1, 9) { priority = ConditionPriority.High });
+            BarScene.Line(db, 9, false, "I should get going.").conditionsString = "HasNoActionLeft()";
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
+            Inspector.Set(bar.Action, "_amountOfActions", 1);
+            bar.Start();
+
+            TalkToBob(bar);
+            bar.Continue();
+            bar.Choose("Ask about the night");
+            bar.Continue();
+
+            Assert.Equal("I should get going.", bar.SubtitleText);
+            Assert.Equal(0, bar.CustomerLoader.Customers[1].ActionCount);
+        }
+
+        [Fact]
+        public void LeavingDrinkMixingWithoutADrinkReturnsToTheReturnNode()
+        {
+            BarScene bar = BarScene.Build();
+            DialogueDatabase db = BobDialogue();
+            db.conversations[0].GetDialogueEntry(2).outgoingLinks[0].destinationDialogueID = 10;
+            BarScene.Line(db, 10, false, "Let me mix you something.").nodeType = ENodeType.MixDrink;
+            BarScene.Line(db, 11, false, "Changed your mind?").nodeType = ENodeType.ReturnToAfterDrinkMixing;
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
+            bar.Start();
+            bool mixing = false;
+            ConversationController.OnStartDrinkMixing += () => mixing = true;
+
+            TalkToBob(bar);
+            bar.Continue();
+            bar.Choose("Ask about the night");
+            Assert.True(mixing);
+
+            bar.Starter.GiveCreatedRecipe(null, false);
+            EngineLoop.RunFrames(3);
+            Assert.Equal("Changed your mind?", bar.SubtitleText);
+            Assert.Equal(11, bar.ActiveSaver.CurrentActiveCustomerData.CurrentNodeID);
+        }
+    
+        [Fact]
+        public void AConversationSavedWhileItRanResumesAtTheSavedNodeAfterALoad()
+        {
+            BarScene bar = BarScene.Build();
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, BobDialogue());
+            bar.AddComputer(BarScene.NewCustomer(50, "Computer"), BarScene.NewDialogue("Computer"), out _);
+            var saved = new PixelCrushers.SavedGameData();
+            saved.SetData("ActiveCustomer", PixelCrushers.SaveSystem.Serialize(new ActiveCustomerData { CustomerID = 1, CurrentNodeID = 5, CurrentAction = 1, SeatNumber = ESeat.SeatOne }));
+
+            bar.Start(saved);
+
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "What will it be?", 600));
+            Assert.Equal(1, bar.CustomerLoader.Customers[1].ActionCount);
+            Assert.Null(bar.Seats[0].LinkedCustomer);
+        }
     }
 }
