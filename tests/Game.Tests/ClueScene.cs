@@ -5,6 +5,10 @@ using Stubs.Addressables;
 using Stubs.Engine;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
 
 namespace Game.Tests
 {
@@ -99,6 +103,191 @@ namespace Game.Tests
         internal static void InitializeDay(AllCalendarData calendar)
         {
             Inspector.Get<AllCalendarData.InitializeNewDayEvent>(calendar, "OnCurrentDayInitialized")?.Invoke(calendar.CurrentDay);
+        }
+
+        internal static InputActionReference ActionRef(string name, InputActionType type = InputActionType.Button)
+        {
+            var reference = ScriptableObject.CreateInstance<InputActionReference>();
+            reference.Set(new InputAction(name, type));
+            return reference;
+        }
+
+        /// <summary>The event system and the input device manager every UI scene holds.</summary>
+        internal static void UIBase()
+        {
+            var events = new GameObject("EventSystem");
+            events.AddComponent<EventSystem>();
+            new GameObject("InputDeviceManager").AddComponent<InputDeviceManager>();
+        }
+
+        /// <summary>
+        /// The clue UI prefab of the board's list: a button, image, titles, a background and a
+        /// hidden pin; draggable. Registered with the asset database, returns its reference.
+        /// </summary>
+        internal static AssetReferenceT<GameObject> CluePrefab()
+        {
+            GameObject root = Inactive("ClueUI", null, true);
+            var button = Inactive("Button", root, true);
+            Add<UIButton>(button);
+            var image = Inactive("Image", root, true).AddComponent<Image>();
+            var background = Inactive("Background", root, true).AddComponent<Image>();
+            var isNew = Inactive("New", root, true);
+            var title = Inactive("Title", root, true).AddComponent<Localize>();
+            var description = Inactive("Description", root, true).AddComponent<Localize>();
+            var pinObject = Inactive("Pin", root, true);
+            var clueUI = root.AddComponent<ClueUI>();
+            var pin = Add<Pin>(pinObject, "_attachedClueUI", clueUI);
+            Inspector.Set(clueUI, "_button", button.GetComponent<UIButton>());
+            Inspector.Set(clueUI, "_bigImage", image);
+            Inspector.Set(clueUI, "_background", background);
+            Inspector.Set(clueUI, "_newIndicator", isNew);
+            Inspector.Set(clueUI, "_titleLoc", title);
+            Inspector.Set(clueUI, "_descriptionLoc", description);
+            Inspector.Set(clueUI, "_pin", pin);
+            Inspector.Set(clueUI, "_disableOnStart", false);
+            foreach (GameObject child in new[] { button, image.gameObject, background.gameObject, isNew, title.gameObject, description.gameObject })
+            {
+                child.SetActive(true);
+            }
+            Add<UIDraggable>(root, "_pin", pin, "_gamepadInput", ActionRef("HomePhaseDrag"), "_gamepadMove", ActionRef("HomePhaseMove", InputActionType.Value));
+            return AssetRegistry.NewReference<AssetReferenceT<GameObject>>(root);
+        }
+
+        /// <summary>The home phase's clue board: the list, the drag canvas with its drop area, the pin connector and the open and close sequences.</summary>
+        internal sealed class Board
+        {
+            internal UnlockedClueSaver Saver;
+            internal UnlockedClues Unlocked;
+            internal GameObject MindPalace;
+            internal Transform List;
+            internal UIDropArea DropArea;
+            internal UIDragger Dragger;
+            internal InputActionReference Pointer;
+            internal ClueListPopulator Populator;
+            internal PinConnector Connector;
+            internal StartClueBoardTweenSequence Open;
+            internal EndClueBoardTweenSequence Close;
+            internal GameObjectSelector Selector;
+            internal LoadSequencer Fail;
+        }
+
+        internal static Board BuildBoard(AssetReferenceT<ClueDatabase> database, AssetReferenceT<ClueCombinationContainer> combinations)
+        {
+            UIBase();
+            var board = new Board();
+            var home = Inactive("HomePhase");
+            board.Saver = Clues(home, database);
+            board.Unlocked = board.Saver.GetUnlockedCluesObject();
+            var creator = Add<ClueDataCreator>(home, "_unlockedClues", board.Unlocked, "_unlockedClueSaver", board.Saver, "_clueCombinationAssetReference", combinations);
+            var databaseLoader = Add<DatabaseClueLoader>(home, "_clueDatabaseRef", database);
+            var camera = Add<Camera>(Inactive("Camera", home));
+            camera.orthographic = true;
+            camera.orthographicSize = camera.pixelHeight / 2f;
+
+            // Parts that stay off in this scene: the world selector and the prompts the sequences only switch.
+            var dormant = Inactive("Dormant");
+            board.Selector = dormant.AddComponent<GameObjectSelector>();
+            var overrider = dormant.AddComponent<SelectableInputOverrider>();
+            var dropdownObject = Inactive("SuspectDropdown", home, true);
+            dropdownObject.AddComponent<TMPro.TMP_Dropdown>();
+            var suspects = Add<SuspectDropdown>(dropdownObject, "_questionnaire", dormant.AddComponent<Questionnaire>(),
+                "_customerLoader", dormant.AddComponent<CustomerLoader>(), "_customerSaver", dormant.AddComponent<CustomerSaver>());
+
+            var canvasObject = Inactive("DragCanvas", home, true);
+            Add<Canvas>(canvasObject).worldCamera = camera;
+            var dragParent = Inactive("DragParent", canvasObject, true);
+            var dropObject = Inactive("DropArea", canvasObject, true);
+            ((RectTransform)dropObject.transform).sizeDelta = new Vector2(1000f, 800f);
+            board.DropArea = dropObject.AddComponent<UIDropArea>();
+            board.Pointer = ActionRef("Point", InputActionType.Value);
+            board.Dragger = Add<UIDragger>(canvasObject, "_dragCanvas", canvasObject.GetComponent<Canvas>(), "_dragParent", dragParent.transform,
+                "_dropArea", board.DropArea, "_pointer", board.Pointer);
+
+            board.MindPalace = Inactive("MindPalace", home, true);
+            var listObject = Inactive("List", board.MindPalace, true);
+            board.List = Inactive("Content", listObject, true).transform;
+            var ordered = Add<OrderedListInput>(listObject, "_listParent", board.List);
+            board.Fail = Add<LoadSequencer>(Inactive("FailSequence", home), "_fireOnStart", false);
+            var success = Add<LoadSequencer>(Inactive("SuccessSequence", home), "_fireOnStart", false);
+            board.Connector = Add<PinConnector>(Inactive("PinConnector", home), "_releaseDrag", ActionRef("ReleaseDrag"),
+                "_mouseReleaseInputAction", ActionRef("MouseRelease"), "_clueLoader", databaseLoader,
+                "_clueCombinationAssetReference", combinations, "_failSequence", board.Fail, "_successSequence", success,
+                "_clueBoard", dropObject, "_unlockedClues", board.Unlocked, "_unlockedClueSaver", board.Saver, "_camera", camera,
+                "_selectableInputOverrider", overrider);
+            board.Populator = Add<ClueListPopulator>(listObject, "_dragger", board.Dragger, "_saver", board.Saver, "_clueData", creator,
+                "_orderedListInput", ordered, "_dropdown", suspects, "_mindPalace", board.MindPalace, "_pinConnector", board.Connector,
+                "_listParent", board.List, "_clueUiObject", CluePrefab());
+
+            // The persistent listeners the scene wires: a released clue is dropped on the board or goes back to the list.
+            Inspector.Get<UnityEvent<RectTransform>>(board.Dragger, "_onRelease").AddListener(board.DropArea.AttachIfInArea);
+            Inspector.Get<UnityEvent<RectTransform>>(board.DropArea, "_onAttached").AddListener(board.Populator.SetOnBoardPosition);
+            Inspector.Get<UnityEvent<RectTransform>>(board.DropArea, "_onAttached").AddListener(board.Connector.EnablePin);
+            Inspector.Get<UnityEvent<RectTransform>>(board.DropArea, "_onNotAttached").AddListener(board.Populator.ReattachClueObject);
+
+            var fade = Inactive("Fade", home, true);
+            var fadeScreen = Add<CustomerSeatingFade>(fade, "_fadeIOImage", fade.AddComponent<Image>());
+            object[] sequenceFields =
+            {
+                "_mindPalace", board.MindPalace, "_clueboardBackground", Inactive("ClueboardBackground", home),
+                "_backButton", Inactive("BackButton", home), "_gamepadPrompts", Inactive("GamepadPrompts", home),
+                "_fadeScreen", fadeScreen, "_gameobjectSelector", board.Selector
+            };
+            board.Open = Add<StartClueBoardTweenSequence>(home, sequenceFields);
+            board.Close = Add<EndClueBoardTweenSequence>(home, sequenceFields);
+
+            foreach (GameObject part in new[] { dropdownObject, canvasObject, dragParent, dropObject, board.MindPalace, listObject, board.List.gameObject,
+                         board.Fail.gameObject, success.gameObject, board.Connector.gameObject, camera.gameObject })
+            {
+                part.SetActive(true);
+            }
+            home.SetActive(true);
+            return board;
+        }
+
+        /// <summary>A saved game holding these clues as unlocked (the entry can be edited before it is saved).</summary>
+        internal static PixelCrushers.SavedGameData SaveWith(System.Action<UnlockedClueData> edit, params Clue[] clues)
+        {
+            var data = new UnlockedClueData();
+            foreach (Clue clue in clues)
+            {
+                data.AddEntryForClue(clue);
+            }
+            edit?.Invoke(data);
+            var saved = new PixelCrushers.SavedGameData();
+            saved.SetData("UnlockedClues", PixelCrushers.SaveSystem.NoSceneIndex, PixelCrushers.SaveSystem.Serialize(data));
+            return saved;
+        }
+
+        /// <summary>The title terms of the clue entries under a parent, in order.</summary>
+        internal static string[] Titles(Transform parent)
+        {
+            var titles = new List<string>();
+            foreach (ClueUI clueUI in parent.GetComponentsInChildren<ClueUI>())
+            {
+                titles.Add(clueUI.transform.Find("Title").GetComponent<Localize>().mTerm);
+            }
+            return titles.ToArray();
+        }
+
+        /// <summary>Drags a clue entry with the mouse and lets go at a screen point.</summary>
+        internal static void Drag(Board board, GameObject clue, Vector2 screenPoint)
+        {
+            ExecuteEvents.Execute(clue, new PointerEventData(EventSystem.current), ExecuteEvents.beginDragHandler);
+            InputSimulator.Perform(board.Pointer.action, screenPoint);
+            EngineLoop.RunFrame();
+            ExecuteEvents.Execute(clue, new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
+        }
+
+        internal static GameObject Entry(Transform parent, string title)
+        {
+            foreach (ClueUI clueUI in parent.GetComponentsInChildren<ClueUI>())
+            {
+                if (clueUI.Clue.name == title)
+                {
+                    return clueUI.gameObject;
+                }
+            }
+            return null;
         }
     }
 }

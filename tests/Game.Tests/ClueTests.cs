@@ -44,5 +44,61 @@ namespace Game.Tests
             Assert.Contains("\"ClueId\":3", saved);
             Assert.Contains("\"ClueId\":4", saved);
         }
+
+        [Fact]
+        public void OpeningTheClueBoardShowsTheUnlockedCaseCluesInTheListAndClosingHidesIt()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope"), diary = NewClue(5, "Diary", EClueType.Notebook);
+            Database(out AssetReferenceT<ClueDatabase> database, knife, rope, diary);
+            Board board = BuildBoard(database, Combinations());
+            EngineLoop.RunFrames(2);
+
+            PixelCrushers.SaveSystem.ApplySavedGameData(SaveWith(null, knife, rope, diary));
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated && !board.MindPalace.activeSelf, 120));
+
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+            Assert.True(board.MindPalace.activeInHierarchy);
+            Assert.Equal(new[] { "Knife", "Rope" }, Titles(board.List));
+            Assert.True(Inspector.Get<bool>(board.Selector, "_locked"));
+
+            board.Close.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+            Assert.False(board.MindPalace.activeSelf);
+            Assert.False(Inspector.Get<bool>(board.Selector, "_locked"));
+        }
+
+        [Fact]
+        public void AClueDraggedOntoTheBoardIsBackAtItsPlaceAfterAReload()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope");
+            Database(out AssetReferenceT<ClueDatabase> database, knife, rope);
+            var combinations = Combinations();
+            Board board = BuildBoard(database, combinations);
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SaveSystem.ApplySavedGameData(SaveWith(null, knife, rope));
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated, 120));
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+
+            Drag(board, Entry(board.List, "Knife"), new Vector2(Screen.width / 2f + 200f, Screen.height / 2f + 100f));
+            EngineLoop.RunFrame();
+            Assert.Equal(new[] { "Knife" }, Titles(board.DropArea.transform));
+            PixelCrushers.SavedGameData saved = PixelCrushers.SaveSystem.RecordSavedGameData();
+
+            EngineLoop.UnloadScene(EngineLoop.ActiveSceneName);
+            EngineLoop.RunFrame();
+            board = BuildBoard(database, combinations);
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SaveSystem.ApplySavedGameData(saved);
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated, 120));
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+
+            Assert.Equal(new[] { "Rope" }, Titles(board.List));
+            GameObject placed = Entry(board.DropArea.transform, "Knife");
+            Assert.Equal(new Vector2(200f, 100f), (Vector2)placed.transform.position);
+            Assert.True(placed.GetComponent<ClueUI>().Pin.gameObject.activeSelf);
+        }
     }
 }
