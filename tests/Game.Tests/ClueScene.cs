@@ -126,6 +126,24 @@ namespace Game.Tests
         /// </summary>
         internal static AssetReferenceT<GameObject> CluePrefab()
         {
+            GameObject root = ClueObject();
+            Add<UIDraggable>(root, "_pin", root.GetComponent<ClueUI>().Pin, "_gamepadInput", ActionRef("HomePhaseDrag"), "_gamepadMove", ActionRef("HomePhaseMove", InputActionType.Value));
+            return AssetRegistry.NewReference<AssetReferenceT<GameObject>>(root);
+        }
+
+        /// <summary>The combine pop-up prefab: a clue UI that fades in, moves to its target and waits for a click.</summary>
+        internal static AssetReferenceGameObject CombinePopupPrefab(InputActionReference click)
+        {
+            GameObject root = ClueObject();
+            var group = root.AddComponent<CanvasGroup>();
+            Add<CombineCluesSequence>(root, "_combinationCanvasGroup", new ObjectDuration<CanvasGroup> { Object = group },
+                "_moveToTarget", new ObjectDuration<Transform> { Object = root.transform }, "_target", root.transform,
+                "_descriptionGroup", new ObjectDuration<CanvasGroup> { Object = group }, "_clickAction", click);
+            return AssetRegistry.NewReference<AssetReferenceGameObject>(root);
+        }
+
+        private static GameObject ClueObject()
+        {
             GameObject root = Inactive("ClueUI", null, true);
             var button = Inactive("Button", root, true);
             Add<UIButton>(button);
@@ -149,8 +167,7 @@ namespace Game.Tests
             {
                 child.SetActive(true);
             }
-            Add<UIDraggable>(root, "_pin", pin, "_gamepadInput", ActionRef("HomePhaseDrag"), "_gamepadMove", ActionRef("HomePhaseMove", InputActionType.Value));
-            return AssetRegistry.NewReference<AssetReferenceT<GameObject>>(root);
+            return root;
         }
 
         /// <summary>The home phase's clue board: the list, the drag canvas with its drop area, the pin connector and the open and close sequences.</summary>
@@ -169,6 +186,9 @@ namespace Game.Tests
             internal EndClueBoardTweenSequence Close;
             internal GameObjectSelector Selector;
             internal LoadSequencer Fail;
+            internal LoadSequencer Success;
+            internal Transform Popups;
+            internal InputActionReference PopupClick;
         }
 
         internal static Board BuildBoard(AssetReferenceT<ClueDatabase> database, AssetReferenceT<ClueCombinationContainer> combinations)
@@ -208,12 +228,12 @@ namespace Game.Tests
             board.List = Inactive("Content", listObject, true).transform;
             var ordered = Add<OrderedListInput>(listObject, "_listParent", board.List);
             board.Fail = Add<LoadSequencer>(Inactive("FailSequence", home), "_fireOnStart", false);
-            var success = Add<LoadSequencer>(Inactive("SuccessSequence", home), "_fireOnStart", false);
+            var success = board.Success = Add<LoadSequencer>(Inactive("SuccessSequence", home), "_fireOnStart", false);
             board.Connector = Add<PinConnector>(Inactive("PinConnector", home), "_releaseDrag", ActionRef("ReleaseDrag"),
                 "_mouseReleaseInputAction", ActionRef("MouseRelease"), "_clueLoader", databaseLoader,
                 "_clueCombinationAssetReference", combinations, "_failSequence", board.Fail, "_successSequence", success,
                 "_clueBoard", dropObject, "_unlockedClues", board.Unlocked, "_unlockedClueSaver", board.Saver, "_camera", camera,
-                "_selectableInputOverrider", overrider);
+                "_selectableInputOverrider", overrider, "_correct", Named("Correct"), "_partial", Named("Partial"), "_wrong", Named("Wrong"));
             board.Populator = Add<ClueListPopulator>(listObject, "_dragger", board.Dragger, "_saver", board.Saver, "_clueData", creator,
                 "_orderedListInput", ordered, "_dropdown", suspects, "_mindPalace", board.MindPalace, "_pinConnector", board.Connector,
                 "_listParent", board.List, "_clueUiObject", CluePrefab());
@@ -223,6 +243,11 @@ namespace Game.Tests
             Inspector.Get<UnityEvent<RectTransform>>(board.DropArea, "_onAttached").AddListener(board.Populator.SetOnBoardPosition);
             Inspector.Get<UnityEvent<RectTransform>>(board.DropArea, "_onAttached").AddListener(board.Connector.EnablePin);
             Inspector.Get<UnityEvent<RectTransform>>(board.DropArea, "_onNotAttached").AddListener(board.Populator.ReattachClueObject);
+
+            board.Popups = Inactive("Popups", home, true).transform;
+            board.PopupClick = ActionRef("Click");
+            Add<ClueCombination>(home, "_unlockedClues", board.Unlocked, "_dataCreator", creator, "_popupParent", board.Popups,
+                "_clueCombinationPopup", CombinePopupPrefab(board.PopupClick), "_selectableInputOverrider", overrider);
 
             var fade = Inactive("Fade", home, true);
             var fadeScreen = Add<CustomerSeatingFade>(fade, "_fadeIOImage", fade.AddComponent<Image>());
@@ -236,7 +261,7 @@ namespace Game.Tests
             board.Close = Add<EndClueBoardTweenSequence>(home, sequenceFields);
 
             foreach (GameObject part in new[] { dropdownObject, canvasObject, dragParent, dropObject, board.MindPalace, listObject, board.List.gameObject,
-                         board.Fail.gameObject, success.gameObject, board.Connector.gameObject, camera.gameObject })
+                         board.Fail.gameObject, success.gameObject, board.Popups.gameObject, board.Connector.gameObject, camera.gameObject })
             {
                 part.SetActive(true);
             }
@@ -288,6 +313,19 @@ namespace Game.Tests
                 }
             }
             return null;
+        }
+
+        /// <summary>Clicks a clue's pin with the mouse (selecting it joins it to the line).</summary>
+        internal static void ClickPin(Board board, string title)
+        {
+            var pin = Entry(board.DropArea.transform, title).GetComponent<ClueUI>().Pin;
+            ExecuteEvents.Execute(pin.gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.selectHandler);
+            EngineLoop.RunFrames(2);
+        }
+
+        private static Material Named(string name)
+        {
+            return new Material((Shader)null) { name = name };
         }
     }
 }

@@ -100,5 +100,53 @@ namespace Game.Tests
             Assert.Equal(new Vector2(200f, 100f), (Vector2)placed.transform.position);
             Assert.True(placed.GetComponent<ClueUI>().Pin.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void LinkingPinsKeepsAPartialLineOpenRemembersAWrongLinkAndUnlocksTheCombinedClueOnce()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope"), glove = NewClue(3, "Glove"), letter = NewClue(4, "Letter"), motive = NewClue(7, "Motive");
+            Database(out AssetReferenceT<ClueDatabase> database, knife, rope, glove, letter, motive);
+            Board board = BuildBoard(database, Combinations((7, new[] { 1, 2, 3 })));
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SaveSystem.ApplySavedGameData(SaveWith(data => data.UnlockedClues.ForEach(entry =>
+            {
+                entry.IsOnBoard = true;
+                entry.Position = new Vector2(entry.ClueId * 100f, 0f);
+            }), knife, rope, glove, letter));
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated, 120));
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+            int unlocks = 0;
+            board.Unlocked.OnClueUnlocked += clue => unlocks++;
+            var line = board.Connector.GetComponent<LineRenderer>();
+
+            ClickPin(board, "Knife");
+            ClickPin(board, "Letter");
+            Assert.Equal("Wrong", line.material.name);
+            Assert.Equal(new[] { 4 }, board.Saver.GetSavedClueEntryFromId(1).FailedConnectedClueIds);
+            Assert.Equal(new[] { 1 }, board.Saver.GetSavedClueEntryFromId(4).FailedConnectedClueIds);
+            board.Connector.DisconnectPins();
+
+            ClickPin(board, "Knife");
+            ClickPin(board, "Rope");
+            Assert.Equal("Partial", line.material.name);
+            Assert.True(board.Connector.Connecting);
+            ClickPin(board, "Glove");
+            Assert.True(EngineLoop.RunUntil(() => unlocks == 1, 60));
+            Assert.Equal("Correct", line.material.name);
+            EngineLoop.RunSeconds(5f);
+            Assert.Equal(new[] { "Motive" }, Titles(board.Popups));
+
+            board.Connector.DisconnectPins();
+            foreach (string title in new[] { "Knife", "Rope", "Glove" })
+            {
+                ClickPin(board, title);
+            }
+            EngineLoop.RunFrames(5);
+            Assert.Equal(1, unlocks);
+            Assert.Single(board.Unlocked.Value, clue => clue == motive);
+            Assert.Equal(new[] { 7 }, board.Saver.GetSavedClueEntryFromId(1).CreatedClueIds);
+            Assert.NotNull(board.Saver.GetSavedClueEntryFromId(7));
+        }
     }
 }
