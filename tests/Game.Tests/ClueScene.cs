@@ -327,5 +327,64 @@ namespace Game.Tests
         {
             return new Material((Shader)null) { name = name };
         }
+
+        /// <summary>The recipe book's page prefab: a RecipeBookEntry with its recipe slots.</summary>
+        internal static AssetReferenceT<GameObject> RecipePagePrefab(int slots)
+        {
+            GameObject page = Inactive("RecipePage", null, true);
+            var entries = new List<RecipePageEntry>();
+            for (int i = 0; i < slots; i++)
+            {
+                var slot = Inactive("Recipe" + i, page, true);
+                entries.Add(Add<RecipePageEntry>(slot, "_recipeName", slot.AddComponent<Localize>(),
+                    "_smoothnessText", Add<TMPro.TextMeshProUGUI>(Inactive("Smoothness", slot, true)),
+                    "_alcoholText", Add<TMPro.TextMeshProUGUI>(Inactive("Alcohol", slot, true)),
+                    "_ingredientsText", Add<TMPro.TextMeshProUGUI>(Inactive("Ingredients", slot, true)),
+                    "_recipeVisual", Add<Image>(Inactive("Visual", slot, true)),
+                    "_customerPreferenceIcon", Add<Image>(Inactive("Preference", slot, true)), "_preferenceIcons", new Sprite[1]));
+                slot.SetActive(true);
+            }
+            Add<RecipeBookEntry>(page, "_recipes", entries);
+            page.SetActive(true);
+            return AssetRegistry.NewReference<AssetReferenceT<GameObject>>(page);
+        }
+
+        /// <summary>A recipe database for case 0 holding drinks named "Drink0".. (one shared visual).</summary>
+        internal static AssetReferenceT<RecipeDatabase> Recipes(int count)
+        {
+            var visual = AssetRegistry.NewReference<AssetReferenceSprite>(new Sprite());
+            var references = new List<AssetReferenceT<DrinkRecipe>>();
+            for (int i = 0; i < count; i++)
+            {
+                var recipe = ScriptableObject.CreateInstance<DrinkRecipe>();
+                Inspector.Set(recipe, "<ID>k__BackingField", i);
+                Inspector.Set(recipe, "_name", (LocalizedString)("Drink" + i));
+                Inspector.Set(recipe, "_visual", visual);
+                references.Add(AssetRegistry.NewReference<AssetReferenceT<DrinkRecipe>>(recipe));
+            }
+            var database = ScriptableObject.CreateInstance<RecipeDatabase>();
+            database.RecipeCaseBasedDatabases = new List<CaseRecipeDatabase> { new CaseRecipeDatabase { Recipes = references } };
+            return AssetRegistry.NewReference<AssetReferenceT<RecipeDatabase>>(database);
+        }
+
+        /// <summary>The recipe terms a page shows, in slot order.</summary>
+        internal static string[] RecipeTerms(Transform pageParent)
+        {
+            var terms = new List<string>();
+            foreach (RecipePageEntry entry in pageParent.GetComponentsInChildren<RecipePageEntry>())
+            {
+                terms.Add(entry.GetLocalizationTerm());
+            }
+            return terms.ToArray();
+        }
+
+        /// <summary>A UI button (Button, UIButton) with a component that reacts to it.</summary>
+        internal static T Button<T>(GameObject parent, string name, params object[] fields) where T : Component
+        {
+            var go = Inactive(name, parent, true);
+            T component = Add<T>(go, fields);
+            go.SetActive(true);
+            return component;
+        }
     }
 }
