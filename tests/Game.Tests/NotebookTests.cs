@@ -55,5 +55,44 @@ namespace Game.Tests
             Assert.Equal("1/3", pageCount.text);
             Assert.Equal(new[] { "Drink0", "Drink1" }, RecipeTerms(left));
         }
+
+        [Fact]
+        public void PlayCutsceneButtonReplaysTheChosenCasesClipAndGivesControlBackAfterIt()
+        {
+            UIBase();
+            var loading = Inactive("LoadingScreen");
+            Add<LoadingScreen>(loading, "_canvasGroup", loading.AddComponent<CanvasGroup>(), "_parent", Inactive("Content", loading));
+            loading.SetActive(true);
+            var clips = new[] { new VideoClip { name = "Case0Intro", length = 4 }, new VideoClip { name = "Case1Intro", length = 4 } };
+            var database = ScriptableObject.CreateInstance<CutsceneCaseDatabase>();
+            foreach (VideoClip clip in clips)
+            {
+                database.CutscenesPerCase.Add(new CaseCutsceneData { VideoClipAssetRef = AssetRegistry.NewReference<AssetReferenceT<VideoClip>>(clip) });
+            }
+            var home = Inactive("HomePhase", null, true);
+            var selector = Inactive("Dormant").AddComponent<GameObjectSelector>();
+            var videoCamera = Add<Camera>(Inactive("VideoCamera", home));
+            var canvas = Inactive("CutsceneCanvas", home, true);
+            Add<CutsceneCasePlayer>(home, "_mainCamera", Add<Camera>(Inactive("MainCamera", home)), "_targetTexture", new RenderTexture(16, 16, 0),
+                "_canvasGroup", Add<UICanvasGroup>(canvas), "_skipText", Add<TMPro.TextMeshProUGUI>(Inactive("Skip", home, true)),
+                "_skipProgressIndicator", Add<UnityEngine.UI.Image>(Inactive("SkipProgress", home, true)), "_videoplayerCamera", videoCamera,
+                "_videoCanvasGroup", canvas.GetComponent<CanvasGroup>(), "_blackBarCanvasGroup", home.AddComponent<CanvasGroup>(),
+                "_titleCardCanvasGroup", Inactive("TitleCard", home).AddComponent<CanvasGroup>(), "_gameObjectSelector", selector,
+                "_cutsceneSceneDatabase", AssetRegistry.NewReference<AssetReferenceT<CutsceneCaseDatabase>>(database));
+            var replay = Button<PlayCutsceneButton>(home, "PlayCutscene");
+            canvas.SetActive(true);
+            home.SetActive(true);
+            EngineLoop.RunFrames(2);
+
+            replay.SetCaseIndex(0);
+            UIInput.Click(replay.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => videoCamera.GetComponent<VideoPlayer>()?.isPlaying == true, 60));
+            Assert.Same(clips[0], videoCamera.GetComponent<VideoPlayer>().clip);
+            Assert.True(Inspector.Get<bool>(selector, "_locked"));
+
+            EngineLoop.RunSeconds(5f);
+            Assert.Null(videoCamera.GetComponent<VideoPlayer>());
+            Assert.False(Inspector.Get<bool>(selector, "_locked"));
+        }
     }
 }
