@@ -142,7 +142,7 @@ namespace Game.Tests
             return AssetRegistry.NewReference<AssetReferenceGameObject>(root);
         }
 
-        private static GameObject ClueObject()
+        internal static GameObject ClueObject()
         {
             GameObject root = Inactive("ClueUI", null, true);
             var button = Inactive("Button", root, true);
@@ -385,6 +385,64 @@ namespace Game.Tests
             T component = Add<T>(go, fields);
             go.SetActive(true);
             return component;
+        }
+
+        /// <summary>The notebook's clue tab: a 2x3 grid of the case clues and the detail panel with its give button.</summary>
+        internal sealed class ClueTab
+        {
+            internal UnlockedClueSaver Saver;
+            internal ClueGridPopulator Grid;
+            internal ClueUI Details;
+            internal GameObject GiveButton;
+            internal InputActionReference ShowDetails;
+            internal Notebook Notebook;
+        }
+
+        internal static ClueTab BuildClueTab(AssetReferenceT<ClueDatabase> database)
+        {
+            UIBase();
+            var tab = new ClueTab();
+            var home = Inactive("HomePhase", null, true);
+            tab.Saver = Clues(home, database);
+            var creator = Add<ClueDataCreator>(home, "_unlockedClues", tab.Saver.GetUnlockedCluesObject(), "_unlockedClueSaver", tab.Saver,
+                "_clueCombinationAssetReference", Combinations());
+            tab.Notebook = Add<Notebook>(Inactive("Notebook", home, true));
+            var rows = Inactive("Rows", tab.Notebook.gameObject, true);
+            for (int row = 0; row < 2; row++)
+            {
+                var rowObject = Inactive("Row" + row, rows, true);
+                for (int column = 0; column < 3; column++)
+                {
+                    Add<GridEntry>(Inactive("Entry" + column, rowObject, true)).gameObject.SetActive(true);
+                }
+                rowObject.SetActive(true);
+            }
+            var gridObject = Inactive("ClueGrid", tab.Notebook.gameObject, true);
+            Add<UIGrid>(gridObject, "_rowCount", 2, "_columnCount", 3, "_parentLayoutGroup", rows.AddComponent<VerticalLayoutGroup>());
+            var grid = ClueObject();
+            tab.Grid = Add<ClueGridPopulator>(gridObject, "_saver", tab.Saver, "_clueDataCreator", creator, "_populateOnEnable", true,
+                "_listenToSaveDataApplied", true, "_basicCluePrefab", AssetRegistry.NewReference<AssetReferenceT<GameObject>>(grid));
+
+            GameObject details = ClueObject();
+            details.transform.SetParent(tab.Notebook.transform, false);
+            tab.Details = details.GetComponent<ClueUI>();
+            tab.GiveButton = Inactive("GiveClueButton", details, true);
+            Add<GiveClueButton>(tab.GiveButton, "_notebookClues", Inactive("Dormant").AddComponent<NotebookClues>());
+            tab.GiveButton.SetActive(true);
+            Inspector.Set(tab.Details, "_giveClueButton", tab.GiveButton.GetComponent<GiveClueButton>());
+            Inspector.Set(tab.Details, "_disableOnStart", true);
+            Inspector.Set(tab.Details, "_unlockedClues", tab.Saver.GetUnlockedCluesObject());
+            Inspector.Set(tab.Details, "_unlockedClueSaver", tab.Saver);
+            tab.ShowDetails = ActionRef("NotebookShowClue");
+            Add<ClueUISelection>(home, "_clueGrid", tab.Grid, "_clueUI", tab.Details, "_notebook", tab.Notebook,
+                "_clueDataCreator", creator, "_inputOverride", tab.ShowDetails);
+
+            foreach (GameObject part in new[] { rows, gridObject, details, tab.Notebook.gameObject })
+            {
+                part.SetActive(true);
+            }
+            home.SetActive(true);
+            return tab;
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.Linq;
 using Stubs.Addressables;
+using UnityEngine.InputSystem;
 using Stubs.Engine;
 using Stubs.UI;
 using UnityEngine;
@@ -93,6 +95,37 @@ namespace Game.Tests
             EngineLoop.RunSeconds(5f);
             Assert.Null(videoCamera.GetComponent<VideoPlayer>());
             Assert.False(Inspector.Get<bool>(selector, "_locked"));
+        }
+
+        [Fact]
+        public void CluesTabListsTheSavedCaseCluesAndAClickedClueShowsItsDetailsAndLosesItsNewMark()
+        {
+            Clue knife = NewClue(1, "Knife"), diary = NewClue(5, "Diary", EClueType.Notebook), rope = NewClue(2, "Rope");
+            Database(out AssetReferenceT<ClueDatabase> database, knife, diary, rope);
+            ClueTab tab = BuildClueTab(database);
+            EngineLoop.RunFrames(2);
+            Assert.False(tab.Details.gameObject.activeSelf);
+
+            PixelCrushers.SaveSystem.ApplySavedGameData(SaveWith(data => data.UnlockedClues[2].IsNew = false, knife, diary, rope));
+            EngineLoop.RunFrames(5);
+            Assert.Equal(new[] { "Knife", "Rope" }, Titles(tab.Notebook.transform.Find("Rows")));
+            GameObject knifeEntry = Entry(tab.Notebook.transform.Find("Rows"), "Knife");
+            Assert.True(knifeEntry.transform.Find("New").gameObject.activeSelf);
+            Assert.False(Entry(tab.Notebook.transform.Find("Rows"), "Rope").transform.Find("New").gameObject.activeSelf);
+
+            UIInput.Click(knifeEntry.transform.Find("Button").gameObject);
+            InputSimulator.Perform(tab.ShowDetails.action);
+            EngineLoop.RunFrame();
+
+            Assert.True(tab.Details.gameObject.activeSelf);
+            Assert.Equal(new[] { "Knife", "KnifeDesc" }, new[] { "Title", "Description" }
+                .Select(part => tab.Details.transform.Find(part).GetComponent<I2.Loc.Localize>().mTerm));
+            Assert.False(tab.GiveButton.activeSelf);
+            Assert.False(knifeEntry.transform.Find("New").gameObject.activeSelf);
+            Assert.False(tab.Saver.GetSavedClueEntryFromId(knife.Id).IsNew);
+
+            tab.Notebook.OpenTab(ENotebookTab.Profiles);
+            Assert.False(tab.Details.gameObject.activeSelf);
         }
     }
 }
