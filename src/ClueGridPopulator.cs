@@ -123,7 +123,7 @@ public class ClueGridPopulator : MonoBehaviour
 			_previousPageButton.OnPressed -= AssignPreviousPage;
 		}
 
-		PixelCrushers.SaveSystem.saveDataApplied -= PopulateExistingUnlockedCluesPage0;
+		_saver.OnLoadedUnlockedClues -= PopulateExistingUnlockedCluesPage0;
 	}
 
 	public ClueUI GetClueUIFromID(int clueID)

@@ -127,5 +127,24 @@ namespace Game.Tests
             tab.Notebook.OpenTab(ENotebookTab.Profiles);
             Assert.False(tab.Details.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void AClosedNotebooksClueGridStopsListeningForLoadedClues()
+        {
+            Clue knife = NewClue(1, "Knife");
+            Database(out AssetReferenceT<ClueDatabase> database, knife);
+            ClueTab tab = BuildClueTab(database);
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SavedGameData saved = SaveWith(null, knife);
+            PixelCrushers.SaveSystem.ApplySavedGameData(saved);
+            EngineLoop.RunFrames(5);
+
+            Object.Destroy(tab.Notebook.gameObject);
+            EngineLoop.RunFrame();
+            PixelCrushers.SaveSystem.ApplySavedGameData(saved);
+            EngineLoop.RunFrames(5);
+
+            Assert.DoesNotContain(EngineLoop.AllGameObjects, go => go.name == "ClueUI(Clone)");
+        }
     }
 }
