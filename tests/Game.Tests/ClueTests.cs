@@ -1,0 +1,152 @@
+using PixelCrushers.DialogueSystem;
+using Stubs.Engine;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Xunit;
+using static Game.Tests.ClueScene;
+
+namespace Game.Tests
+{
+    public class ClueTests : EngineTest
+    {
+        [Fact]
+        public void LuaUnlockClueIsQueuedUntilTheCaseCluesLoadAndWorksDirectlyAfterwards()
+        {
+            Clue knife = NewClue(3, "Knife"), rope = NewClue(4, "Rope");
+            ClueDatabase database = Database(out AssetReferenceT<ClueDatabase> databaseRef, knife, rope);
+            var dialogue = Inactive("Dialogue Manager");
+            Add<DialogueSystemController>(dialogue, "initialDatabase",
+                Dialogue(("Case0Knife", database.Objects[3].AssetGUID), ("Case0Rope", database.Objects[4].AssetGUID)));
+            var bar = Inactive("Bar");
+            var calendar = Add<CalendarSaver>(bar);
+            calendar.AllCalendarData = new AllCalendarData();
+            var loader = Add<ClueLoader>(bar, "_calendarSaver", calendar);
+            UnlockedClueSaver saver = Clues(bar, databaseRef);
+            UnlockedClues unlocked = saver.GetUnlockedCluesObject();
+            Add<ClueSystemLuaMethods>(bar, "_clueLoader", loader, "_unlockedClues", unlocked);
+            dialogue.SetActive(true);
+            bar.SetActive(true);
+            EngineLoop.RunFrames(3);
+
+            Lua.Run("UnlockClue('Case0Knife')");
+            EngineLoop.RunFrames(3);
+            Assert.False(Lua.Run("return IsClueUnlocked('Case0Knife')").asBool);
+            Assert.Empty(unlocked.Value);
+
+            InitializeDay(calendar.AllCalendarData);
+            Assert.True(EngineLoop.RunUntil(() => unlocked.Has(knife), 60));
+            Assert.True(Lua.Run("return IsClueUnlocked('Case0Knife')").asBool);
+            Assert.False(Lua.Run("return IsClueUnlocked('Case0Rope')").asBool);
+
+            Lua.Run("UnlockClue('Case0Rope')");
+            Assert.True(EngineLoop.RunUntil(() => unlocked.Has(rope), 60));
+            string saved = saver.RecordData();
+            Assert.Contains("\"ClueId\":3", saved);
+            Assert.Contains("\"ClueId\":4", saved);
+        }
+
+        [Fact]
+        public void OpeningTheClueBoardShowsTheUnlockedCaseCluesInTheListAndClosingHidesIt()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope"), diary = NewClue(5, "Diary", EClueType.Notebook);
+            Database(out AssetReferenceT<ClueDatabase> database, knife, rope, diary);
+            Board board = BuildBoard(database, Combinations());
+            EngineLoop.RunFrames(2);
+
+            PixelCrushers.SaveSystem.ApplySavedGameData(SaveWith(null, knife, rope, diary));
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated && !board.MindPalace.activeSelf, 120));
+
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+            Assert.True(board.MindPalace.activeInHierarchy);
+            Assert.Equal(new[] { "Knife", "Rope" }, Titles(board.List));
+            Assert.True(Inspector.Get<bool>(board.Selector, "_locked"));
+
+            board.Close.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+            Assert.False(board.MindPalace.activeSelf);
+            Assert.False(Inspector.Get<bool>(board.Selector, "_locked"));
+        }
+
+        [Fact]
+        public void AClueDraggedOntoTheBoardIsBackAtItsPlaceAfterAReload()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope");
+            Database(out AssetReferenceT<ClueDatabase> database, knife, rope);
+            var combinations = Combinations();
+            Board board = BuildBoard(database, combinations);
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SaveSystem.ApplySavedGameData(SaveWith(null, knife, rope));
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated, 120));
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+
+            Drag(board, Entry(board.List, "Knife"), new Vector2(Screen.width / 2f + 200f, Screen.height / 2f + 100f));
+            EngineLoop.RunFrame();
+            Assert.Equal(new[] { "Knife" }, Titles(board.DropArea.transform));
+            PixelCrushers.SavedGameData saved = PixelCrushers.SaveSystem.RecordSavedGameData();
+
+            EngineLoop.UnloadScene(EngineLoop.ActiveSceneName);
+            EngineLoop.RunFrame();
+            board = BuildBoard(database, combinations);
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SaveSystem.ApplySavedGameData(saved);
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated, 120));
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+
+            Assert.Equal(new[] { "Rope" }, Titles(board.List));
+            GameObject placed = Entry(board.DropArea.transform, "Knife");
+            Assert.Equal(new Vector2(200f, 100f), (Vector2)placed.transform.position);
+            Assert.True(placed.GetComponent<ClueUI>().Pin.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void LinkingPinsKeepsAPartialLineOpenRemembersAWrongLinkAndUnlocksTheCombinedClueOnce()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope"), glove = NewClue(3, "Glove"), letter = NewClue(4, "Letter"), motive = NewClue(7, "Motive");
+            Database(out AssetReferenceT<ClueDatabase> database, knife, rope, glove, letter, motive);
+            Board board = BuildBoard(database, Combinations((7, new[] { 1, 2, 3 })));
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SaveSystem.ApplySavedGameData(SaveWith(data => data.UnlockedClues.ForEach(entry =>
+            {
+                entry.IsOnBoard = true;
+                entry.Position = new Vector2(entry.ClueId * 100f, 0f);
+            }), knife, rope, glove, letter));
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated, 120));
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+            int unlocks = 0;
+            board.Unlocked.OnClueUnlocked += clue => unlocks++;
+            var line = board.Connector.GetComponent<LineRenderer>();
+
+            ClickPin(board, "Knife");
+            ClickPin(board, "Letter");
+            Assert.Equal("Wrong", line.material.name);
+            Assert.Equal(new[] { 4 }, board.Saver.GetSavedClueEntryFromId(1).FailedConnectedClueIds);
+            Assert.Equal(new[] { 1 }, board.Saver.GetSavedClueEntryFromId(4).FailedConnectedClueIds);
+            board.Connector.DisconnectPins();
+
+            ClickPin(board, "Knife");
+            ClickPin(board, "Rope");
+            Assert.Equal("Partial", line.material.name);
+            Assert.True(board.Connector.Connecting);
+            ClickPin(board, "Glove");
+            Assert.True(EngineLoop.RunUntil(() => unlocks == 1, 60));
+            Assert.Equal("Correct", line.material.name);
+            EngineLoop.RunSeconds(5f);
+            Assert.Equal(new[] { "Motive" }, Titles(board.Popups));
+
+            board.Connector.DisconnectPins();
+            foreach (string title in new[] { "Knife", "Rope", "Glove" })
+            {
+                ClickPin(board, title);
+            }
+            EngineLoop.RunFrames(5);
+            Assert.Equal(1, unlocks);
+            Assert.Single(board.Unlocked.Value, clue => clue == motive);
+            Assert.Equal(new[] { 7 }, board.Saver.GetSavedClueEntryFromId(1).CreatedClueIds);
+            Assert.NotNull(board.Saver.GetSavedClueEntryFromId(7));
+        }
+    }
+}

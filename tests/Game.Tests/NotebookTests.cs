@@ -1,0 +1,150 @@
+using System.Linq;
+using Stubs.Addressables;
+using UnityEngine.InputSystem;
+using Stubs.Engine;
+using Stubs.UI;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.Video;
+using Xunit;
+using static Game.Tests.ClueScene;
+
+namespace Game.Tests
+{
+    public class NotebookTests : EngineTest
+    {
+        [Fact]
+        public void RecipeBookTurnsBetweenSpreadsAndStopsAtBothEnds()
+        {
+            UIBase();
+            var home = Inactive("HomePhase", null, true);
+            var calendar = Add<CalendarSaver>(home);
+            calendar.AllCalendarData = new AllCalendarData();
+            var bookObject = Inactive("RecipeBook", home, true);
+            Transform left = Inactive("Left", bookObject, true).transform, right = Inactive("Right", bookObject, true).transform;
+            var pageCount = Add<TMPro.TextMeshProUGUI>(Inactive("PageCount", bookObject, true));
+            var book = Add<RecipeBook>(bookObject, "_page", RecipePagePrefab(2), "_leftPageParent", left, "_rightPageParent", right,
+                "_amountOfRecipesPerPage", 2, "_calendarSaver", calendar, "_pageCount", pageCount, "_recipeDatabaseReference", Recipes(9));
+            Add<LoadSequencer>(home, "_loadSequences", new System.Collections.Generic.List<Object> { book });
+            var next = Button<NextPageButton>(home, "Next", "_book", book);
+            var previous = Button<PreviousPageButton>(home, "Previous", "_book", book);
+            foreach (Transform part in new[] { left, right, pageCount.transform })
+            {
+                part.gameObject.SetActive(true);
+            }
+            home.SetActive(true);
+            Assert.True(EngineLoop.RunUntil(() => pageCount.text == "1/3", 120));
+
+            book.Open();
+            EngineLoop.RunFrames(3);
+            Assert.Equal("1/3", pageCount.text);
+            Assert.Equal(new[] { "Drink0", "Drink1" }, RecipeTerms(left));
+            Assert.Equal(new[] { "Drink2", "Drink3" }, RecipeTerms(right));
+
+            UIInput.Click(next.gameObject);
+            UIInput.Click(next.gameObject);
+            Assert.Equal("3/3", pageCount.text);
+            Assert.Equal(new[] { "Drink8" }, RecipeTerms(left));
+            Assert.Empty(RecipeTerms(right));
+            UIInput.Click(next.gameObject);
+            Assert.Equal("3/3", pageCount.text);
+
+            UIInput.Click(previous.gameObject);
+            Assert.Equal("2/3", pageCount.text);
+            Assert.Equal(new[] { "Drink4", "Drink5" }, RecipeTerms(left));
+            UIInput.Click(previous.gameObject);
+            UIInput.Click(previous.gameObject);
+            Assert.Equal("1/3", pageCount.text);
+            Assert.Equal(new[] { "Drink0", "Drink1" }, RecipeTerms(left));
+        }
+
+        [Fact]
+        public void PlayCutsceneButtonReplaysTheChosenCasesClipAndGivesControlBackAfterIt()
+        {
+            UIBase();
+            var loading = Inactive("LoadingScreen");
+            Add<LoadingScreen>(loading, "_canvasGroup", loading.AddComponent<CanvasGroup>(), "_parent", Inactive("Content", loading));
+            loading.SetActive(true);
+            var clips = new[] { new VideoClip { name = "Case0Intro", length = 4 }, new VideoClip { name = "Case1Intro", length = 4 } };
+            var database = ScriptableObject.CreateInstance<CutsceneCaseDatabase>();
+            foreach (VideoClip clip in clips)
+            {
+                database.CutscenesPerCase.Add(new CaseCutsceneData { VideoClipAssetRef = AssetRegistry.NewReference<AssetReferenceT<VideoClip>>(clip) });
+            }
+            var home = Inactive("HomePhase", null, true);
+            var selector = Inactive("Dormant").AddComponent<GameObjectSelector>();
+            var videoCamera = Add<Camera>(Inactive("VideoCamera", home));
+            var canvas = Inactive("CutsceneCanvas", home, true);
+            Add<CutsceneCasePlayer>(home, "_mainCamera", Add<Camera>(Inactive("MainCamera", home)), "_targetTexture", new RenderTexture(16, 16, 0),
+                "_canvasGroup", Add<UICanvasGroup>(canvas), "_skipText", Add<TMPro.TextMeshProUGUI>(Inactive("Skip", home, true)),
+                "_skipProgressIndicator", Add<UnityEngine.UI.Image>(Inactive("SkipProgress", home, true)), "_videoplayerCamera", videoCamera,
+                "_videoCanvasGroup", canvas.GetComponent<CanvasGroup>(), "_blackBarCanvasGroup", home.AddComponent<CanvasGroup>(),
+                "_titleCardCanvasGroup", Inactive("TitleCard", home).AddComponent<CanvasGroup>(), "_gameObjectSelector", selector,
+                "_cutsceneSceneDatabase", AssetRegistry.NewReference<AssetReferenceT<CutsceneCaseDatabase>>(database));
+            var replay = Button<PlayCutsceneButton>(home, "PlayCutscene");
+            canvas.SetActive(true);
+            home.SetActive(true);
+            EngineLoop.RunFrames(2);
+
+            replay.SetCaseIndex(0);
+            UIInput.Click(replay.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => videoCamera.GetComponent<VideoPlayer>()?.isPlaying == true, 60));
+            Assert.Same(clips[0], videoCamera.GetComponent<VideoPlayer>().clip);
+            Assert.True(Inspector.Get<bool>(selector, "_locked"));
+
+            EngineLoop.RunSeconds(5f);
+            Assert.Null(videoCamera.GetComponent<VideoPlayer>());
+            Assert.False(Inspector.Get<bool>(selector, "_locked"));
+        }
+
+        [Fact]
+        public void CluesTabListsTheSavedCaseCluesAndAClickedClueShowsItsDetailsAndLosesItsNewMark()
+        {
+            Clue knife = NewClue(1, "Knife"), diary = NewClue(5, "Diary", EClueType.Notebook), rope = NewClue(2, "Rope");
+            Database(out AssetReferenceT<ClueDatabase> database, knife, diary, rope);
+            ClueTab tab = BuildClueTab(database);
+            EngineLoop.RunFrames(2);
+            Assert.False(tab.Details.gameObject.activeSelf);
+
+            PixelCrushers.SaveSystem.ApplySavedGameData(SaveWith(data => data.UnlockedClues[2].IsNew = false, knife, diary, rope));
+            EngineLoop.RunFrames(5);
+            Assert.Equal(new[] { "Knife", "Rope" }, Titles(tab.Notebook.transform.Find("Rows")));
+            GameObject knifeEntry = Entry(tab.Notebook.transform.Find("Rows"), "Knife");
+            Assert.True(knifeEntry.transform.Find("New").gameObject.activeSelf);
+            Assert.False(Entry(tab.Notebook.transform.Find("Rows"), "Rope").transform.Find("New").gameObject.activeSelf);
+
+            UIInput.Click(knifeEntry.transform.Find("Button").gameObject);
+            InputSimulator.Perform(tab.ShowDetails.action);
+            EngineLoop.RunFrame();
+
+            Assert.True(tab.Details.gameObject.activeSelf);
+            Assert.Equal(new[] { "Knife", "KnifeDesc" }, new[] { "Title", "Description" }
+                .Select(part => tab.Details.transform.Find(part).GetComponent<I2.Loc.Localize>().mTerm));
+            Assert.False(tab.GiveButton.activeSelf);
+            Assert.False(knifeEntry.transform.Find("New").gameObject.activeSelf);
+            Assert.False(tab.Saver.GetSavedClueEntryFromId(knife.Id).IsNew);
+
+            tab.Notebook.OpenTab(ENotebookTab.Profiles);
+            Assert.False(tab.Details.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void AClosedNotebooksClueGridStopsListeningForLoadedClues()
+        {
+            Clue knife = NewClue(1, "Knife");
+            Database(out AssetReferenceT<ClueDatabase> database, knife);
+            ClueTab tab = BuildClueTab(database);
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SavedGameData saved = SaveWith(null, knife);
+            PixelCrushers.SaveSystem.ApplySavedGameData(saved);
+            EngineLoop.RunFrames(5);
+
+            Object.Destroy(tab.Notebook.gameObject);
+            EngineLoop.RunFrame();
+            PixelCrushers.SaveSystem.ApplySavedGameData(saved);
+            EngineLoop.RunFrames(5);
+
+            Assert.DoesNotContain(EngineLoop.AllGameObjects, go => go.name == "ClueUI(Clone)");
+        }
+    }
+}
