@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using PixelCrushers.CustomEnum;
 using PixelCrushers.DialogueSystem;
 using Stubs.Engine;
+using Stubs.UI;
 using UnityEngine;
+using UnityEngine.Video;
 using Xunit;
 
 namespace Game.Tests
@@ -45,6 +48,95 @@ namespace Game.Tests
             SubmitCaseAnytimeButton button = scene.AddSubmitAnytimeButton(out _);
 
             Assert.False(button.GetComponent<UIButton>().Interactable);
+        }
+    
+        /// <summary>
+        /// Bob killed Ann. On the last day the detective comes in the morning, hears the player's
+        /// finds (two clues unlocked) and accuses the one the player names, then ends the case.
+        /// </summary>
+        private static DayScene Case(int accused, int cases, string flags = "")
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann");
+            scene.AddCustomer(2, "Bob");
+            scene.AddCustomer(3, "Cat");
+            scene.AddCustomer(DayScene.DetectiveID, "Hugo");
+            scene.AddClue(10, "Case0Knife");
+            scene.AddClue(11, "Case0Letter");
+            Conversation talk = scene.AddConversation(DayScene.DetectiveID, ("What did you find?", default), ("Then we have our culprit.", default));
+            talk.dialogueEntries[1].userScript = "UnlockClue(\"Case0Knife\"); UnlockClue(\"Case0Letter\")";
+            talk.dialogueEntries[2].userScript = flags + $"AccuseKiller(\"{scene.Database.Objects[accused].AssetGUID}\"); EndCalendar()";
+            for (int i = 0; i < cases; i++)
+            {
+                scene.AddCalendar(scene.Day((DayScene.DetectiveID, new EventInfo())));
+            }
+            QuestionnaireData file = scene.CaseFiles[0];
+            file.VictimCustomerId = 1;
+            file.Questions.Add(new KillerBasedQuestionnaireResponses { KillerCustomerId = 2, IsKiller = true, MotiveClueId = 10, EvidenceClueId = 11 });
+            file.Questions.Add(new KillerBasedQuestionnaireResponses { KillerCustomerId = 3, MotiveClueId = 12, EvidenceClueId = 13 });
+            Inspector.Set(file, "_endCaseHeadlineMax", (I2.Loc.LocalizedString)"Headline/BobCaught");
+            Inspector.Set(file, "_endCaseHeadlineMin", (I2.Loc.LocalizedString)"Headline/KillerWalksFree");
+            return scene;
+        }
+
+        private static void Accuse(DayScene scene)
+        {
+            scene.Load();
+            Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
+            EngineLoop.RunSeconds(1);
+            DialogueManager.standardDialogueUI.OnContinue();
+        }
+
+        [Theory]
+        [InlineData(2, true)]
+        [InlineData(3, false)]
+        public void TheAccusationIsScoredOnTheCaseEndPageThenTheNextCaseBegins(int accused, bool solved)
+        {
+            DayScene scene = Case(accused, 2);
+            Accuse(scene);
+
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.CASEENDSCENE_NAME && !LoadingScreen.IsOpen, 600));
+            EngineLoop.RunSeconds(3);
+
+            Assert.False(DialogueManager.isConversationActive);
+            Assert.Equal(solved, scene.CaseEndPage.transform.Find("_guiltyObject").gameObject.activeSelf);
+            Assert.Equal(!solved, scene.CaseEndPage.transform.Find("_unsolvedObject").gameObject.activeSelf);
+            Assert.Equal(solved ? "Headline/BobCaught" : "Headline/KillerWalksFree", Inspector.Get<I2.Loc.Localize>(scene.Headlines, "_headline").mTerm);
+            Assert.Equal(solved, scene.Tracker.TrackedStatistics.SuccessfulCases.Contains(0));
+
+            UIInput.Click(scene.CaseEndPage.transform.Find("NextCase").gameObject);
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.DIALOGUESCENE_NAME && scene.Saver.AllCalendarData != null && !LoadingScreen.IsOpen, 600));
+            Assert.Equal((1, 0), (CalendarSaver.CurrentCalendar, CalendarSaver.CurrentDay));
+        }
+    
+        [Fact]
+        public void OnTheLastCaseTheEndingsWhoseFlagsHoldPlayInOrderBeforeTheCaseEndPage()
+        {
+            DayScene scene = Case(2, 1, "Variable[\"BobConfessed\"] = true; ");
+            var confessed = new EndingCutsceneData.FlagGate { FlagToCheckAgainst = "BobConfessed" };
+            var annLived = new EndingCutsceneData.FlagGate { FlagToCheckAgainst = "AnnLived" };
+            var hugoStays = new EndingCutsceneData.FlagGate { FlagToCheckAgainst = "HugoLeft", InvertResult = true };
+            scene.AddEnding("Trial", confessed);
+            scene.AddEnding("Reunion", new EndingCutsceneData.AndGate { CollectedEntries = new List<EndingCutsceneData.LogicGate> { annLived, confessed } });
+            scene.AddEnding("Epilogue", new EndingCutsceneData.OrGate { CollectedEntries = new List<EndingCutsceneData.LogicGate> { annLived, hugoStays } });
+            Accuse(scene);
+
+            var played = new List<string>();
+            Assert.True(EngineLoop.RunUntil(() =>
+            {
+                VideoPlayer video = scene.CutsceneCamera != null ? scene.CutsceneCamera.GetComponents<VideoPlayer>().FirstOrDefault(v => v.isPlaying) : null;
+                if (video != null && !played.Contains(video.clip.name))
+                {
+                    played.Add(video.clip.name);
+                    Assert.False(scene.CaseEndPage.activeSelf);
+                }
+                return played.Count > 0 && scene.CaseEndPage.activeSelf;
+            }, 60 * 60));
+
+            Assert.Equal(new[] { "Trial", "Epilogue" }, played);
+            EngineLoop.RunSeconds(3);
+            Assert.False(scene.CutsceneCamera.transform.parent.Find("Fade").gameObject.activeSelf);
         }
     }
 }

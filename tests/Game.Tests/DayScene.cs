@@ -25,6 +25,8 @@ namespace Game.Tests
         public readonly CustomerDatabase Database = ScriptableObject.CreateInstance<CustomerDatabase>();
         public readonly QuestionnaireDatabase Questionnaires = ScriptableObject.CreateInstance<QuestionnaireDatabase>();
         public Questionnaire Questionnaire;
+        /// <summary>Each case's QuestionnaireData (suspects, victim, headlines), one per calendar.</summary>
+        public readonly List<QuestionnaireData> CaseFiles = new List<QuestionnaireData>();
         public const int DetectiveID = 9;
 
         /// <summary>The "submit the case anytime" button of the bar's menu, with its confirmation wired to it.</summary>
@@ -51,10 +53,16 @@ namespace Game.Tests
         public StartDayTweenSequence DayCard;
         public CalendarLuaMethods LuaMethods;
         public List<CustomerSeat> Seats = new List<CustomerSeat>();
+        public CustomerSaver CustomerSaver;
+        public UnlockedClues UnlockedClues;
+        public UnlockedClueSaver ClueSaver;
+        public StatisticsTracker Tracker;
+        public readonly ClueDatabase Clues = ScriptableObject.CreateInstance<ClueDatabase>();
 
         public DayScene()
         {
             Database.Objects = new IndexToCustomerAssetReferenceDictionary();
+            Clues.Objects = new IndexToClueAssetReferenceDictionary();
             Dialogue.actors.Add(new Actor { id = 1, Name = "Player", IsPlayer = true });
         }
 
@@ -132,6 +140,7 @@ namespace Game.Tests
             var questionnaire = ScriptableObject.CreateInstance<QuestionnaireData>();
             Inspector.Set(questionnaire, "_detectiveID", DetectiveID);
             questionnaire.name = "Case" + Calendars.Count;
+            CaseFiles.Add(questionnaire);
             Questionnaires.QuestionnairePerCase.Add(AssetRegistry.NewReference<AssetReferenceT<QuestionnaireData>>(questionnaire));
             Calendars.Add(calendar);
             return calendar;
@@ -159,7 +168,7 @@ namespace Game.Tests
         {
             AssetRegistry.RegisterScene(SceneLoader.DIALOGUESCENE_NAME, _ => Build());
             AssetRegistry.RegisterScene(SceneLoader.HOMESCENE_NAME);
-            AssetRegistry.RegisterScene(SceneLoader.CASEENDSCENE_NAME);
+            AssetRegistry.RegisterScene(SceneLoader.CASEENDSCENE_NAME, _ => BuildCaseEnd());
             SaveSystem.LoadScene(SceneLoader.DIALOGUESCENE_NAME);
             EngineLoop.RunUntil(() => Manager != null && Saver.AllCalendarData != null && !LoadingScreen.IsOpen, 60 * 30);
         }
@@ -189,16 +198,10 @@ namespace Game.Tests
             dialogueUI.conversationUIElements.defaultNPCSubtitlePanel = Subtitles;
             dialogueUI.conversationUIElements.defaultPCSubtitlePanel = Subtitles;
 
-            GameObject savers = Inactive("Savers");
-            Saver = Child(savers, "Calendar").AddComponent<CalendarSaver>();
-            var customerSaver = Child(savers, "Customers").AddComponent<CustomerSaver>();
+            GameObject savers = BuildSavers();
+            CustomerSaver customerSaver = CustomerSaver;
             var activeSaver = Child(savers, "ActiveCustomer").AddComponent<ActiveCustomerSaver>();
             activeSaver.CurrentActiveCustomerData = new ActiveCustomerData();
-
-            GameObject loaderObject = Inactive("CustomerLoader");
-            Loader = loaderObject.AddComponent<CustomerLoader>();
-            Inspector.Set(Loader, "_customerDatabaseAssetRef", AssetRegistry.NewReference<AssetReferenceT<CustomerDatabase>>(Database));
-            Inspector.Set(customerSaver, "_customerLoader", Loader);
 
             GameObject fadeObject = Inactive("SeatingFade");
             var fade = fadeObject.AddComponent<CustomerSeatingFade>();
@@ -214,6 +217,10 @@ namespace Game.Tests
             Inspector.Set(Manager, "_activeCustomerSaver", activeSaver);
             Inspector.Set(Manager, "_calenders", calendarRefs);
             Inspector.Set(Saver, "_calendarManager", Manager);
+            LuaMethods = calendar.AddComponent<CalendarLuaMethods>();
+            Inspector.Set(LuaMethods, "_calendarSaver", Saver);
+            Inspector.Set(LuaMethods, "_customerLoader", Loader);
+            Inspector.Set(LuaMethods, "_customerEventStarter", Events);
 
             GameObject selectorObject = Inactive("Selector");
             var selector = selectorObject.AddComponent<GameObjectSelector>();
@@ -318,15 +325,10 @@ namespace Game.Tests
             Inspector.Set(DayCard, "_calendarSaver", Saver);
             Inspector.Set(DayCard, "_musicPlayer", music);
             Inspector.Set(DayCard, "_cameraController", cameraController);
-            GameObject clueSaverObject = Child(savers, "UnlockedClues");
-            var unlockedClues = clueSaverObject.AddComponent<UnlockedClues>();
-            unlockedClues.Value = new List<Clue>();
-            var clueSaver = clueSaverObject.AddComponent<UnlockedClueSaver>();
-            Inspector.Set(clueSaver, "_unlockedClues", unlockedClues);
-            Inspector.Set(clueSaver, "_dialogueStarter", Starter);
-            Questionnaire = stage.AddComponent<Questionnaire>();
-            Inspector.Set(Questionnaire, "_questionnaireDatabase", AssetRegistry.NewReference<AssetReferenceT<QuestionnaireDatabase>>(Questionnaires));
-            Inspector.Set(Questionnaire, "_calendarSaver", Saver);
+            Inspector.Set(ClueSaver, "_dialogueStarter", Starter);
+            var clueLua = stage.AddComponent<ClueSystemLuaMethods>();
+            Inspector.Set(clueLua, "_clueLoader", clues);
+            Inspector.Set(clueLua, "_unlockedClues", UnlockedClues);
             var titleCard = card.AddComponent<StartCaseTweenSequence>();
             Inspector.Set(titleCard, "_questionnaire", Questionnaire);
             Inspector.Set(titleCard, "_calendarSaver", Saver);
@@ -349,8 +351,134 @@ namespace Game.Tests
             Inspector.Set(fromHome, "_loadSequences", new List<Object>());
             Inspector.Get<UnityEngine.Events.UnityEvent>(fromHome, "_onBeforeLoad").AddPersistentListener(Manager, nameof(CalendarManager.GoNextDay));
             Inspector.Set(picker.AddComponent<SceneLoadSequencePicker>(), "_fromHome", fromHome);
+            Inspector.Set(picker.GetComponent<SceneLoadSequencePicker>(), "_fromEndGame", fromHome);
 
-            foreach (GameObject root in new[] { picker, card, bell,  canvas, dialogueManager, savers, loaderObject, fadeObject, calendar, selectorObject, dialogue, stage, seaterObject })
+            foreach (GameObject root in new[] { picker, card, bell,  canvas, dialogueManager, savers, fadeObject, calendar, selectorObject, dialogue, stage, seaterObject })
+            {
+                root.SetActive(true);
+            }
+        }
+
+        /// <summary>
+        /// What the bar and the case-end scene both hold: the savers (under the same keys, so their
+        /// data crosses the scene change), the customer loader, the unlocked clues, the case's
+        /// questionnaire and the statistics tracker.
+        /// </summary>
+        private GameObject BuildSavers()
+        {
+            GameObject savers = Inactive("Savers");
+            Saver = Child(savers, "Calendar").AddComponent<CalendarSaver>();
+            CustomerSaver = Child(savers, "Customers").AddComponent<CustomerSaver>();
+            Loader = Child(savers, "CustomerLoader").AddComponent<CustomerLoader>();
+            Inspector.Set(Loader, "_customerDatabaseAssetRef", AssetRegistry.NewReference<AssetReferenceT<CustomerDatabase>>(Database));
+            Inspector.Set(CustomerSaver, "_customerLoader", Loader);
+            GameObject clueObject = Child(savers, "UnlockedClues");
+            UnlockedClues = clueObject.AddComponent<UnlockedClues>();
+            UnlockedClues.Value = new List<Clue>();
+            ClueSaver = clueObject.AddComponent<UnlockedClueSaver>();
+            Inspector.Set(ClueSaver, "_unlockedClues", UnlockedClues);
+            Inspector.Set(ClueSaver, "_clueDatabase", AssetRegistry.NewReference<AssetReferenceT<ClueDatabase>>(Clues));
+            Questionnaire = Child(savers, "Questionnaire").AddComponent<Questionnaire>();
+            Inspector.Set(Questionnaire, "_questionnaireDatabase", AssetRegistry.NewReference<AssetReferenceT<QuestionnaireDatabase>>(Questionnaires));
+            Inspector.Set(Questionnaire, "_calendarSaver", Saver);
+            GameObject statistics = Child(savers, "Statistics");
+            Tracker = statistics.AddComponent<StatisticsTracker>();
+            Tracker.TrackedStatistics = new Statistics();
+            Inspector.Set(statistics.AddComponent<StatisticsSaver>(), "_tracker", Tracker);
+            var recipes = ScriptableObject.CreateInstance<RecipeDatabase>();
+            recipes.RecipeCaseBasedDatabases = Calendars.ConvertAll(_ => new CaseRecipeDatabase { Recipes = new List<AssetReferenceT<DrinkRecipe>>() });
+            foreach ((string field, object value) in new (string, object)[] { ("_unlockedClues", UnlockedClues), ("_clueSaver", ClueSaver), ("_questionnaire", Questionnaire),
+                ("_customerLoader", Loader), ("_customerSaver", CustomerSaver), ("_calendarSaver", Saver), ("_affectionEvents", statistics.AddComponent<ActiveCustomerEvents>()),
+                ("_recipeDatabaseReference", AssetRegistry.NewReference<AssetReferenceT<RecipeDatabase>>(recipes)) })
+            {
+                Inspector.Set(Tracker, field, value);
+            }
+            return savers;
+        }
+
+        /// <summary>A case-0 clue: its asset, the dialogue item Lua UnlockClue names, its entry in the clue database.</summary>
+        public void AddClue(int id, string itemName)
+        {
+            var clue = ScriptableObject.CreateInstance<Clue>();
+            Inspector.Set(clue, "<Id>k__BackingField", id);
+            Clues.Objects[id] = AssetRegistry.NewReference<AssetReferenceT<Clue>>(clue);
+            var item = new Item { id = id, Name = itemName };
+            item.fields.Add(new Field(ClueLoader.CLUE_REFERENCE_ITEM_FIELD_NAME, Clues.Objects[id].AssetGUID, FieldType.Text));
+            Dialogue.items.Add(item);
+        }
+
+        /// <summary>The endings the case-end scene may play on the last case, each a clip of a second behind its gate.</summary>
+        public readonly List<EndingCutsceneData> Endings = new List<EndingCutsceneData>();
+
+        public void AddEnding(string clipName, EndingCutsceneData.LogicGate gate)
+        {
+            var ending = ScriptableObject.CreateInstance<EndingCutsceneData>();
+            ending.BaseLogicGate = gate;
+            var clip = new UnityEngine.Video.VideoClip { name = clipName, length = 1 };
+            Inspector.Set(ending, "_cutscene", AssetRegistry.NewReference<AssetReferenceT<UnityEngine.Video.VideoClip>>(clip));
+            Endings.Add(ending);
+        }
+
+        public GameObject CaseEndPage;
+        public CaseEndInfo Headlines;
+        public Camera CutsceneCamera;
+
+        /// <summary>
+        /// The case-end scene ("CaseEndPhase"): the savers, the statistics page with its newspaper
+        /// headlines, the sequencer that plays the endings, and the button on to the next case.
+        /// </summary>
+        private void BuildCaseEnd()
+        {
+            GameObject savers = BuildSavers();
+            CaseEndPage = Inactive("Main Canvas");
+            var statistics = CaseEndPage.AddComponent<StatisticsUI>();
+            foreach (string field in new[] { "_guiltyObject", "_solvedObject", "_solvedTextObject", "_unsolvedObject", "_unsolvedTextObject" })
+            {
+                Inspector.Set(statistics, field, Child(CaseEndPage, field));
+            }
+            Inspector.Set(statistics, "_otherSuspectProfileImages", new Image[0]);
+            Inspector.Set(statistics, "_questionnaire", Questionnaire);
+            Inspector.Set(statistics, "_tracker", Tracker);
+            Headlines = CaseEndPage.AddComponent<CaseEndInfo>();
+            Inspector.Set(Headlines, "_questionnaire", Questionnaire);
+            Inspector.Set(Headlines, "_tracker", Tracker);
+            foreach (string field in new[] { "_date", "_headline", "_subHeadline", "_caseNumber", "_title", "_suspectQuestion" })
+            {
+                Inspector.Set(Headlines, field, Child(CaseEndPage, field).AddComponent<I2.Loc.Localize>());
+            }
+
+            GameObject sequencerObject = Inactive("CaseEndSequencer");
+            var sequencer = sequencerObject.AddComponent<CaseEndSequencer>();
+            var endings = ScriptableObject.CreateInstance<EndingCutsceneDataCollection>();
+            Inspector.Set(endings, "_possibleCutscenes", Endings);
+            var fade = Child(sequencerObject, "Fade").AddComponent<CustomerSeatingFade>();
+            Inspector.Set(fade, "_fadeIOImage", fade.gameObject.AddComponent<Image>());
+            CutsceneCamera = Child(sequencerObject, "Camera").AddComponent<Camera>();
+            GameObject cutsceneCanvas = Child(sequencerObject, "Cutscene");
+            cutsceneCanvas.AddComponent<CanvasGroup>();
+            foreach ((string field, object value) in new (string, object)[] { ("_mainCanvas", CaseEndPage), ("_calendarSaver", Saver), ("_endingCutsceneDataCollection", endings),
+                ("_screenFading", fade), ("_mainCamera", CutsceneCamera), ("_targetTexture", new RenderTexture(1920, 1080, 0)), ("_canvasGroup", cutsceneCanvas.AddComponent<UICanvasGroup>()),
+                ("_skipText", Child(cutsceneCanvas, "Skip").AddComponent<TMPro.TextMeshProUGUI>()), ("_skipProgressIndicator", Child(cutsceneCanvas, "SkipFill").AddComponent<Image>()) })
+            {
+                Inspector.Set(sequencer, field, value);
+            }
+
+            GameObject nextCase = Child(CaseEndPage, "NextCase");
+            nextCase.AddComponent<UIButton>();
+            var reset = nextCase.AddComponent<ResetOnCase>();
+            foreach ((string field, object value) in new (string, object)[] { ("_calendarSaver", Saver), ("_customerSaver", CustomerSaver), ("_clueUnlockerSaver", ClueSaver),
+                ("_caseSubmittedFlag", "CaseSubmitted"), ("_caseUnlockedFlag", "CaseUnlocked"), ("_calendarUnlockedFlag", "CalendarUnlocked") })
+            {
+                Inspector.Set(reset, field, value);
+            }
+            var toBar = nextCase.AddComponent<SceneLoadSequencer>();
+            Inspector.Set(toBar, "_sceneToLoad", EScenetype.Dialogue);
+            Inspector.Set(toBar, "_fireOnStart", false);
+            Inspector.Set(toBar, "_loadSequences", new List<Object>());
+            Inspector.Get<UnityEngine.Events.UnityEvent>(toBar, "_onBeforeLoad").AddPersistentListener(reset, nameof(ResetOnCase.ResetSavers));
+            Inspector.Set(nextCase.AddComponent<StartLoadSequenceButton>(), "_loadSequenceToStart", toBar);
+
+            foreach (GameObject root in new[] { savers, CaseEndPage, sequencerObject })
             {
                 root.SetActive(true);
             }
