@@ -93,5 +93,30 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             Assert.Equal("Ann", scene.Seats[0].LinkedCustomer.CustomerNameID);
             Assert.Equal("Bob", scene.Seats[1].LinkedCustomer.CustomerNameID);
         }
+    
+        [Fact]
+        public void AConversationsLuaTakesACustomerOffTheCalendar()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann", ESeat.SeatOne);
+            scene.AddCustomer(2, "Bob", ESeat.SeatTwo);
+            scene.AddConversation(1, ("Bob left town this morning.", default)).dialogueEntries[1].userScript =
+                $"RemoveCustomerFromCurrentCalendars(\"{scene.Database.Objects[2].AssetGUID}\")";
+            scene.AddCalendar(scene.Day((1, new EventInfo()), (2, new DayInfo())), scene.Day((2, new DayInfo())), scene.Day((2, new DayInfo())));
+            scene.Load();
+            Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
+
+            DialogueManager.standardDialogueUI.OnContinue();
+            Assert.True(EngineLoop.RunUntil(() => Inspector.Get<bool>(scene.Bell.GetComponent<GameObjectSelectable>(), "_isOccupied"), 60 * 30));
+            Assert.Null(scene.Seats[1].LinkedCustomer);
+            Assert.Empty(scene.Saver.AllCalendarData.Calendars[0].Days[1].Customers);
+            scene.RingBell();
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+            scene.Load();
+
+            Assert.Equal(1, CalendarSaver.CurrentDay);
+            Assert.Null(scene.Seats[1].LinkedCustomer);
+        }
     }
 }
