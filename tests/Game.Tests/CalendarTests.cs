@@ -118,5 +118,31 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             Assert.Equal(1, CalendarSaver.CurrentDay);
             Assert.Null(scene.Seats[1].LinkedCustomer);
         }
+    
+        [Fact]
+        public void AnEndOfDayEventTalksOnceTheBellHasClearedTheBarThenTheDayEnds()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann", ESeat.SeatOne);
+            scene.AddCustomer(4, "Eve");
+            scene.AddConversation(4, ("Closing time, bartender.", default));
+            scene.AddCalendar(scene.Day((1, new DayInfo()), (4, new EventInfo { IsEndOfDayEvent = true })), scene.Day((1, new DayInfo())));
+            scene.Load();
+            EngineLoop.RunSeconds(1.5f);
+            Assert.Equal("Ann", scene.Seats[0].LinkedCustomer.CustomerNameID);
+            Assert.Null(scene.ShownLine);
+
+            scene.RingBell();
+            Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
+
+            Assert.Equal("Closing time, bartender.", scene.ShownLine);
+            Assert.Null(scene.Seats[0].LinkedCustomer);
+            Assert.Empty(scene.Saver.AllCalendarData.CurrentDayData.Customers);
+            Assert.Equal(SceneLoader.DIALOGUESCENE_NAME, EngineLoop.ActiveSceneName);
+
+            DialogueManager.standardDialogueUI.OnContinue();
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+        }
     }
 }

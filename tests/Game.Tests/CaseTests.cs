@@ -50,6 +50,32 @@ namespace Game.Tests
             Assert.False(button.GetComponent<UIButton>().Interactable);
         }
     
+        [Fact]
+        public void InsideAConversationTheSubmitButtonJumpsToTheAccusationAndSubmitAnytimeIsOff()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(DayScene.DetectiveID, "Hugo", ESeat.SeatOne);
+            Conversation talk = scene.AddConversation(DayScene.DetectiveID, ("Anything new?", default), ("Just a drink, then.", default), ("Let's hear it.", ENodeType.SubmitCase));
+            talk.dialogueEntries[1].canSubmitCase = true;
+            scene.AddCalendar(scene.Day((DayScene.DetectiveID, new DayInfo())), scene.Day());
+            scene.Load();
+            GameObject submit = DayScene.Inactive("SubmitCase");
+            submit.AddComponent<UIButton>();
+            submit.AddComponent<SubmitCaseButton>();
+            submit.SetActive(true);
+            scene.Seats[0].GetComponent<GameObjectSelectable>().Interact();
+            Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
+
+            Assert.True(submit.activeSelf);
+            Assert.False(scene.AddSubmitAnytimeButton(out _).GetComponent<UIButton>().Interactable);
+            Assert.True(UIInput.Click(submit));
+            EngineLoop.RunFrames(10);
+
+            Assert.Equal("Let's hear it.", scene.ShownLine);
+            Assert.False(submit.activeSelf);
+        }
+
         /// <summary>
         /// Bob killed Ann. On the last day the detective comes in the morning, hears the player's
         /// finds (two clues unlocked) and accuses the one the player names, then ends the case.
