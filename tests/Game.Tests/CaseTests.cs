@@ -131,7 +131,7 @@ namespace Game.Tests
             Assert.Equal(solved ? "Headline/BobCaught" : "Headline/KillerWalksFree", Inspector.Get<I2.Loc.Localize>(scene.Headlines, "_headline").mTerm);
             Assert.Equal(solved, scene.Tracker.TrackedStatistics.SuccessfulCases.Contains(0));
 
-            UIInput.Click(scene.CaseEndPage.transform.Find("NextCase").gameObject);
+            Assert.True(UIInput.Click(scene.CaseEndPage.transform.Find("NextCase").gameObject));
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.DIALOGUESCENE_NAME && scene.Saver.AllCalendarData != null && !LoadingScreen.IsOpen, 600));
             Assert.Equal((1, 0), (CalendarSaver.CurrentCalendar, CalendarSaver.CurrentDay));
         }

@@ -15,6 +15,7 @@ namespace Game.Tests
     /// loader and savers, the seats, the dialogue starter and the Dialogue Manager, with the
     /// customers and calendars registered as the asset database would hold them. Boot runs the real
     /// boot scene first, so the Save System, the scene loader and the loading screen are the game's.
+    /// Ending a case loads the case-end scene ("CaseEndPhase"), built here too with the same savers.
     /// </summary>
     public class DayScene
     {
@@ -199,7 +200,6 @@ namespace Game.Tests
             dialogueUI.conversationUIElements.defaultPCSubtitlePanel = Subtitles;
 
             GameObject savers = BuildSavers();
-            CustomerSaver customerSaver = CustomerSaver;
             var activeSaver = Child(savers, "ActiveCustomer").AddComponent<ActiveCustomerSaver>();
             activeSaver.CurrentActiveCustomerData = new ActiveCustomerData();
 
@@ -212,7 +212,7 @@ namespace Game.Tests
             Manager = calendar.AddComponent<CalendarManager>();
             Inspector.Set(Manager, "_calendarSaver", Saver);
             Inspector.Set(Manager, "_customerLoader", Loader);
-            Inspector.Set(Manager, "_customerSaver", customerSaver);
+            Inspector.Set(Manager, "_customerSaver", CustomerSaver);
             Inspector.Set(Manager, "_customerSeatingFade", fade);
             Inspector.Set(Manager, "_activeCustomerSaver", activeSaver);
             Inspector.Set(Manager, "_calenders", calendarRefs);
@@ -232,7 +232,7 @@ namespace Game.Tests
             Starter = dialogue.AddComponent<DialogueStarter>();
             Inspector.Set(dialogueLoader, "_calendarSaver", Saver);
             Inspector.Set(dialogueLoader, "_customerLoader", Loader);
-            Inspector.Set(Starter, "_customerSaver", customerSaver);
+            Inspector.Set(Starter, "_customerSaver", CustomerSaver);
             Inspector.Set(Starter, "_activeCustomerSaver", activeSaver);
             Inspector.Set(Starter, "_gameobjectSelector", selector);
             Inspector.Set(Starter, "_calendarSaver", Saver);
