@@ -13,14 +13,14 @@ public class TutorialUnlockCursor : MonoBehaviour
 
     void UnlockCursor()
     {
-        // SetCursorFreed(false) unregisters the camera lock, which is what unlocks the cursor
-        // here.
-        _linkedSection.SetCursorFreed(false);
+        // Freeing the cursor registers the camera lock, so the camera stops following the pointer
+        // while the section runs; leaving the section releases it.
+        _linkedSection.SetCursorFreed(true);
     }
 
     void LockCursor()
     {
-        _linkedSection.SetCursorFreed(true);
+        _linkedSection.SetCursorFreed(false);
     }
 
     private void OnDestroy()
