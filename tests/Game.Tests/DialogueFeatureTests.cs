@@ -64,7 +64,7 @@ namespace Game.Tests
             _continue = Child(panel, "Continue", typeof(Button), typeof(UIElement), typeof(UIButton)).GetComponent<UIButton>();
             _panel.continueButton = _continue.Button ?? _continue.GetComponent<Button>();
             _ui.conversationUIElements.defaultNPCSubtitlePanel = _panel;
-            var bridged = new StringToGameObjectDictionary { { "Continue", _continue.gameObject } };
+            var bridged = new StringToGameObjectDictionary { { "Continue", _continue.gameObject }, { "Typewriter", text } };
             Inspector.Set(ui.AddComponent<StringAccessibleObjectBridge>(), "_bridgedObjects", bridged);
 
             GameObject toggle = Child(main, "AutoPlay", typeof(Toggle), typeof(UIElement), typeof(UIToggle), typeof(Animator));
@@ -279,6 +279,25 @@ namespace Game.Tests
             UIWindow.Back();
             Assert.True(EngineLoop.RunUntil(() => _panel.isOpen, 10));
             Assert.Equal((Line1, true, true, true), (Shown, _ui.conversationUIElements.mainPanel.isOpen, _continue.Interactable, notebook.Interactable));
+        }
+
+        /// <summary>Job 48 from the dialogue: a line's Lua starts a tutorial at a section once that line is typed.</summary>
+        [Fact]
+        public void StartTutorialAtIndex_FromALinesLua_OpensThatSectionOnceTheLineIsTyped()
+        {
+            SettingsManager.DisableTutorials = false;
+            var tutorial = new TutorialScene(0, withCalendarTrigger: false);
+            var lua = tutorial.Shared.gameObject.AddComponent<TutorialLuaMethods>();
+            Inspector.Set(lua, "_tutorialSharedParameters", tutorial.Shared);
+            Inspector.Set(lua, "_bridgedTypewriterObjectName", "Typewriter");
+            _db.conversations[0].dialogueEntries[1].userScript = "StartTutorialAtIndex(3, 1)";
+
+            Start();
+            EngineLoop.RunFrames(10);
+            Assert.Null(tutorial.PopUp);
+            Assert.True(EngineLoop.RunUntil(() => tutorial.PopUp != null && tutorial.PopUp.gameObject.activeSelf, 300));
+            Assert.False(_typewriter.isPlaying);
+            Assert.Equal(("2 / 2", "Tutorial/OpenNotebook"), (tutorial.Page, tutorial.Body));
         }
     }
 }
