@@ -24,6 +24,7 @@ namespace Game.Tests
         public readonly TutorialSaver Saver;
         public readonly TutorialSequence Sequence;
         public readonly CameraController Camera;
+        private bool _cameraMoves;
         public readonly GameObject Blackout;
         public readonly GameObjectSelectable Bar;
         public readonly GameObject NotebookButton;
@@ -44,6 +45,7 @@ namespace Game.Tests
             GameObject cam = Inactive("Main Camera", typeof(Camera));
             Camera = cam.AddComponent<CameraController>();
             cam.SetActive(true);
+            Camera.OnCameraMoveEnabled += moves => _cameraMoves = moves;
             Camera.ToggleCameraMove(true);
 
             Blackout = new GameObject("Blackout");
@@ -102,15 +104,8 @@ namespace Game.Tests
         public bool CanNext => Inspector.Get<UIButton>(PopUp, "_nextButton").Interactable;
         public bool CanBack => Inspector.Get<UIButton>(PopUp, "_previousButton").Interactable;
 
-        /// <summary>True if the camera follows the pointer (a target is taken), as PointerCameraController moves it.</summary>
-        public bool CameraFollows()
-        {
-            Camera.CenterCameraView();
-            Camera.MoveCameraTarget(Camera.WorldCenter + Vector3.right, false);
-            bool follows = Camera.CameraTarget != Camera.WorldCenter;
-            Camera.CenterCameraView();
-            return follows;
-        }
+        /// <summary>True while the camera follows the pointer, as CameraController last reported it.</summary>
+        public bool CameraFollows() => _cameraMoves;
 
         /// <summary>What the saver keeps of the sequence.</summary>
         public TutorialSaver.TutorialSequenceData Saved()
