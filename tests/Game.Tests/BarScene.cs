@@ -252,6 +252,113 @@ namespace Game.Tests
             return clues;
         }
 
+        /// <summary>A customer asset in the database only: not seated today, known from a save.</summary>
+        public Customer AddProfile(int id, string nameId)
+        {
+            Customer customer = NewCustomer(id, nameId);
+            _customerDatabase.Objects[id] = AssetRegistry.NewReference<AssetReferenceT<Customer>>(customer);
+            return customer;
+        }
+
+        /// <summary>The buttons on the main canvas that open the notebook onto a tab, and the tab-cycle input.</summary>
+        public sealed class NotebookButtons
+        {
+            public UIButton OpenProfiles;
+            public UIButton OpenClues;
+            public InputAction Cycle;
+        }
+
+        /// <summary>
+        /// The notebook window prefab (UIWindow, Notebook, tab cycling; tab buttons "ProfilesTabButton" and
+        /// "CluesTabButton", a "Close" button) with its tabs: Profiles (a 1x2 paged grid of profile cards, the
+        /// ProfileLoader), SpecificProfile (a profile card with one favourite slot, previous and next) and Clues
+        /// (the clue details with the give button, its selection and NotebookClues with the give pop-up).
+        /// Cycling runs Clues - Profiles - Clues; right of Clues is Locked. Also the scene's ClueDataCreator.
+        /// </summary>
+        public NotebookButtons AddNotebookWindow()
+        {
+            ClueScene.UIBase();
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            GameObject window = UiChild(prefabs, "Notebook");
+            window.AddComponent<UIWindow>();
+            var notebook = window.AddComponent<Notebook>();
+            var cycle = new InputAction("NotebookCycle", InputActionType.Value);
+            var cycler = window.AddComponent<InputSelectableGroupCycle>();
+            Inspector.Set(cycler, "_cycleInput", InputActionReference.Create(cycle));
+            GameObject Tab(ENotebookTab tab, ENotebookTab left, ENotebookTab right)
+            {
+                GameObject tabObject = UiChild(window, tab.ToString());
+                Set(tabObject.AddComponent<NotebookTab>(), ("_notebook", notebook), ("_tab", tab), ("_groupedInputCycle", cycler), ("_leftTab", left), ("_rightTab", right));
+                return tabObject;
+            }
+            GameObject Card(GameObject parent, string name)
+            {
+                GameObject card = UiChild(parent, name);
+                Set(card.AddComponent<ProfileUI>(), ("_button", card.AddComponent<UIButton>()), ("_profileName", UiChild(card, "Name").AddComponent<Localize>()),
+                    ("_unfoundFavouriteDrinkName", (LocalizedString)"Unfound"), ("_foundFavouriteDrinkNames", new[] { UiChild(UiChild(card, "Favourites"), "Favourite").AddComponent<Localize>() }));
+                return card;
+            }
+            UIButton Button(GameObject parent, string name)
+            {
+                return UiChild(parent, name).AddComponent<UIButton>();
+            }
+
+            GameObject profiles = Tab(ENotebookTab.Profiles, ENotebookTab.Clues, ENotebookTab.Clues);
+            GameObject specific = Tab(ENotebookTab.SpecificProfile, ENotebookTab.Profiles, ENotebookTab.Clues);
+            GameObject clues = Tab(ENotebookTab.Clues, ENotebookTab.Profiles, ENotebookTab.Locked);
+            GameObject rows = UiChild(profiles, "Rows");
+            GameObject row = UiChild(rows, "Row0");
+            UiChild(row, "Entry0").AddComponent<GridEntry>();
+            UiChild(row, "Entry1").AddComponent<GridEntry>();
+            GameObject grid = UiChild(profiles, "Grid");
+            Set(grid.AddComponent<UIGrid>(), ("_rowCount", 1), ("_columnCount", 2), ("_parentLayoutGroup", rows.AddComponent<VerticalLayoutGroup>()), ("_emptyAttachment", Card(prefabs, "Card")));
+            var populator = grid.AddComponent<ProfileGridPopulator>();
+            Set(populator, ("_nextPageButton", Button(profiles, "NextPage")), ("_previousPageButton", Button(profiles, "PreviousPage")));
+            Set(profiles.AddComponent<ProfileLoader>(), ("_profileGridPopulator", populator), ("_ui", Card(specific, "Profile").GetComponent<ProfileUI>()), ("_notebook", notebook),
+                ("_recipeDatabaseReference", ClueScene.Recipes(3)), ("_nextPageButton", Button(specific, "NextProfile")), ("_previousPageButton", Button(specific, "PreviousProfile")));
+
+            GameObject details = ClueScene.ClueObject();
+            details.name = "Details";
+            details.transform.SetParent(clues.transform, false);
+            GameObject give = UiChild(details, "GiveClueButton");
+            var giveButton = give.AddComponent<GiveClueButton>();
+            Set(details.GetComponent<ClueUI>(), ("_giveClueButton", giveButton), ("_givenIndicator", UiChild(details, "Given")), ("_disableOnStart", true));
+            var selection = clues.AddComponent<ClueUISelection>();
+            Set(selection, ("_clueUI", details.GetComponent<ClueUI>()), ("_notebook", notebook));
+            GameObject popUpButton = UiChild(prefabs, "PopUpButton");
+            Inspector.Set(popUpButton.AddComponent<UIPopUpButton>(), "_buttonText", popUpButton.AddComponent<Localize>());
+            GameObject popUp = UiChild(prefabs, "GiveCluePopUp");
+            popUp.SetActive(false);
+            Set(popUp.AddComponent<UIPopUpWindow>(), ("_buttonPrefab", AssetRegistry.NewReference<AssetReference>(popUpButton)), ("_buttonParent", UiChild(popUp, "Buttons").transform));
+            var popUpData = new PopUpData();
+            Set(popUpData, ("_windowAssetRef", AssetRegistry.NewReference<AssetReferenceT<GameObject>>(popUp)), ("_title", (LocalizedString)"Give clue"),
+                ("_message", (LocalizedString)"Show <clue> to <customer>?"), ("_buttonsString", new List<LocalizedString> { "Give", "Cancel" }));
+            var notebookClues = clues.AddComponent<NotebookClues>();
+            Set(notebookClues, ("_selection", selection), ("_giveCluePopup", popUpData));
+            Inspector.Set(giveButton, "_notebookClues", notebookClues);
+            Inspector.Get<UnityEngine.Events.UnityEvent>(give.GetComponent<UIButton>(), "_onPressed").AddPersistentListener(giveButton, nameof(GiveClueButton.OpenPresentPopup));
+            details.SetActive(true);
+
+            foreach ((ENotebookTab tab, string name) in new[] { (ENotebookTab.Profiles, "ProfilesTabButton"), (ENotebookTab.Clues, "CluesTabButton") })
+            {
+                GameObject tabButton = Button(window, name).gameObject;
+                Set(tabButton.AddComponent<OpenNotebookTabButton>(), ("_tabToOpen", tab), ("_notebook", notebook), ("_activeVisual", UiChild(tabButton, "Active")));
+            }
+            Inspector.Set(Button(window, "Close").gameObject.AddComponent<CloseNotebookButton>(), "_notebook", notebook);
+
+            Set(Root("ClueDataCreator").AddComponent<ClueDataCreator>(), ("_unlockedClues", UnlockedClues), ("_unlockedClueSaver", ClueSaver),
+                ("_clueCombinationAssetReference", ClueScene.Combinations()));
+            var windowReference = AssetRegistry.NewReference<AssetReferenceT<GameObject>>(window);
+            UIButton Opener(ENotebookTab tab)
+            {
+                var opener = Root("OpenNotebook" + tab).AddComponent<OpenNotebookButton>();
+                Set(opener, ("_windowReference", windowReference), ("_tabToOpenOnto", tab));
+                return opener.GetComponent<UIButton>();
+            }
+            return new NotebookButtons { OpenProfiles = Opener(ENotebookTab.Profiles), OpenClues = Opener(ENotebookTab.Clues), Cycle = cycle };
+        }
+
         /// <summary>Selects the seat and presses the interact action, as the player does with a gamepad.</summary>
         public void Talk(Seat seat)
         {
@@ -453,6 +560,13 @@ namespace Game.Tests
         private static GameObject Child(GameObject parent, string name)
         {
             var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        private static GameObject UiChild(GameObject parent, string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent.transform, false);
             return go;
         }

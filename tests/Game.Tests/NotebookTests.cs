@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using I2.Loc;
 using Stubs.Addressables;
 using UnityEngine.InputSystem;
 using Stubs.Engine;
@@ -145,6 +147,105 @@ namespace Game.Tests
             EngineLoop.RunFrames(5);
 
             Assert.DoesNotContain(EngineLoop.AllGameObjects, go => go.name == "ClueUI(Clone)");
+        }
+
+        /// <summary>Clicks a button that opens the notebook window and waits until the window stands on the stack.</summary>
+        private static Notebook OpenNotebook(UIButton opener)
+        {
+            Assert.True(UIInput.Click(opener.gameObject));
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<Notebook>() != null, 60));
+            EngineLoop.RunFrames(2);
+            return Object.FindObjectOfType<Notebook>();
+        }
+
+        private static string[] ShownTabs(Notebook notebook)
+        {
+            return notebook.GetComponentsInChildren<NotebookTab>(true).Where(tab => tab.gameObject.activeSelf).Select(tab => tab.name).ToArray();
+        }
+
+        private static GameObject Part(Component root, string path)
+        {
+            return root.transform.Find(path).gameObject;
+        }
+
+        [Fact]
+        public void NotebookOpensOnItsTabSwitchesAndCyclesTabsAndClosesOrLocks()
+        {
+            BarScene bar = BarScene.Build();
+            BarScene.NotebookButtons buttons = bar.AddNotebookWindow();
+            bar.Start();
+
+            Notebook notebook = OpenNotebook(buttons.OpenProfiles);
+            Assert.Same(notebook.GetComponent<UIWindow>(), UICanvas.GetCanvasWindowStack(ECanvasType.Main).TopWindow);
+            Assert.Equal(new[] { "Profiles" }, ShownTabs(notebook));
+
+            UIInput.Click(Part(notebook, "CluesTabButton"));
+            Assert.Equal(new[] { "Clues" }, ShownTabs(notebook));
+            Assert.True(Part(notebook, "CluesTabButton/Active").activeSelf);
+            Assert.False(Part(notebook, "ProfilesTabButton/Active").activeSelf);
+
+            InputSimulator.Perform(buttons.Cycle, -1f);
+            Assert.Equal(new[] { "Profiles" }, ShownTabs(notebook));
+            Assert.True(Part(notebook, "ProfilesTabButton/Active").activeSelf);
+            InputSimulator.Perform(buttons.Cycle, 1f);
+            Assert.Equal(new[] { "Clues" }, ShownTabs(notebook));
+
+            UIInput.Click(Part(notebook, "Close"));
+            Assert.False(notebook.gameObject.activeSelf);
+
+            // Opened again onto a tab (as the tab buttons and the reward pop-up do), then cycled right of Clues.
+            notebook.OpenTab(ENotebookTab.Clues);
+            Assert.True(notebook.gameObject.activeSelf);
+            InputSimulator.Perform(buttons.Cycle, 1f);
+            Assert.False(notebook.gameObject.activeSelf);
+            Assert.Empty(ShownTabs(notebook));
+        }
+
+        /// <summary>The names on the profile cards shown on the grid's page, in order.</summary>
+        private static string[] Cards(Notebook notebook)
+        {
+            return notebook.GetComponentsInChildren<GridEntry>(true).Where(entry => entry.Attached && entry.Attachment.activeSelf)
+                .Select(entry => entry.Attachment.transform.Find("Name").GetComponent<Localize>().mTerm).ToArray();
+        }
+
+        [Fact]
+        public void ProfilesTabPagesThroughTheCustomersMetInTheSaveAndOpensOneWithItsFoundFavourite()
+        {
+            BarScene bar = BarScene.Build();
+            foreach ((int id, string name) in new[] { (1, "Bob"), (2, "Ann"), (3, "Cid"), (4, "Dan") })
+            {
+                Customer customer = bar.AddProfile(id, name);
+                Inspector.Get<List<AffectionPerRecipe>>(customer, "_recipeAffection").Add(new AffectionPerRecipe { RecipeID = id - 1, Favourite = true });
+            }
+            BarScene.NotebookButtons buttons = bar.AddNotebookWindow();
+            var met = new AllCustomersSaveData();
+            foreach (int id in new[] { 1, 3, 4 })
+            {
+                met.CustomerData.Add(new Customer.CustomerData(id));
+            }
+            met.CustomerData[1].FoundDrinkIds.Add(2);
+            var saved = new PixelCrushers.SavedGameData();
+            saved.SetData("CustomerSaver", PixelCrushers.SaveSystem.NoSceneIndex, PixelCrushers.SaveSystem.Serialize(met));
+            bar.Start(saved);
+
+            Notebook notebook = OpenNotebook(buttons.OpenProfiles);
+            Assert.True(EngineLoop.RunUntil(() => notebook.GetComponentInChildren<ProfileGridPopulator>().DonePopulatingProfile, 120));
+            Assert.Equal(new[] { "Bob", "Cid" }, Cards(notebook));
+            Assert.False(Part(notebook, "Profiles/PreviousPage").activeSelf);
+            UIInput.Click(Part(notebook, "Profiles/NextPage"));
+            Assert.Equal(new[] { "Dan" }, Cards(notebook));
+            Assert.False(Part(notebook, "Profiles/NextPage").activeSelf);
+
+            UIInput.Click(notebook.GetComponentsInChildren<ProfileUI>().First().gameObject);
+            Assert.True(EngineLoop.RunUntil(() => notebook.ActiveTab == ENotebookTab.SpecificProfile, 60));
+            Assert.Equal(new[] { "SpecificProfile" }, ShownTabs(notebook));
+            Transform profile = notebook.transform.Find("SpecificProfile/Profile");
+            Assert.Equal(new[] { "Dan", "Unfound" }, new[] { "Name", "Favourites/Favourite" }.Select(part => profile.Find(part).GetComponent<Localize>().mTerm));
+            Assert.False(Part(notebook, "SpecificProfile/NextProfile").activeSelf);
+
+            UIInput.Click(Part(notebook, "SpecificProfile/PreviousProfile"));
+            Assert.Equal(new[] { "Cid", "Drink2" }, new[] { "Name", "Favourites/Favourite" }.Select(part => profile.Find(part).GetComponent<Localize>().mTerm));
+            Assert.True(Part(notebook, "SpecificProfile/NextProfile").activeSelf);
         }
     }
 }
