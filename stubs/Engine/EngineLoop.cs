@@ -179,10 +179,12 @@ namespace Stubs.Engine
             }
         }
 
-        /// <summary>As in Unity, a parent's OnDestroy runs before its children's, while they still exist.</summary>
+        /// <summary>As in Unity, a parent's OnDestroy runs before its children's, while they still exist, and
+        /// each component's OnDestroy still finds its siblings: they are marked destroyed after all have run.</summary>
         private static void DestroyTree(GameObject go)
         {
-            foreach (Component c in go._components.ToArray())
+            Component[] components = go._components.ToArray();
+            foreach (Component c in components)
             {
                 if (c is MonoBehaviour mb)
                 {
@@ -190,6 +192,9 @@ namespace Stubs.Engine
                     if (c._awoken) Messages.Send(c, "OnDestroy", null);
                     CancelScheduled(mb);
                 }
+            }
+            foreach (Component c in components)
+            {
                 c._destroyed = true;
                 PendingStart.Remove(c);
             }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using I2.Loc;
+using PixelCrushers.CustomEnum;
+using PixelCrushers.DialogueSystem;
 using Stubs.Addressables;
 using UnityEngine.InputSystem;
 using Stubs.Engine;
@@ -246,6 +248,59 @@ namespace Game.Tests
             UIInput.Click(Part(notebook, "SpecificProfile/PreviousProfile"));
             Assert.Equal(new[] { "Cid", "Drink2" }, new[] { "Name", "Favourites/Favourite" }.Select(part => profile.Find(part).GetComponent<Localize>().mTerm));
             Assert.True(Part(notebook, "SpecificProfile/NextProfile").activeSelf);
+        }
+
+        [Fact]
+        public void GiveClueButtonShowsOnlyWhileTheLineAllowsCluesAndAGivenClueIsMarked()
+        {
+            BarScene bar = BarScene.Build();
+            DialogueDatabase db = BarScene.NewDialogue("Bob");
+            BarScene.Line(db, 1, false, "Hello there.", 2).canGiveClues = true;
+            BarScene.Line(db, 2, true, "Goodbye");
+            DialogueEntry reaction = BarScene.Line(db, 7, false, "That's my knife!", 1);
+            reaction.nodeType = ENodeType.PresentClue;
+            reaction.clueName = "Case0Knife";
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
+            Clue knife = bar.AddClue("Case0Knife", 40);
+            BarScene.NotebookButtons buttons = bar.AddNotebookWindow();
+            foreach (string term in new[] { "Show <clue> to <customer>?", "Bob", "Case0Knife" })
+            {
+                bar.Languages.mSource.AddTerm(term, term);
+            }
+            bar.Start();
+            bar.UnlockedClues.UnlockAsync(bar.ClueLoader.GetLoadedClueKey("Case0Knife"));
+            bar.Talk(bar.Seats[0]);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "Hello there.", 600));
+            EngineLoop.RunSeconds(1f);
+
+            Assert.True(buttons.OpenClues.Interactable);
+            Notebook notebook = OpenNotebook(buttons.OpenClues);
+            Assert.Equal(new[] { "Clues" }, ShownTabs(notebook));
+            notebook.GetComponentInChildren<ClueUISelection>().ShowClueUI(knife);
+            Assert.True(Part(notebook, "Clues/Details/GiveClueButton").activeInHierarchy);
+            Assert.False(Part(notebook, "Clues/Details/Given").activeSelf);
+
+            UIInput.Click(Part(notebook, "Clues/Details/GiveClueButton"));
+            UIPopUpWindow popUp = null;
+            Assert.True(EngineLoop.RunUntil(() => (popUp = Object.FindObjectOfType<UIPopUpWindow>()) != null && popUp.gameObject.activeSelf, 60));
+            UIInput.Click(popUp.Buttons[0].gameObject);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "That's my knife!" && notebook == null, 120));
+            Assert.False(buttons.OpenClues.Interactable);
+
+            notebook = OpenNotebook(buttons.OpenProfiles);
+            UIInput.Click(Part(notebook, "CluesTabButton"));
+            notebook.GetComponentInChildren<ClueUISelection>().ShowClueUI(knife);
+            Assert.True(Part(notebook, "Clues/Details").activeSelf);
+            Assert.False(Part(notebook, "Clues/Details/GiveClueButton").activeSelf);
+
+            UIInput.Click(buttons.OpenProfiles.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => notebook == null, 60));
+            bar.Continue();
+            Assert.Equal("Hello there.", bar.SubtitleText);
+            notebook = OpenNotebook(buttons.OpenClues);
+            notebook.GetComponentInChildren<ClueUISelection>().ShowClueUI(knife);
+            Assert.True(Part(notebook, "Clues/Details/GiveClueButton").activeInHierarchy);
+            Assert.True(Part(notebook, "Clues/Details/Given").activeSelf);
         }
     }
 }
