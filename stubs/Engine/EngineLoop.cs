@@ -123,7 +123,8 @@ namespace Stubs.Engine
                 {
                     if (c._destroyed || !go.activeInHierarchy) continue;
                     Awake(c);
-                    if (!(c is Behaviour b) || b.enabled)
+                    // As in Unity, an object that deactivates itself in Awake gets no OnEnable, nor do its children.
+                    if ((!(c is Behaviour b) || b.enabled) && go.activeInHierarchy)
                     {
                         if (c is Behaviour) Enable(c);
                     }
@@ -139,6 +140,7 @@ namespace Stubs.Engine
             }
             foreach (Transform child in go.transform._children.ToArray())
             {
+                if (active && !go.activeInHierarchy) break;
                 if (child.gameObject.activeSelf && !child.gameObject._destroyed) PropagateActivation(child.gameObject, active);
             }
         }

@@ -260,6 +260,18 @@ namespace Game.Tests
             return customer;
         }
 
+        /// <summary>The case's questionnaire (loaded for the saved case) with the objective tips, and the Lua functions' link to it.</summary>
+        public void AddTips(params string[] tips)
+        {
+            var data = ScriptableObject.CreateInstance<QuestionnaireData>();
+            Inspector.Set(data, "_tipCurrentObjective", tips.Select(tip => (LocalizedString)tip).ToList());
+            var database = ScriptableObject.CreateInstance<QuestionnaireDatabase>();
+            database.QuestionnairePerCase.Add(AssetRegistry.NewReference<AssetReferenceT<QuestionnaireData>>(data));
+            var questionnaire = Root("Questionnaire").AddComponent<Questionnaire>();
+            Set(questionnaire, ("_questionnaireDatabase", AssetRegistry.NewReference<AssetReferenceT<QuestionnaireDatabase>>(database)), ("_calendarSaver", CalendarSaver));
+            Inspector.Set(Starter.GetComponent<DialogueLuaFunctions>(), "_questionnaire", questionnaire);
+        }
+
         /// <summary>The buttons on the main canvas that open the notebook onto a tab, and the tab-cycle input.</summary>
         public sealed class NotebookButtons
         {
@@ -269,11 +281,12 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The notebook window prefab (UIWindow, Notebook, tab cycling; tab buttons "ProfilesTabButton" and
-        /// "CluesTabButton", a "Close" button) with its tabs: Profiles (a 1x2 paged grid of profile cards, the
+        /// The notebook window prefab (UIWindow, Notebook, tab cycling; tab buttons "ProfilesTabButton",
+        /// "CluesTabButton", "TipsTabButton", a "Close" button) with its tabs: Profiles (a 1x2 paged grid of profile cards, the
         /// ProfileLoader), SpecificProfile (a profile card with one favourite slot, previous and next) and Clues
-        /// (the clue details with the give button, its selection and NotebookClues with the give pop-up).
-        /// Cycling runs Clues - Profiles - Clues; right of Clues is Locked. Also the scene's ClueDataCreator.
+        /// (the clue details with the give button, its selection and NotebookClues with the give pop-up) and Tips
+        /// (the current objective; needs AddTips). Cycling runs Clues - Profiles - Clues; right of Clues is Locked.
+        /// Also the scene's ClueDataCreator.
         /// </summary>
         public NotebookButtons AddNotebookWindow()
         {
@@ -340,7 +353,9 @@ namespace Game.Tests
             Inspector.Get<UnityEngine.Events.UnityEvent>(give.GetComponent<UIButton>(), "_onPressed").AddPersistentListener(giveButton, nameof(GiveClueButton.OpenPresentPopup));
             details.SetActive(true);
 
-            foreach ((ENotebookTab tab, string name) in new[] { (ENotebookTab.Profiles, "ProfilesTabButton"), (ENotebookTab.Clues, "CluesTabButton") })
+            GameObject tips = Tab(ENotebookTab.Tips, ENotebookTab.Clues, ENotebookTab.Profiles);
+            Inspector.Set(tips.AddComponent<TipsInfo>(), "_currentObjective", UiChild(tips, "Objective").AddComponent<Localize>());
+            foreach ((ENotebookTab tab, string name) in new[] { (ENotebookTab.Profiles, "ProfilesTabButton"), (ENotebookTab.Clues, "CluesTabButton"), (ENotebookTab.Tips, "TipsTabButton") })
             {
                 GameObject tabButton = Button(window, name).gameObject;
                 Set(tabButton.AddComponent<OpenNotebookTabButton>(), ("_tabToOpen", tab), ("_notebook", notebook), ("_activeVisual", UiChild(tabButton, "Active")));

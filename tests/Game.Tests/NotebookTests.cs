@@ -302,5 +302,35 @@ namespace Game.Tests
             Assert.True(Part(notebook, "Clues/Details/GiveClueButton").activeInHierarchy);
             Assert.True(Part(notebook, "Clues/Details/Given").activeSelf);
         }
+
+        [Fact]
+        public void TipsTabShowsTheObjectiveTheDialogueHasReached()
+        {
+            BarScene bar = BarScene.Build();
+            DialogueDatabase db = BarScene.NewDialogue("Bob");
+            BarScene.Line(db, 1, false, "Hello there.", 2).userScript = "NextObjective()";
+            BarScene.Line(db, 2, false, "Find the knife.");
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
+            bar.AddTips("TipTalkToBob", "TipFindKnife");
+            BarScene.NotebookButtons buttons = bar.AddNotebookWindow();
+            bar.Start();
+
+            Notebook notebook = OpenNotebook(buttons.OpenProfiles);
+            UIInput.Click(Part(notebook, "TipsTabButton"));
+            EngineLoop.RunFrame();
+            Assert.Equal(new[] { "Tips" }, ShownTabs(notebook));
+            Assert.Equal("TipTalkToBob", Part(notebook, "Tips/Objective").GetComponent<Localize>().mTerm);
+            UIInput.Click(buttons.OpenProfiles.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => notebook == null, 60));
+
+            bar.Talk(bar.Seats[0]);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "Hello there.", 600));
+            bar.Continue();
+            Assert.Equal("Find the knife.", bar.SubtitleText);
+            notebook = OpenNotebook(buttons.OpenProfiles);
+            UIInput.Click(Part(notebook, "TipsTabButton"));
+            EngineLoop.RunFrame();
+            Assert.Equal("TipFindKnife", Part(notebook, "Tips/Objective").GetComponent<Localize>().mTerm);
+        }
     }
 }
