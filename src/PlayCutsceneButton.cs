@@ -39,6 +39,8 @@ public class PlayCutsceneButton : MonoBehaviour
             return;
         }
 
-        _cutscenePlayer.PlayCaseCutscene(_caseIndex);
+        // A replay plays the clip alone: the animated calendar belongs to the case's start and its
+        // transition group is gone once that day has begun.
+        _cutscenePlayer.PlayCaseCutscene(_caseIndex, false);
     }
 }

@@ -62,20 +62,34 @@ namespace Game.Tests
             Assert.Equal(new[] { "Drink0", "Drink1" }, RecipeTerms(left));
         }
 
-        [Fact]
-        public void PlayCutsceneButtonReplaysTheChosenCasesClipAndGivesControlBackAfterIt()
+        /// <summary>
+        /// The home phase's cutscene player with its replay button, the video camera, the selector it locks and the
+        /// animated calendar (StartCaseDayTweenSequence over "Calendar" with "Previous"/"Current" month labels and a
+        /// full-screen "Fade"); case 0 plays Case0Intro, case 1 Case1Intro after the calendar rolls from month 11 to 1.
+        /// </summary>
+        private static (PlayCutsceneButton replay, Camera videoCamera, GameObjectSelector selector, GameObject calendar) CutsceneHome()
         {
             UIBase();
             var loading = Inactive("LoadingScreen");
             Add<LoadingScreen>(loading, "_canvasGroup", loading.AddComponent<CanvasGroup>(), "_parent", Inactive("Content", loading));
             loading.SetActive(true);
-            var clips = new[] { new VideoClip { name = "Case0Intro", length = 4 }, new VideoClip { name = "Case1Intro", length = 4 } };
             var database = ScriptableObject.CreateInstance<CutsceneCaseDatabase>();
-            foreach (VideoClip clip in clips)
+            foreach (string clip in new[] { "Case0Intro", "Case1Intro" })
             {
-                database.CutscenesPerCase.Add(new CaseCutsceneData { VideoClipAssetRef = AssetRegistry.NewReference<AssetReferenceT<VideoClip>>(clip) });
+                database.CutscenesPerCase.Add(new CaseCutsceneData { VideoClipAssetRef = AssetRegistry.NewReference<AssetReferenceT<VideoClip>>(new VideoClip { name = clip, length = 4 }),
+                    StartingMonth = 11, EndingMonth = 1 });
             }
             var home = Inactive("HomePhase", null, true);
+            var calendarSaver = Add<CalendarSaver>(home);
+            var calendar = Inactive("Calendar", home, true);
+            var worldCamera = Inactive("WorldCamera", home);
+            var calendarSequence = Add<StartCaseDayTweenSequence>(home, "_calendarSaver", calendarSaver,
+                "_cameraController", Add<CameraController>(worldCamera, "_camera", Add<Camera>(worldCamera)),
+                "_dayTransitionGroup", new ObjectDuration<CanvasGroup> { Object = calendar.AddComponent<CanvasGroup>() },
+                "_dayIndexLayout", new ObjectDuration<RectTransform> { Object = (RectTransform)calendar.transform },
+                "_fullFade", new ObjectDuration<UnityEngine.UI.Image> { Object = Add<UnityEngine.UI.Image>(Inactive("Fade", calendar, true)) },
+                "_previousDayIndexText", Add<TMPro.TextMeshProUGUI>(Inactive("Previous", calendar, true)),
+                "_currentDayIndexText", Add<TMPro.TextMeshProUGUI>(Inactive("Current", calendar, true)), "_timeSkippedText", Add<Localize>(Inactive("Skipped", calendar, true)));
             var selector = Inactive("Dormant").AddComponent<GameObjectSelector>();
             var videoCamera = Add<Camera>(Inactive("VideoCamera", home));
             var canvas = Inactive("CutsceneCanvas", home, true);
@@ -84,21 +98,63 @@ namespace Game.Tests
                 "_skipProgressIndicator", Add<UnityEngine.UI.Image>(Inactive("SkipProgress", home, true)), "_videoplayerCamera", videoCamera,
                 "_videoCanvasGroup", canvas.GetComponent<CanvasGroup>(), "_blackBarCanvasGroup", home.AddComponent<CanvasGroup>(),
                 "_titleCardCanvasGroup", Inactive("TitleCard", home).AddComponent<CanvasGroup>(), "_gameObjectSelector", selector,
-                "_cutsceneSceneDatabase", AssetRegistry.NewReference<AssetReferenceT<CutsceneCaseDatabase>>(database));
+                "_startCaseDayTweenSequence", calendarSequence, "_cutsceneSceneDatabase", AssetRegistry.NewReference<AssetReferenceT<CutsceneCaseDatabase>>(database));
             var replay = Button<PlayCutsceneButton>(home, "PlayCutscene");
-            canvas.SetActive(true);
+            foreach (GameObject part in new[] { canvas, calendar, worldCamera })
+            {
+                part.SetActive(true);
+            }
             home.SetActive(true);
             EngineLoop.RunFrames(2);
+            return (replay, videoCamera, selector, calendar);
+        }
+
+        [Fact]
+        public void PlayCutsceneButtonReplaysTheChosenCasesClipAndGivesControlBackAfterIt()
+        {
+            var (replay, videoCamera, selector, _) = CutsceneHome();
 
             replay.SetCaseIndex(0);
             UIInput.Click(replay.gameObject);
             Assert.True(EngineLoop.RunUntil(() => videoCamera.GetComponent<VideoPlayer>()?.isPlaying == true, 60));
-            Assert.Same(clips[0], videoCamera.GetComponent<VideoPlayer>().clip);
+            Assert.Equal("Case0Intro", videoCamera.GetComponent<VideoPlayer>().clip.name);
             Assert.True(Inspector.Get<bool>(selector, "_locked"));
 
             EngineLoop.RunSeconds(5f);
             Assert.Null(videoCamera.GetComponent<VideoPlayer>());
             Assert.False(Inspector.Get<bool>(selector, "_locked"));
+        }
+
+        [Fact]
+        public void ALaterCaseStartsWithTheCalendarRollingToItsMonthAndItsReplayPlaysTheClipAgain()
+        {
+            var (replay, videoCamera, selector, calendar) = CutsceneHome();
+
+            new AllCalendarData(null, 1);
+            EngineLoop.RunFrames(3);
+            Assert.Equal(1f, calendar.GetComponent<CanvasGroup>().alpha);
+            Assert.Equal(new[] { "11", "12" }, Months(calendar));
+            Assert.True(EngineLoop.RunUntil(() => Months(calendar)[1] == "1", 600));
+            Assert.Equal(new[] { "12", "1" }, Months(calendar));
+            Assert.Null(videoCamera.GetComponent<VideoPlayer>());
+            Assert.True(EngineLoop.RunUntil(() => videoCamera.GetComponent<VideoPlayer>()?.isPlaying == true, 600));
+            Assert.Equal("Case1Intro", videoCamera.GetComponent<VideoPlayer>().clip.name);
+            Assert.True(calendar == null);
+            EngineLoop.RunSeconds(5f);
+            Assert.False(Inspector.Get<bool>(selector, "_locked"));
+
+            replay.SetCaseIndex(1);
+            UIInput.Click(replay.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => videoCamera.GetComponent<VideoPlayer>()?.isPlaying == true, 60));
+            Assert.Equal("Case1Intro", videoCamera.GetComponent<VideoPlayer>().clip.name);
+            EngineLoop.RunSeconds(5f);
+            Assert.Null(videoCamera.GetComponent<VideoPlayer>());
+            Assert.False(Inspector.Get<bool>(selector, "_locked"));
+        }
+
+        private static string[] Months(GameObject calendar)
+        {
+            return new[] { "Previous", "Current" }.Select(label => calendar.transform.Find(label).GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
         }
 
         [Fact]
