@@ -123,7 +123,8 @@ namespace Stubs.Engine
                 {
                     if (c._destroyed || !go.activeInHierarchy) continue;
                     Awake(c);
-                    if (!(c is Behaviour b) || b.enabled)
+                    // As in Unity, an object that deactivates itself in Awake gets no OnEnable, nor do its children.
+                    if ((!(c is Behaviour b) || b.enabled) && go.activeInHierarchy)
                     {
                         if (c is Behaviour) Enable(c);
                     }
@@ -139,6 +140,7 @@ namespace Stubs.Engine
             }
             foreach (Transform child in go.transform._children.ToArray())
             {
+                if (active && !go.activeInHierarchy) break;
                 if (child.gameObject.activeSelf && !child.gameObject._destroyed) PropagateActivation(child.gameObject, active);
             }
         }
@@ -179,10 +181,12 @@ namespace Stubs.Engine
             }
         }
 
-        /// <summary>As in Unity, a parent's OnDestroy runs before its children's, while they still exist.</summary>
+        /// <summary>As in Unity, a parent's OnDestroy runs before its children's, while they still exist, and
+        /// each component's OnDestroy still finds its siblings: they are marked destroyed after all have run.</summary>
         private static void DestroyTree(GameObject go)
         {
-            foreach (Component c in go._components.ToArray())
+            Component[] components = go._components.ToArray();
+            foreach (Component c in components)
             {
                 if (c is MonoBehaviour mb)
                 {
@@ -190,6 +194,9 @@ namespace Stubs.Engine
                     if (c._awoken) Messages.Send(c, "OnDestroy", null);
                     CancelScheduled(mb);
                 }
+            }
+            foreach (Component c in components)
+            {
                 c._destroyed = true;
                 PendingStart.Remove(c);
             }

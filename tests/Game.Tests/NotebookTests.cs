@@ -1,4 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
+using I2.Loc;
+using PixelCrushers.CustomEnum;
+using PixelCrushers.DialogueSystem;
 using Stubs.Addressables;
 using UnityEngine.InputSystem;
 using Stubs.Engine;
@@ -58,20 +62,34 @@ namespace Game.Tests
             Assert.Equal(new[] { "Drink0", "Drink1" }, RecipeTerms(left));
         }
 
-        [Fact]
-        public void PlayCutsceneButtonReplaysTheChosenCasesClipAndGivesControlBackAfterIt()
+        /// <summary>
+        /// The home phase's cutscene player with its replay button, the video camera, the selector it locks and the
+        /// animated calendar (StartCaseDayTweenSequence over "Calendar" with "Previous"/"Current" month labels and a
+        /// full-screen "Fade"); case 0 plays Case0Intro, case 1 Case1Intro after the calendar rolls from month 11 to 1.
+        /// </summary>
+        private static (PlayCutsceneButton replay, Camera videoCamera, GameObjectSelector selector, GameObject calendar) CutsceneHome()
         {
             UIBase();
             var loading = Inactive("LoadingScreen");
             Add<LoadingScreen>(loading, "_canvasGroup", loading.AddComponent<CanvasGroup>(), "_parent", Inactive("Content", loading));
             loading.SetActive(true);
-            var clips = new[] { new VideoClip { name = "Case0Intro", length = 4 }, new VideoClip { name = "Case1Intro", length = 4 } };
             var database = ScriptableObject.CreateInstance<CutsceneCaseDatabase>();
-            foreach (VideoClip clip in clips)
+            foreach (string clip in new[] { "Case0Intro", "Case1Intro" })
             {
-                database.CutscenesPerCase.Add(new CaseCutsceneData { VideoClipAssetRef = AssetRegistry.NewReference<AssetReferenceT<VideoClip>>(clip) });
+                database.CutscenesPerCase.Add(new CaseCutsceneData { VideoClipAssetRef = AssetRegistry.NewReference<AssetReferenceT<VideoClip>>(new VideoClip { name = clip, length = 4 }),
+                    StartingMonth = 11, EndingMonth = 1 });
             }
             var home = Inactive("HomePhase", null, true);
+            var calendarSaver = Add<CalendarSaver>(home);
+            var calendar = Inactive("Calendar", home, true);
+            var worldCamera = Inactive("WorldCamera", home);
+            var calendarSequence = Add<StartCaseDayTweenSequence>(home, "_calendarSaver", calendarSaver,
+                "_cameraController", Add<CameraController>(worldCamera, "_camera", Add<Camera>(worldCamera)),
+                "_dayTransitionGroup", new ObjectDuration<CanvasGroup> { Object = calendar.AddComponent<CanvasGroup>() },
+                "_dayIndexLayout", new ObjectDuration<RectTransform> { Object = (RectTransform)calendar.transform },
+                "_fullFade", new ObjectDuration<UnityEngine.UI.Image> { Object = Add<UnityEngine.UI.Image>(Inactive("Fade", calendar, true)) },
+                "_previousDayIndexText", Add<TMPro.TextMeshProUGUI>(Inactive("Previous", calendar, true)),
+                "_currentDayIndexText", Add<TMPro.TextMeshProUGUI>(Inactive("Current", calendar, true)), "_timeSkippedText", Add<Localize>(Inactive("Skipped", calendar, true)));
             var selector = Inactive("Dormant").AddComponent<GameObjectSelector>();
             var videoCamera = Add<Camera>(Inactive("VideoCamera", home));
             var canvas = Inactive("CutsceneCanvas", home, true);
@@ -80,21 +98,63 @@ namespace Game.Tests
                 "_skipProgressIndicator", Add<UnityEngine.UI.Image>(Inactive("SkipProgress", home, true)), "_videoplayerCamera", videoCamera,
                 "_videoCanvasGroup", canvas.GetComponent<CanvasGroup>(), "_blackBarCanvasGroup", home.AddComponent<CanvasGroup>(),
                 "_titleCardCanvasGroup", Inactive("TitleCard", home).AddComponent<CanvasGroup>(), "_gameObjectSelector", selector,
-                "_cutsceneSceneDatabase", AssetRegistry.NewReference<AssetReferenceT<CutsceneCaseDatabase>>(database));
+                "_startCaseDayTweenSequence", calendarSequence, "_cutsceneSceneDatabase", AssetRegistry.NewReference<AssetReferenceT<CutsceneCaseDatabase>>(database));
             var replay = Button<PlayCutsceneButton>(home, "PlayCutscene");
-            canvas.SetActive(true);
+            foreach (GameObject part in new[] { canvas, calendar, worldCamera })
+            {
+                part.SetActive(true);
+            }
             home.SetActive(true);
             EngineLoop.RunFrames(2);
+            return (replay, videoCamera, selector, calendar);
+        }
+
+        [Fact]
+        public void PlayCutsceneButtonReplaysTheChosenCasesClipAndGivesControlBackAfterIt()
+        {
+            var (replay, videoCamera, selector, _) = CutsceneHome();
 
             replay.SetCaseIndex(0);
             UIInput.Click(replay.gameObject);
             Assert.True(EngineLoop.RunUntil(() => videoCamera.GetComponent<VideoPlayer>()?.isPlaying == true, 60));
-            Assert.Same(clips[0], videoCamera.GetComponent<VideoPlayer>().clip);
+            Assert.Equal("Case0Intro", videoCamera.GetComponent<VideoPlayer>().clip.name);
             Assert.True(Inspector.Get<bool>(selector, "_locked"));
 
             EngineLoop.RunSeconds(5f);
             Assert.Null(videoCamera.GetComponent<VideoPlayer>());
             Assert.False(Inspector.Get<bool>(selector, "_locked"));
+        }
+
+        [Fact]
+        public void ALaterCaseStartsWithTheCalendarRollingToItsMonthAndItsReplayPlaysTheClipAgain()
+        {
+            var (replay, videoCamera, selector, calendar) = CutsceneHome();
+
+            new AllCalendarData(null, 1);
+            EngineLoop.RunFrames(3);
+            Assert.Equal(1f, calendar.GetComponent<CanvasGroup>().alpha);
+            Assert.Equal(new[] { "11", "12" }, Months(calendar));
+            Assert.True(EngineLoop.RunUntil(() => Months(calendar)[1] == "1", 600));
+            Assert.Equal(new[] { "12", "1" }, Months(calendar));
+            Assert.Null(videoCamera.GetComponent<VideoPlayer>());
+            Assert.True(EngineLoop.RunUntil(() => videoCamera.GetComponent<VideoPlayer>()?.isPlaying == true, 600));
+            Assert.Equal("Case1Intro", videoCamera.GetComponent<VideoPlayer>().clip.name);
+            Assert.True(calendar == null);
+            EngineLoop.RunSeconds(5f);
+            Assert.False(Inspector.Get<bool>(selector, "_locked"));
+
+            replay.SetCaseIndex(1);
+            UIInput.Click(replay.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => videoCamera.GetComponent<VideoPlayer>()?.isPlaying == true, 60));
+            Assert.Equal("Case1Intro", videoCamera.GetComponent<VideoPlayer>().clip.name);
+            EngineLoop.RunSeconds(5f);
+            Assert.Null(videoCamera.GetComponent<VideoPlayer>());
+            Assert.False(Inspector.Get<bool>(selector, "_locked"));
+        }
+
+        private static string[] Months(GameObject calendar)
+        {
+            return new[] { "Previous", "Current" }.Select(label => calendar.transform.Find(label).GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
         }
 
         [Fact]
@@ -145,6 +205,188 @@ namespace Game.Tests
             EngineLoop.RunFrames(5);
 
             Assert.DoesNotContain(EngineLoop.AllGameObjects, go => go.name == "ClueUI(Clone)");
+        }
+
+        /// <summary>Clicks a button that opens the notebook window and waits until the window stands on the stack.</summary>
+        private static Notebook OpenNotebook(UIButton opener)
+        {
+            Assert.True(UIInput.Click(opener.gameObject));
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<Notebook>() != null, 60));
+            EngineLoop.RunFrames(2);
+            return Object.FindObjectOfType<Notebook>();
+        }
+
+        private static string[] ShownTabs(Notebook notebook)
+        {
+            return notebook.GetComponentsInChildren<NotebookTab>(true).Where(tab => tab.gameObject.activeSelf).Select(tab => tab.name).ToArray();
+        }
+
+        private static GameObject Part(Component root, string path)
+        {
+            return root.transform.Find(path).gameObject;
+        }
+
+        [Fact]
+        public void NotebookOpensOnItsTabSwitchesAndCyclesTabsAndClosesOrLocks()
+        {
+            BarScene bar = BarScene.Build();
+            BarScene.NotebookButtons buttons = bar.AddNotebookWindow();
+            bar.Start();
+
+            Notebook notebook = OpenNotebook(buttons.OpenProfiles);
+            Assert.Same(notebook.GetComponent<UIWindow>(), UICanvas.GetCanvasWindowStack(ECanvasType.Main).TopWindow);
+            Assert.Equal(new[] { "Profiles" }, ShownTabs(notebook));
+
+            UIInput.Click(Part(notebook, "CluesTabButton"));
+            Assert.Equal(new[] { "Clues" }, ShownTabs(notebook));
+            Assert.True(Part(notebook, "CluesTabButton/Active").activeSelf);
+            Assert.False(Part(notebook, "ProfilesTabButton/Active").activeSelf);
+
+            InputSimulator.Perform(buttons.Cycle, -1f);
+            Assert.Equal(new[] { "Profiles" }, ShownTabs(notebook));
+            Assert.True(Part(notebook, "ProfilesTabButton/Active").activeSelf);
+            InputSimulator.Perform(buttons.Cycle, 1f);
+            Assert.Equal(new[] { "Clues" }, ShownTabs(notebook));
+
+            UIInput.Click(Part(notebook, "Close"));
+            Assert.False(notebook.gameObject.activeSelf);
+
+            // Opened again onto a tab (as the tab buttons and the reward pop-up do), then cycled right of Clues.
+            notebook.OpenTab(ENotebookTab.Clues);
+            Assert.True(notebook.gameObject.activeSelf);
+            InputSimulator.Perform(buttons.Cycle, 1f);
+            Assert.False(notebook.gameObject.activeSelf);
+            Assert.Empty(ShownTabs(notebook));
+        }
+
+        /// <summary>The names on the profile cards shown on the grid's page, in order.</summary>
+        private static string[] Cards(Notebook notebook)
+        {
+            return notebook.GetComponentsInChildren<GridEntry>(true).Where(entry => entry.Attached && entry.Attachment.activeSelf)
+                .Select(entry => entry.Attachment.transform.Find("Name").GetComponent<Localize>().mTerm).ToArray();
+        }
+
+        [Fact]
+        public void ProfilesTabPagesThroughTheCustomersMetInTheSaveAndOpensOneWithItsFoundFavourite()
+        {
+            BarScene bar = BarScene.Build();
+            foreach ((int id, string name) in new[] { (1, "Bob"), (2, "Ann"), (3, "Cid"), (4, "Dan") })
+            {
+                Customer customer = bar.AddProfile(id, name);
+                Inspector.Get<List<AffectionPerRecipe>>(customer, "_recipeAffection").Add(new AffectionPerRecipe { RecipeID = id - 1, Favourite = true });
+            }
+            BarScene.NotebookButtons buttons = bar.AddNotebookWindow();
+            var met = new AllCustomersSaveData();
+            foreach (int id in new[] { 1, 3, 4 })
+            {
+                met.CustomerData.Add(new Customer.CustomerData(id));
+            }
+            met.CustomerData[1].FoundDrinkIds.Add(2);
+            var saved = new PixelCrushers.SavedGameData();
+            saved.SetData("CustomerSaver", PixelCrushers.SaveSystem.NoSceneIndex, PixelCrushers.SaveSystem.Serialize(met));
+            bar.Start(saved);
+
+            Notebook notebook = OpenNotebook(buttons.OpenProfiles);
+            Assert.True(EngineLoop.RunUntil(() => notebook.GetComponentInChildren<ProfileGridPopulator>().DonePopulatingProfile, 120));
+            Assert.Equal(new[] { "Bob", "Cid" }, Cards(notebook));
+            Assert.False(Part(notebook, "Profiles/PreviousPage").activeSelf);
+            UIInput.Click(Part(notebook, "Profiles/NextPage"));
+            Assert.Equal(new[] { "Dan" }, Cards(notebook));
+            Assert.False(Part(notebook, "Profiles/NextPage").activeSelf);
+
+            UIInput.Click(notebook.GetComponentsInChildren<ProfileUI>().First().gameObject);
+            Assert.True(EngineLoop.RunUntil(() => notebook.ActiveTab == ENotebookTab.SpecificProfile, 60));
+            Assert.Equal(new[] { "SpecificProfile" }, ShownTabs(notebook));
+            Transform profile = notebook.transform.Find("SpecificProfile/Profile");
+            Assert.Equal(new[] { "Dan", "Unfound" }, new[] { "Name", "Favourites/Favourite" }.Select(part => profile.Find(part).GetComponent<Localize>().mTerm));
+            Assert.False(Part(notebook, "SpecificProfile/NextProfile").activeSelf);
+
+            UIInput.Click(Part(notebook, "SpecificProfile/PreviousProfile"));
+            Assert.Equal(new[] { "Cid", "Drink2" }, new[] { "Name", "Favourites/Favourite" }.Select(part => profile.Find(part).GetComponent<Localize>().mTerm));
+            Assert.True(Part(notebook, "SpecificProfile/NextProfile").activeSelf);
+        }
+
+        [Fact]
+        public void GiveClueButtonShowsOnlyWhileTheLineAllowsCluesAndAGivenClueIsMarked()
+        {
+            BarScene bar = BarScene.Build();
+            DialogueDatabase db = BarScene.NewDialogue("Bob");
+            BarScene.Line(db, 1, false, "Hello there.", 2).canGiveClues = true;
+            BarScene.Line(db, 2, true, "Goodbye");
+            DialogueEntry reaction = BarScene.Line(db, 7, false, "That's my knife!", 1);
+            reaction.nodeType = ENodeType.PresentClue;
+            reaction.clueName = "Case0Knife";
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
+            Clue knife = bar.AddClue("Case0Knife", 40);
+            BarScene.NotebookButtons buttons = bar.AddNotebookWindow();
+            foreach (string term in new[] { "Show <clue> to <customer>?", "Bob", "Case0Knife" })
+            {
+                bar.Languages.mSource.AddTerm(term, term);
+            }
+            bar.Start();
+            bar.UnlockedClues.UnlockAsync(bar.ClueLoader.GetLoadedClueKey("Case0Knife"));
+            bar.Talk(bar.Seats[0]);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "Hello there.", 600));
+            EngineLoop.RunSeconds(1f);
+
+            Assert.True(buttons.OpenClues.Interactable);
+            Notebook notebook = OpenNotebook(buttons.OpenClues);
+            Assert.Equal(new[] { "Clues" }, ShownTabs(notebook));
+            notebook.GetComponentInChildren<ClueUISelection>().ShowClueUI(knife);
+            Assert.True(Part(notebook, "Clues/Details/GiveClueButton").activeInHierarchy);
+            Assert.False(Part(notebook, "Clues/Details/Given").activeSelf);
+
+            UIInput.Click(Part(notebook, "Clues/Details/GiveClueButton"));
+            UIPopUpWindow popUp = null;
+            Assert.True(EngineLoop.RunUntil(() => (popUp = Object.FindObjectOfType<UIPopUpWindow>()) != null && popUp.gameObject.activeSelf, 60));
+            UIInput.Click(popUp.Buttons[0].gameObject);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "That's my knife!" && notebook == null, 120));
+            Assert.False(buttons.OpenClues.Interactable);
+
+            notebook = OpenNotebook(buttons.OpenProfiles);
+            UIInput.Click(Part(notebook, "CluesTabButton"));
+            notebook.GetComponentInChildren<ClueUISelection>().ShowClueUI(knife);
+            Assert.True(Part(notebook, "Clues/Details").activeSelf);
+            Assert.False(Part(notebook, "Clues/Details/GiveClueButton").activeSelf);
+
+            UIInput.Click(buttons.OpenProfiles.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => notebook == null, 60));
+            bar.Continue();
+            Assert.Equal("Hello there.", bar.SubtitleText);
+            notebook = OpenNotebook(buttons.OpenClues);
+            notebook.GetComponentInChildren<ClueUISelection>().ShowClueUI(knife);
+            Assert.True(Part(notebook, "Clues/Details/GiveClueButton").activeInHierarchy);
+            Assert.True(Part(notebook, "Clues/Details/Given").activeSelf);
+        }
+
+        [Fact]
+        public void TipsTabShowsTheObjectiveTheDialogueHasReached()
+        {
+            BarScene bar = BarScene.Build();
+            DialogueDatabase db = BarScene.NewDialogue("Bob");
+            BarScene.Line(db, 1, false, "Hello there.", 2).userScript = "NextObjective()";
+            BarScene.Line(db, 2, false, "Find the knife.");
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
+            bar.AddTips("TipTalkToBob", "TipFindKnife");
+            BarScene.NotebookButtons buttons = bar.AddNotebookWindow();
+            bar.Start();
+
+            Notebook notebook = OpenNotebook(buttons.OpenProfiles);
+            UIInput.Click(Part(notebook, "TipsTabButton"));
+            EngineLoop.RunFrame();
+            Assert.Equal(new[] { "Tips" }, ShownTabs(notebook));
+            Assert.Equal("TipTalkToBob", Part(notebook, "Tips/Objective").GetComponent<Localize>().mTerm);
+            UIInput.Click(buttons.OpenProfiles.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => notebook == null, 60));
+
+            bar.Talk(bar.Seats[0]);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "Hello there.", 600));
+            bar.Continue();
+            Assert.Equal("Find the knife.", bar.SubtitleText);
+            notebook = OpenNotebook(buttons.OpenProfiles);
+            UIInput.Click(Part(notebook, "TipsTabButton"));
+            EngineLoop.RunFrame();
+            Assert.Equal("TipFindKnife", Part(notebook, "Tips/Objective").GetComponent<Localize>().mTerm);
         }
     }
 }
