@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PixelCrushers;
+using PixelCrushers.DialogueSystem;
 using Stubs.Addressables;
 using Stubs.Engine;
 using Stubs.UI;
@@ -325,14 +326,30 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The debug save editor scene: calendar (one case, customer 4 visits on its first day), found
-        /// customers, the slot slider with the generate and import buttons.
+        /// The debug save editor scene: calendar (one case, customer 4, Anna, visits on its first day), found
+        /// customers, the Lua flags and the clues of the Dialogue Manager prefab it instantiates (flags
+        /// Flag_AnnaMet, Flag_Storm and a plain Mood; items Knife (clue 5) and Note (no clue)), the slot
+        /// slider with the generate and import buttons.
         /// </summary>
-        private static (GenerativeCalendarSaver calendar, Slider day, Slider slot, Button generate, Button import, Transform customers) SaveEditor()
+        private static (GenerativeCalendarSaver calendar, Slider day, Slider slot, Button generate, Button import, Transform customers, Transform flags, Transform clues) SaveEditor()
         {
             var customer = ScriptableObject.CreateInstance<Customer>();
             Inspector.Set(customer, "_customerID", 4);
             Inspector.Set(customer, "_shouldSaveCustomer", true);
+            Inspector.Set(customer, "_trueName", (I2.Loc.LocalizedString)"Customers/Anna");
+            var database = ScriptableObject.CreateInstance<DialogueDatabase>();
+            foreach (string name in new[] { "Flag_AnnaMet", "Flag_Storm", "Mood" })
+            {
+                var variable = new Variable { Name = name, Type = FieldType.Boolean, InitialValue = "False" };
+                database.variables.Add(variable);
+            }
+            var knife = ScriptableObject.CreateInstance<Clue>();
+            Inspector.Set(knife, "<Id>k__BackingField", 5);
+            database.items.Add(new Item { id = 1, Name = "Knife" });
+            database.items[0].fields.Add(new Field(ClueLoader.CLUE_REFERENCE_ITEM_FIELD_NAME, AssetRegistry.RegisterWithNewGuid(knife), FieldType.Text));
+            database.items.Add(new Item { id = 2, Name = "Note" });
+            GameObject dialogueManager = Child(Inactive("Prefabs"), "Dialogue Manager");
+            dialogueManager.AddComponent<DialogueSystemController>().initialDatabase = database;
             var customerRef = AssetRegistry.NewReference<AssetReferenceT<Customer>>(customer);
             var customerDatabase = ScriptableObject.CreateInstance<CustomerDatabase>();
             customerDatabase.Objects = new IndexToCustomerAssetReferenceDictionary { [4] = customerRef };
@@ -343,6 +360,9 @@ namespace Game.Tests
             caseCalendar.Days = new List<DefaultDay> { firstDay, new DefaultDay(), new DefaultDay() };
 
             GameObject editor = Inactive("SaveEditor");
+            var names = editor.AddComponent<I2.Loc.LanguageSource>();
+            names.mSource.AddLanguage("English", "en");
+            names.mSource.AddTerm("Customers/Anna", "Anna Maria Smith");
             var loader = editor.AddComponent<CustomerLoader>();
             Inspector.Set(loader, "_customerDatabaseAssetRef", AssetRegistry.NewReference<AssetReferenceT<CustomerDatabase>>(customerDatabase));
             var chapter = Child(editor, "Chapter").AddComponent<TMP_Dropdown>();
@@ -371,6 +391,24 @@ namespace Game.Tests
             Inspector.Set(found, "_calendarSaver", calendar);
             Inspector.Set(found, "_affectionSliderTemplate", row);
             Inspector.Set(found, "_customerLoader", loader);
+            T Row<T>(string list) where T : Component
+            {
+                GameObject row = Child(Child(editor, list), "Template");
+                Inspector.Set(row.AddComponent<T>(), "_label", Text(row, "Label"));
+                Inspector.Set(row.GetComponent<T>(), "_toggle", Child(row, "Toggle").AddComponent<Toggle>());
+                row.SetActive(false);
+                return row.GetComponent<T>();
+            }
+            var flags = Child(savers, "Flags").AddComponent<GenerativeDialogueSystemSaver>();
+            flags.key = "DialogueSystem";
+            Inspector.Set(flags, "_dialogueManagerPrefab", AssetRegistry.NewReference<AssetReferenceGameObject>(dialogueManager));
+            Inspector.Set(flags, "_customerSaver", found);
+            Inspector.Set(flags, "_flagSetterTemplate", Row<GenerativeFlagSetting>("Flags"));
+            Inspector.Set(flags, "_customerLoader", loader);
+            var clues = Child(savers, "Clues").AddComponent<GenerativeUnlockedClueSaver>();
+            clues.key = "UnlockedClues";
+            Inspector.Set(clues, "_clueTemplate", Row<GenerativeClueSetting>("Clues"));
+            Inspector.Set(clues, "_calendarSaver", calendar);
             Slider slot = NewSlider(editor, "Slot", 29);
             Button generate = Child(editor, "Generate", typeof(Button)).GetComponent<Button>();
             generate.onClick.AddPersistentListener(generate.gameObject.AddComponent<GenerateSaveButton>(), nameof(GenerateSaveButton.GenerateSave));
@@ -378,7 +416,7 @@ namespace Game.Tests
             GameObject importObject = Child(editor, "Import", typeof(Button));
             Inspector.Set(importObject.AddComponent<ImportSaveButton>(), "_slotSlider", slot);
             editor.SetActive(true);
-            return (calendar, day, slot, generate, importObject.GetComponent<Button>(), customers.transform);
+            return (calendar, day, slot, generate, importObject.GetComponent<Button>(), customers.transform, editor.transform.Find("Flags"), editor.transform.Find("Clues"));
         }
 
         /// <summary>Sets a button's inspector event to call the methods, as the menu and top bar buttons are wired.</summary>
@@ -714,6 +752,41 @@ namespace Game.Tests
             Assert.Equal(7, affection.value);
         }
     
+        [Fact]
+        public void SaveEditorKeepsTheDialogueFlagsAndUnlockedCluesOfTheSaveItGenerates()
+        {
+            var editor = SaveEditor();
+            Assert.True(EngineLoop.RunUntil(() => editor.flags.childCount == 3 && editor.clues.childCount == 2 && editor.customers.childCount == 2 && editor.day.maxValue == 3, 30));
+            Toggle Flag(string label) => editor.flags.GetComponentsInChildren<GenerativeFlagSetting>().Single(f => Inspector.Get<TMP_Text>(f, "_label").text == label).GetComponentInChildren<Toggle>();
+            Toggle met = Flag("AnnaMet"), storm = Flag("Storm");
+            Toggle knife = editor.clues.GetChild(1).GetComponentInChildren<Toggle>();
+
+            editor.day.value = 2;
+            Assert.True(met.isOn);
+            UIInput.Click(storm.gameObject);
+            UIInput.Click(knife.gameObject);
+            editor.slot.value = 6;
+            int ended = 0;
+            SaveSystem.saveEnded += () => ended++;
+            UIInput.Click(editor.generate.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => ended == 1, 10));
+            SavedGameData saved = SaveSystem.Deserialize<SavedGameData>(File.ReadAllText(SaveFile(6)));
+            Assert.Contains("Variable[\"Flag_Storm\"]=true", saved.GetData("DialogueSystem"));
+            Assert.Contains("\"ClueId\":5", saved.GetData("UnlockedClues"));
+
+            UIInput.Click(storm.gameObject);
+            UIInput.Click(knife.gameObject);
+            editor.day.value = 0;
+            Assert.False(storm.isOn || knife.isOn || met.isOn || DialogueLua.GetVariable("Flag_Storm", false));
+            editor.slot.value = 7;
+            editor.slot.value = 6;
+            UIInput.Click(editor.import.gameObject);
+
+            Assert.True(storm.isOn && knife.isOn && met.isOn);
+            Assert.True(DialogueLua.GetVariable("Flag_Storm", false));
+            Assert.True(DialogueLua.GetVariable("Flag_AnnaMet", false));
+        }
+
         [Fact]
         public void MainMenuButtonChangesSceneWithoutSaving()
         {
