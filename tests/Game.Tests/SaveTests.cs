@@ -787,21 +787,49 @@ namespace Game.Tests
             Assert.True(DialogueLua.GetVariable("Flag_AnnaMet", false));
         }
 
+        /// <summary>The main menu button of the bar's menu: MainMenuButton, then SceneLoadButton to the main menu.</summary>
+        private static GameObject MainMenuButton()
+        {
+            GameObject button = Inactive("MainMenuButton", typeof(Button), typeof(UIElement), typeof(UIButton));
+            var menu = button.AddComponent<MainMenuButton>();
+            var sceneLoad = button.AddComponent<SceneLoadButton>();
+            Inspector.Set(sceneLoad, "_sceneType", EScenetype.MainMenu);
+            OnPressed(button, (menu, nameof(global::MainMenuButton.GoToMainMenu)), (sceneLoad, nameof(SceneLoadButton.OpenScene))).SetActive(true);
+            return button;
+        }
+
         [Fact]
         public void MainMenuButtonChangesSceneWithoutSaving()
         {
             GoTo(BarScene);
             BarSavers();
-            GameObject button = Inactive("MainMenuButton", typeof(Button), typeof(UIElement), typeof(UIButton));
-            var menu = button.AddComponent<MainMenuButton>();
-            var sceneLoad = button.AddComponent<SceneLoadButton>();
-            Inspector.Set(sceneLoad, "_sceneType", EScenetype.MainMenu);
-            OnPressed(button, (menu, nameof(MainMenuButton.GoToMainMenu)), (sceneLoad, nameof(SceneLoadButton.OpenScene))).SetActive(true);
+            GameObject button = MainMenuButton();
 
             UIInput.Click(button);
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !SaveSystem.isLoadingScene, 300));
 
             Assert.True(button == null);
+            Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "save_*.dat", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void MainMenuButtonDuringAConversationStopsTheEventsAndConversationsAndSavesNothing()
+        {
+            GoTo(BarScene);
+            Game.Tests.BarScene bar = Game.Tests.BarScene.Build();
+            DialogueDatabase bob = Game.Tests.BarScene.NewDialogue("Bob");
+            Game.Tests.BarScene.Line(bob, 1, false, "Evening.");
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, bob);
+            bar.Start();
+            bar.Talk(bar.Seats[0]);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "Evening.", 600));
+
+            UIInput.Click(MainMenuButton());
+
+            Assert.True(bar.EventStarter.StopEvents);
+            Assert.False(DialogueManager.isConversationActive);
+            Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !SaveSystem.isLoadingScene, 300));
+            EngineLoop.RunFrames(10);
             Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "save_*.dat", SearchOption.AllDirectories));
         }
 
