@@ -144,5 +144,48 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             DialogueManager.standardDialogueUI.OnContinue();
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
         }
+
+        [Fact]
+        public void ASavedCalendarKeepsItsPlayedDaysAndTakesTheLaterDaysFromTheAuthoredCalendar()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann", ESeat.SeatOne);
+            scene.AddCustomer(2, "Bob", ESeat.SeatTwo);
+            scene.AddCustomer(3, "Cat", ESeat.SeatThree);
+            scene.AddCalendar(scene.Day((1, new DayInfo())), scene.Day((2, new DayInfo())), scene.Day((2, new DayInfo())), scene.Day((1, new DayInfo())));
+            scene.AddCalendar(scene.Day((3, new DayInfo())));
+            DayData Saved(int id) => new DayData { Customers = { id }, DayMoodSeat = { new DayInfo() } };
+            var saved = new AllCalendarData { CurrentDay = 1, Calendars = { new CalendarData { Days = { Saved(2), Saved(3), Saved(3) } } } };
+            SaveSystem.currentSavedGameData.SetData("Calendar", SaveSystem.Serialize(saved));
+
+            scene.Load();
+            Assert.True(EngineLoop.RunUntil(() => scene.Saver.AllCalendarData.Calendars.Count == 2, 600));
+
+            Assert.Equal(1, CalendarSaver.CurrentDay);
+            Assert.Equal("Cat", scene.Seats[2].LinkedCustomer.CustomerNameID);
+            Assert.Null(scene.Seats[1].LinkedCustomer);
+            List<CalendarData> calendars = scene.Saver.AllCalendarData.Calendars;
+            Assert.Equal(new[] { 2, 3, 2, 1 }, calendars[0].Days.Select(d => d.Customers.Single()));
+            Assert.Equal(3, calendars[1].Days[0].Customers.Single());
+        }
+
+        [Fact]
+        public void ADayWithoutCustomersStillStartsClosesTheLoadingScreenAndSeatsNobody()
+        {
+            DayScene.Boot();
+            var scene = new DayScene();
+            scene.AddCustomer(1, "Ann", ESeat.SeatOne);
+            scene.AddCalendar(scene.Day(), scene.Day((1, new DayInfo())));
+
+            scene.Load();
+
+            Assert.False(LoadingScreen.IsOpen);
+            Assert.Equal((0, 0), (CalendarSaver.CurrentCalendar, CalendarSaver.CurrentDay));
+            Assert.All(scene.Seats, seat => Assert.Null(seat.LinkedCustomer));
+            Assert.False(scene.Events.PlayingEvents);
+            scene.RingBell();
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+        }
     }
 }
