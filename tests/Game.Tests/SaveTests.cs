@@ -340,14 +340,14 @@ namespace Game.Tests
             var database = ScriptableObject.CreateInstance<DialogueDatabase>();
             foreach (string name in new[] { "Flag_AnnaMet", "Flag_Storm", "Mood" })
             {
-                var variable = new Variable { Name = name, Type = FieldType.Boolean, InitialValue = "False" };
-                database.variables.Add(variable);
+                database.variables.Add(new Variable { Name = name, Type = FieldType.Boolean, InitialValue = "False" });
             }
             var knife = ScriptableObject.CreateInstance<Clue>();
             Inspector.Set(knife, "<Id>k__BackingField", 5);
             database.items.Add(new Item { id = 1, Name = "Knife" });
             database.items[0].fields.Add(new Field(ClueLoader.CLUE_REFERENCE_ITEM_FIELD_NAME, AssetRegistry.RegisterWithNewGuid(knife), FieldType.Text));
             database.items.Add(new Item { id = 2, Name = "Note" });
+            // The prefab (an asset) sits in an inactive holder, so only its instance wakes.
             GameObject dialogueManager = Child(Inactive("Prefabs"), "Dialogue Manager");
             dialogueManager.AddComponent<DialogueSystemController>().initialDatabase = database;
             var customerRef = AssetRegistry.NewReference<AssetReferenceT<Customer>>(customer);
