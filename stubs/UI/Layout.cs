@@ -112,6 +112,15 @@ namespace UnityEngine.UI
         protected virtual void SetNormalizedPosition(float value, int axis)
         {
             if (m_NormalizedPosition[axis] == value) return;
+            if (m_Content != null)
+            {
+                // The content moves by the part of it the view hides: vertically 1 shows its top and 0 its bottom, horizontally 0 its left end and 1 its right end.
+                Rect view = (m_Viewport != null ? m_Viewport : (RectTransform)transform).rect;
+                float hidden = axis == 0 ? m_Content.rect.width - view.width : m_Content.rect.height - view.height;
+                Vector2 a = m_Content.anchoredPosition;
+                a[axis] -= (value - m_NormalizedPosition[axis]) * hidden;
+                m_Content.anchoredPosition = a;
+            }
             Vector2 p = m_NormalizedPosition;
             p[axis] = value;
             m_NormalizedPosition = p;

@@ -12,19 +12,19 @@ namespace Game.Tests
     /// <summary>Jobs 53-55: which device is in use, action maps, world selection, the camera, gamepad shortcuts.</summary>
     public class InputTests : EngineTest
     {
-        private static GameObject Inactive(string name)
+        internal static GameObject Inactive(string name)
         {
             var go = new GameObject(name);
             go.SetActive(false);
             return go;
         }
 
-        private static InputActionReference Action(string name, InputActionType type = InputActionType.Button)
+        internal static InputActionReference Action(string name, InputActionType type = InputActionType.Button)
         {
             return InputActionReference.Create(new InputAction(name, type));
         }
 
-        private static InputDeviceManager DeviceManager()
+        internal static InputDeviceManager DeviceManager()
         {
             var manager = new GameObject("InputDeviceManager").AddComponent<InputDeviceManager>();
             EngineLoop.RunFrame();
