@@ -206,5 +206,153 @@ namespace Game.Tests
             EngineLoop.RunSeconds(2f);
             Assert.Equal(0f, scroll.verticalNormalizedPosition, 2);
         }
+
+        private static Toggle ShortcutToggle(string name, InputAction shortcut, UIToggleInputToggle overridden = null)
+        {
+            GameObject go = Inactive(name);
+            Toggle toggle = go.AddComponent<Toggle>();
+            go.AddComponent<UIElement>();
+            go.AddComponent<UIToggle>();
+            var input = go.AddComponent<UIToggleInputToggle>();
+            Inspector.Set(input, "_inputTrigger", InputActionReference.Create(shortcut));
+            Inspector.Set(input, "_override", overridden);
+            go.SetActive(true);
+            return toggle;
+        }
+
+        [Fact]
+        public void ShortcutFlipsTheTopToggleOnlyAndOpensTheDropdownWhileTheRestWaits()
+        {
+            DeviceManager();
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            GameObject mainCanvas = Inactive("MainCanvas");
+            Inspector.Set(mainCanvas.AddComponent<UICanvas>(), "_canvasType", ECanvasType.Main);
+            mainCanvas.AddComponent<UIWindowStack>();
+            mainCanvas.SetActive(true);
+            InputAction flip = Action("Flip").action, open = Action("Open").action, move = Action("Move").action;
+
+            // The pop-up's toggle takes the shortcut from the page's while it is shown, even when the page's wakes again.
+            Toggle page = ShortcutToggle("PageToggle", flip);
+            Toggle popUp = ShortcutToggle("PopUpToggle", flip, page.GetComponent<UIToggleInputToggle>());
+            InputSimulator.Perform(flip);
+            Assert.Equal((false, true), (page.isOn, popUp.isOn));
+            page.gameObject.SetActive(false);
+            page.gameObject.SetActive(true);
+            InputSimulator.Perform(flip);
+            Assert.Equal((false, false), (page.isOn, popUp.isOn));
+            popUp.gameObject.SetActive(false);
+            InputSimulator.Perform(flip);
+            Assert.True(page.isOn);
+
+            GameObject cursor = Inactive("VirtualMouse");
+            var virtualMouse = cursor.AddComponent<VirtualMouseControl>();
+            Inspector.Set(virtualMouse, "_canvasRectTransform", Rect("Canvas", null, new Vector2(1920f, 1080f)));
+            Inspector.Set(virtualMouse, "_mouseVisual", new GameObject("Visual").transform);
+            Inspector.Set(virtualMouse, "_gamepadMovement", Action("Stick", InputActionType.Value));
+            GameObject eventSystemObject = Inactive("VirtualMouseEventSystem");
+            var virtualEvents = eventSystemObject.AddComponent<VirtualMouseEventSystem>();
+            Inspector.Set(virtualEvents, "_virtualMouse", virtualMouse);
+            Inspector.Set(virtualEvents, "_selectableInputOverrider", eventSystemObject.AddComponent<SelectableInputOverrider>());
+            GameObject language = Inactive("Language");
+            var list = language.AddComponent<TMP_DropdownExtended>();
+            list.OnDropdownOpened = new UnityEngine.Events.UnityEvent();
+            list.OnDropdownClosed = new UnityEngine.Events.UnityEvent();
+            list.AddOptions(new List<string> { "English", "Deutsch" });
+            language.AddComponent<UIElement>();
+            language.AddComponent<UIDropdown>();
+            var trigger = language.AddComponent<DropdownInputTrigger>();
+            Inspector.Set(trigger, "_inputTrigger", InputActionReference.Create(open));
+            Inspector.Set(trigger, "_actionsToDisable", new List<InputActionReference> { InputActionReference.Create(move) });
+            Inspector.Set(trigger, "_vmEventSystem", virtualEvents);
+            foreach (GameObject go in new[] { cursor, eventSystemObject, language }) go.SetActive(true);
+            move.Enable();
+            EngineLoop.RunFrame();
+            Use(InputSimulator.AddDevice<XInputController>());
+            Assert.True(cursor.activeSelf && virtualEvents.enabled);
+
+            InputSimulator.Perform(open);
+            Assert.True(list.IsExpanded);
+            Assert.False(move.enabled || cursor.activeSelf || virtualEvents.enabled);
+            EngineLoop.RunFrame();
+            EventSystem.current.SetSelectedGameObject(language.transform.Find("Dropdown List").GetChild(1).gameObject);
+            UIInput.Submit();
+            Assert.Equal(1, list.value);
+            Assert.True(move.enabled && cursor.activeSelf && virtualEvents.enabled);
+
+            // Backing out without choosing gives the inputs back once the list has closed.
+            EngineLoop.RunSeconds(1f);
+            InputSimulator.Perform(open);
+            UIInput.Cancel(language);
+            Assert.False(move.enabled);
+            EngineLoop.RunSeconds(1f);
+            Assert.False(list.IsExpanded);
+            Assert.True(move.enabled && cursor.activeSelf && virtualEvents.enabled);
+        }
+
+        [Fact]
+        public void TooltipModeShowsEachTooltipInTurnAboveTheBlackoutAndPutsThemBack()
+        {
+            var tooltipObject = new GameObject("Tooltip", typeof(RectTransform));
+            tooltipObject.SetActive(false);
+            tooltipObject.AddComponent<CanvasGroup>().alpha = 0f;
+            var tooltip = tooltipObject.AddComponent<BasicTooltip>();
+            var title = new GameObject("Title").AddComponent<I2.Loc.Localize>();
+            Inspector.Set(tooltip, "_title", title);
+            Inspector.Set(tooltip, "_message", new GameObject("Message").AddComponent<I2.Loc.Localize>());
+            Inspector.Set(tooltip, "_canvasScaler", new GameObject("Scaler").AddComponent<CanvasScaler>());
+            Inspector.Set(tooltip, "_canvasGroup", tooltipObject.GetComponent<UICanvasGroup>());
+            Inspector.Set(tooltip, "_rectTransform", tooltipObject.transform);
+            GameObject blackout = Inactive("Blackout");
+            InputAction start = Action("Start").action, exit = Action("Exit").action, previous = Action("Prev").action, next = Action("Next").action;
+            GameObject modeObject = Inactive("TooltipMode");
+            var mode = modeObject.AddComponent<TooltipMode>();
+            Inspector.Set(mode, "_startTooltipModeInput", InputActionReference.Create(start));
+            Inspector.Set(mode, "_exitTooltipModeInput", InputActionReference.Create(exit));
+            Inspector.Set(mode, "_prevTooltipModeInput", InputActionReference.Create(previous));
+            Inspector.Set(mode, "_nextTooltipModeInput", InputActionReference.Create(next));
+            Inspector.Set(mode, "_blackoutCanvas", blackout);
+            modeObject.SetActive(true);
+
+            InputSimulator.Perform(start);
+            Assert.False(blackout.activeSelf);
+
+            var elements = new List<Button>();
+            foreach (string term in new[] { "Tips/Mix", "Tips/Serve", "Tips/Notebook" })
+            {
+                Button element = UIButton(term);
+                element.gameObject.AddComponent<UIElement>();
+                var show = element.gameObject.AddComponent<UIElementShowTooltip>();
+                Inspector.Set(show, "_title", (I2.Loc.LocalizedString)term);
+                Inspector.Set(show, "_tooltip", tooltip);
+                elements.Add(element);
+            }
+            EngineLoop.RunFrame();
+            string Shown() => elements.Find(e => e.GetComponent<Canvas>() != null)?.name + " " + title.mTerm;
+
+            InputSimulator.Perform(start);
+            EngineLoop.RunSeconds(3f);
+            Assert.True(blackout.activeSelf);
+            Assert.Equal("Tips/Mix Tips/Mix", Shown());
+            Assert.Equal(1f, tooltipObject.GetComponent<CanvasGroup>().alpha);
+            Canvas front = elements[0].GetComponent<Canvas>();
+            Assert.Equal((true, 10, "MiniGameOverlay"), (front.overrideSorting, front.sortingOrder, front.sortingLayerName));
+
+            InputSimulator.Perform(previous);
+            EngineLoop.RunFrame();
+            Assert.Equal("Tips/Notebook Tips/Notebook", Shown());
+            InputSimulator.Perform(next);
+            InputSimulator.Perform(next);
+            EngineLoop.RunFrame();
+            Assert.Equal("Tips/Serve Tips/Serve", Shown());
+
+            InputSimulator.Perform(exit);
+            EngineLoop.RunSeconds(3f);
+            Assert.False(blackout.activeSelf);
+            Assert.Equal(" Tips/Serve", Shown());
+            Assert.Equal(0f, tooltipObject.GetComponent<CanvasGroup>().alpha);
+            InputSimulator.Perform(next);
+            InputSimulator.Perform(start);
+            Assert.True(blackout.activeSelf);
+        }
     }
 }
