@@ -1,8 +1,12 @@
 using System.Collections.Generic;
+using I2.Loc;
+using Stubs.Addressables;
 using Stubs.Engine;
 using Stubs.UI;
 using TMPro;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.XInput;
@@ -24,7 +28,7 @@ namespace Game.Tests
 
         private static GameObject Selected => EventSystem.current.currentSelectedGameObject;
 
-        private static Button UIButton(string name, Transform parent = null)
+        private static Button NewButton(string name, Transform parent = null)
         {
             var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent, false);
@@ -39,12 +43,22 @@ namespace Game.Tests
             return rect;
         }
 
+        private static EventSystem Events() => new GameObject("EventSystem").AddComponent<EventSystem>();
+
+        private static void MainWindowStack()
+        {
+            GameObject mainCanvas = Inactive("MainCanvas");
+            Inspector.Set(mainCanvas.AddComponent<UICanvas>(), "_canvasType", ECanvasType.Main);
+            mainCanvas.AddComponent<UIWindowStack>();
+            mainCanvas.SetActive(true);
+        }
+
         [Fact]
         public void PadTakingOverSelectsTheFirstObjectShowsItsHintsAndAPopUpHandsTheSelectionBack()
         {
             DeviceManager();
-            var events = new GameObject("EventSystem").AddComponent<EventSystem>();
-            Button play = UIButton("Play"), quit = UIButton("Quit");
+            var events = Events();
+            Button play = NewButton("Play"), quit = NewButton("Quit");
             events.firstSelectedGameObject = play.gameObject;
             events.gameObject.AddComponent<SetFirstSelectedOnControllerInput>();
             GameObject padHint = new GameObject("PadHint"), hiddenHint = new GameObject("HiddenHint");
@@ -84,7 +98,7 @@ namespace Game.Tests
         public void GamepadMovesThroughTheGridAcrossGapsAndLateEntriesRelinkIt()
         {
             DeviceManager();
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            Events();
             Use(InputSimulator.AddDevice<XInputController>());
             GameObject gridObject = Inactive("Grid");
             var layout = new GameObject("Rows", typeof(RectTransform)).AddComponent<VerticalLayoutGroup>();
@@ -101,7 +115,7 @@ namespace Game.Tests
             gridObject.AddComponent<UIGridNavigation>();
             gridObject.SetActive(true);
             var cells = new Dictionary<string, GameObject>();
-            void Attach(string name, int column, int row) => grid.AttachToPosition((cells[name] = UIButton(name).gameObject).transform, new Vector2Int(column, row));
+            void Attach(string name, int column, int row) => grid.AttachToPosition((cells[name] = NewButton(name).gameObject).transform, new Vector2Int(column, row));
 
             // Top row A _ C, bottom row D E _.
             Attach("A", 0, 0);
@@ -131,11 +145,11 @@ namespace Game.Tests
         [Fact]
         public void OrderedListsLinkTheShownRowsInSiblingOrderWithoutWrapping()
         {
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            Events();
             Transform list = new GameObject("ClueList", typeof(RectTransform)).transform, bar = new GameObject("Tabs", typeof(RectTransform)).transform;
             var rows = new List<Button>();
-            foreach (string name in new[] { "A", "C", "D", "B" }) rows.Add(UIButton(name, Rect("Row" + name, list, Vector2.zero)));
-            var tabs = new List<Button> { UIButton("Tab0", bar), UIButton("Tab1", bar) };
+            foreach (string name in new[] { "A", "C", "D", "B" }) rows.Add(NewButton(name, Rect("Row" + name, list, Vector2.zero)));
+            var tabs = new List<Button> { NewButton("Tab0", bar), NewButton("Tab1", bar) };
             rows[1].transform.parent.gameObject.SetActive(false);
             var vertical = list.gameObject.AddComponent<OrderedListInput>();
             Inspector.Set(vertical, "_listParent", list);
@@ -170,7 +184,7 @@ namespace Game.Tests
         public void ScrollRectBringsThePadSelectionIntoViewButNotTheMouseSelection()
         {
             DeviceManager();
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            Events();
             GameObject view = Inactive("Scroll View");
             ((RectTransform)view.AddComponent<RectTransform>()).sizeDelta = new Vector2(100f, 300f);
             var scroll = view.AddComponent<ScrollRect>();
@@ -183,7 +197,7 @@ namespace Game.Tests
                 RectTransform row = Rect("Row" + i, content, new Vector2(100f, 100f));
                 row.anchorMin = row.anchorMax = new Vector2(0.5f, 1f);
                 row.anchoredPosition = new Vector2(0f, -50f - 100f * i);
-                rows.Add(UIButton("Button", row));
+                rows.Add(NewButton("Button", row));
             }
             view.AddComponent<GamepadScrollRectInput>();
             view.SetActive(true);
@@ -224,11 +238,8 @@ namespace Game.Tests
         public void ShortcutFlipsTheTopToggleOnlyAndOpensTheDropdownWhileTheRestWaits()
         {
             DeviceManager();
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            GameObject mainCanvas = Inactive("MainCanvas");
-            Inspector.Set(mainCanvas.AddComponent<UICanvas>(), "_canvasType", ECanvasType.Main);
-            mainCanvas.AddComponent<UIWindowStack>();
-            mainCanvas.SetActive(true);
+            Events();
+            MainWindowStack();
             InputAction flip = Action("Flip").action, open = Action("Open").action, move = Action("Move").action;
 
             // The pop-up's toggle takes the shortcut from the page's while it is shown, even when the page's wakes again.
@@ -255,8 +266,8 @@ namespace Game.Tests
             Inspector.Set(virtualEvents, "_selectableInputOverrider", eventSystemObject.AddComponent<SelectableInputOverrider>());
             GameObject language = Inactive("Language");
             var list = language.AddComponent<TMP_DropdownExtended>();
-            list.OnDropdownOpened = new UnityEngine.Events.UnityEvent();
-            list.OnDropdownClosed = new UnityEngine.Events.UnityEvent();
+            list.OnDropdownOpened = new UnityEvent();
+            list.OnDropdownClosed = new UnityEvent();
             list.AddOptions(new List<string> { "English", "Deutsch" });
             language.AddComponent<UIElement>();
             language.AddComponent<UIDropdown>();
@@ -296,9 +307,9 @@ namespace Game.Tests
             tooltipObject.SetActive(false);
             tooltipObject.AddComponent<CanvasGroup>().alpha = 0f;
             var tooltip = tooltipObject.AddComponent<BasicTooltip>();
-            var title = new GameObject("Title").AddComponent<I2.Loc.Localize>();
+            var title = new GameObject("Title").AddComponent<Localize>();
             Inspector.Set(tooltip, "_title", title);
-            Inspector.Set(tooltip, "_message", new GameObject("Message").AddComponent<I2.Loc.Localize>());
+            Inspector.Set(tooltip, "_message", new GameObject("Message").AddComponent<Localize>());
             Inspector.Set(tooltip, "_canvasScaler", new GameObject("Scaler").AddComponent<CanvasScaler>());
             Inspector.Set(tooltip, "_canvasGroup", tooltipObject.GetComponent<UICanvasGroup>());
             Inspector.Set(tooltip, "_rectTransform", tooltipObject.transform);
@@ -319,10 +330,10 @@ namespace Game.Tests
             var elements = new List<Button>();
             foreach (string term in new[] { "Tips/Mix", "Tips/Serve", "Tips/Notebook" })
             {
-                Button element = UIButton(term);
+                Button element = NewButton(term);
                 element.gameObject.AddComponent<UIElement>();
                 var show = element.gameObject.AddComponent<UIElementShowTooltip>();
-                Inspector.Set(show, "_title", (I2.Loc.LocalizedString)term);
+                Inspector.Set(show, "_title", (LocalizedString)term);
                 Inspector.Set(show, "_tooltip", tooltip);
                 elements.Add(element);
             }
@@ -353,6 +364,105 @@ namespace Game.Tests
             InputSimulator.Perform(next);
             InputSimulator.Perform(start);
             Assert.True(blackout.activeSelf);
+        }
+
+        [Fact]
+        public void ShortcutUsesTheSelectableOnceUntilReleasedAndTheGridPlacesOnTheNextFreeSlot()
+        {
+            MainWindowStack();
+            var overrider = new GameObject("Overrider").AddComponent<SelectableInputOverrider>();
+            InputAction use = Action("Use").action;
+            GameObject door = Inactive("Door");
+            var doorSelectable = door.AddComponent<GameObjectSelectable>();
+            Inspector.Set(doorSelectable, "_isOccupied", true);
+            int used = 0;
+            doorSelectable.OnInteract = new UnityEvent();
+            doorSelectable.OnInteract.AddListener(() => used++);
+            var trigger = door.AddComponent<SelectableInputTrigger>();
+            Inspector.Set(trigger, "_inputTrigger", InputActionReference.Create(use));
+            Inspector.Set(trigger, "_selectableInputOverrider", overrider);
+            door.SetActive(true);
+            EngineLoop.RunFrame();
+
+            InputSimulator.Perform(use);
+            InputSimulator.Perform(use);
+            Assert.Equal(1, used);
+            overrider.EnableInputIfNoStack(door);
+            InputSimulator.Perform(use);
+            Assert.Equal(2, used);
+            overrider.EnableInputIfNoStack(door);
+            doorSelectable.SetInteractable(false);
+            InputSimulator.Perform(use);
+            Assert.Equal(2, used);
+
+            // A 3 x 2 board: (0,0) and (2,1) are taken, so asking for (2,1) wraps to (0,0) and lands on (1,0).
+            var slots = new GameObjectSelectable[3, 2];
+            for (int y = 1; y >= 0; y--)
+            {
+                for (int x = 2; x >= 0; x--)
+                {
+                    GameObject go = Inactive("Slot" + x + y);
+                    slots[x, y] = go.AddComponent<GameObjectSelectable>();
+                    Inspector.Set(slots[x, y], "_isOccupied", (x, y) == (0, 0) || (x, y) == (2, 1));
+                    Inspector.Set(slots[x, y], "_right", x < 2 ? slots[x + 1, y] : null);
+                    Inspector.Set(slots[x, y], "_up", y < 1 ? slots[x, y + 1] : null);
+                    go.SetActive(true);
+                }
+            }
+            GameObject board = Inactive("Board");
+            var grid = board.AddComponent<GameObjectSelectableGrid>();
+            Inspector.Set(grid, "_maxGridPosition", new Vector2Int(2, 1));
+            Inspector.Set(grid, "_bottomLeftEntry", slots[0, 0]);
+            board.SetActive(true);
+            EngineLoop.RunFrame();
+            var position = new Vector2Int(2, 1);
+            Assert.Same(slots[1, 0], grid.GetSelectableForPosition(ref position));
+            Assert.Equal(new Vector2Int(1, 0), position);
+        }
+
+        [Fact]
+        public void OffScreenCustomersGetEdgeIndicatorsKeptApartAndPressingOneTurnsTheCamera()
+        {
+            BarScene bar = BarScene.Build(3);
+            bar.Seater.gameObject.AddComponent<ParallaxLayer>();
+            var seatPositions = new[] { new Vector3(20f, 0f, 0f), new Vector3(21f, 1f, 0f), new Vector3(-20f, 0f, 0f) };
+            for (int i = 0; i < 3; i++)
+            {
+                bar.Seats[i].transform.position = seatPositions[i];
+                bar.AddCustomer(i + 1, "Customer" + i, (ESeat)i, BarScene.NewDialogue("Customer" + i));
+            }
+            GameObject prefab = Inactive("Indicator");
+            prefab.AddComponent<RectTransform>();
+            var indicator = prefab.AddComponent<Indicator>();
+            Inspector.Set(indicator, "_group", prefab.AddComponent<CanvasGroup>());
+            Inspector.Set(indicator, "_customerProfileImage", new GameObject("Profile").AddComponent<Image>());
+            var button = new GameObject("Button").AddComponent<UIButton>();
+            button.transform.SetParent(prefab.transform);
+            Inspector.Set(indicator, "_centerCameraButton", button);
+            GameObject indicators = Inactive("Indicators");
+            var positions = indicators.AddComponent<IndicatorPosition>();
+            Inspector.Set(positions, "_seater", bar.Seater);
+            Inspector.Set(positions, "_cameraController", bar.Camera);
+            Inspector.Set(positions, "_indicatorPrefab", AssetRegistry.NewReference<AssetReferenceGameObject>(prefab));
+            indicators.SetActive(true);
+            bar.Start();
+            EngineLoop.RunFrames(3);
+
+            Assert.Equal(3, indicators.transform.childCount);
+            var shown = new List<(float alpha, float anchor, float scale, float y)>();
+            foreach (Transform child in indicators.transform)
+            {
+                var rect = (RectTransform)child;
+                shown.Add((child.GetComponent<CanvasGroup>().alpha, rect.anchorMin.x, child.localScale.x, child.position.y));
+            }
+            Assert.Equal((1f, 1f, -1f), (shown[0].alpha, shown[0].anchor, shown[0].scale));
+            Assert.Equal((1f, 0f, 1f), (shown[2].alpha, shown[2].anchor, shown[2].scale));
+            Camera camera = Camera.main;
+            float apart = camera.WorldToScreenPoint(new Vector3(0f, 3.1f, 0f)).y - camera.WorldToScreenPoint(Vector3.zero).y;
+            Assert.Equal(apart, shown[1].y - shown[0].y, 2);
+
+            UIInput.Click(indicators.transform.GetChild(0).Find("Button").gameObject);
+            Assert.True(bar.Camera.CameraTarget.x > 0f);
         }
     }
 }
