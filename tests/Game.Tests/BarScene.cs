@@ -261,7 +261,7 @@ namespace Game.Tests
         }
 
         /// <summary>The case's questionnaire (loaded for the saved case) with the objective tips, and the Lua functions' link to it.</summary>
-        public void AddTips(params string[] tips)
+        public QuestionnaireData AddTips(params string[] tips)
         {
             var data = ScriptableObject.CreateInstance<QuestionnaireData>();
             Inspector.Set(data, "_tipCurrentObjective", tips.Select(tip => (LocalizedString)tip).ToList());
@@ -270,6 +270,7 @@ namespace Game.Tests
             var questionnaire = Root("Questionnaire").AddComponent<Questionnaire>();
             Set(questionnaire, ("_questionnaireDatabase", AssetRegistry.NewReference<AssetReferenceT<QuestionnaireDatabase>>(database)), ("_calendarSaver", CalendarSaver));
             Inspector.Set(Starter.GetComponent<DialogueLuaFunctions>(), "_questionnaire", questionnaire);
+            return data;
         }
 
         /// <summary>The buttons on the main canvas that open the notebook onto a tab, and the tab-cycle input.</summary>
@@ -285,7 +286,8 @@ namespace Game.Tests
         /// "CluesTabButton", "TipsTabButton", a "Close" button) with its tabs: Profiles (a 1x2 paged grid of profile cards, the
         /// ProfileLoader), SpecificProfile (a profile card with one favourite slot, previous and next) and Clues
         /// (the clue details with the give button, its selection and NotebookClues with the give pop-up) and Tips
-        /// (the current objective; needs AddTips). Cycling runs Clues - Profiles - Clues; right of Clues is Locked.
+        /// (the current objective; needs AddTips) and Case (the case file "Date"/"Victim"/"Charge"/"District", the "Newspaper" with its
+        /// replay button, and the met "Suspects", each a card with its "Motive"/"Evidence"/"Defence" clues and a "Stamp"; needs AddTips). Cycling runs Clues - Profiles - Clues; right of Clues is Locked.
         /// Also the scene's ClueDataCreator.
         /// </summary>
         public NotebookButtons AddNotebookWindow()
@@ -355,7 +357,28 @@ namespace Game.Tests
 
             GameObject tips = Tab(ENotebookTab.Tips, ENotebookTab.Clues, ENotebookTab.Profiles);
             Inspector.Set(tips.AddComponent<TipsInfo>(), "_currentObjective", UiChild(tips, "Objective").AddComponent<Localize>());
-            foreach ((ENotebookTab tab, string name) in new[] { (ENotebookTab.Profiles, "ProfilesTabButton"), (ENotebookTab.Clues, "CluesTabButton"), (ENotebookTab.Tips, "TipsTabButton") })
+            GameObject caseTab = Tab(ENotebookTab.Case, ENotebookTab.Profiles, ENotebookTab.Clues);
+            Localize Text(GameObject parent, string name) => UiChild(parent, name).AddComponent<Localize>();
+            Set(caseTab.AddComponent<CaseInfo>(), ("_date", Text(caseTab, "Date")), ("_victimName", Text(caseTab, "Victim")), ("_charge", Text(caseTab, "Charge")),
+                ("_district", Text(caseTab, "District")));
+            GameObject newspaper = UiChild(caseTab, "Newspaper");
+            Set(newspaper.AddComponent<NewspaperInfo>(), ("_title", Text(newspaper, "Title")), ("_date", Text(newspaper, "Date")), ("_bodyText", Text(newspaper, "Body")),
+                ("_bodyImage", UiChild(newspaper, "Cover").AddComponent<Image>()), ("_playCutsceneButton", Button(newspaper, "Replay").gameObject.AddComponent<PlayCutsceneButton>()));
+            GameObject suspect = Card(prefabs, "Suspect");
+            ClueUI SuspectClue(string name)
+            {
+                GameObject clue = ClueScene.ClueObject();
+                clue.name = name;
+                clue.transform.SetParent(suspect.transform, false);
+                clue.SetActive(true);
+                return clue.GetComponent<ClueUI>();
+            }
+            Set(suspect.AddComponent<CaseSuspect>(), ("_profileUI", suspect.GetComponent<ProfileUI>()), ("_defenceStamp", UiChild(suspect, "Stamp")),
+                ("_clues", new[] { SuspectClue("Motive"), SuspectClue("Evidence"), SuspectClue("Defence") }));
+            Set(caseTab.AddComponent<CaseSuspectPopulator>(), ("_suspectListParent", UiChild(caseTab, "Suspects").transform),
+                ("_suspectPrefab", AssetRegistry.NewReference<AssetReferenceT<GameObject>>(suspect)));
+            foreach ((ENotebookTab tab, string name) in new[] { (ENotebookTab.Profiles, "ProfilesTabButton"), (ENotebookTab.Clues, "CluesTabButton"), (ENotebookTab.Tips, "TipsTabButton"),
+                (ENotebookTab.Case, "CaseTabButton") })
             {
                 GameObject tabButton = Button(window, name).gameObject;
                 Set(tabButton.AddComponent<OpenNotebookTabButton>(), ("_tabToOpen", tab), ("_notebook", notebook), ("_activeVisual", UiChild(tabButton, "Active")));

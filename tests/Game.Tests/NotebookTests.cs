@@ -388,5 +388,60 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.Equal("TipFindKnife", Part(notebook, "Tips/Objective").GetComponent<Localize>().mTerm);
         }
-    }
+    
+        [Fact]
+        public void CaseTabShowsTheCaseFileTheNewspaperAndTheMetSuspectsWithTheirFoundClues()
+        {
+            BarScene bar = BarScene.Build();
+            foreach ((int id, string name) in new[] { (1, "Bob"), (2, "Cid"), (3, "Dan") })
+            {
+                bar.AddProfile(id, name);
+            }
+            foreach ((string clue, int id) in new[] { ("Case0Knife", 40), ("Case0Rope", 41), ("Case0Alibi", 42), ("Case0Poison", 43) })
+            {
+                bar.AddClue(clue, id);
+            }
+            QuestionnaireData file = bar.AddTips();
+            foreach ((string field, string term) in new[] { ("_caseDate", "CaseDate"), ("_caseVictimName", "Ann"), ("_caseCharge", "Murder"), ("_caseDistrict", "Docks"),
+                ("_newspaperTitle", "PaperTitle"), ("_newspaperDate", "PaperDate"), ("_newspaperBodyText", "PaperBody") })
+            {
+                Inspector.Set(file, field, (LocalizedString)term);
+            }
+            Inspector.Set(file, "_notebookVisual", new Sprite { name = "Cover" });
+            file.Questions.Add(new KillerBasedQuestionnaireResponses { KillerCustomerId = 3, MotiveClueId = 40, EvidenceClueId = 43, DefenseClueId = 42 });
+            file.Questions.Add(new KillerBasedQuestionnaireResponses { KillerCustomerId = 2, MotiveClueId = 40 });
+            file.Questions.Add(new KillerBasedQuestionnaireResponses { KillerCustomerId = 1, MotiveClueId = 41 });
+            BarScene.NotebookButtons buttons = bar.AddNotebookWindow();
+            var met = new AllCustomersSaveData();
+            met.CustomerData.Add(new Customer.CustomerData(1));
+            met.CustomerData.Add(new Customer.CustomerData(3));
+            var saved = new PixelCrushers.SavedGameData();
+            saved.SetData("CustomerSaver", PixelCrushers.SaveSystem.NoSceneIndex, PixelCrushers.SaveSystem.Serialize(met));
+            bar.Start(saved);
+            foreach (string clue in new[] { "Case0Knife", "Case0Rope", "Case0Alibi" })
+            {
+                bar.UnlockedClues.UnlockAsync(bar.ClueLoader.GetLoadedClueKey(clue));
+            }
+            EngineLoop.RunFrames(3);
+
+            Notebook notebook = OpenNotebook(buttons.OpenProfiles);
+            UIInput.Click(Part(notebook, "CaseTabButton"));
+            EngineLoop.RunFrames(3);
+            Assert.Equal(new[] { "Case" }, ShownTabs(notebook));
+            string Term(Transform root, string path) => root.Find(path).GetComponent<Localize>().mTerm;
+            Transform page = notebook.transform.Find("Case");
+            Assert.Equal(new[] { "CaseDate", "Ann", "Murder", "Docks", "PaperTitle", "PaperDate", "PaperBody" },
+                new[] { "Date", "Victim", "Charge", "District", "Newspaper/Title", "Newspaper/Date", "Newspaper/Body" }.Select(path => Term(page, path)));
+            Assert.Equal("Cover", page.Find("Newspaper/Cover").GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Assert.False(Part(notebook, "Case/Newspaper/Replay").activeSelf);
+
+            CaseSuspect[] suspects = page.Find("Suspects").GetComponentsInChildren<CaseSuspect>();
+            Assert.Equal(new[] { "Bob", "Dan" }, suspects.Select(s => Term(s.transform, "Name")).OrderBy(n => n));
+            Transform dan = suspects.Single(s => Term(s.transform, "Name") == "Dan").transform, bob = suspects.Single(s => Term(s.transform, "Name") == "Bob").transform;
+            Assert.Equal(new[] { true, false, true, true }, new[] { "Motive", "Evidence", "Defence", "Stamp" }.Select(part => dan.Find(part).gameObject.activeSelf));
+            Assert.Equal(new[] { "Case0Knife", "Case0Alibi" }, new[] { "Motive/Title", "Defence/Title" }.Select(path => Term(dan, path)));
+            Assert.Equal(new[] { true, false, false, false }, new[] { "Motive", "Evidence", "Defence", "Stamp" }.Select(part => bob.Find(part).gameObject.activeSelf));
+            Assert.Equal("Case0Rope", Term(bob, "Motive/Title"));
+        }
+}
 }
