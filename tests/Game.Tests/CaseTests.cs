@@ -103,6 +103,9 @@ namespace Game.Tests
             file.Questions.Add(new KillerBasedQuestionnaireResponses { KillerCustomerId = 3, MotiveClueId = 12, EvidenceClueId = 13 });
             Inspector.Set(file, "_endCaseHeadlineMax", (I2.Loc.LocalizedString)"Headline/BobCaught");
             Inspector.Set(file, "_endCaseHeadlineMin", (I2.Loc.LocalizedString)"Headline/KillerWalksFree");
+            Inspector.Set(file, "_endCaseTitle", (I2.Loc.LocalizedString)"Case0Title");
+            Inspector.Set(file, "_endCaseVictimQuestion", (I2.Loc.LocalizedString)"WhoKilledAnn");
+            Inspector.Set(file, "_amountOfClues", 3f);
             return scene;
         }
 
@@ -120,6 +123,8 @@ namespace Game.Tests
         public void TheAccusationIsScoredOnTheCaseEndPageThenTheNextCaseBegins(int accused, bool solved)
         {
             DayScene scene = Case(accused, 2);
+            GameObject Page(string path) => scene.CaseEndPage.transform.Find(path).gameObject;
+            string Term(string path) => Page(path).GetComponent<I2.Loc.Localize>().mTerm;
             Accuse(scene);
 
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.CASEENDSCENE_NAME && !LoadingScreen.IsOpen, 600));
@@ -129,15 +134,25 @@ namespace Game.Tests
             Assert.Equal(solved, scene.CaseEndPage.transform.Find("_guiltyObject").gameObject.activeSelf);
             Assert.Equal(!solved, scene.CaseEndPage.transform.Find("_unsolvedObject").gameObject.activeSelf);
             Assert.Equal(solved ? "Headline/BobCaught" : "Headline/KillerWalksFree", Inspector.Get<I2.Loc.Localize>(scene.Headlines, "_headline").mTerm);
+            Assert.Equal(new[] { "Case0Title", "WhoKilledAnn" }, new[] { "_title", "_suspectQuestion" }.Select(Term));
             Assert.Equal(solved, scene.Tracker.TrackedStatistics.SuccessfulCases.Contains(0));
+            Assert.Equal(solved ? new[] { "Bob", "Case0Knife", "Case0Letter" } : new[] { "Cat", "NotFound", "NotFound" },
+                new[] { "_suspectName", "_motiveClueName", "_evidenceClueName" }.Select(Term));
+            Assert.Equal(new[] { "1/1", "2/3" }, new[] { "_submissionDayText", "_totalCluesFoundText" }.Select(name => Page(name).GetComponent<TMPro.TextMeshProUGUI>().text));
+            Assert.Equal(solved ? "CatProfile" : "BobProfile", Page("OtherSuspect0").GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Assert.False(Page("OtherSuspect1").activeSelf);
 
-            Assert.True(UIInput.Click(scene.CaseEndPage.transform.Find("NextCase").gameObject));
+            Assert.False(UIInput.Click(Page("NextCaseInfo/NextCase")));
+            Assert.True(UIInput.Click(Page("CurrentCaseInfo/Continue")));
+            Assert.False(Page("CurrentCaseInfo").activeSelf);
+            EngineLoop.RunFrame();
+            Assert.True(UIInput.Click(Page("NextCaseInfo/NextCase")));
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.DIALOGUESCENE_NAME && scene.Saver.AllCalendarData != null && !LoadingScreen.IsOpen, 600));
             Assert.Equal((1, 0), (CalendarSaver.CurrentCalendar, CalendarSaver.CurrentDay));
         }
     
         [Fact]
-        public void OnTheLastCaseTheEndingsWhoseFlagsHoldPlayInOrderBeforeTheCaseEndPage()
+        public void OnTheLastCaseTheEndingsWhoseFlagsHoldPlayInOrderBeforeTheCaseEndPageAndItsHeadlines()
         {
             DayScene scene = Case(2, 1, "Variable[\"BobConfessed\"] = true; ");
             var confessed = new EndingCutsceneData.FlagGate { FlagToCheckAgainst = "BobConfessed" };
@@ -146,6 +161,10 @@ namespace Game.Tests
             scene.AddEnding("Trial", confessed);
             scene.AddEnding("Reunion", new EndingCutsceneData.AndGate { CollectedEntries = new List<EndingCutsceneData.LogicGate> { annLived, confessed } });
             scene.AddEnding("Epilogue", new EndingCutsceneData.OrGate { CollectedEntries = new List<EndingCutsceneData.LogicGate> { annLived, hugoStays } });
+            QuestionnaireData file = scene.CaseFiles[0];
+            file.MainHeadlineInfo.Add(new HeadlineInfo { BaseLogicGate = annLived, Headline = "Headline/AnnLives" });
+            file.MainHeadlineInfo.Add(new HeadlineInfo { BaseLogicGate = confessed, Headline = "Headline/BobConfesses" });
+            file.SubHeadlineInfo.Add(new HeadlineInfo { BaseLogicGate = hugoStays, Headline = "Sub/HugoStays" });
             Accuse(scene);
 
             var played = new List<string>();
@@ -161,6 +180,8 @@ namespace Game.Tests
             }, 60 * 60));
 
             Assert.Equal(new[] { "Trial", "Epilogue" }, played);
+            Assert.Equal(new[] { "Headline/BobConfesses", "Sub/HugoStays" }, new[] { "_headline", "_subHeadline" }
+                .Select(field => Inspector.Get<I2.Loc.Localize>(scene.Headlines, field).mTerm));
             EngineLoop.RunSeconds(3);
             Assert.False(scene.CutsceneCamera.transform.parent.Find("Fade").gameObject.activeSelf);
         }

@@ -82,10 +82,12 @@ namespace Game.Tests
             Inspector.Set(customer, "_customerID", id);
             Inspector.Set(customer, "_customerNameID", nameId);
             Inspector.Set(customer, "_seat", seat);
-            foreach (string field in new[] { "_profileSprite", "_suspectProfileSprite", "_indicatorSprite", "_saveSprite" })
+            foreach (string field in new[] { "_suspectProfileSprite", "_indicatorSprite", "_saveSprite" })
             {
                 Inspector.Set(customer, field, new AssetReferenceSprite());
             }
+            Inspector.Set(customer, "_profileSprite", AssetRegistry.NewReference<AssetReferenceSprite>(new Sprite { name = nameId + "Profile" }));
+            Inspector.Set(customer, "_trueName", new I2.Loc.LocalizedString { mTerm = nameId });
             var sprite = new Sprite { name = nameId + "Seated" };
             SeatSprites[id] = sprite;
             for (int i = 0; i < 3; i++)
@@ -401,6 +403,7 @@ namespace Game.Tests
         {
             var clue = ScriptableObject.CreateInstance<Clue>();
             Inspector.Set(clue, "<Id>k__BackingField", id);
+            Inspector.Set(clue, "_name", new I2.Loc.LocalizedString { mTerm = itemName });
             Clues.Objects[id] = AssetRegistry.NewReference<AssetReferenceT<Clue>>(clue);
             var item = new Item { id = id, Name = itemName };
             item.fields.Add(new Field(ClueLoader.CLUE_REFERENCE_ITEM_FIELD_NAME, Clues.Objects[id].AssetGUID, FieldType.Text));
@@ -425,7 +428,8 @@ namespace Game.Tests
 
         /// <summary>
         /// The case-end scene ("CaseEndPhase"): the savers, the statistics page with its newspaper
-        /// headlines, the sequencer that plays the endings, and the button on to the next case.
+        /// headlines, the sequencer that plays the endings, and "CurrentCaseInfo/Continue" that turns
+        /// to "NextCaseInfo" with the button on to the next case.
         /// </summary>
         private void BuildCaseEnd()
         {
@@ -436,7 +440,16 @@ namespace Game.Tests
             {
                 Inspector.Set(statistics, field, Child(CaseEndPage, field));
             }
-            Inspector.Set(statistics, "_otherSuspectProfileImages", new Image[0]);
+            Inspector.Set(statistics, "_otherSuspectProfileImages", new[] { Child(CaseEndPage, "OtherSuspect0").AddComponent<Image>(), Child(CaseEndPage, "OtherSuspect1").AddComponent<Image>() });
+            foreach (string field in new[] { "_suspectName", "_motiveClueName", "_evidenceClueName" })
+            {
+                Inspector.Set(statistics, field, Child(CaseEndPage, field).AddComponent<I2.Loc.Localize>());
+            }
+            foreach (string field in new[] { "_submissionDayText", "_totalCluesFoundText" })
+            {
+                Inspector.Set(statistics, field, Child(CaseEndPage, field).AddComponent<TMPro.TextMeshProUGUI>());
+            }
+            Inspector.Set(statistics, "_missingData", new I2.Loc.LocalizedString { mTerm = "NotFound" });
             Inspector.Set(statistics, "_questionnaire", Questionnaire);
             Inspector.Set(statistics, "_tracker", Tracker);
             Headlines = CaseEndPage.AddComponent<CaseEndInfo>();
@@ -463,7 +476,14 @@ namespace Game.Tests
                 Inspector.Set(sequencer, field, value);
             }
 
-            GameObject nextCase = Child(CaseEndPage, "NextCase");
+            GameObject currentCaseInfo = Child(CaseEndPage, "CurrentCaseInfo"), nextCaseInfo = Child(CaseEndPage, "NextCaseInfo");
+            nextCaseInfo.SetActive(false);
+            GameObject toNextCaseInfo = Child(currentCaseInfo, "Continue");
+            var nextCaseInfoButton = toNextCaseInfo.AddComponent<NextCaseInfoButton>();
+            Inspector.Set(nextCaseInfoButton, "_currentCaseInfo", currentCaseInfo);
+            Inspector.Set(nextCaseInfoButton, "_nextCaseInfo", nextCaseInfo);
+            Inspector.Get<UnityEngine.Events.UnityEvent>(toNextCaseInfo.AddComponent<UIButton>(), "_onPressed").AddPersistentListener(nextCaseInfoButton, nameof(NextCaseInfoButton.EnableNextCaseInfo));
+            GameObject nextCase = Child(nextCaseInfo, "NextCase");
             nextCase.AddComponent<UIButton>();
             var reset = nextCase.AddComponent<ResetOnCase>();
             foreach ((string field, object value) in new (string, object)[] { ("_calendarSaver", Saver), ("_customerSaver", CustomerSaver), ("_clueUnlockerSaver", ClueSaver),
