@@ -122,12 +122,20 @@ namespace Game.Tests
 
         /// <summary>
         /// The clue UI prefab of the board's list: a button, image, titles, a background and a
-        /// hidden pin; draggable. Registered with the asset database, returns its reference.
+        /// hidden pin; draggable (the gamepad's drag input is linked while its button is selected), with a
+        /// hover tooltip showing the same clue. Registered with the asset database, returns its reference.
         /// </summary>
-        internal static AssetReferenceT<GameObject> CluePrefab()
+        internal static AssetReferenceT<GameObject> CluePrefab(InputActionReference drag, InputActionReference move)
         {
             GameObject root = ClueObject();
-            Add<UIDraggable>(root, "_pin", root.GetComponent<ClueUI>().Pin, "_gamepadInput", ActionRef("HomePhaseDrag"), "_gamepadMove", ActionRef("HomePhaseMove", InputActionType.Value));
+            var draggable = Add<UIDraggable>(root, "_pin", root.GetComponent<ClueUI>().Pin, "_gamepadInput", drag, "_gamepadMove", move);
+            var element = root.transform.Find("Button").GetComponent<UIElement>();
+            Inspector.Get<UnityEvent>(element, "_onSelected").AddPersistentListener(draggable, nameof(UIDraggable.LinkInput));
+            Inspector.Get<UnityEvent>(element, "_onDeselected").AddPersistentListener(draggable, nameof(UIDraggable.UnlinkInput));
+            GameObject tooltip = ClueObject();
+            tooltip.transform.SetParent(root.transform, false);
+            Inspector.Set(tooltip.GetComponent<ClueUI>(), "_disableOnStart", true);
+            Add<ClueTooltip>(root, "_tooltipUi", tooltip.GetComponent<ClueUI>(), "_parentClueUi", root.GetComponent<ClueUI>());
             return AssetRegistry.NewReference<AssetReferenceT<GameObject>>(root);
         }
 
@@ -189,9 +197,16 @@ namespace Game.Tests
             internal LoadSequencer Success;
             internal Transform Popups;
             internal InputActionReference PopupClick;
+            internal TMPro.TMP_Dropdown Suspects;
+            internal Toggle Category;
+            internal GameObject GridButton;
+            internal GameObject ResetButton;
+            internal InputActionReference Drag;
+            internal InputActionReference Move;
         }
 
-        internal static Board BuildBoard(AssetReferenceT<ClueDatabase> database, AssetReferenceT<ClueCombinationContainer> combinations)
+        /// <summary>The board; the case's questionnaire names these suspects (customers "Suspect{id}", loaded once met).</summary>
+        internal static Board BuildBoard(AssetReferenceT<ClueDatabase> database, AssetReferenceT<ClueCombinationContainer> combinations, params int[] suspects)
         {
             UIBase();
             var board = new Board();
@@ -208,10 +223,25 @@ namespace Game.Tests
             var dormant = Inactive("Dormant");
             board.Selector = dormant.AddComponent<GameObjectSelector>();
             var overrider = dormant.AddComponent<SelectableInputOverrider>();
+            var caseFile = ScriptableObject.CreateInstance<QuestionnaireData>();
+            var customers = ScriptableObject.CreateInstance<CustomerDatabase>();
+            foreach (int id in suspects)
+            {
+                caseFile.Questions.Add(new KillerBasedQuestionnaireResponses { KillerCustomerId = id, KillerNameTerm = "Suspect" + id });
+                customers.Objects[id] = AssetRegistry.NewReference<AssetReferenceT<Customer>>(BarScene.NewCustomer(id, "Suspect" + id));
+            }
+            var caseFiles = ScriptableObject.CreateInstance<QuestionnaireDatabase>();
+            caseFiles.QuestionnairePerCase.Add(AssetRegistry.NewReference<AssetReferenceT<QuestionnaireData>>(caseFile));
+            var calendar = Add<CalendarSaver>(home);
+            calendar.AllCalendarData = new AllCalendarData();
+            var customerLoader = Add<CustomerLoader>(home, "_customerDatabaseAssetRef", AssetRegistry.NewReference<AssetReferenceT<CustomerDatabase>>(customers));
+            var customerSaver = Add<CustomerSaver>(home, "_customerLoader", customerLoader);
+            customerSaver.key = "Customers";
             var dropdownObject = Inactive("SuspectDropdown", home, true);
-            dropdownObject.AddComponent<TMPro.TMP_Dropdown>();
-            var suspects = Add<SuspectDropdown>(dropdownObject, "_questionnaire", dormant.AddComponent<Questionnaire>(),
-                "_customerLoader", dormant.AddComponent<CustomerLoader>(), "_customerSaver", dormant.AddComponent<CustomerSaver>());
+            board.Suspects = dropdownObject.AddComponent<TMPro.TMP_Dropdown>();
+            var suspectFilter = Add<SuspectDropdown>(dropdownObject, "_questionnaire", Add<Questionnaire>(home, "_questionnaireDatabase",
+                    AssetRegistry.NewReference<AssetReferenceT<QuestionnaireDatabase>>(caseFiles), "_calendarSaver", calendar),
+                "_customerLoader", customerLoader, "_customerSaver", customerSaver, "_allText", (LocalizedString)"All", "_othersText", (LocalizedString)"Others");
 
             var canvasObject = Inactive("DragCanvas", home, true);
             Add<Canvas>(canvasObject).worldCamera = camera;
@@ -220,8 +250,12 @@ namespace Game.Tests
             ((RectTransform)dropObject.transform).sizeDelta = new Vector2(1000f, 800f);
             board.DropArea = dropObject.AddComponent<UIDropArea>();
             board.Pointer = ActionRef("Point", InputActionType.Value);
+            board.Drag = ActionRef("HomePhaseDrag");
+            board.Move = ActionRef("HomePhaseMove", InputActionType.Value);
+            var cursorObject = Inactive("VirtualMouse", canvasObject, true);
+            var cursor = Add<VirtualMouseControl>(cursorObject, "_canvasRectTransform", canvasObject.transform, "_mouseVisual", cursorObject.transform, "_gamepadMovement", board.Move);
             board.Dragger = Add<UIDragger>(canvasObject, "_dragCanvas", canvasObject.GetComponent<Canvas>(), "_dragParent", dragParent.transform,
-                "_dropArea", board.DropArea, "_pointer", board.Pointer);
+                "_dropArea", board.DropArea, "_pointer", board.Pointer, "_virtualMouse", cursor);
 
             board.MindPalace = Inactive("MindPalace", home, true);
             var listObject = Inactive("List", board.MindPalace, true);
@@ -235,8 +269,14 @@ namespace Game.Tests
                 "_clueBoard", dropObject, "_unlockedClues", board.Unlocked, "_unlockedClueSaver", board.Saver, "_camera", camera,
                 "_selectableInputOverrider", overrider, "_correct", Named("Correct"), "_partial", Named("Partial"), "_wrong", Named("Wrong"));
             board.Populator = Add<ClueListPopulator>(listObject, "_dragger", board.Dragger, "_saver", board.Saver, "_clueData", creator,
-                "_orderedListInput", ordered, "_dropdown", suspects, "_mindPalace", board.MindPalace, "_pinConnector", board.Connector,
-                "_listParent", board.List, "_clueUiObject", CluePrefab());
+                "_orderedListInput", ordered, "_dropdown", suspectFilter, "_mindPalace", board.MindPalace, "_pinConnector", board.Connector,
+                "_listParent", board.List, "_clueUiObject", CluePrefab(board.Drag, board.Move));
+            board.Category = Add<Toggle>(Inactive("CaseCluesToggle", board.MindPalace, true));
+            board.Category.isOn = true;
+            Add<ToggleableCategory>(board.Category.gameObject, "_objectToToggle", listObject, "_toggle", board.Category);
+            board.GridButton = Pressed(board.MindPalace, "GridButton", Add<GridClueButton>(home, "_dropArea", dropObject), nameof(GridClueButton.ForceClueInGrid));
+            board.ResetButton = Pressed(board.MindPalace, "ResetButton", Add<ResetClueButton>(home, "_clueListPopulator", board.Populator,
+                "_pinConnector", board.Connector, "_dropArea", dropObject), nameof(ResetClueButton.ResetClues));
 
             // The persistent listeners the scene wires: a released clue is dropped on the board or goes back to the list.
             Inspector.Get<UnityEvent<RectTransform>>(board.Dragger, "_onRelease").AddListener(board.DropArea.AttachIfInArea);
@@ -260,13 +300,34 @@ namespace Game.Tests
             board.Open = Add<StartClueBoardTweenSequence>(home, sequenceFields);
             board.Close = Add<EndClueBoardTweenSequence>(home, sequenceFields);
 
-            foreach (GameObject part in new[] { dropdownObject, canvasObject, dragParent, dropObject, board.MindPalace, listObject, board.List.gameObject,
+            foreach (GameObject part in new[] { dropdownObject, canvasObject, cursorObject, board.Category.gameObject, dragParent, dropObject, board.MindPalace, listObject, board.List.gameObject,
                          board.Fail.gameObject, success.gameObject, board.Popups.gameObject, board.Connector.gameObject, camera.gameObject })
             {
                 part.SetActive(true);
             }
             home.SetActive(true);
             return board;
+        }
+
+        /// <summary>A UI button (UIButton) whose press calls a method, wired as the inspector would.</summary>
+        internal static GameObject Pressed(GameObject parent, string name, Component target, string method)
+        {
+            var go = Inactive(name, parent, true);
+            Inspector.Get<UnityEvent>(Add<UIButton>(go), "_onPressed").AddPersistentListener(target, method);
+            go.SetActive(true);
+            return go;
+        }
+
+        /// <summary>Adds to a saved game the customers met so far (the customer saver loads them).</summary>
+        internal static PixelCrushers.SavedGameData Met(PixelCrushers.SavedGameData saved, params int[] customers)
+        {
+            var data = new AllCustomersSaveData();
+            foreach (int id in customers)
+            {
+                data.CustomerData.Add(new Customer.CustomerData(id));
+            }
+            saved.SetData("Customers", PixelCrushers.SaveSystem.NoSceneIndex, PixelCrushers.SaveSystem.Serialize(data));
+            return saved;
         }
 
         /// <summary>A saved game holding these clues as unlocked (the entry can be edited before it is saved).</summary>

@@ -2,6 +2,7 @@ using PixelCrushers.DialogueSystem;
 using Stubs.Engine;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.EventSystems;
 using Xunit;
 using static Game.Tests.ClueScene;
 
@@ -148,5 +149,53 @@ namespace Game.Tests
             Assert.Equal(new[] { 7 }, board.Saver.GetSavedClueEntryFromId(1).CreatedClueIds);
             Assert.NotNull(board.Saver.GetSavedClueEntryFromId(7));
         }
-    }
+    
+        /// <summary>Builds the board for the suspects, applies a save with the clues and the met customers, and opens it.</summary>
+        private static Board OpenBoard(int[] suspects, int[] met, System.Action<UnlockedClueData> edit, params Clue[] clues)
+        {
+            Database(out AssetReferenceT<ClueDatabase> database, clues);
+            Board board = BuildBoard(database, Combinations(), suspects);
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SaveSystem.ApplySavedGameData(Met(SaveWith(edit, clues), met));
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated && board.Suspects.options.Count > 0, 120));
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+            return board;
+        }
+
+        private static void Filter(Board board, int option)
+        {
+            board.Suspects.value = option;
+            EngineLoop.RunFrames(3);
+        }
+
+        [Fact]
+        public void TheSuspectFilterListsThatSuspectsCluesTheCategoryFoldsAndHoverShowsTheTooltip()
+        {
+            Clue knife = NewClue(1, "Knife", customer: 1), rope = NewClue(2, "Rope", customer: 2), coin = NewClue(3, "Coin");
+            Board board = OpenBoard(new[] { 1, 2, 3 }, new[] { 1, 2 }, null, knife, rope, coin);
+            Assert.Equal(new[] { "All", "Suspect1", "Suspect2", "Others" }, board.Suspects.GetComponent<I2.Loc.LocalizeDropdown>()._Terms);
+
+            Filter(board, 2);
+            Assert.Equal(new[] { "Rope" }, Titles(board.List));
+            Filter(board, 3);
+            Assert.Equal(new[] { "Coin" }, Titles(board.List));
+            Filter(board, 0);
+            Assert.Equal(new[] { "Knife", "Rope", "Coin" }, Titles(board.List));
+
+            GameObject entry = Entry(board.List, "Rope");
+            ClueUI tooltip = Inspector.Get<ClueUI>(entry.GetComponent<ClueTooltip>(), "_tooltipUi");
+            Assert.False(tooltip.gameObject.activeSelf);
+            ExecuteEvents.Execute(entry, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+            Assert.True(tooltip.gameObject.activeSelf);
+            Assert.Equal("RopeDesc", tooltip.transform.Find("Description").GetComponent<I2.Loc.Localize>().mTerm);
+            ExecuteEvents.Execute(entry, new PointerEventData(EventSystem.current), ExecuteEvents.pointerExitHandler);
+            Assert.False(tooltip.gameObject.activeSelf);
+
+            Assert.True(Stubs.UI.UIInput.Click(board.Category.gameObject));
+            Assert.False(board.List.gameObject.activeInHierarchy);
+            Assert.True(Stubs.UI.UIInput.Click(board.Category.gameObject));
+            Assert.True(board.List.gameObject.activeInHierarchy);
+        }
+}
 }
