@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Positions the clue entries under a drop area in a fixed grid, row-major.
+/// Positions the clue entries under a drop area in a fixed grid, row-major, and saves where they are.
 /// </summary>
 public class GridClueButton : MonoBehaviour
 {
@@ -14,6 +14,8 @@ public class GridClueButton : MonoBehaviour
     public void ForceClueInGrid()
     {
         var index = 0;
+        // The drop area's attach event saves each clue's new board position, as a drop does.
+        UIDropArea dropArea = _dropArea.GetComponent<UIDropArea>();
 
         foreach (ClueUI clueEntry in _dropArea.GetComponentsInChildren<ClueUI>())
         {
@@ -23,6 +25,7 @@ public class GridClueButton : MonoBehaviour
             clueEntry.transform.localPosition = new Vector2(
                 _startingPosition.x + _widthChange * (index % _amountInRow),
                 _startingPosition.y + _heightChange * Mathf.RoundToInt(index / _amountInRow));
+            dropArea.OnAttached.Invoke(clueEntry.transform as RectTransform);
 
             index++;
         }

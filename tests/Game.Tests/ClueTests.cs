@@ -197,5 +197,30 @@ namespace Game.Tests
             Assert.True(Stubs.UI.UIInput.Click(board.Category.gameObject));
             Assert.True(board.List.gameObject.activeInHierarchy);
         }
+
+        [Fact]
+        public void TheGridButtonLinesUpTheBoardsCluesWhereTheyAreSavedAndResetPutsThemBackInTheList()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope");
+            Board board = OpenBoard(new int[0], new int[0], data => data.UnlockedClues.ForEach(entry =>
+            {
+                entry.IsOnBoard = true;
+                entry.Position = new Vector2(entry.ClueId * 100f, 30f);
+            }), knife, rope);
+            Transform first = board.DropArea.transform.GetChild(0), second = board.DropArea.transform.GetChild(1);
+
+            Assert.True(Stubs.UI.UIInput.Click(board.GridButton));
+            Assert.Equal(new Vector3(-425f, 225f, 0f), first.localPosition);
+            Assert.Equal(new Vector3(-275f, 225f, 0f), second.localPosition);
+            Assert.True(board.Saver.TryGetGridPositionForClue(second.GetComponent<ClueUI>().Clue, out Vector2 saved));
+            Assert.Equal((Vector2)second.position, saved);
+
+            Assert.True(Stubs.UI.UIInput.Click(board.ResetButton));
+            EngineLoop.RunFrame();
+            Assert.Equal(new[] { "Knife", "Rope" }, Titles(board.List));
+            Assert.Empty(Titles(board.DropArea.transform));
+            Assert.False(board.Saver.TryGetGridPositionForClue(knife, out _));
+            Assert.False(first.GetComponent<ClueUI>().Pin.gameObject.activeSelf);
+        }
 }
 }
