@@ -124,11 +124,12 @@ public class SuspectDropdown : MonoBehaviour
 
         List<KillerBasedQuestionnaireResponses> customerDropdownValues = _questionnaire.Active.Questions;
 
-        // This bound and the index below use all questions, not only those with a loaded customer,
-        // unlike the event handler above.
-        bool isPartOfDropdown = _dropdown.Value <= customerDropdownValues.Count;
+        // This bound and the index below count only suspects whose customer is loaded, as the
+        // options and the event handler above do.
+        List<KillerBasedQuestionnaireResponses> shownSuspects = customerDropdownValues.FindAll(suspect => _customerLoader.Customers.ContainsKey(suspect.KillerCustomerId));
+        bool isPartOfDropdown = _dropdown.Value <= shownSuspects.Count;
 
-        if (isPartOfDropdown && (customerDropdownValues[_dropdown.Value - FILLER_FILTER_COUNT].KillerCustomerId == customerId))
+        if (isPartOfDropdown && (shownSuspects[_dropdown.Value - FILLER_FILTER_COUNT].KillerCustomerId == customerId))
         {
             return true;
         }

@@ -222,5 +222,22 @@ namespace Game.Tests
             Assert.False(board.Saver.TryGetGridPositionForClue(knife, out _));
             Assert.False(first.GetComponent<ClueUI>().Pin.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void UnderASuspectFilterAClueTakenOffTheBoardReturnsToTheListOnlyIfItIsThatSuspects()
+        {
+            Clue knife = NewClue(1, "Knife", customer: 1), rope = NewClue(2, "Rope", customer: 2), coin = NewClue(3, "Coin");
+            Board board = OpenBoard(new[] { 1, 2 }, new[] { 2 }, data => data.UnlockedClues.ForEach(entry =>
+            {
+                entry.IsOnBoard = true;
+                entry.Position = new Vector2(entry.ClueId * 100f, 0f);
+            }), knife, rope, coin);
+            Assert.Equal(new[] { "All", "Suspect2", "Others" }, board.Suspects.GetComponent<I2.Loc.LocalizeDropdown>()._Terms);
+
+            Filter(board, 1);
+            Assert.True(Stubs.UI.UIInput.Click(board.ResetButton));
+            EngineLoop.RunFrame();
+            Assert.Equal(new[] { "Rope" }, Titles(board.List));
+        }
 }
 }
