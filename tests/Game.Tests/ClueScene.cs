@@ -267,7 +267,7 @@ namespace Game.Tests
                 "_mouseReleaseInputAction", ActionRef("MouseRelease"), "_clueLoader", databaseLoader,
                 "_clueCombinationAssetReference", combinations, "_failSequence", board.Fail, "_successSequence", success,
                 "_clueBoard", dropObject, "_unlockedClues", board.Unlocked, "_unlockedClueSaver", board.Saver, "_camera", camera,
-                "_selectableInputOverrider", overrider, "_correct", Named("Correct"), "_partial", Named("Partial"), "_wrong", Named("Wrong"));
+                "_selectableInputOverrider", overrider, "_virtualMouse", cursor, "_correct", Named("Correct"), "_partial", Named("Partial"), "_wrong", Named("Wrong"));
             board.Populator = Add<ClueListPopulator>(listObject, "_dragger", board.Dragger, "_saver", board.Saver, "_clueData", creator,
                 "_orderedListInput", ordered, "_dropdown", suspectFilter, "_mindPalace", board.MindPalace, "_pinConnector", board.Connector,
                 "_listParent", board.List, "_clueUiObject", CluePrefab(board.Drag, board.Move));

@@ -3,6 +3,8 @@ using Stubs.Engine;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.XInput;
 using Xunit;
 using static Game.Tests.ClueScene;
 
@@ -238,6 +240,76 @@ namespace Game.Tests
             Assert.True(Stubs.UI.UIInput.Click(board.ResetButton));
             EngineLoop.RunFrame();
             Assert.Equal(new[] { "Rope" }, Titles(board.List));
+        }
+
+        [Fact]
+        public void OnTheGamepadTheSelectedClueIsDraggedByTheStickWhileTheDragButtonIsHeldAndDroppedOnTheBoard()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope");
+            Board board = OpenBoard(new int[0], new int[0], null, knife, rope);
+            Gamepad pad = InputSimulator.AddDevice<XInputController>();
+            Assert.Equal("Button", EventSystem.current.currentSelectedGameObject.name);
+
+            InputSimulator.Press(board.Move.action, new Vector2(1f, 0f), pad);
+            EngineLoop.RunSeconds(0.25f);
+            InputSimulator.Release(board.Move.action, pad);
+            Assert.Equal(new[] { "Knife", "Rope" }, Titles(board.List));
+
+            InputSimulator.Press(board.Drag.action, pad);
+            InputSimulator.Press(board.Move.action, new Vector2(1f, 0f), pad);
+            EngineLoop.RunSeconds(0.25f);
+            InputSimulator.Release(board.Move.action, pad);
+            EngineLoop.RunFrame();
+            Assert.Empty(Titles(board.DropArea.transform));
+            InputSimulator.Release(board.Drag.action, pad);
+
+            Assert.Equal(new[] { "Rope" }, Titles(board.List));
+            Assert.Equal(new[] { "Knife" }, Titles(board.DropArea.transform));
+            Assert.True(board.Saver.TryGetGridPositionForClue(knife, out Vector2 saved));
+            Assert.InRange(saved.x, 200f, 300f);
+            Assert.Equal(0f, saved.y);
+        }
+
+        [Fact]
+        public void OnASlotGridTheGamepadCarriesTheDraggedObjectToEachSelectedSlotUntilItIsLetGo()
+        {
+            UIBase();
+            var mainCanvas = Inactive("MainCanvas");
+            Add<UICanvas>(mainCanvas, "_canvasType", ECanvasType.Main);
+            mainCanvas.AddComponent<UIWindowStack>();
+            mainCanvas.SetActive(true);
+            InputActionReference move = ActionRef("Move", InputActionType.Value), letGo = ActionRef("Release");
+            var grid = Inactive("Grid");
+            var selector = Add<GameObjectSelector>(grid, "_interactInputAction", ActionRef("Interact"), "_moveInputAction", move,
+                "_overrideInputActions", new SelectorGroupIdToInputOverrideDictionary(), "_toggleGroupInputActions", new System.Collections.Generic.List<ToggleGroupInputActions>());
+            var slots = new GameObjectSelectable[2];
+            for (int i = 0; i < slots.Length; i++)
+            {
+                slots[i] = Add<GameObjectSelectable>(Inactive("Slot" + i, grid), "_groupId", "Grid", "_gameObjectSelector", selector, "_isOccupied", true,
+                    "_firstSelectedInGroup", i == 0, "_firstSelectedGroup", i == 0);
+                slots[i].transform.position = new Vector3(i * 3f, 1f, 0f);
+            }
+            Inspector.Set(slots[0], "_right", slots[1]);
+            Inspector.Set(slots[1], "_left", slots[0]);
+            var dragger = Add<GridBasedCursorDragger>(grid, "_selector", selector, "_camera", Add<Camera>(new GameObject("Camera")), "_showVirtualCursorOnGamepad", false);
+            var carried = Add<CursorDraggable>(Inactive("Carried", grid), "CursorDragger", dragger, "_dragOnStart", true, "_mouseReleaseInputAction", letGo);
+            foreach (Component part in new Component[] { slots[0], slots[1], carried })
+            {
+                part.gameObject.SetActive(true);
+            }
+            grid.SetActive(true);
+            EngineLoop.RunFrame();
+            Gamepad pad = InputSimulator.AddDevice<XInputController>();
+
+            InputSimulator.Perform(move.action, Vector2.right, pad);
+            EngineLoop.RunFrame();
+            Assert.Equal(new Vector3(3f, 1f, 0f), carried.transform.position);
+
+            InputSimulator.Perform(letGo.action, pad);
+            InputSimulator.Perform(move.action, Vector2.left, pad);
+            EngineLoop.RunFrame();
+            Assert.Equal(slots[0], selector.ActiveSelection);
+            Assert.Equal(new Vector3(3f, 1f, 0f), carried.transform.position);
         }
 }
 }
