@@ -2,6 +2,9 @@ using PixelCrushers.DialogueSystem;
 using Stubs.Engine;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.XInput;
 using Xunit;
 using static Game.Tests.ClueScene;
 
@@ -148,5 +151,165 @@ namespace Game.Tests
             Assert.Equal(new[] { 7 }, board.Saver.GetSavedClueEntryFromId(1).CreatedClueIds);
             Assert.NotNull(board.Saver.GetSavedClueEntryFromId(7));
         }
-    }
+    
+        /// <summary>Builds the board for the suspects, applies a save with the clues and the met customers, and opens it.</summary>
+        private static Board OpenBoard(int[] suspects, int[] met, System.Action<UnlockedClueData> edit, params Clue[] clues)
+        {
+            Database(out AssetReferenceT<ClueDatabase> database, clues);
+            Board board = BuildBoard(database, Combinations(), suspects);
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SaveSystem.ApplySavedGameData(Met(SaveWith(edit, clues), met));
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated && board.Suspects.options.Count > 0, 120));
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+            return board;
+        }
+
+        private static void Filter(Board board, int option)
+        {
+            board.Suspects.value = option;
+            EngineLoop.RunFrames(3);
+        }
+
+        [Fact]
+        public void TheSuspectFilterListsThatSuspectsCluesTheCategoryFoldsAndHoverShowsTheTooltip()
+        {
+            Clue knife = NewClue(1, "Knife", customer: 1), rope = NewClue(2, "Rope", customer: 2), coin = NewClue(3, "Coin");
+            Board board = OpenBoard(new[] { 1, 2, 3 }, new[] { 1, 2 }, null, knife, rope, coin);
+            Assert.Equal(new[] { "All", "Suspect1", "Suspect2", "Others" }, board.Suspects.GetComponent<I2.Loc.LocalizeDropdown>()._Terms);
+
+            Filter(board, 2);
+            Assert.Equal(new[] { "Rope" }, Titles(board.List));
+            Filter(board, 3);
+            Assert.Equal(new[] { "Coin" }, Titles(board.List));
+            Filter(board, 0);
+            Assert.Equal(new[] { "Knife", "Rope", "Coin" }, Titles(board.List));
+
+            GameObject entry = Entry(board.List, "Rope");
+            ClueUI tooltip = Inspector.Get<ClueUI>(entry.GetComponent<ClueTooltip>(), "_tooltipUi");
+            Assert.False(tooltip.gameObject.activeSelf);
+            ExecuteEvents.Execute(entry, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+            Assert.True(tooltip.gameObject.activeSelf);
+            Assert.Equal("RopeDesc", tooltip.transform.Find("Description").GetComponent<I2.Loc.Localize>().mTerm);
+            ExecuteEvents.Execute(entry, new PointerEventData(EventSystem.current), ExecuteEvents.pointerExitHandler);
+            Assert.False(tooltip.gameObject.activeSelf);
+
+            Assert.True(Stubs.UI.UIInput.Click(board.Category.gameObject));
+            Assert.False(board.List.gameObject.activeInHierarchy);
+            Assert.True(Stubs.UI.UIInput.Click(board.Category.gameObject));
+            Assert.True(board.List.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void TheGridButtonLinesUpTheBoardsCluesWhereTheyAreSavedAndResetPutsThemBackInTheList()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope");
+            Board board = OpenBoard(new int[0], new int[0], data => data.UnlockedClues.ForEach(entry =>
+            {
+                entry.IsOnBoard = true;
+                entry.Position = new Vector2(entry.ClueId * 100f, 30f);
+            }), knife, rope);
+            Transform first = board.DropArea.transform.GetChild(0), second = board.DropArea.transform.GetChild(1);
+
+            Assert.True(Stubs.UI.UIInput.Click(board.GridButton));
+            Assert.Equal(new Vector3(-425f, 225f, 0f), first.localPosition);
+            Assert.Equal(new Vector3(-275f, 225f, 0f), second.localPosition);
+            Assert.True(board.Saver.TryGetGridPositionForClue(second.GetComponent<ClueUI>().Clue, out Vector2 saved));
+            Assert.Equal((Vector2)second.position, saved);
+
+            Assert.True(Stubs.UI.UIInput.Click(board.ResetButton));
+            EngineLoop.RunFrame();
+            Assert.Equal(new[] { "Knife", "Rope" }, Titles(board.List));
+            Assert.Empty(Titles(board.DropArea.transform));
+            Assert.False(board.Saver.TryGetGridPositionForClue(knife, out _));
+            Assert.False(first.GetComponent<ClueUI>().Pin.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void UnderASuspectFilterAClueTakenOffTheBoardReturnsToTheListOnlyIfItIsThatSuspects()
+        {
+            Clue knife = NewClue(1, "Knife", customer: 1), rope = NewClue(2, "Rope", customer: 2), coin = NewClue(3, "Coin");
+            Board board = OpenBoard(new[] { 1, 2 }, new[] { 2 }, data => data.UnlockedClues.ForEach(entry =>
+            {
+                entry.IsOnBoard = true;
+                entry.Position = new Vector2(entry.ClueId * 100f, 0f);
+            }), knife, rope, coin);
+            Assert.Equal(new[] { "All", "Suspect2", "Others" }, board.Suspects.GetComponent<I2.Loc.LocalizeDropdown>()._Terms);
+
+            Filter(board, 1);
+            Assert.True(Stubs.UI.UIInput.Click(board.ResetButton));
+            EngineLoop.RunFrame();
+            Assert.Equal(new[] { "Rope" }, Titles(board.List));
+        }
+
+        [Fact]
+        public void OnTheGamepadTheSelectedClueIsDraggedByTheStickWhileTheDragButtonIsHeldAndDroppedOnTheBoard()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope");
+            Board board = OpenBoard(new int[0], new int[0], null, knife, rope);
+            Gamepad pad = InputSimulator.AddDevice<XInputController>();
+            Assert.Equal("Button", EventSystem.current.currentSelectedGameObject.name);
+
+            InputSimulator.Press(board.Move.action, new Vector2(1f, 0f), pad);
+            EngineLoop.RunSeconds(0.25f);
+            InputSimulator.Release(board.Move.action, pad);
+            Assert.Equal(new[] { "Knife", "Rope" }, Titles(board.List));
+
+            InputSimulator.Press(board.Drag.action, pad);
+            InputSimulator.Press(board.Move.action, new Vector2(1f, 0f), pad);
+            EngineLoop.RunSeconds(0.25f);
+            InputSimulator.Release(board.Move.action, pad);
+            EngineLoop.RunFrame();
+            Assert.Empty(Titles(board.DropArea.transform));
+            InputSimulator.Release(board.Drag.action, pad);
+
+            Assert.Equal(new[] { "Rope" }, Titles(board.List));
+            Assert.Equal(new[] { "Knife" }, Titles(board.DropArea.transform));
+            Assert.True(board.Saver.TryGetGridPositionForClue(knife, out Vector2 saved));
+            Assert.InRange(saved.x, 200f, 300f);
+            Assert.Equal(0f, saved.y);
+        }
+
+        [Fact]
+        public void OnASlotGridTheGamepadCarriesTheDraggedObjectToEachSelectedSlotUntilItIsLetGo()
+        {
+            UIBase();
+            var mainCanvas = Inactive("MainCanvas");
+            Add<UICanvas>(mainCanvas, "_canvasType", ECanvasType.Main);
+            mainCanvas.AddComponent<UIWindowStack>();
+            mainCanvas.SetActive(true);
+            InputActionReference move = ActionRef("Move", InputActionType.Value), letGo = ActionRef("Release");
+            var grid = Inactive("Grid");
+            var selector = Add<GameObjectSelector>(grid, "_interactInputAction", ActionRef("Interact"), "_moveInputAction", move,
+                "_overrideInputActions", new SelectorGroupIdToInputOverrideDictionary(), "_toggleGroupInputActions", new System.Collections.Generic.List<ToggleGroupInputActions>());
+            var slots = new GameObjectSelectable[2];
+            for (int i = 0; i < slots.Length; i++)
+            {
+                slots[i] = Add<GameObjectSelectable>(Inactive("Slot" + i, grid), "_groupId", "Grid", "_gameObjectSelector", selector, "_isOccupied", true,
+                    "_firstSelectedInGroup", i == 0, "_firstSelectedGroup", i == 0);
+                slots[i].transform.position = new Vector3(i * 3f, 1f, 0f);
+            }
+            Inspector.Set(slots[0], "_right", slots[1]);
+            Inspector.Set(slots[1], "_left", slots[0]);
+            var dragger = Add<GridBasedCursorDragger>(grid, "_selector", selector, "_camera", Add<Camera>(new GameObject("Camera")), "_showVirtualCursorOnGamepad", false);
+            var carried = Add<CursorDraggable>(Inactive("Carried", grid), "CursorDragger", dragger, "_dragOnStart", true, "_mouseReleaseInputAction", letGo);
+            foreach (Component part in new Component[] { slots[0], slots[1], carried })
+            {
+                part.gameObject.SetActive(true);
+            }
+            grid.SetActive(true);
+            EngineLoop.RunFrame();
+            Gamepad pad = InputSimulator.AddDevice<XInputController>();
+
+            InputSimulator.Perform(move.action, Vector2.right, pad);
+            EngineLoop.RunFrame();
+            Assert.Equal(new Vector3(3f, 1f, 0f), carried.transform.position);
+
+            InputSimulator.Perform(letGo.action, pad);
+            InputSimulator.Perform(move.action, Vector2.left, pad);
+            EngineLoop.RunFrame();
+            Assert.Equal(slots[0], selector.ActiveSelection);
+            Assert.Equal(new Vector3(3f, 1f, 0f), carried.transform.position);
+        }
+}
 }
