@@ -53,8 +53,6 @@ namespace Stubs.Engine
 
         internal static void Clear() { Running.Clear(); }
 
-        public static int Count { get { return Running.Count; } }
-
         /// <summary>Resumes every routine whose wait is over; endOfFrame resumes only those waiting for the frame's end.</summary>
         internal static void Tick(bool endOfFrame)
         {

@@ -27,8 +27,6 @@ namespace Stubs.Engine
             });
         }
 
-        public static bool Has(object target, string name) { return Find(target.GetType(), name) != null; }
-
         /// <summary>Calls the message if the target has it. A coroutine message is started on a MonoBehaviour.</summary>
         public static bool Send(object target, string name, object argument)
         {
