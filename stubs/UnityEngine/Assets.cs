@@ -9,7 +9,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
     public class Sprite : Object
@@ -18,28 +17,17 @@ namespace UnityEngine
         public Rect rect { get; set; }
         public Vector2 pivot { get; set; }
         public float pixelsPerUnit { get; set; } = 100f;
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
-
-        private System.Collections.Generic.List<Vector2[]> _physicsShapes;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             return new Sprite { texture = texture, rect = rect, pivot = pivot };
         }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
-        }
-
-        /// <summary>The outlines set by OverridePhysicsShape; without them, one outline: the sprite's rectangle.</summary>
+        /// <summary>One outline: the sprite's rectangle.</summary>
         public int GetPhysicsShapeCount()
         {
-            if (_physicsShapes != null) return _physicsShapes.Count;
             return rect.width > 0f && rect.height > 0f ? 1 : 0;
         }
-
-        public int GetPhysicsShapePointCount(int shapeIdx) { return PhysicsShape(shapeIdx).Length; }
 
         public int GetPhysicsShape(int shapeIdx, System.Collections.Generic.List<Vector2> physicsShape)
         {
@@ -49,16 +37,9 @@ namespace UnityEngine
             return shape.Length;
         }
 
-        public void OverridePhysicsShape(System.Collections.Generic.IList<Vector2[]> physicsShapes)
-        {
-            _physicsShapes = new System.Collections.Generic.List<Vector2[]>();
-            foreach (Vector2[] shape in physicsShapes) _physicsShapes.Add((Vector2[])shape.Clone());
-        }
-
         private Vector2[] PhysicsShape(int shapeIdx)
         {
             if (shapeIdx < 0 || shapeIdx >= GetPhysicsShapeCount()) throw new System.IndexOutOfRangeException("shapeIdx is out of range.");
-            if (_physicsShapes != null) return _physicsShapes[shapeIdx];
             float ppu = pixelsPerUnit > 0f ? pixelsPerUnit : 100f;
             float x0 = -pivot.x / ppu, y0 = -pivot.y / ppu, x1 = (rect.width - pivot.x) / ppu, y1 = (rect.height - pivot.y) / ppu;
             return new[] { new Vector2(x0, y0), new Vector2(x1, y0), new Vector2(x1, y1), new Vector2(x0, y1) };
@@ -67,7 +48,6 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public static Shader Find(string name) { return new Shader { name = name }; }
         public static int PropertyToID(string name) { return name.GetHashCode(); }
     }
 
@@ -84,11 +64,5 @@ namespace UnityEngine
         public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 mn = min, mx = max;
-            return point.x >= mn.x && point.x <= mx.x && point.y >= mn.y && point.y <= mx.y && point.z >= mn.z && point.z <= mx.z;
-        }
     }
 }

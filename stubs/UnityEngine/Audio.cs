@@ -5,8 +5,6 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
-
     /// <summary>A sound asset: no samples, only its length. Hosts make one with AudioClip.Create.</summary>
     public sealed class AudioClip : Object
     {
@@ -15,14 +13,6 @@ namespace UnityEngine
         [SerializeField] private int _frequency = 44100;
 
         public float length { get { return _frequency > 0 ? (float)_samples / _frequency : 0f; } }
-        public int samples { get { return _samples; } }
-        public int channels { get { return _channels; } }
-        public int frequency { get { return _frequency; } }
-        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
-        public bool preloadAudioData { get { return true; } }
-
-        public bool LoadAudioData() { return true; }
-        public bool UnloadAudioData() { return true; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
@@ -44,9 +34,6 @@ namespace UnityEngine
         [SerializeField] private float _pitch = 1f;
         [SerializeField] private bool _loop;
         [SerializeField] private bool _playOnAwake = true;
-        [SerializeField] private bool _mute;
-        [SerializeField] private float _spatialBlend;
-        [SerializeField] private int _priority = 128;
 
         private bool _playing;
         private bool _paused;
@@ -72,24 +59,9 @@ namespace UnityEngine
         public float pitch { get { return _pitch; } set { _pitch = Mathf.Clamp(value, -3f, 3f); } }
         public bool loop { get { return _loop; } set { _loop = value; } }
         public bool playOnAwake { get { return _playOnAwake; } set { _playOnAwake = value; } }
-        public bool mute { get { return _mute; } set { _mute = value; } }
-        public float spatialBlend { get { return _spatialBlend; } set { _spatialBlend = Mathf.Clamp01(value); } }
-        public int priority { get { return _priority; } set { _priority = Mathf.Clamp(value, 0, 256); } }
 
         /// <summary>True while the clip or a one-shot plays (a paused source is not playing).</summary>
         public bool isPlaying { get { return !_destroyed && isActiveAndEnabled && !_paused && (_playing || _oneShots.Count > 0); } }
-
-        public float time
-        {
-            get { return _time; }
-            set { _time = Mathf.Clamp(value, 0f, _clip != null ? _clip.length : 0f); }
-        }
-
-        public int timeSamples
-        {
-            get { return _clip != null ? (int)(_time * _clip.frequency) : 0; }
-            set { time = _clip != null ? (float)value / _clip.frequency : 0f; }
-        }
 
         public void Play()
         {
@@ -105,49 +77,12 @@ namespace UnityEngine
             PlaybackTicker.Add(this);
         }
 
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            if (_playing) _delay = Math.Max(0f, delay);
-        }
-
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null)
-            {
-                Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
-                return;
-            }
-            if (!isActiveAndEnabled) return;
-            _oneShots.Add(clip.length);
-            PlaybackTicker.Add(this);
-        }
-
         public void Stop()
         {
             _playing = false;
             _paused = false;
             _time = 0f;
             _oneShots.Clear();
-        }
-
-        public void Pause() { if (_playing || _oneShots.Count > 0) _paused = true; }
-        public void UnPause() { _paused = false; }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-        {
-            if (clip == null) return;
-            var go = new GameObject("One shot audio", typeof(AudioSource));
-            go.transform.position = position;
-            var source = go.GetComponent<AudioSource>();
-            source.clip = clip;
-            source.volume = volume;
-            source.Play();
-            Destroy(go, clip.length);
         }
 
         bool ITimedPlayback.Advance()
@@ -199,12 +134,6 @@ namespace UnityEngine
             return _playing || _oneShots.Count > 0;
         }
     }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
 }
 
 namespace UnityEngine.Audio
@@ -214,9 +143,6 @@ namespace UnityEngine.Audio
     {
         [SerializeField] private List<string> _parameterNames = new List<string>();
         [SerializeField] private List<float> _parameterValues = new List<float>();
-        [SerializeField] private AudioMixerGroup _outputAudioMixerGroup;
-
-        public AudioMixerGroup outputAudioMixerGroup { get { return _outputAudioMixerGroup; } set { _outputAudioMixerGroup = value; } }
 
         public bool SetFloat(string name, float value)
         {
@@ -240,17 +166,6 @@ namespace UnityEngine.Audio
             value = i >= 0 ? _parameterValues[i] : 0f;
             return !string.IsNullOrEmpty(name);
         }
-
-        public bool ClearFloat(string name)
-        {
-            int i = _parameterNames.IndexOf(name);
-            if (i < 0) return false;
-            _parameterNames.RemoveAt(i);
-            _parameterValues.RemoveAt(i);
-            return true;
-        }
-
-        public AudioMixerGroup[] FindMatchingGroups(string subPath) { return new AudioMixerGroup[0]; }
     }
 
     public class AudioMixerGroup : Object

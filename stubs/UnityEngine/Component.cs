@@ -21,12 +21,10 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return _gameObject; } }
         public Transform transform { get { return _gameObject?.transform; } }
-        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 
         public bool CompareTag(string tag) { return _gameObject.CompareTag(tag); }
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public bool TryGetComponent<T>(out T component) { return _gameObject.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
         public void GetComponents<T>(List<T> results) { _gameObject.GetComponents(results); }
@@ -42,8 +40,6 @@ namespace UnityEngine
         {
             _gameObject.SendMessage(methodName, value, options);
         }
-
-        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
     }
 
     public class Behaviour : Component
@@ -66,8 +62,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -79,23 +73,7 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var method = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            return StartCoroutine((IEnumerator)method.Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine) { Coroutines.Stop(routine); }
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
-
-        public void Invoke(string methodName, float time)
-        {
-            EngineLoop.Schedule(this, time, () => Messages.Send(this, methodName, null));
-        }
-
-        public void CancelInvoke() { EngineLoop.CancelScheduled(this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine core services: Time, Debug, Application, ScriptableObject, the attributes and exceptions.
+// Stand-in for UnityEngine core services: Time, Debug, Application, ScriptableObject, UnityException, the yield instructions and AsyncOperation.
 using System;
 using System.IO;
 using Stubs.Engine;
@@ -13,9 +13,7 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
@@ -32,28 +30,10 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { Post(LogType.Log, message, null); }
-        public static void Log(object message, Object context) { Post(LogType.Log, message, context); }
         public static void LogWarning(object message) { Post(LogType.Warning, message, null); }
-        public static void LogWarning(object message, Object context) { Post(LogType.Warning, message, context); }
         public static void LogError(object message) { Post(LogType.Error, message, null); }
-        public static void LogError(object message, Object context) { Post(LogType.Error, message, context); }
-        public static void LogFormat(string format, params object[] args) { Post(LogType.Log, string.Format(format, args), null); }
-        public static void LogWarningFormat(string format, params object[] args) { Post(LogType.Warning, string.Format(format, args), null); }
-        public static void LogErrorFormat(string format, params object[] args) { Post(LogType.Error, string.Format(format, args), null); }
         public static void LogException(Exception exception) { Post(LogType.Exception, exception.GetType().Name + ": " + exception.Message, null, exception.StackTrace); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-
-        public static void Assert(bool condition) { if (!condition) Post(LogType.Assert, "Assertion failed", null); }
-        public static void Assert(bool condition, object message) { if (!condition) Post(LogType.Assert, message, null); }
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void Break() { }
 
         private static void Post(LogType type, object message, Object context, string stackTrace = "")
         {
@@ -63,8 +43,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { WindowsPlayer = 2, OSXPlayer = 1, LinuxPlayer = 13, WindowsEditor = 7, OSXEditor = 0, LinuxEditor = 16 }
-    public enum SystemLanguage { English = 10, French = 14, German = 15, Spanish = 34, Japanese = 22, Chinese = 6, ChineseSimplified = 40, ChineseTraditional = 41, Portuguese = 28, Russian = 30, Italian = 21, Korean = 23, Unknown = 42 }
+    public enum SystemLanguage { English = 10 }
 
     public static class Application
     {
@@ -106,18 +85,9 @@ namespace UnityEngine
             }
             set { _dataPath = value; }
         }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
         public static string companyName { get; set; } = "DefaultCompany";
         public static string productName { get; set; } = "Game";
         public static string version { get; set; } = "1.0";
-        public static string unityVersion { get { return "2022.3"; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isFocused { get { return true; } }
-        public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
         /// <summary>The last address handed to OpenURL, kept so the host can tell.</summary>
@@ -175,13 +145,7 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
-    }
-
-    public class MissingReferenceException : Exception
-    {
-        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class YieldInstruction { }
@@ -251,7 +215,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         internal void Complete()

@@ -12,19 +12,6 @@ namespace UnityEngine
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
-        public static Matrix4x4 identity
-        {
-            get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; }
-        }
-
-        public float this[int row, int column]
-        {
-            get { return this[row + column * 4]; }
-            set { this[row + column * 4] = value; }
-        }
-
         public float this[int index]
         {
             get
@@ -67,10 +54,6 @@ namespace UnityEngine
             return m;
         }
 
-        public static Matrix4x4 Translate(Vector3 vector) { return TRS(vector, Quaternion.identity, Vector3.one); }
-        public static Matrix4x4 Rotate(Quaternion q) { return TRS(Vector3.zero, q, Vector3.one); }
-        public static Matrix4x4 Scale(Vector3 vector) { return TRS(Vector3.zero, Quaternion.identity, vector); }
-
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {
             return new Vector3(
@@ -78,46 +61,6 @@ namespace UnityEngine
                 m10 * point.x + m11 * point.y + m12 * point.z + m13,
                 m20 * point.x + m21 * point.y + m22 * point.z + m23);
         }
-
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector3 v = MultiplyPoint3x4(point);
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            return w != 0f && w != 1f ? v / w : v;
-        }
-
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(
-                m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
-
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-        {
-            var r = new Matrix4x4();
-            for (int row = 0; row < 4; row++)
-            {
-                for (int col = 0; col < 4; col++)
-                {
-                    r[row, col] = a[row, 0] * b[0, col] + a[row, 1] * b[1, col] + a[row, 2] * b[2, col] + a[row, 3] * b[3, col];
-                }
-            }
-            return r;
-        }
-
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-        {
-            return new Vector4(
-                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-        }
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !a.Equals(b); }
 
         public bool Equals(Matrix4x4 other)
         {
@@ -157,7 +100,7 @@ namespace UnityEngine
         public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+    public enum WrapMode { Loop = 2, PingPong = 4, Clamp = 1 }
 
     [Serializable]
     public struct Keyframe
@@ -166,16 +109,6 @@ namespace UnityEngine
         [SerializeField] private float m_Value;
         [SerializeField] private float m_InTangent;
         [SerializeField] private float m_OutTangent;
-
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time;
-            m_Value = value;
-            m_InTangent = inTangent;
-            m_OutTangent = outTangent;
-        }
 
         public float time { get { return m_Time; } set { m_Time = value; } }
         public float value { get { return m_Value; } set { m_Value = value; } }
@@ -193,51 +126,8 @@ namespace UnityEngine
 
         public AnimationCurve() { }
 
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            if (keys != null) m_Curve.AddRange(keys);
-            Sort();
-        }
-
-        public Keyframe[] keys
-        {
-            get { return m_Curve.ToArray(); }
-            set
-            {
-                m_Curve = new List<Keyframe>(value ?? new Keyframe[0]);
-                Sort();
-            }
-        }
-
-        public Keyframe this[int index] { get { return m_Curve[index]; } }
-        public int length { get { return m_Curve.Count; } }
         public WrapMode preWrapMode { get { return m_PreInfinity; } set { m_PreInfinity = value; } }
         public WrapMode postWrapMode { get { return m_PostInfinity; } set { m_PostInfinity = value; } }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-        public int AddKey(Keyframe key)
-        {
-            foreach (Keyframe k in m_Curve)
-            {
-                if (Math.Abs(k.time - key.time) < 1E-6f) return -1;
-            }
-            m_Curve.Add(key);
-            Sort();
-            return m_Curve.IndexOf(key);
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Curve[index] = key;
-            Sort();
-            return m_Curve.IndexOf(key);
-        }
-
-        public void RemoveKey(int index) { m_Curve.RemoveAt(index); }
-        public void ClearKeys() { m_Curve.Clear(); }
-
-        private void Sort() { m_Curve.Sort((a, b) => a.time.CompareTo(b.time)); }
 
         public float Evaluate(float time)
         {
@@ -270,21 +160,6 @@ namespace UnityEngine
                 default:
                     return time;
             }
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) { return Linear(timeStart, value, timeEnd, value); }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
 
         public bool Equals(AnimationCurve other)
@@ -324,11 +199,6 @@ namespace UnityEngine
         public int right { get { return m_Right; } set { m_Right = value; } }
         public int top { get { return m_Top; } set { m_Top = value; } }
         public int bottom { get { return m_Bottom; } set { m_Bottom = value; } }
-        public int horizontal { get { return m_Left + m_Right; } }
-        public int vertical { get { return m_Top + m_Bottom; } }
-
-        public Rect Add(Rect rect) { return new Rect(rect.x - m_Left, rect.y - m_Top, rect.width + horizontal, rect.height + vertical); }
-        public Rect Remove(Rect rect) { return new Rect(rect.x + m_Left, rect.y + m_Top, rect.width - horizontal, rect.height - vertical); }
 
         public override string ToString() { return string.Format("RectOffset (l:{0} r:{1} t:{2} b:{3})", m_Left, m_Right, m_Top, m_Bottom); }
     }
@@ -338,15 +208,6 @@ namespace UnityEngine
     public struct PropertyName : IEquatable<PropertyName>
     {
         [SerializeField] private string m_Name;
-
-        public PropertyName(string name) { m_Name = name ?? ""; }
-        public PropertyName(PropertyName other) { m_Name = other.m_Name; }
-
-        public static bool IsNullOrEmpty(PropertyName prop) { return string.IsNullOrEmpty(prop.m_Name); }
-
-        public static implicit operator PropertyName(string name) { return new PropertyName(name); }
-        public static bool operator ==(PropertyName lhs, PropertyName rhs) { return lhs.Equals(rhs); }
-        public static bool operator !=(PropertyName lhs, PropertyName rhs) { return !lhs.Equals(rhs); }
 
         public bool Equals(PropertyName other) { return (m_Name ?? "") == (other.m_Name ?? ""); }
         public override bool Equals(object other) { return other is PropertyName p && Equals(p); }

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Object: names, instance ids, Unity's destroyed-equals-null rule, Destroy, Instantiate, Find.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,9 +7,7 @@ using Stubs.Engine;
 
 namespace UnityEngine
 {
-    public enum FindObjectsSortMode { None, InstanceID }
-    public enum FindObjectsInactive { Exclude, Include }
-    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
+    public enum FindObjectsSortMode { None }
 
     public class Object
     {
@@ -29,8 +26,6 @@ namespace UnityEngine
                 else _name = value ?? "";
             }
         }
-
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return _instanceId; }
 
@@ -67,12 +62,6 @@ namespace UnityEngine
             EngineLoop.QueueDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsAlive(obj)) return;
-            EngineLoop.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -87,11 +76,6 @@ namespace UnityEngine
             return (T)EngineLoop.FindObjects(typeof(T), includeInactive).FirstOrDefault();
         }
 
-        public static Object FindObjectOfType(Type type) { return EngineLoop.FindObjects(type, false).FirstOrDefault(); }
-
-        public static T FindFirstObjectByType<T>() where T : Object { return FindObjectOfType<T>(false); }
-        public static T FindAnyObjectByType<T>() where T : Object { return FindObjectOfType<T>(false); }
-
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType<T>(false); }
 
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
@@ -100,11 +84,6 @@ namespace UnityEngine
         }
 
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object { return FindObjectsOfType<T>(false); }
-
-        public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object
-        {
-            return FindObjectsOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
-        }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Awoken(Cloner.Clone(original, null, false, null)); }
 
@@ -126,16 +105,9 @@ namespace UnityEngine
             return (T)Awoken(Cloner.Clone(original, parent, instantiateInWorldSpace, null));
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return Instantiate(original, position, rotation, null);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             return (T)Cloner.Clone(original, parent, true, t => { t.position = position; t.rotation = rotation; });
         }
-
-        public static Object Instantiate(Object original) { return Awoken(Cloner.Clone(original, null, false, null)); }
     }
 }

@@ -12,9 +12,7 @@ namespace UnityEngine
         [SerializeField] private Vector2 _offset;
         [SerializeField] private bool _isTrigger;
 
-        public Vector2 offset { get { return _offset; } set { _offset = value; } }
         public bool isTrigger { get { return _isTrigger; } set { _isTrigger = value; } }
-        public Rigidbody2D attachedRigidbody { get { return gameObject != null ? GetComponentInParent<Rigidbody2D>() : null; } }
 
         /// <summary>The shape's outlines in the collider's local space (before offset and transform).</summary>
         internal abstract IEnumerable<Vector2[]> LocalPaths();
@@ -26,22 +24,6 @@ namespace UnityEngine
                 var world = new Vector2[path.Length];
                 for (int i = 0; i < path.Length; i++) world[i] = transform.TransformPoint(path[i] + _offset);
                 yield return world;
-            }
-        }
-
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2[] points = WorldPaths().SelectMany(p => p).ToArray();
-                if (points.Length == 0) return new Bounds(transform.position, Vector3.zero);
-                Vector2 min = points[0], max = points[0];
-                foreach (Vector2 p in points)
-                {
-                    min = Vector2.Min(min, p);
-                    max = Vector2.Max(max, p);
-                }
-                return new Bounds((Vector3)((min + max) * 0.5f) + new Vector3(0f, 0f, transform.position.z), max - min);
             }
         }
 
@@ -119,20 +101,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2[] points
-        {
-            get { return _paths.Count > 0 ? (Vector2[])_paths[0].points.Clone() : new Vector2[0]; }
-            set
-            {
-                if (_paths.Count == 0) _paths.Add(new Path());
-                _paths[0].points = (Vector2[])(value ?? new Vector2[0]).Clone();
-            }
-        }
-
-        public int GetTotalPointCount() { return _paths.Sum(p => p.points.Length); }
-
-        public Vector2[] GetPath(int index) { return (Vector2[])_paths[index].points.Clone(); }
-
         public void SetPath(int index, Vector2[] points)
         {
             if (index < 0) throw new ArgumentOutOfRangeException(nameof(index));
@@ -149,8 +117,6 @@ namespace UnityEngine
     {
         [SerializeField] private Vector2 _size = Vector2.one;
 
-        public Vector2 size { get { return _size; } set { _size = value; } }
-
         internal override IEnumerable<Vector2[]> LocalPaths()
         {
             Vector2 h = _size * 0.5f;
@@ -161,8 +127,6 @@ namespace UnityEngine
     public sealed class CircleCollider2D : Collider2D
     {
         [SerializeField] private float _radius = 0.5f;
-
-        public float radius { get { return _radius; } set { _radius = value; } }
 
         internal override IEnumerable<Vector2[]> LocalPaths()
         {
@@ -176,18 +140,10 @@ namespace UnityEngine
         }
     }
 
-    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
-
     /// <summary>A 2D body without simulation: position moves the transform, velocity is held.</summary>
     public sealed class Rigidbody2D : Component
     {
-        [SerializeField] private RigidbodyType2D _bodyType;
-        [SerializeField] private float _gravityScale = 1f;
-        [SerializeField] private float _mass = 1f;
-        [SerializeField] private bool _simulated = true;
-
         private Vector2 _velocity;
-        private float _angularVelocity;
 
         public Vector2 position
         {
@@ -195,25 +151,9 @@ namespace UnityEngine
             set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
         }
 
-        public float rotation
-        {
-            get { return transform.eulerAngles.z; }
-            set { transform.rotation = Quaternion.Euler(0f, 0f, value); }
-        }
-
         public Vector2 velocity { get { return _velocity; } set { _velocity = value; } }
-        public float angularVelocity { get { return _angularVelocity; } set { _angularVelocity = value; } }
-        public RigidbodyType2D bodyType { get { return _bodyType; } set { _bodyType = value; } }
-        public bool isKinematic { get { return _bodyType == RigidbodyType2D.Kinematic; } set { _bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
-        public float gravityScale { get { return _gravityScale; } set { _gravityScale = value; } }
-        public float mass { get { return _mass; } set { _mass = value; } }
-        public bool simulated { get { return _simulated; } set { _simulated = value; } }
 
         public void MovePosition(Vector2 position) { this.position = position; }
-        public void MoveRotation(float angle) { rotation = angle; }
-        public void AddForce(Vector2 force) { }
-        public void Sleep() { }
-        public void WakeUp() { }
     }
 
     public struct RaycastHit2D
@@ -224,20 +164,14 @@ namespace UnityEngine
         public float fraction { get; set; }
         public Collider2D collider { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     /// <summary>Queries against the enabled colliders of active objects: point tests and rays, nearest first.</summary>
     public class Physics2D
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         public static bool queriesHitTriggers { get; set; } = true;
-        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 
         private static IEnumerable<Collider2D> Colliders(int layerMask)
         {
@@ -245,17 +179,7 @@ namespace UnityEngine
                 .Where(c => c.enabled && ((1 << c.gameObject.layer) & layerMask) != 0 && (queriesHitTriggers || !c.isTrigger));
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
-        {
-            RaycastHit2D[] hits = RaycastAll(origin, direction, distance, layerMask);
-            return hits.Length > 0 ? hits[0] : new RaycastHit2D();
-        }
-
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) { return RaycastAll(origin, direction, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) { return RaycastAll(origin, direction, distance, DefaultRaycastLayers); }
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
@@ -277,24 +201,7 @@ namespace UnityEngine
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
-        public static Collider2D OverlapPoint(Vector2 point) { return OverlapPoint(point, DefaultRaycastLayers); }
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask)
-        {
-            return Colliders(layerMask).Where(c => c.OverlapPoint(point)).OrderBy(c => c.transform.position.z).FirstOrDefault();
-        }
-
-        public static Collider2D[] OverlapPointAll(Vector2 point) { return OverlapPointAll(point, DefaultRaycastLayers); }
-
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask)
-        {
-            return Colliders(layerMask).Where(c => c.OverlapPoint(point)).OrderBy(c => c.transform.position.z).ToArray();
-        }
-
         /// <summary>Each collider lies in the plane z = its transform's z; a 3D ray hits it where it crosses that plane inside the shape.</summary>
-        public static RaycastHit2D[] GetRayIntersectionAll(Ray ray) { return GetRayIntersectionAll(ray, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance) { return GetRayIntersectionAll(ray, distance, DefaultRaycastLayers); }
-
         public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance, int layerMask)
         {
             var hits = new List<RaycastHit2D>();
@@ -319,16 +226,6 @@ namespace UnityEngine
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
-        public static RaycastHit2D GetRayIntersection(Ray ray) { return GetRayIntersection(ray, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static RaycastHit2D GetRayIntersection(Ray ray, float distance) { return GetRayIntersection(ray, distance, DefaultRaycastLayers); }
-
-        public static RaycastHit2D GetRayIntersection(Ray ray, float distance, int layerMask)
-        {
-            RaycastHit2D[] hits = GetRayIntersectionAll(ray, distance, layerMask);
-            return hits.Length > 0 ? hits[0] : new RaycastHit2D();
-        }
-
-        public static int GetRayIntersectionNonAlloc(Ray ray, RaycastHit2D[] results) { return GetRayIntersectionNonAlloc(ray, results, float.PositiveInfinity, DefaultRaycastLayers); }
         public static int GetRayIntersectionNonAlloc(Ray ray, RaycastHit2D[] results, float distance) { return GetRayIntersectionNonAlloc(ray, results, distance, DefaultRaycastLayers); }
 
         public static int GetRayIntersectionNonAlloc(Ray ray, RaycastHit2D[] results, float distance, int layerMask)
@@ -349,16 +246,6 @@ namespace UnityEngine
             if (simplifiedPoints == null) throw new ArgumentNullException(nameof(simplifiedPoints));
             var keep = new List<int>();
             SimplifyIndices(points.Select(p => (Vector3)p).ToList(), tolerance, keep);
-            simplifiedPoints.Clear();
-            foreach (int i in keep) simplifiedPoints.Add(points[i]);
-        }
-
-        public static void Simplify(List<Vector3> points, float tolerance, List<Vector3> simplifiedPoints)
-        {
-            if (points == null) throw new ArgumentNullException(nameof(points));
-            if (simplifiedPoints == null) throw new ArgumentNullException(nameof(simplifiedPoints));
-            var keep = new List<int>();
-            SimplifyIndices(points, tolerance, keep);
             simplifiedPoints.Clear();
             foreach (int i in keep) simplifiedPoints.Add(points[i]);
         }

@@ -10,9 +10,7 @@ namespace UnityEngine
     /// <summary>Scene objects that exposed references resolve against (a PlayableDirector is one).</summary>
     public interface IExposedPropertyTable
     {
-        void SetReferenceValue(PropertyName id, Object value);
         Object GetReferenceValue(PropertyName id, out bool idValid);
-        void ClearReferenceValue(PropertyName id);
     }
 
     /// <summary>A reference from an asset to a scene object, looked up by name in the resolver (defaultValue when not found).</summary>
@@ -36,16 +34,14 @@ namespace UnityEngine
 
 namespace UnityEngine.Playables
 {
-    public enum PlayState { Paused = 0, Playing = 1, Delayed = 2 }
+    public enum PlayState { Paused = 0, Playing = 1 }
     public enum DirectorWrapMode { Hold = 0, Loop = 1, None = 2 }
-    public enum DirectorUpdateMode { DSPClock = 0, GameTime = 1, UnscaledGameTime = 2, Manual = 3 }
+    public enum DirectorUpdateMode { GameTime = 1, Manual = 3 }
 
     public interface IPlayable { }
 
     public interface IPlayableAsset
     {
-        double duration { get; }
-        Playable CreatePlayable(PlayableGraph graph, GameObject owner);
     }
 
     public interface IPlayableBehaviour
@@ -65,7 +61,6 @@ namespace UnityEngine.Playables
         public ulong frameId { get; internal set; }
         public float deltaTime { get; internal set; }
         public float weight { get; internal set; }
-        public float effectiveWeight { get { return weight; } }
         public float effectiveSpeed { get; internal set; }
         public PlayState effectivePlayState { get; internal set; }
     }
@@ -76,7 +71,6 @@ namespace UnityEngine.Playables
         public IPlayableBehaviour Behaviour;
         public PlayableGraph Graph;
         public double Time;
-        public double Duration = double.PositiveInfinity;
         public bool Destroyed;
     }
 
@@ -86,23 +80,12 @@ namespace UnityEngine.Playables
 
         internal Playable(PlayableNode node) { Node = node; }
 
-        public static Playable Null { get { return new Playable(null); } }
-
         public static Playable Create(PlayableGraph graph, int inputCount = 0)
         {
             var node = new PlayableNode { Graph = graph };
             graph.Add(node);
             return new Playable(node);
         }
-
-        public bool IsValid() { return Node != null && !Node.Destroyed; }
-        public bool IsNull() { return !IsValid(); }
-        public PlayableGraph GetGraph() { return Node != null ? Node.Graph : default; }
-        public double GetTime() { return Node != null ? Node.Time : 0.0; }
-        public void SetTime(double value) { if (Node != null) Node.Time = value; }
-        public double GetDuration() { return Node != null ? Node.Duration : 0.0; }
-        public void SetDuration(double value) { if (Node != null) Node.Duration = value; }
-        public Type GetPlayableType() { return Node?.Behaviour?.GetType(); }
 
         public bool Equals(Playable other) { return ReferenceEquals(Node, other.Node); }
         public override bool Equals(object obj) { return obj is Playable p && Equals(p); }
@@ -114,8 +97,6 @@ namespace UnityEngine.Playables
         private readonly PlayableNode _node;
 
         private ScriptPlayable(PlayableNode node) { _node = node; }
-
-        public static ScriptPlayable<T> Null { get { return new ScriptPlayable<T>(null); } }
 
         public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount = 0) { return Create(graph, new T(), inputCount); }
 
@@ -129,10 +110,8 @@ namespace UnityEngine.Playables
         }
 
         public T GetBehaviour() { return _node?.Behaviour as T; }
-        public bool IsValid() { return _node != null && !_node.Destroyed; }
 
         public static implicit operator Playable(ScriptPlayable<T> playable) { return new Playable(playable._node); }
-        public static explicit operator ScriptPlayable<T>(Playable playable) { return new ScriptPlayable<T>(playable.Node); }
 
         public bool Equals(ScriptPlayable<T> other) { return ReferenceEquals(_node, other._node); }
         public override bool Equals(object obj) { return obj is ScriptPlayable<T> p && Equals(p); }
@@ -153,19 +132,11 @@ namespace UnityEngine.Playables
 
         internal PlayableGraph(Data data) { _data = data; }
 
-        internal IReadOnlyList<PlayableNode> Nodes { get { return _data != null ? _data.Nodes : (IReadOnlyList<PlayableNode>)new PlayableNode[0]; } }
-
         internal void Add(PlayableNode node) { _data?.Nodes.Add(node); }
-
-        public static PlayableGraph Create() { return new PlayableGraph(new Data()); }
-        public static PlayableGraph Create(string name) { return Create(); }
 
         internal static PlayableGraph Create(IExposedPropertyTable resolver) { return new PlayableGraph(new Data { Resolver = resolver }); }
 
         public IExposedPropertyTable GetResolver() { return _data?.Resolver; }
-        public void SetResolver(IExposedPropertyTable resolver) { if (_data != null) _data.Resolver = resolver; }
-        public bool IsValid() { return _data != null && !_data.Destroyed; }
-        public int GetPlayableCount() { return _data != null ? _data.Nodes.Count : 0; }
 
         public void Destroy()
         {
@@ -220,7 +191,6 @@ namespace UnityEngine.Playables
         }
 
         [SerializeField] private PlayableAsset _playableAsset;
-        [SerializeField] private bool _playOnAwake = true;
         [SerializeField] private DirectorWrapMode _extrapolationMode = DirectorWrapMode.None;
         [SerializeField] private DirectorUpdateMode _timeUpdateMode = DirectorUpdateMode.GameTime;
         [SerializeField] private double _initialTime;
@@ -236,26 +206,8 @@ namespace UnityEngine.Playables
         private ulong _frameId;
 
         public event Action<PlayableDirector> played;
-        public event Action<PlayableDirector> paused;
         public event Action<PlayableDirector> stopped;
 
-        public PlayableAsset playableAsset
-        {
-            get { return _playableAsset; }
-            set
-            {
-                if (ReferenceEquals(_playableAsset, value)) return;
-                DestroyGraph();
-                _playableAsset = value;
-            }
-        }
-
-        public bool playOnAwake { get { return _playOnAwake; } set { _playOnAwake = value; } }
-        public DirectorWrapMode extrapolationMode { get { return _extrapolationMode; } set { _extrapolationMode = value; } }
-        public DirectorUpdateMode timeUpdateMode { get { return _timeUpdateMode; } set { _timeUpdateMode = value; } }
-        public double initialTime { get { return _initialTime; } set { _initialTime = value; } }
-        public PlayState state { get { return _state; } }
-        public PlayableGraph playableGraph { get { return _graph; } }
         public double duration { get { return _playableAsset != null ? _playableAsset.duration : 0.0; } }
 
         public double time
@@ -278,28 +230,6 @@ namespace UnityEngine.Playables
             played?.Invoke(this);
         }
 
-        public void Play(PlayableAsset asset)
-        {
-            playableAsset = asset;
-            Play();
-        }
-
-        public void Play(PlayableAsset asset, DirectorWrapMode mode)
-        {
-            extrapolationMode = mode;
-            Play(asset);
-        }
-
-        public void Pause()
-        {
-            if (_state != PlayState.Playing) return;
-            _state = PlayState.Paused;
-            foreach (ClipState clip in _clips.Where(c => c.Active)) Leave(clip);
-            paused?.Invoke(this);
-        }
-
-        public void Resume() { if (_graphBuilt) Play(); }
-
         public void Stop()
         {
             bool wasBuilt = _graphBuilt;
@@ -317,60 +247,13 @@ namespace UnityEngine.Playables
             EvaluateAt(_time, 0f);
         }
 
-        public void RebuildGraph()
-        {
-            DestroyGraph();
-            if (_playableAsset != null) BuildGraph();
-        }
-
-        public void SetGenericBinding(Object key, Object value)
-        {
-            if (key == null) return;
-            _bindings[key] = value;
-            foreach (ClipState clip in _clips) clip.Binding = BindingFor(clip.Asset);
-        }
-
         public Object GetGenericBinding(Object key) { return key != null && _bindings.TryGetValue(key, out Object v) ? v : null; }
-
-        public void SetReferenceValue(PropertyName id, Object value)
-        {
-            int i = _referenceNames.IndexOf(id.ToString());
-            if (i < 0)
-            {
-                _referenceNames.Add(id.ToString());
-                _referenceValues.Add(value);
-            }
-            else
-            {
-                _referenceValues[i] = value;
-            }
-        }
 
         public Object GetReferenceValue(PropertyName id, out bool idValid)
         {
             int i = _referenceNames.IndexOf(id.ToString());
             idValid = i >= 0;
             return i >= 0 ? _referenceValues[i] : null;
-        }
-
-        public void ClearReferenceValue(PropertyName id)
-        {
-            int i = _referenceNames.IndexOf(id.ToString());
-            if (i < 0) return;
-            _referenceNames.RemoveAt(i);
-            _referenceValues.RemoveAt(i);
-        }
-
-        private Object BindingFor(PlayableAsset asset)
-        {
-            if (_playableAsset is TimelineAsset timeline)
-            {
-                foreach (TrackAsset track in timeline.GetOutputTracks())
-                {
-                    if (track.ClipList.Any(c => ReferenceEquals(c.asset, asset))) return GetGenericBinding(track);
-                }
-            }
-            return null;
         }
 
         private void BuildGraph()
@@ -506,13 +389,10 @@ namespace UnityEngine.Timeline
         [SerializeField] private double _start;
         [SerializeField] private double _duration = kDefaultClipDurationInSeconds;
         [SerializeField] private Object _asset;
-        [SerializeField] private string _displayName = "";
 
         public double start { get { return _start; } set { _start = Math.Max(0.0, value); } }
-        public double duration { get { return _duration; } set { _duration = Math.Max(0.0, value); } }
         public double end { get { return _start + _duration; } }
         public Object asset { get { return _asset; } set { _asset = value; } }
-        public string displayName { get { return _displayName; } set { _displayName = value ?? ""; } }
     }
 
     /// <summary>A track of clips (clips are added one after the other).</summary>
@@ -524,29 +404,11 @@ namespace UnityEngine.Timeline
         internal List<TimelineClip> ClipList { get { return _clips; } }
 
         public bool muted { get { return _muted; } set { _muted = value; } }
-        public IEnumerable<TimelineClip> GetClips() { return _clips.ToArray(); }
         public double end { get { return _clips.Count == 0 ? 0.0 : _clips.Max(c => c.end); } }
         public override double duration { get { return end; } }
 
-        public TimelineClip CreateClip<T>() where T : ScriptableObject, IPlayableAsset
-        {
-            T asset = ScriptableObject.CreateInstance<T>();
-            double length = asset.duration;
-            var clip = new TimelineClip
-            {
-                start = end,
-                duration = double.IsInfinity(length) || length <= 0.0 ? TimelineClip.kDefaultClipDurationInSeconds : length,
-                asset = asset,
-                displayName = typeof(T).Name,
-            };
-            _clips.Add(clip);
-            return clip;
-        }
-
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner) { return Playable.Create(graph); }
     }
-
-    public class PlayableTrack : TrackAsset { }
 
     /// <summary>A timeline: tracks of clips; its duration is the end of the last clip, or fixedDuration.</summary>
     public class TimelineAsset : PlayableAsset
@@ -557,30 +419,12 @@ namespace UnityEngine.Timeline
         [SerializeField] private DurationMode _durationMode;
         [SerializeField] private double _fixedDuration;
 
-        public DurationMode durationMode { get { return _durationMode; } set { _durationMode = value; } }
-        public double fixedDuration { get { return _fixedDuration; } set { _fixedDuration = Math.Max(0.0, value); } }
-        public int outputTrackCount { get { return _tracks.Count; } }
-
         public override double duration
         {
             get { return _durationMode == DurationMode.FixedLength ? _fixedDuration : (_tracks.Count == 0 ? 0.0 : _tracks.Max(t => t.end)); }
         }
 
         public IEnumerable<TrackAsset> GetOutputTracks() { return _tracks.ToArray(); }
-        public IEnumerable<TrackAsset> GetRootTracks() { return _tracks.ToArray(); }
-
-        public T CreateTrack<T>() where T : TrackAsset, new() { return CreateTrack<T>(null, typeof(T).Name); }
-        public T CreateTrack<T>(string name) where T : TrackAsset, new() { return CreateTrack<T>(null, name); }
-
-        public T CreateTrack<T>(TrackAsset parent, string name) where T : TrackAsset, new()
-        {
-            T track = ScriptableObject.CreateInstance<T>();
-            track.name = name ?? typeof(T).Name;
-            _tracks.Add(track);
-            return track;
-        }
-
-        public bool DeleteTrack(TrackAsset track) { return _tracks.Remove(track); }
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject go) { return Playable.Create(graph); }
     }
