@@ -15,7 +15,6 @@ namespace Stubs.Engine
         private static readonly List<GameObject> Objects = new List<GameObject>();
         private static readonly List<Component> PendingStart = new List<Component>();
         private static readonly List<(Object obj, float at)> PendingDestroy = new List<(Object, float)>();
-        private static readonly List<(MonoBehaviour owner, float at, Action action)> Scheduled = new List<(MonoBehaviour, float, Action)>();
 
         /// <summary>Seconds of game time each frame advances.</summary>
         public static float FrameStep { get; set; } = 1f / 60f;
@@ -167,7 +166,6 @@ namespace Stubs.Engine
                 {
                     Coroutines.StopAll(mb);
                     if (c._awoken) Messages.Send(c, "OnDestroy", null);
-                    CancelScheduled(mb);
                 }
                 c._destroyed = true;
                 c.gameObject._components.Remove(c);
@@ -192,7 +190,6 @@ namespace Stubs.Engine
                 {
                     Coroutines.StopAll(mb);
                     if (c._awoken) Messages.Send(c, "OnDestroy", null);
-                    CancelScheduled(mb);
                 }
             }
             foreach (Component c in components)
@@ -204,10 +201,6 @@ namespace Stubs.Engine
             go._destroyed = true;
             Objects.Remove(go);
         }
-
-        internal static void Schedule(MonoBehaviour owner, float delay, Action action) { Scheduled.Add((owner, Time.time + delay, action)); }
-
-        internal static void CancelScheduled(MonoBehaviour owner) { Scheduled.RemoveAll(s => ReferenceEquals(s.owner, owner)); }
 
         internal static void WriteLog(LogType type, string text)
         {
@@ -254,11 +247,6 @@ namespace Stubs.Engine
             ForEachActive("FixedUpdate");
             ForEachActive("Update");
             RunPendingStarts();
-            foreach (var s in Scheduled.Where(s => s.at <= Time.time + 1E-5f).ToList())
-            {
-                Scheduled.Remove(s);
-                if (Object.IsAlive(s.owner)) s.action();
-            }
             Coroutines.Tick(false);
             AfterUpdate?.Invoke();
             ForEachActive("LateUpdate");
@@ -349,7 +337,6 @@ namespace Stubs.Engine
             Objects.Clear();
             PendingStart.Clear();
             PendingDestroy.Clear();
-            Scheduled.Clear();
             Coroutines.Clear();
             LogLines.Clear();
             Time.Reset();
