@@ -21,17 +21,12 @@ namespace TMPro
         {
             [SerializeField] private string m_Text;
             [SerializeField] private Sprite m_Image;
-            [SerializeField] private Color m_Color = Color.white;
 
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
-            public OptionData(string text, Sprite image, Color color) { m_Text = text; m_Image = image; m_Color = color; }
 
             public string text { get { return m_Text; } set { m_Text = value; } }
             public Sprite image { get { return m_Image; } set { m_Image = value; } }
-            public Color color { get { return m_Color; } set { m_Color = value; } }
         }
 
         [Serializable]
@@ -49,12 +44,10 @@ namespace TMPro
         protected internal class DropdownItem : MonoBehaviour, IPointerEnterHandler, ICancelHandler
         {
             [SerializeField] private TMP_Text m_Text;
-            [SerializeField] private Image m_Image;
             [SerializeField] private RectTransform m_RectTransform;
             [SerializeField] private Toggle m_Toggle;
 
             public TMP_Text text { get { return m_Text; } set { m_Text = value; } }
-            public Image image { get { return m_Image; } set { m_Image = value; } }
             public RectTransform rectTransform { get { return m_RectTransform; } set { m_RectTransform = value; } }
             public Toggle toggle { get { return m_Toggle; } set { m_Toggle = value; } }
 
@@ -71,8 +64,6 @@ namespace TMPro
         [SerializeField] private TMP_Text m_CaptionText;
         [SerializeField] private Image m_CaptionImage;
         [SerializeField] private Graphic m_Placeholder;
-        [SerializeField] private TMP_Text m_ItemText;
-        [SerializeField] private Image m_ItemImage;
         [SerializeField] private int m_Value;
         [SerializeField] private OptionDataList m_Options = new OptionDataList();
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
@@ -84,13 +75,7 @@ namespace TMPro
 
         protected TMP_Dropdown() { }
 
-        public RectTransform template { get { return m_Template; } set { m_Template = value; RefreshShownValue(); } }
         public TMP_Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-        public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
-        public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; RefreshShownValue(); } }
-        public TMP_Text itemText { get { return m_ItemText; } set { m_ItemText = value; RefreshShownValue(); } }
-        public Image itemImage { get { return m_ItemImage; } set { m_ItemImage = value; RefreshShownValue(); } }
-        public float alphaFadeSpeed { get { return m_AlphaFadeSpeed; } set { m_AlphaFadeSpeed = value; } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public List<OptionData> options
@@ -153,21 +138,9 @@ namespace TMPro
             if (m_Placeholder) m_Placeholder.enabled = options.Count == 0 || m_Value == -1;
         }
 
-        public void AddOptions(List<OptionData> options)
-        {
-            this.options.AddRange(options);
-            RefreshShownValue();
-        }
-
         public void AddOptions(List<string> options)
         {
             foreach (string s in options) this.options.Add(new OptionData(s));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<Sprite> options)
-        {
-            foreach (Sprite s in options) this.options.Add(new OptionData(s));
             RefreshShownValue();
         }
 
@@ -290,10 +263,5 @@ namespace TMPro
         {
             Destroy(dropdownList);
         }
-
-        protected virtual GameObject CreateBlocker(Canvas rootCanvas) { return new GameObject("Blocker", typeof(RectTransform)); }
-        protected virtual void DestroyBlocker(GameObject blocker) { Destroy(blocker); }
-        protected virtual DropdownItem CreateItem(DropdownItem itemTemplate) { return Instantiate(itemTemplate); }
-        protected virtual void DestroyItem(DropdownItem item) { }
     }
 }

@@ -9,46 +9,32 @@ namespace TMPro
 {
     public class TMP_InputField : Selectable, IUpdateSelectedHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerClickHandler, ISubmitHandler, ICancelHandler, ICanvasElement, ILayoutElement, IScrollHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum InputType { Standard, AutoCorrect, Password }
-        public enum CharacterValidation { None, Digit, Integer, Decimal, Alphanumeric, Name, Regex, EmailAddress, CustomValidator }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public enum ContentType { Standard, Password }
+        public enum InputType { Standard, Password }
+        public enum LineType { SingleLine }
 
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SelectionEvent : UnityEvent<string> { }
-        [Serializable] public class TextSelectionEvent : UnityEvent<string, int, int> { }
-        [Serializable] public class TouchScreenKeyboardEvent : UnityEvent<int> { }
 
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
-        [SerializeField] protected RectTransform m_TextViewport;
         [SerializeField] protected TMP_Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] private ContentType m_ContentType = ContentType.Standard;
         [SerializeField] private InputType m_InputType = InputType.Standard;
-        [SerializeField] private CharacterValidation m_CharacterValidation = CharacterValidation.None;
         [SerializeField] private LineType m_LineType = LineType.SingleLine;
         [SerializeField] private int m_CharacterLimit;
         [SerializeField] private bool m_ReadOnly;
-        [SerializeField] private bool m_RichText = true;
         [SerializeField] private bool m_OnFocusSelectAll = true;
-        [SerializeField] private bool m_ResetOnDeActivation = true;
         [SerializeField] private bool m_RestoreOriginalTextOnEscape = true;
         [SerializeField] private char m_AsteriskChar = '*';
-        [SerializeField] private float m_CaretBlinkRate = 0.85f;
-        [SerializeField] private int m_CaretWidth = 1;
-        [SerializeField] private Color m_CaretColor = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
-        [SerializeField] private Color m_SelectionColor = new Color(168f / 255f, 206f / 255f, 255f / 255f, 192f / 255f);
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
         [SerializeField] private SelectionEvent m_OnSelect = new SelectionEvent();
         [SerializeField] private SelectionEvent m_OnDeselect = new SelectionEvent();
-        [SerializeField] private TextSelectionEvent m_OnTextSelection = new TextSelectionEvent();
-        [SerializeField] private TextSelectionEvent m_OnEndTextSelection = new TextSelectionEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] private TouchScreenKeyboardEvent m_OnTouchScreenKeyboardStatusChanged = new TouchScreenKeyboardEvent();
 
         [NonSerialized] private bool m_AllowInput;
         [NonSerialized] private bool m_WasCanceled;
@@ -60,45 +46,7 @@ namespace TMPro
 
         public OnValidateInput onValidateInput { get; set; }
 
-        public TMP_Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
-        public RectTransform textViewport { get { return m_TextViewport; } set { m_TextViewport = value; } }
-        public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; UpdateLabel(); } }
-        public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
-        public InputType inputType { get { return m_InputType; } set { m_InputType = value; } }
-        public CharacterValidation characterValidation { get { return m_CharacterValidation; } set { m_CharacterValidation = value; } }
-        public LineType lineType { get { return m_LineType; } set { m_LineType = value; } }
-        public bool multiLine { get { return m_LineType != LineType.SingleLine; } }
-        public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
-        public bool richText { get { return m_RichText; } set { m_RichText = value; } }
-        public bool onFocusSelectAll { get { return m_OnFocusSelectAll; } set { m_OnFocusSelectAll = value; } }
-        public bool resetOnDeActivation { get { return m_ResetOnDeActivation; } set { m_ResetOnDeActivation = value; } }
-        public bool restoreOriginalTextOnEscape { get { return m_RestoreOriginalTextOnEscape; } set { m_RestoreOriginalTextOnEscape = value; } }
-        public char asteriskChar { get { return m_AsteriskChar; } set { m_AsteriskChar = value; UpdateLabel(); } }
-        public float caretBlinkRate { get { return m_CaretBlinkRate; } set { m_CaretBlinkRate = value; } }
-        public int caretWidth { get { return m_CaretWidth; } set { m_CaretWidth = value; } }
-        public Color caretColor { get { return m_CaretColor; } set { m_CaretColor = value; } }
-        public Color selectionColor { get { return m_SelectionColor; } set { m_SelectionColor = value; } }
-        public bool wasCanceled { get { return m_WasCanceled; } }
-        public bool isFocused { get { return m_AllowInput; } }
-
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set
-            {
-                m_CharacterLimit = Math.Max(0, value);
-                if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit) text = m_Text.Substring(0, m_CharacterLimit);
-            }
-        }
-
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public SubmitEvent onSubmit { get { return m_OnSubmit; } set { m_OnSubmit = value; } }
-        public SelectionEvent onSelect { get { return m_OnSelect; } set { m_OnSelect = value; } }
-        public SelectionEvent onDeselect { get { return m_OnDeselect; } set { m_OnDeselect = value; } }
-        public TextSelectionEvent onTextSelection { get { return m_OnTextSelection; } set { m_OnTextSelection = value; } }
-        public TextSelectionEvent onEndTextSelection { get { return m_OnEndTextSelection; } set { m_OnEndTextSelection = value; } }
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public TouchScreenKeyboardEvent onTouchScreenKeyboardStatusChanged { get { return m_OnTouchScreenKeyboardStatusChanged; } set { m_OnTouchScreenKeyboardStatusChanged = value; } }
 
         public string text
         {
@@ -107,13 +55,8 @@ namespace TMPro
         }
 
         public int caretPosition { get { return m_CaretPosition; } set { m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length); m_SelectionAnchor = m_CaretPosition; } }
-        public int stringPosition { get { return caretPosition; } set { caretPosition = value; } }
         public int selectionAnchorPosition { get { return m_SelectionAnchor; } set { m_SelectionAnchor = Mathf.Clamp(value, 0, m_Text.Length); } }
         public int selectionFocusPosition { get { return m_CaretPosition; } set { m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length); } }
-        public int selectionStringAnchorPosition { get { return selectionAnchorPosition; } set { selectionAnchorPosition = value; } }
-        public int selectionStringFocusPosition { get { return selectionFocusPosition; } set { selectionFocusPosition = value; } }
-
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         protected virtual void SetText(string value, bool sendCallback = true)
         {
@@ -176,10 +119,6 @@ namespace TMPro
             if (clearSelection) m_SelectionAnchor = m_CaretPosition;
             m_OnEndEdit.Invoke(m_Text);
         }
-
-        public void MoveTextEnd(bool shift) { m_CaretPosition = m_Text.Length; if (!shift) m_SelectionAnchor = m_CaretPosition; }
-        public void MoveTextStart(bool shift) { m_CaretPosition = 0; if (!shift) m_SelectionAnchor = 0; }
-        public void ForceLabelUpdate() { UpdateLabel(); }
 
         public override void OnSelect(BaseEventData eventData)
         {

@@ -1,8 +1,6 @@
-// Stand-in for TextMesh Pro text: TMP_Text, TextMeshProUGUI, TextMeshPro, text info, fonts, TMPro_EventManager (plain metrics).
+// Stand-in for TextMesh Pro text: TMP_Text, TextMeshProUGUI, text info, fonts, TMPro_EventManager (plain metrics).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
 using System.Text.RegularExpressions;
 using Stubs.Engine;
 using UnityEngine;
@@ -12,41 +10,15 @@ using Object = UnityEngine.Object;
 namespace TMPro
 {
     [Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
+    public enum FontStyles { Normal = 0, Bold = 1, LowerCase = 8, UpperCase = 16, SmallCaps = 32 }
 
-    public enum FontWeight { Thin = 100, ExtraLight = 200, Light = 300, Regular = 400, Medium = 500, SemiBold = 600, Bold = 700, Heavy = 800, Black = 900 }
+    public enum TextAlignmentOptions { TopLeft = 257 }
 
-    public enum TextAlignmentOptions
-    {
-        TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264, TopFlush = 272, TopGeoAligned = 288,
-        Left = 513, Center = 514, Right = 516, Justified = 520, Flush = 528, CenterGeoAligned = 544,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, BottomJustified = 1032, BottomFlush = 1040, BottomGeoAligned = 1056,
-        BaselineLeft = 2049, Baseline = 2050, BaselineRight = 2052, BaselineJustified = 2056, BaselineFlush = 2064, BaselineGeoAligned = 2080,
-        MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100, MidlineJustified = 4104, MidlineFlush = 4112, MidlineGeoAligned = 4128,
-        CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196, CaplineJustified = 8200, CaplineFlush = 8208, CaplineGeoAligned = 8224,
-        Converted = 65535,
-    }
+    public enum HorizontalAlignmentOptions { Center = 2, Right = 4 }
 
-    public enum HorizontalAlignmentOptions { Left = 1, Center = 2, Right = 4, Justified = 8, Flush = 16, Geometry = 32 }
-    public enum VerticalAlignmentOptions { Top = 256, Middle = 512, Bottom = 1024, Baseline = 2048, Geometry = 4096, Capline = 8192 }
-
-    public enum TextOverflowModes { Overflow = 0, Ellipsis = 1, Masking = 2, Truncate = 3, ScrollRect = 4, Page = 5, Linked = 6 }
-    public enum TextWrappingModes { NoWrap = 0, Normal = 1, PreserveWhitespace = 2, PreserveWhitespaceNoWrap = 3 }
-
-    [Flags]
-    public enum TMP_VertexDataUpdateFlags { None = 0, Vertices = 1, Uv0 = 2, Uv2 = 4, Uv4 = 8, Colors32 = 16, All = 255 }
+    public enum TextWrappingModes { NoWrap = 0, Normal = 1, PreserveWhitespace = 2 }
 
     /// <summary>A delegate list that TMP uses for its global events.</summary>
-    public class FastAction
-    {
-        private readonly List<Action> _delegates = new List<Action>();
-
-        public void Add(Action rhs) { if (!_delegates.Contains(rhs)) _delegates.Add(rhs); }
-        public void Remove(Action rhs) { _delegates.Remove(rhs); }
-        public void Call() { foreach (Action a in _delegates.ToArray()) a(); }
-        internal void Clear() { _delegates.Clear(); }
-    }
-
     public class FastAction<A>
     {
         private readonly List<Action<A>> _delegates = new List<Action<A>>();
@@ -57,30 +29,16 @@ namespace TMPro
         internal void Clear() { _delegates.Clear(); }
     }
 
-    public class FastAction<A, B>
-    {
-        private readonly List<Action<A, B>> _delegates = new List<Action<A, B>>();
-
-        public void Add(Action<A, B> rhs) { if (!_delegates.Contains(rhs)) _delegates.Add(rhs); }
-        public void Remove(Action<A, B> rhs) { _delegates.Remove(rhs); }
-        public void Call(A a, B b) { foreach (Action<A, B> d in _delegates.ToArray()) d(a, b); }
-        internal void Clear() { _delegates.Clear(); }
-    }
-
     /// <summary>TMP's global events; TEXT_CHANGED_EVENT is raised each time a text's mesh is generated.</summary>
     public static class TMPro_EventManager
     {
         public static readonly FastAction<Object> TEXT_CHANGED_EVENT = new FastAction<Object>();
-        public static readonly FastAction<bool, Material> MATERIAL_PROPERTY_EVENT = new FastAction<bool, Material>();
-        public static readonly FastAction<bool, Object> FONT_PROPERTY_EVENT = new FastAction<bool, Object>();
 
         static TMPro_EventManager()
         {
             EngineLoop.OnReset += () =>
             {
                 TEXT_CHANGED_EVENT.Clear();
-                MATERIAL_PROPERTY_EVENT.Clear();
-                FONT_PROPERTY_EVENT.Clear();
             };
         }
 
@@ -89,27 +47,12 @@ namespace TMPro
 
     public abstract class TMP_Asset : ScriptableObject
     {
-        public int hashCode;
         public Material material;
-        public int materialHashCode;
     }
 
     /// <summary>A font for TMP text (holds its name and fallbacks; no glyphs).</summary>
     public class TMP_FontAsset : TMP_Asset
     {
-        public List<TMP_FontAsset> fallbackFontAssetTable = new List<TMP_FontAsset>();
-        [SerializeField] private Font m_SourceFontFile;
-
-        public Font sourceFontFile { get { return m_SourceFontFile; } }
-
-        public bool HasCharacter(char character) { return true; }
-        public bool HasCharacter(int character) { return true; }
-        public bool HasCharacters(string text) { return true; }
-    }
-
-    public class TMP_SpriteAsset : TMP_Asset
-    {
-        public List<TMP_SpriteAsset> fallbackSpriteAssets = new List<TMP_SpriteAsset>();
     }
 
     public struct TMP_CharacterInfo
@@ -146,7 +89,6 @@ namespace TMPro
     public struct TMP_LineInfo
     {
         public int characterCount;
-        public int visibleCharacterCount;
         public int firstCharacterIndex;
         public int lastCharacterIndex;
         public float width;
@@ -170,7 +112,6 @@ namespace TMPro
         public TMP_LineInfo[] lineInfo = new TMP_LineInfo[2];
         public TMP_MeshInfo[] meshInfo = new TMP_MeshInfo[1];
 
-        public TMP_TextInfo() { }
         public TMP_TextInfo(TMP_Text textComponent) { this.textComponent = textComponent; }
 
         public void Clear()
@@ -178,8 +119,6 @@ namespace TMPro
             characterCount = spriteCount = spaceCount = wordCount = linkCount = lineCount = 0;
             pageCount = 0;
         }
-
-        public void ClearMeshInfo(bool updateMesh) { }
     }
 
     /// <summary>
@@ -204,34 +143,21 @@ namespace TMPro
         [SerializeField] protected float m_fontSizeMax = 72f;
         [SerializeField] protected bool m_enableAutoSizing;
         [SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
-        [SerializeField] protected FontWeight m_fontWeight = FontWeight.Regular;
         [SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
         [SerializeField] protected TextWrappingModes m_TextWrappingMode = TextWrappingModes.Normal;
-        [SerializeField] protected TextOverflowModes m_overflowMode = TextOverflowModes.Overflow;
         [SerializeField] protected bool m_isRichText = true;
         [SerializeField] protected bool m_parseCtrlCharacters = true;
-        [SerializeField] protected bool m_isRightToLeft;
         [SerializeField] protected int m_maxVisibleCharacters = 99999;
-        [SerializeField] protected int m_maxVisibleWords = 99999;
         [SerializeField] protected int m_maxVisibleLines = 99999;
         [SerializeField] protected int m_firstVisibleCharacter;
-        [SerializeField] protected int m_pageToDisplay = 1;
         [SerializeField] protected float m_characterSpacing;
-        [SerializeField] protected float m_wordSpacing;
         [SerializeField] protected float m_lineSpacing;
-        [SerializeField] protected float m_paragraphSpacing;
         [SerializeField] protected Vector4 m_margin;
-        [SerializeField] protected TMP_SpriteAsset m_spriteAsset;
-        [SerializeField] protected bool m_isVolumetricText;
-        [SerializeField] protected bool m_autoSizeTextContainer;
 
         [NonSerialized] protected TMP_TextInfo m_textInfo;
         [NonSerialized] private bool m_havePropertiesChanged = true;
-        [NonSerialized] private bool m_isTextOverflowing;
-        [NonSerialized] private bool m_isTextTruncated;
         [NonSerialized] private Bounds m_bounds;
         [NonSerialized] private Vector2 m_renderedSize;
-        [NonSerialized] private Material m_fontMaterial;
 
         public virtual string text
         {
@@ -247,52 +173,17 @@ namespace TMPro
 
         public TMP_FontAsset font { get { return m_fontAsset; } set { if (m_fontAsset == value) return; m_fontAsset = value; SetAllDirty(); } }
         public virtual Material fontSharedMaterial { get { return m_sharedMaterial != null ? m_sharedMaterial : m_fontAsset != null ? m_fontAsset.material : null; } set { m_sharedMaterial = value; SetMaterialDirty(); } }
-        public virtual Material fontMaterial { get { return m_fontMaterial != null ? m_fontMaterial : fontSharedMaterial; } set { m_fontMaterial = value; SetMaterialDirty(); } }
-        public virtual Material[] fontSharedMaterials { get { return new[] { fontSharedMaterial }; } set { } }
 
         public float fontSize { get { return m_fontSize; } set { if (m_fontSize == value) return; m_fontSize = value; if (!m_enableAutoSizing) m_fontSizeBase = value; SetAllDirty(); } }
         public float fontSizeMin { get { return m_fontSizeMin; } set { m_fontSizeMin = value; SetAllDirty(); } }
         public float fontSizeMax { get { return m_fontSizeMax; } set { m_fontSizeMax = value; SetAllDirty(); } }
         public bool enableAutoSizing { get { return m_enableAutoSizing; } set { if (m_enableAutoSizing == value) return; m_enableAutoSizing = value; SetAllDirty(); } }
-        public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; SetAllDirty(); } }
-        public bool isUsingBold { get { return (m_fontStyle & FontStyles.Bold) != 0; } }
-        public FontWeight fontWeight { get { return m_fontWeight; } set { m_fontWeight = value; SetAllDirty(); } }
-        public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; SetVerticesDirty(); } }
-        public HorizontalAlignmentOptions horizontalAlignment { get { return (HorizontalAlignmentOptions)((int)m_textAlignment & 0xFF); } set { m_textAlignment = (TextAlignmentOptions)(((int)m_textAlignment & 0xFF00) | (int)value); SetVerticesDirty(); } }
-        public VerticalAlignmentOptions verticalAlignment { get { return (VerticalAlignmentOptions)((int)m_textAlignment & 0xFF00); } set { m_textAlignment = (TextAlignmentOptions)(((int)m_textAlignment & 0xFF) | (int)value); SetVerticesDirty(); } }
-        public TextWrappingModes textWrappingMode { get { return m_TextWrappingMode; } set { m_TextWrappingMode = value; SetAllDirty(); } }
         public bool enableWordWrapping
         {
             get { return m_TextWrappingMode == TextWrappingModes.Normal || m_TextWrappingMode == TextWrappingModes.PreserveWhitespace; }
             set { m_TextWrappingMode = value ? TextWrappingModes.Normal : TextWrappingModes.NoWrap; SetAllDirty(); }
         }
-        public TextOverflowModes overflowMode { get { return m_overflowMode; } set { m_overflowMode = value; SetVerticesDirty(); } }
-        public bool richText { get { return m_isRichText; } set { m_isRichText = value; SetAllDirty(); } }
-        public bool parseCtrlCharacters { get { return m_parseCtrlCharacters; } set { m_parseCtrlCharacters = value; SetAllDirty(); } }
-        public bool isRightToLeftText { get { return m_isRightToLeft; } set { m_isRightToLeft = value; SetAllDirty(); } }
         public int maxVisibleCharacters { get { return m_maxVisibleCharacters; } set { if (m_maxVisibleCharacters == value) return; m_maxVisibleCharacters = value; SetVerticesDirty(); } }
-        public int maxVisibleWords { get { return m_maxVisibleWords; } set { m_maxVisibleWords = value; SetVerticesDirty(); } }
-        public int maxVisibleLines { get { return m_maxVisibleLines; } set { m_maxVisibleLines = value; SetVerticesDirty(); } }
-        public int firstVisibleCharacter { get { return m_firstVisibleCharacter; } set { m_firstVisibleCharacter = value; SetVerticesDirty(); } }
-        public int pageToDisplay { get { return m_pageToDisplay; } set { m_pageToDisplay = value; SetVerticesDirty(); } }
-        public float characterSpacing { get { return m_characterSpacing; } set { m_characterSpacing = value; SetAllDirty(); } }
-        public float wordSpacing { get { return m_wordSpacing; } set { m_wordSpacing = value; SetAllDirty(); } }
-        public float lineSpacing { get { return m_lineSpacing; } set { m_lineSpacing = value; SetAllDirty(); } }
-        public float paragraphSpacing { get { return m_paragraphSpacing; } set { m_paragraphSpacing = value; SetAllDirty(); } }
-        public virtual Vector4 margin { get { return m_margin; } set { m_margin = value; SetAllDirty(); } }
-        public TMP_SpriteAsset spriteAsset { get { return m_spriteAsset; } set { m_spriteAsset = value; SetAllDirty(); } }
-        public bool isVolumetricText { get { return m_isVolumetricText; } set { m_isVolumetricText = value; } }
-        public bool autoSizeTextContainer { get { return m_autoSizeTextContainer; } set { m_autoSizeTextContainer = value; } }
-
-        public float alpha
-        {
-            get { return color.a; }
-            set { Color c = color; c.a = value; color = c; }
-        }
-
-        public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
-        public Color32 outlineColor { get; set; } = new Color32(0, 0, 0, 255);
-        public float outlineWidth { get; set; }
 
         public bool havePropertiesChanged
         {
@@ -309,13 +200,7 @@ namespace TMPro
             }
         }
 
-        public bool isTextOverflowing { get { EnsureMesh(); return m_isTextOverflowing; } }
-        public bool isTextTruncated { get { EnsureMesh(); return m_isTextTruncated; } }
-        public int firstOverflowCharacterIndex { get { EnsureMesh(); return m_isTextOverflowing ? VisibleFit() : -1; } }
         public Bounds bounds { get { EnsureMesh(); return m_bounds; } }
-        public Bounds textBounds { get { return bounds; } }
-        public float renderedWidth { get { EnsureMesh(); return m_renderedSize.x; } }
-        public float renderedHeight { get { EnsureMesh(); return m_renderedSize.y; } }
 
         public float preferredWidth { get { return Measure(ParsedText, CurrentSize, float.PositiveInfinity).x; } }
         public float preferredHeight { get { return Measure(ParsedText, CurrentSize, WrapWidth).y; } }
@@ -324,77 +209,12 @@ namespace TMPro
         public float flexibleWidth { get { return -1f; } }
         public float flexibleHeight { get { return -1f; } }
 
-        public Vector2 GetPreferredValues() { return new Vector2(preferredWidth, preferredHeight); }
-
-        public Vector2 GetPreferredValues(float width, float height)
-        {
-            string parsed = ParsedText;
-            return new Vector2(Measure(parsed, CurrentSize, float.PositiveInfinity).x, Measure(parsed, CurrentSize, enableWordWrapping ? width : float.PositiveInfinity).y);
-        }
-
-        public Vector2 GetPreferredValues(string text)
-        {
-            string parsed = Parse(text);
-            return new Vector2(Measure(parsed, CurrentSize, float.PositiveInfinity).x, Measure(parsed, CurrentSize, WrapWidth).y);
-        }
-
-        public Vector2 GetPreferredValues(string text, float width, float height)
-        {
-            string parsed = Parse(text);
-            return new Vector2(Measure(parsed, CurrentSize, float.PositiveInfinity).x, Measure(parsed, CurrentSize, enableWordWrapping ? width : float.PositiveInfinity).y);
-        }
-
         public Vector2 GetRenderedValues() { EnsureMesh(); return m_renderedSize; }
-        public Vector2 GetRenderedValues(bool onlyVisibleCharacters) { return GetRenderedValues(); }
-
-        /// <summary>The text without rich-text tags, as TMP lays it out.</summary>
-        public string GetParsedText() { return ParsedText; }
-
-        public TMP_TextInfo GetTextInfo(string text)
-        {
-            this.text = text;
-            ForceMeshUpdate();
-            return m_textInfo;
-        }
-
-        public void SetText(string sourceText) { text = sourceText; }
-        public void SetText(string sourceText, bool syncTextInputBox) { text = sourceText; }
-        public void SetText(string sourceText, float arg0) { text = Format(sourceText, arg0); }
-        public void SetText(string sourceText, float arg0, float arg1) { text = Format(sourceText, arg0, arg1); }
-        public void SetText(string sourceText, float arg0, float arg1, float arg2) { text = Format(sourceText, arg0, arg1, arg2); }
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3) { text = Format(sourceText, arg0, arg1, arg2, arg3); }
-        public void SetText(StringBuilder sourceText) { text = sourceText == null ? "" : sourceText.ToString(); }
-        public void SetText(char[] sourceText) { text = sourceText == null ? "" : new string(sourceText); }
-        public void SetText(char[] sourceText, int start, int length) { text = sourceText == null ? "" : new string(sourceText, start, length); }
-        public void SetCharArray(char[] sourceText) { SetText(sourceText); }
-        public void SetCharArray(char[] sourceText, int start, int length) { SetText(sourceText, start, length); }
-
-        /// <summary>TMP's SetText format: {n} is argument n, {n:d} the same with d decimals.</summary>
-        private static string Format(string format, params float[] args)
-        {
-            if (format == null) return "";
-            return Regex.Replace(format, @"\{(\d+)(?::(\d+))?\}", m =>
-            {
-                int i = int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
-                if (i >= args.Length) return m.Value;
-                if (m.Groups[2].Success)
-                {
-                    int decimals = int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture);
-                    return args[i].ToString("F" + decimals, CultureInfo.InvariantCulture);
-                }
-                return args[i].ToString(CultureInfo.InvariantCulture);
-            });
-        }
 
         public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { GenerateTextMesh(); }
 
         /// <summary>Pushes edited vertices to the mesh (nothing to draw here, so the edited vertices stay as they are).</summary>
         public void UpdateVertexData() { }
-        public void UpdateVertexData(TMP_VertexDataUpdateFlags flags) { }
-        public virtual void UpdateMeshPadding() { }
-        public virtual void ClearMesh() { }
-        public virtual void ClearMesh(bool uploadGeometry) { }
-        public virtual void ComputeMarginSize() { }
 
         public override void SetVerticesDirty() { MarkDirty(); }
         public override void SetLayoutDirty() { MarkDirty(); }
@@ -539,17 +359,6 @@ namespace TMPro
             return widthOk && heightOk;
         }
 
-        private int VisibleFit()
-        {
-            Rect r = TextRect;
-            string parsed = ParsedText;
-            if (r.height <= 0f) return parsed.Length;
-            List<(int start, int length)> lines = Lines(parsed, m_fontSize, WrapWidth);
-            int fitLines = Math.Max(0, (int)Math.Floor(r.height / LineHeight(m_fontSize) + 1e-4));
-            if (fitLines >= lines.Count) return parsed.Length;
-            return fitLines == 0 ? 0 : lines[fitLines].start;
-        }
-
         /// <summary>Lays the text out: auto-size, lines, one quad per visible character, bounds; then TEXT_CHANGED_EVENT.</summary>
         protected void GenerateTextMesh()
         {
@@ -662,8 +471,6 @@ namespace TMPro
 
             m_bounds = any ? new Bounds((min + max) * 0.5f, max - min) : new Bounds(Vector3.zero, Vector3.zero);
             m_renderedSize = any ? new Vector2(max.x - min.x, max.y - min.y) : Vector2.zero;
-            m_isTextOverflowing = count > 0 && !Fits(parsed, m_fontSize);
-            m_isTextTruncated = m_isTextOverflowing && m_overflowMode == TextOverflowModes.Truncate;
             m_havePropertiesChanged = false;
             Dirty.Remove(this);
 
@@ -687,22 +494,6 @@ namespace TMPro
     [DisallowMultipleComponent]
     public class TextMeshProUGUI : TMP_Text, ILayoutElement
     {
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
-        public virtual int layoutPriority { get { return 0; } }
-    }
-
-    /// <summary>TMP text in the world.</summary>
-    [RequireComponent(typeof(RectTransform))]
-    [DisallowMultipleComponent]
-    public class TextMeshPro : TMP_Text, ILayoutElement
-    {
-        [SerializeField] private int m_sortingLayerID;
-        [SerializeField] private int m_sortingOrder;
-
-        public int sortingLayerID { get { return m_sortingLayerID; } set { m_sortingLayerID = value; } }
-        public int sortingOrder { get { return m_sortingOrder; } set { m_sortingOrder = value; } }
-
         public virtual void CalculateLayoutInputHorizontal() { }
         public virtual void CalculateLayoutInputVertical() { }
         public virtual int layoutPriority { get { return 0; } }
