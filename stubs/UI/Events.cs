@@ -11,11 +11,10 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
+    public enum UnityEventCallState { Off = 0, RuntimeOnly = 2 }
 
-    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
+    public enum PersistentListenerMode { EventDefined, Object, Int, Float, String, Bool }
 
     /// <summary>One listener set in the inspector: a target object, a method name and, for a fixed argument, its value.</summary>
     [Serializable]
@@ -31,9 +30,6 @@ namespace UnityEngine.Events
         [SerializeField] internal string m_StringArgument;
         [SerializeField] internal bool m_BoolArgument;
 
-        public Object target { get { return m_Target; } }
-        public string methodName { get { return m_MethodName; } }
-
         internal void Invoke(object[] dynamicArgs)
         {
             if (m_CallState == UnityEventCallState.Off || !Object.IsAlive(m_Target) || string.IsNullOrEmpty(m_MethodName)) return;
@@ -48,7 +44,6 @@ namespace UnityEngine.Events
             }
             object[] args;
             if (m_Mode == PersistentListenerMode.EventDefined) args = dynamicArgs;
-            else if (m_Mode == PersistentListenerMode.Void) args = new object[0];
             else args = new[] { fixedArg };
             MethodInfo method = FindMethod(m_Target.GetType(), m_MethodName, args);
             if (method == null)
@@ -137,13 +132,6 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { Runtime.Clear(); }
 
         public int GetPersistentEventCount() { return Persistent.Count; }
-        public Object GetPersistentTarget(int index) { return index >= 0 && index < Persistent.Count ? Persistent[index].m_Target : null; }
-        public string GetPersistentMethodName(int index) { return index >= 0 && index < Persistent.Count ? Persistent[index].m_MethodName : ""; }
-
-        public void SetPersistentListenerState(int index, UnityEventCallState state)
-        {
-            if (index >= 0 && index < Persistent.Count) Persistent[index].m_CallState = state;
-        }
 
         /// <summary>
         /// Stand-in for the inspector (UnityEditor.Events.UnityEventTools.AddPersistentListener): a listener that is
@@ -153,12 +141,6 @@ namespace UnityEngine.Events
         public void AddPersistentListener(Object target, string methodName)
         {
             Persistent.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_Mode = PersistentListenerMode.EventDefined });
-        }
-
-        /// <summary>An inspector listener that takes no argument.</summary>
-        public void AddVoidPersistentListener(Object target, string methodName)
-        {
-            Persistent.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_Mode = PersistentListenerMode.Void });
         }
 
         /// <summary>An inspector listener with a fixed argument (bool, int, float, string or an Object).</summary>
@@ -176,8 +158,6 @@ namespace UnityEngine.Events
             }
             Persistent.Add(call);
         }
-
-        public void RemovePersistentListeners() { Persistent.Clear(); }
 
         /// <summary>Inspector listeners first, then the ones added from code, each in the order added.</summary>
         protected void InvokeAll(object[] args, Action<Delegate> callRuntime)
@@ -228,34 +208,6 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0, T1 arg1)
         {
             InvokeAll(new object[] { arg0, arg1 }, d => ((UnityAction<T0, T1>)d)(arg0, arg1));
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public UnityEvent() { }
-
-        public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            InvokeAll(new object[] { arg0, arg1, arg2 }, d => ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2));
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public UnityEvent() { }
-
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveCall(call); }
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-        {
-            InvokeAll(new object[] { arg0, arg1, arg2, arg3 }, d => ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3));
         }
     }
 }

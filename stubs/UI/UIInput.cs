@@ -65,27 +65,6 @@ namespace Stubs.UI
             return clicked;
         }
 
-        /// <summary>Moves the pointer onto the object (enter on it and its parents) and returns the event data to leave it with.</summary>
-        public static PointerEventData Hover(GameObject target)
-        {
-            PointerEventData data = NewPointer(target, Vector2.zero);
-            for (Transform t = target.transform; t != null; t = t.parent)
-            {
-                ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);
-                data.hovered.Add(t.gameObject);
-            }
-            data.pointerEnter = target;
-            return data;
-        }
-
-        /// <summary>Moves the pointer off what Hover entered (exit on each).</summary>
-        public static void Unhover(PointerEventData data)
-        {
-            foreach (GameObject go in data.hovered.ToArray()) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
-            data.hovered.Clear();
-            data.pointerEnter = null;
-        }
-
         /// <summary>The submit button on the selected object (or the given one).</summary>
         public static bool Submit(GameObject target = null)
         {
