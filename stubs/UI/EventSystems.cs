@@ -9,16 +9,12 @@ namespace UnityEngine.EventSystems
     public interface IEventSystemHandler { }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IPointerMoveHandler : IEventSystemHandler { void OnPointerMove(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
     public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
@@ -54,8 +50,6 @@ namespace UnityEngine.EventSystems
         protected bool m_Used;
 
         public virtual void Reset() { m_Used = false; }
-        public virtual void Use() { m_Used = true; }
-        public virtual bool used { get { return m_Used; } }
     }
 
     public class BaseEventData : AbstractEventData
@@ -63,8 +57,6 @@ namespace UnityEngine.EventSystems
         private readonly EventSystem m_EventSystem;
 
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-
-        public BaseInputModule currentInputModule { get { return m_EventSystem != null ? m_EventSystem.currentInputModule : null; } }
 
         public GameObject selectedObject
         {
@@ -87,8 +79,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
+        public enum InputButton { Left = 0 }
 
         public List<GameObject> hovered = new List<GameObject>();
 
@@ -125,7 +116,6 @@ namespace UnityEngine.EventSystems
         public bool useDragThreshold { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-        public float pressure { get; set; } = 1f;
 
         public GameObject pointerPress
         {
@@ -140,11 +130,7 @@ namespace UnityEngine.EventSystems
 
         private GameObject m_PointerPress;
 
-        public Camera enterEventCamera { get { return pointerCurrentRaycast.module == null ? null : pointerCurrentRaycast.module.eventCamera; } }
         public Camera pressEventCamera { get { return pointerPressRaycast.module == null ? null : pointerPressRaycast.module.eventCamera; } }
-
-        public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
-        public bool IsScrolling() { return scrollDelta.sqrMagnitude > 0f; }
 
         public override string ToString()
         {
@@ -161,14 +147,10 @@ namespace UnityEngine.EventSystems
         public float distance;
         public float index;
         public int depth;
-        public int sortingGroupID;
-        public int sortingGroupOrder;
         public int sortingLayer;
         public int sortingOrder;
         public Vector3 worldPosition;
-        public Vector3 worldNormal;
         public Vector2 screenPosition;
-        public int displayIndex;
 
         public GameObject gameObject
         {
@@ -177,8 +159,6 @@ namespace UnityEngine.EventSystems
         }
 
         public bool isValid { get { return module != null && gameObject != null; } }
-
-        public void Clear() { this = default(RaycastResult); }
 
         public override string ToString() { return isValid ? "Name: " + gameObject + "\nmodule: " + module + "\ndepth: " + depth : ""; }
     }
@@ -197,7 +177,6 @@ namespace UnityEngine.EventSystems
         public abstract Camera eventCamera { get; }
         public virtual int sortOrderPriority { get { return int.MinValue; } }
         public virtual int renderOrderPriority { get { return int.MinValue; } }
-        public BaseRaycaster rootRaycaster { get { return this; } }
 
         protected override void OnEnable()
         {
@@ -220,7 +199,6 @@ namespace UnityEngine.EventSystems
     {
         private EventSystem m_EventSystem;
         private BaseEventData m_BaseEventData;
-        protected List<RaycastResult> m_RaycastResultCache = new List<RaycastResult>();
 
         protected EventSystem eventSystem
         {
@@ -248,7 +226,6 @@ namespace UnityEngine.EventSystems
         public virtual bool IsModuleSupported() { return true; }
         public virtual bool ShouldActivateModule() { return enabled && gameObject.activeInHierarchy; }
         public virtual void DeactivateModule() { }
-        public virtual void UpdateModule() { }
         public virtual bool IsPointerOverGameObject(int pointerId) { return false; }
 
         /// <summary>Selects the current selection again, or the EventSystem's first selected object.</summary>
@@ -265,111 +242,11 @@ namespace UnityEngine.EventSystems
             m_BaseEventData.Reset();
             return m_BaseEventData;
         }
-
-        protected virtual AxisEventData GetAxisEventData(float x, float y, float moveDeadZone)
-        {
-            var data = new AxisEventData(eventSystem) { moveVector = new Vector2(x, y), moveDir = DetermineMoveDirection(x, y, moveDeadZone) };
-            return data;
-        }
-
-        protected static MoveDirection DetermineMoveDirection(float x, float y) { return DetermineMoveDirection(x, y, 0.6f); }
-
-        protected static MoveDirection DetermineMoveDirection(float x, float y, float deadZone)
-        {
-            if (new Vector2(x, y).sqrMagnitude < deadZone * deadZone) return MoveDirection.None;
-            if (Mathf.Abs(x) > Mathf.Abs(y)) return x > 0 ? MoveDirection.Right : MoveDirection.Left;
-            return y > 0 ? MoveDirection.Up : MoveDirection.Down;
-        }
-
-        protected static RaycastResult FindFirstRaycast(List<RaycastResult> candidates)
-        {
-            foreach (RaycastResult r in candidates)
-            {
-                if (r.gameObject != null) return r;
-            }
-            return new RaycastResult();
-        }
-
-        protected static GameObject FindCommonRoot(GameObject g1, GameObject g2)
-        {
-            if (g1 == null || g2 == null) return null;
-            for (Transform t1 = g1.transform; t1 != null; t1 = t1.parent)
-            {
-                for (Transform t2 = g2.transform; t2 != null; t2 = t2.parent)
-                {
-                    if (t1 == t2) return t1.gameObject;
-                }
-            }
-            return null;
-        }
-
-        /// <summary>Moves the pointer onto a new object: exit on the old hierarchy, enter on the new one (as Unity does).</summary>
-        protected void HandlePointerExitAndEnter(PointerEventData currentPointerData, GameObject newEnterTarget)
-        {
-            if (newEnterTarget == null || currentPointerData.pointerEnter == null)
-            {
-                foreach (GameObject h in currentPointerData.hovered.ToArray()) ExecuteEvents.Execute(h, currentPointerData, ExecuteEvents.pointerExitHandler);
-                currentPointerData.hovered.Clear();
-                if (newEnterTarget == null)
-                {
-                    currentPointerData.pointerEnter = null;
-                    return;
-                }
-            }
-            if (currentPointerData.pointerEnter == newEnterTarget && newEnterTarget) return;
-            GameObject commonRoot = FindCommonRoot(currentPointerData.pointerEnter, newEnterTarget);
-            if (currentPointerData.pointerEnter != null)
-            {
-                for (Transform t = currentPointerData.pointerEnter.transform; t != null; t = t.parent)
-                {
-                    if (commonRoot != null && commonRoot.transform == t) break;
-                    ExecuteEvents.Execute(t.gameObject, currentPointerData, ExecuteEvents.pointerExitHandler);
-                    currentPointerData.hovered.Remove(t.gameObject);
-                }
-            }
-            currentPointerData.pointerEnter = newEnterTarget;
-            if (newEnterTarget != null)
-            {
-                for (Transform t = newEnterTarget.transform; t != null && t.gameObject != commonRoot; t = t.parent)
-                {
-                    ExecuteEvents.Execute(t.gameObject, currentPointerData, ExecuteEvents.pointerEnterHandler);
-                    currentPointerData.hovered.Add(t.gameObject);
-                }
-            }
-        }
     }
 
     public abstract class PointerInputModule : BaseInputModule
     {
         public const int kMouseLeftId = -1;
-        public const int kMouseRightId = -2;
-        public const int kMouseMiddleId = -3;
-        public const int kFakeTouchesId = -4;
-    }
-
-    /// <summary>Keyboard/mouse module: there is no device here, so each frame it only sends the update-selected event.</summary>
-    public class StandaloneInputModule : PointerInputModule
-    {
-        [SerializeField] private string m_HorizontalAxis = "Horizontal";
-        [SerializeField] private string m_VerticalAxis = "Vertical";
-        [SerializeField] private string m_SubmitButton = "Submit";
-        [SerializeField] private string m_CancelButton = "Cancel";
-        [SerializeField] private float m_InputActionsPerSecond = 10;
-        [SerializeField] private float m_RepeatDelay = 0.5f;
-
-        public string horizontalAxis { get { return m_HorizontalAxis; } set { m_HorizontalAxis = value; } }
-        public string verticalAxis { get { return m_VerticalAxis; } set { m_VerticalAxis = value; } }
-        public string submitButton { get { return m_SubmitButton; } set { m_SubmitButton = value; } }
-        public string cancelButton { get { return m_CancelButton; } set { m_CancelButton = value; } }
-        public float inputActionsPerSecond { get { return m_InputActionsPerSecond; } set { m_InputActionsPerSecond = value; } }
-        public float repeatDelay { get { return m_RepeatDelay; } set { m_RepeatDelay = value; } }
-
-        public override void Process()
-        {
-            if (eventSystem.currentSelectedGameObject == null) return;
-            BaseEventData data = GetBaseEventData();
-            ExecuteEvents.Execute(eventSystem.currentSelectedGameObject, data, ExecuteEvents.updateSelectedHandler);
-        }
     }
 
     /// <summary>
@@ -385,8 +262,6 @@ namespace UnityEngine.EventSystems
         private BaseInputModule m_CurrentInputModule;
 
         [SerializeField] private GameObject m_FirstSelected;
-        [SerializeField] private bool m_sendNavigationEvents = true;
-        [SerializeField] private int m_DragThreshold = 10;
 
         private GameObject m_CurrentSelected;
         private bool m_SelectionGuard;
@@ -415,16 +290,10 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool sendNavigationEvents { get { return m_sendNavigationEvents; } set { m_sendNavigationEvents = value; } }
-        public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
         public BaseInputModule currentInputModule { get { return m_CurrentInputModule; } }
         public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
         public bool alreadySelecting { get { return m_SelectionGuard; } }
-        public bool isFocused { get { return true; } }
-
-        [Obsolete("lastSelectedGameObject is no longer supported")]
-        public GameObject lastSelectedGameObject { get { return null; } }
 
         private BaseEventData baseEventDataCache
         {
@@ -495,8 +364,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(PointerInputModule.kMouseLeftId); }
-
         public bool IsPointerOverGameObject(int pointerId)
         {
             return m_CurrentInputModule != null && m_CurrentInputModule.IsPointerOverGameObject(pointerId);
@@ -550,18 +417,13 @@ namespace UnityEngine.EventSystems
             return t;
         }
 
-        private static readonly EventFunction<IPointerMoveHandler> s_PointerMoveHandler = (h, d) => h.OnPointerMove(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IPointerEnterHandler> s_PointerEnterHandler = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IPointerExitHandler> s_PointerExitHandler = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IPointerDownHandler> s_PointerDownHandler = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IPointerUpHandler> s_PointerUpHandler = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IPointerClickHandler> s_PointerClickHandler = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-        private static readonly EventFunction<IInitializePotentialDragHandler> s_InitializePotentialDragHandler = (h, d) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IBeginDragHandler> s_BeginDragHandler = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
-        private static readonly EventFunction<IDragHandler> s_DragHandler = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IEndDragHandler> s_EndDragHandler = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
-        private static readonly EventFunction<IDropHandler> s_DropHandler = (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
-        private static readonly EventFunction<IScrollHandler> s_ScrollHandler = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IUpdateSelectedHandler> s_UpdateSelectedHandler = (h, d) => h.OnUpdateSelected(d);
         private static readonly EventFunction<ISelectHandler> s_SelectHandler = (h, d) => h.OnSelect(d);
         private static readonly EventFunction<IDeselectHandler> s_DeselectHandler = (h, d) => h.OnDeselect(d);
@@ -569,18 +431,13 @@ namespace UnityEngine.EventSystems
         private static readonly EventFunction<ISubmitHandler> s_SubmitHandler = (h, d) => h.OnSubmit(d);
         private static readonly EventFunction<ICancelHandler> s_CancelHandler = (h, d) => h.OnCancel(d);
 
-        public static EventFunction<IPointerMoveHandler> pointerMoveHandler { get { return s_PointerMoveHandler; } }
         public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get { return s_PointerEnterHandler; } }
         public static EventFunction<IPointerExitHandler> pointerExitHandler { get { return s_PointerExitHandler; } }
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get { return s_PointerDownHandler; } }
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return s_PointerUpHandler; } }
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return s_PointerClickHandler; } }
-        public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get { return s_InitializePotentialDragHandler; } }
         public static EventFunction<IBeginDragHandler> beginDragHandler { get { return s_BeginDragHandler; } }
-        public static EventFunction<IDragHandler> dragHandler { get { return s_DragHandler; } }
         public static EventFunction<IEndDragHandler> endDragHandler { get { return s_EndDragHandler; } }
-        public static EventFunction<IDropHandler> dropHandler { get { return s_DropHandler; } }
-        public static EventFunction<IScrollHandler> scrollHandler { get { return s_ScrollHandler; } }
         public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get { return s_UpdateSelectedHandler; } }
         public static EventFunction<ISelectHandler> selectHandler { get { return s_SelectHandler; } }
         public static EventFunction<IDeselectHandler> deselectHandler { get { return s_DeselectHandler; } }

@@ -636,7 +636,7 @@ namespace UnityEngine.UI
 
     /// <summary>A value between minValue and maxValue (rounded when wholeNumbers); onValueChanged when it changes.</summary>
     [RequireComponent(typeof(RectTransform))]
-    public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler, ICanvasElement
+    public class Slider : Selectable, IDragHandler, ICanvasElement
     {
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
 
@@ -771,7 +771,6 @@ namespace UnityEngine.UI
             UpdateDrag(eventData, eventData.pressEventCamera);
         }
 
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) { eventData.useDragThreshold = false; }
 
         private float stepSize { get { return wholeNumbers ? 1f : (maxValue - minValue) * 0.1f; } }
 
@@ -813,7 +812,7 @@ namespace UnityEngine.UI
 
     /// <summary>A 0..1 value (stepped when numberOfSteps &gt; 1) with a handle size; onValueChanged when it changes.</summary>
     [RequireComponent(typeof(RectTransform))]
-    public class Scrollbar : Selectable, IBeginDragHandler, IDragHandler, IInitializePotentialDragHandler, ICanvasElement
+    public class Scrollbar : Selectable, IBeginDragHandler, IDragHandler, ICanvasElement
     {
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
 
@@ -922,7 +921,6 @@ namespace UnityEngine.UI
             base.OnPointerDown(eventData);
         }
 
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) { eventData.useDragThreshold = false; }
 
         public override void OnMove(AxisEventData eventData)
         {
