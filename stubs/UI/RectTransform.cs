@@ -5,10 +5,10 @@ using Stubs.Engine;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay = 0 }
 
     [Flags]
-    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1 }
 
     /// <summary>
     /// A Transform with a rectangle: anchors in the parent's rect, a pivot and a size. The anchored position is
@@ -16,13 +16,6 @@ namespace UnityEngine
     /// </summary>
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-
-        public delegate void ReapplyDrivenProperties(RectTransform driven);
-
-        public static event ReapplyDrivenProperties reapplyDrivenProperties;
-
         private Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
         private Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
         private Vector2 _sizeDelta = new Vector2(100f, 100f);
@@ -78,12 +71,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
-        }
-
         public Vector2 anchorMin
         {
             get { return _anchorMin; }
@@ -119,59 +106,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(_sizeDelta, _pivot); }
-            set
-            {
-                Vector2 offset = value - (anchoredPosition - Vector2.Scale(_sizeDelta, _pivot));
-                Vector2 a = anchoredPosition;
-                _sizeDelta -= offset;
-                anchoredPosition = a + Vector2.Scale(offset, Vector2.one - _pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot); }
-            set
-            {
-                Vector2 offset = value - (anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot));
-                Vector2 a = anchoredPosition;
-                _sizeDelta += offset;
-                anchoredPosition = a + Vector2.Scale(offset, _pivot);
-            }
-        }
-
-        public Object drivenByObject { get; internal set; }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            Vector2 parentSize = ParentRect.size;
-            Vector2 s = _sizeDelta;
-            s[i] = size - parentSize[i] * (_anchorMax[i] - _anchorMin[i]);
-            _sizeDelta = s;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float anchorValue = end ? 1f : 0f;
-            Vector2 min = _anchorMin, max = _anchorMax;
-            min[axis] = anchorValue;
-            max[axis] = anchorValue;
-            _anchorMin = min;
-            _anchorMax = max;
-            Vector2 s = _sizeDelta;
-            s[axis] = size;
-            _sizeDelta = s;
-            Vector2 a = anchoredPosition;
-            a[axis] = end ? -inset - size * (1f - _pivot[axis]) : inset + size * _pivot[axis];
-            anchoredPosition = a;
-        }
-
         /// <summary>Corners in local space: bottom left, top left, top right, bottom right.</summary>
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
@@ -197,8 +131,6 @@ namespace UnityEngine
             GetLocalCorners(fourCornersArray);
             for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
         }
-
-        public void ForceUpdateRectTransforms() { reapplyDrivenProperties?.Invoke(this); }
     }
 
     /// <summary>Screen/rect conversions. Without a camera a screen point is the world point (overlay canvas).</summary>
@@ -211,14 +143,6 @@ namespace UnityEngine
             if (cam == null) return new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
             float distance = Mathf.Abs(rect.position.z - cam.transform.position.z);
             return cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, distance));
-        }
-
-        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-        {
-            worldPoint = Vector3.zero;
-            if (rect == null) return false;
-            worldPoint = ScreenToWorld(rect, screenPoint, cam);
-            return true;
         }
 
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
@@ -247,10 +171,6 @@ namespace UnityEngine
             return cam.WorldToScreenPoint(worldPoint);
         }
 
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) { return point; }
-
-        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) { return rectTransform.rect; }
-
         public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
         {
             var rt = child as RectTransform;
@@ -267,26 +187,6 @@ namespace UnityEngine
             }
             return new Bounds((min + max) * 0.5f, max - min);
         }
-
-        public static Bounds CalculateRelativeRectTransformBounds(Transform trans) { return CalculateRelativeRectTransformBounds(trans, trans); }
-
-        public static void FlipLayoutOnAxis(RectTransform rect, int axis, bool keepPositioning, bool recursive)
-        {
-            if (rect == null) return;
-            Vector2 p = rect.pivot;
-            p[axis] = 1f - p[axis];
-            rect.pivot = p;
-            if (keepPositioning) return;
-            Vector2 a = rect.anchoredPosition;
-            a[axis] = -a[axis];
-            rect.anchoredPosition = a;
-            Vector2 min = rect.anchorMin, max = rect.anchorMax;
-            float t = min[axis];
-            min[axis] = 1f - max[axis];
-            max[axis] = 1f - t;
-            rect.anchorMin = min;
-            rect.anchorMax = max;
-        }
     }
 
     /// <summary>Where UI is drawn: render mode, camera and sorting, held as set.</summary>
@@ -296,57 +196,21 @@ namespace UnityEngine
     {
         [SerializeField] private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         [SerializeField] private Camera m_Camera;
-        [SerializeField] private float m_PlaneDistance = 100f;
-        [SerializeField] private bool m_PixelPerfect;
         [SerializeField] private bool m_OverrideSorting;
         [SerializeField] private int m_SortingOrder;
         [SerializeField] private string m_SortingLayerName = "Default";
         [SerializeField] private int m_SortingLayerID;
-        [SerializeField] private int m_TargetDisplay;
-        [SerializeField] private float m_ScaleFactor = 1f;
-        [SerializeField] private float m_ReferencePixelsPerUnit = 100f;
         [SerializeField] private AdditionalCanvasShaderChannels m_AdditionalShaderChannelsFlag = AdditionalCanvasShaderChannels.None;
-
-        public delegate void WillRenderCanvases();
-
-        public static event WillRenderCanvases willRenderCanvases;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
-        public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
-        public bool pixelPerfect { get { return m_PixelPerfect; } set { m_PixelPerfect = value; } }
         public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
         public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
-        public int targetDisplay { get { return m_TargetDisplay; } set { m_TargetDisplay = value; } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value; } }
-        public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
         public AdditionalCanvasShaderChannels additionalShaderChannels { get { return m_AdditionalShaderChannelsFlag; } set { m_AdditionalShaderChannelsFlag = value; } }
 
-        public bool isRootCanvas
-        {
-            get
-            {
-                Transform p = transform.parent;
-                return p == null || p.GetComponentInParent<Canvas>() == null;
-            }
-        }
-
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas root = this;
-                foreach (Canvas c in GetComponentsInParent<Canvas>(true)) root = c;
-                return root;
-            }
-        }
-
         public int renderOrder { get { return m_SortingOrder; } }
-        public Rect pixelRect { get { var rt = (RectTransform)transform; return new Rect(0f, 0f, rt.rect.width, rt.rect.height); } }
-
-        public static void ForceUpdateCanvases() { willRenderCanvases?.Invoke(); }
     }
 
     /// <summary>Fades and blocks a UI subtree: alpha, interactable, blocksRaycasts (read by selectables and raycasts).</summary>
@@ -361,8 +225,6 @@ namespace UnityEngine
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
         public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
-
-        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) { return blocksRaycasts; }
 
         /// <summary>True when no enabled group from the object up to an ignoreParentGroups one turns the flag off.</summary>
         internal static bool Allows(GameObject go, Func<CanvasGroup, bool> flag)
@@ -386,35 +248,9 @@ namespace UnityEngine
         private Color _color = Color.white;
         private float _alpha = 1f;
 
-        public bool cull { get; set; }
-        public bool hasMoved { get { return false; } }
-        public int materialCount { get; set; }
-        public int absoluteDepth { get; internal set; }
-        public bool cullTransparentMesh { get; set; }
-
         public Color GetColor() { return _color; }
         public void SetColor(Color color) { _color = color; }
         public float GetAlpha() { return _alpha; }
         public void SetAlpha(float alpha) { _alpha = alpha; }
-        public float GetInheritedAlpha()
-        {
-            float a = _alpha;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
-                {
-                    if (!g.enabled) continue;
-                    a *= g.alpha;
-                    if (g.ignoreParentGroups) return a;
-                }
-            }
-            return a;
-        }
-
-        public void Clear() { }
-        public void SetMaterial(Material material, int index) { }
-        public void SetTexture(Texture texture) { }
-        public void EnableRectClipping(Rect rect) { }
-        public void DisableRectClipping() { }
     }
 }
