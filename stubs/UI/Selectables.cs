@@ -87,45 +87,6 @@ namespace UnityEngine.UI
         public override int GetHashCode() { return m_NormalColor.GetHashCode(); }
     }
 
-    [Serializable]
-    public struct SpriteState : IEquatable<SpriteState>
-    {
-        [SerializeField] private Sprite m_HighlightedSprite;
-        [SerializeField] private Sprite m_PressedSprite;
-        [SerializeField] private Sprite m_SelectedSprite;
-        [SerializeField] private Sprite m_DisabledSprite;
-
-        public Sprite highlightedSprite { get { return m_HighlightedSprite; } set { m_HighlightedSprite = value; } }
-        public Sprite pressedSprite { get { return m_PressedSprite; } set { m_PressedSprite = value; } }
-        public Sprite selectedSprite { get { return m_SelectedSprite; } set { m_SelectedSprite = value; } }
-        public Sprite disabledSprite { get { return m_DisabledSprite; } set { m_DisabledSprite = value; } }
-
-        public bool Equals(SpriteState other)
-        {
-            return highlightedSprite == other.highlightedSprite && pressedSprite == other.pressedSprite && selectedSprite == other.selectedSprite
-                && disabledSprite == other.disabledSprite;
-        }
-
-        public override bool Equals(object obj) { return obj is SpriteState s && Equals(s); }
-        public override int GetHashCode() { return 0; }
-    }
-
-    [Serializable]
-    public class AnimationTriggers
-    {
-        [SerializeField] private string m_NormalTrigger = "Normal";
-        [SerializeField] private string m_HighlightedTrigger = "Highlighted";
-        [SerializeField] private string m_PressedTrigger = "Pressed";
-        [SerializeField] private string m_SelectedTrigger = "Selected";
-        [SerializeField] private string m_DisabledTrigger = "Disabled";
-
-        public string normalTrigger { get { return m_NormalTrigger; } set { m_NormalTrigger = value; } }
-        public string highlightedTrigger { get { return m_HighlightedTrigger; } set { m_HighlightedTrigger = value; } }
-        public string pressedTrigger { get { return m_PressedTrigger; } set { m_PressedTrigger = value; } }
-        public string selectedTrigger { get { return m_SelectedTrigger; } set { m_SelectedTrigger = value; } }
-        public string disabledTrigger { get { return m_DisabledTrigger; } set { m_DisabledTrigger = value; } }
-    }
-
     /// <summary>
     /// Base of the controls: interactable (also switched off by a parent CanvasGroup), navigation between
     /// selectables, selection through EventSystem.current, and the pointer/select state.
@@ -134,7 +95,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        public enum Transition { ColorTint }
 
         protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
 
@@ -144,8 +105,6 @@ namespace UnityEngine.UI
         [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] private Transition m_Transition = Transition.ColorTint;
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
-        [SerializeField] private SpriteState m_SpriteState;
-        [SerializeField] private AnimationTriggers m_AnimationTriggers = new AnimationTriggers();
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
 
@@ -173,26 +132,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public static int allSelectableCount { get { return s_SelectableCount; } }
-
-        [Obsolete("Replaced with allSelectablesArray to have better performance when disabling a element", false)]
-        public static List<Selectable> allSelectables { get { return new List<Selectable>(allSelectablesArray); } }
-
-        public static int AllSelectablesNoAlloc(Selectable[] selectables)
-        {
-            int count = Math.Min(selectables.Length, s_SelectableCount);
-            Array.Copy(s_Selectables, selectables, count);
-            return count;
-        }
-
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; OnSetProperty(); } }
-        public Transition transition { get { return m_Transition; } set { m_Transition = value; OnSetProperty(); } }
-        public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; OnSetProperty(); } }
-        public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; OnSetProperty(); } }
-        public AnimationTriggers animationTriggers { get { return m_AnimationTriggers; } set { m_AnimationTriggers = value; OnSetProperty(); } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; OnSetProperty(); } }
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
-        public Animator animator { get { return GetComponent<Animator>(); } }
 
         public bool interactable
         {
@@ -284,9 +224,6 @@ namespace UnityEngine.UI
             }
             m_TargetGraphic.CrossFadeColor(tint * m_Colors.colorMultiplier, instant ? 0f : m_Colors.fadeDuration, true, true);
         }
-
-        protected bool IsHighlighted() { return IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection; }
-        protected bool IsPressed() { return IsActive() && IsInteractable() && isPointerDown; }
 
         private Vector3 Center
         {
@@ -464,15 +401,6 @@ namespace UnityEngine.UI
 
         protected Toggle() { }
 
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set
-            {
-                SetToggleGroup(value, true);
-                PlayEffect(true);
-            }
-        }
 
         public bool isOn
         {
@@ -620,25 +548,13 @@ namespace UnityEngine.UI
         public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(x => x.isOn); }
 
         public Toggle GetFirstActiveToggle() { return ActiveToggles().FirstOrDefault(); }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (Toggle t in m_Toggles.ToArray())
-            {
-                if (sendCallback) t.isOn = false;
-                else t.SetIsOnWithoutNotify(false);
-            }
-            m_AllowSwitchOff = old;
-        }
     }
 
     /// <summary>A value between minValue and maxValue (rounded when wholeNumbers); onValueChanged when it changes.</summary>
     [RequireComponent(typeof(RectTransform))]
     public class Slider : Selectable, IDragHandler, ICanvasElement
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight, RightToLeft, TopToBottom }
 
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
@@ -654,9 +570,6 @@ namespace UnityEngine.UI
 
         protected Slider() { }
 
-        public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; UpdateVisuals(); } }
-        public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; UpdateVisuals(); } }
-        public Direction direction { get { return m_Direction; } set { m_Direction = value; UpdateVisuals(); } }
 
         public float minValue
         {
@@ -802,19 +715,13 @@ namespace UnityEngine.UI
                     break;
             }
         }
-
-        public void SetDirection(Direction direction, bool includeRectLayouts)
-        {
-            m_Direction = direction;
-            UpdateVisuals();
-        }
     }
 
     /// <summary>A 0..1 value (stepped when numberOfSteps &gt; 1) with a handle size; onValueChanged when it changes.</summary>
     [RequireComponent(typeof(RectTransform))]
     public class Scrollbar : Selectable, IBeginDragHandler, IDragHandler, ICanvasElement
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight, RightToLeft, TopToBottom }
 
         [Serializable]
         public class ScrollEvent : UnityEvent<float> { }
@@ -828,8 +735,6 @@ namespace UnityEngine.UI
 
         protected Scrollbar() { }
 
-        public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; UpdateVisuals(); } }
-        public Direction direction { get { return m_Direction; } set { m_Direction = value; UpdateVisuals(); } }
 
         public float value
         {
@@ -843,10 +748,7 @@ namespace UnityEngine.UI
         }
 
         public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); UpdateVisuals(); } }
-        public int numberOfSteps { get { return m_NumberOfSteps; } set { m_NumberOfSteps = value; Set(m_Value); UpdateVisuals(); } }
         public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         public virtual void Rebuild(CanvasUpdate executing) { }
         public virtual void LayoutComplete() { }
@@ -950,12 +852,6 @@ namespace UnityEngine.UI
                     else base.OnMove(eventData);
                     break;
             }
-        }
-
-        public void SetDirection(Direction direction, bool includeRectLayouts)
-        {
-            m_Direction = direction;
-            UpdateVisuals();
         }
     }
 }
