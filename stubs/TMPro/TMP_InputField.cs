@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_InputField : Selectable, IUpdateSelectedHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerClickHandler, ISubmitHandler, ICancelHandler, ICanvasElement, ILayoutElement
+    public class TMP_InputField : Selectable, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerClickHandler, ISubmitHandler, ICancelHandler, ICanvasElement, ILayoutElement
     {
         public enum ContentType { Standard, Password }
         public enum InputType { Standard, Password }
@@ -54,9 +54,6 @@ namespace TMPro
             set { SetText(value); }
         }
 
-        public int caretPosition { get { return m_CaretPosition; } set { m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length); m_SelectionAnchor = m_CaretPosition; } }
-        public int selectionAnchorPosition { get { return m_SelectionAnchor; } set { m_SelectionAnchor = Mathf.Clamp(value, 0, m_Text.Length); } }
-        public int selectionFocusPosition { get { return m_CaretPosition; } set { m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length); } }
 
         protected virtual void SetText(string value, bool sendCallback = true)
         {
@@ -161,7 +158,6 @@ namespace TMPro
             DeactivateInputField();
         }
 
-        public virtual void OnUpdateSelected(BaseEventData eventData) { }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }

@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 namespace TMPro
 {
     [Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, LowerCase = 8, UpperCase = 16, SmallCaps = 32 }
+    public enum FontStyles { Normal = 0, LowerCase = 8, UpperCase = 16, SmallCaps = 32 }
 
     public enum TextAlignmentOptions { TopLeft = 257 }
 
@@ -47,7 +47,6 @@ namespace TMPro
 
     public abstract class TMP_Asset : ScriptableObject
     {
-        public Material material;
     }
 
     /// <summary>A font for TMP text (holds its name and fallbacks; no glyphs).</summary>
@@ -136,7 +135,6 @@ namespace TMPro
 
         [SerializeField] [TextArea(5, 10)] protected string m_text = "";
         [SerializeField] protected TMP_FontAsset m_fontAsset;
-        [SerializeField] protected Material m_sharedMaterial;
         [SerializeField] protected float m_fontSize = 36f;
         [SerializeField] protected float m_fontSizeBase = 36f;
         [SerializeField] protected float m_fontSizeMin = 18f;
@@ -157,7 +155,6 @@ namespace TMPro
         [NonSerialized] protected TMP_TextInfo m_textInfo;
         [NonSerialized] private bool m_havePropertiesChanged = true;
         [NonSerialized] private Bounds m_bounds;
-        [NonSerialized] private Vector2 m_renderedSize;
 
         public virtual string text
         {
@@ -172,7 +169,6 @@ namespace TMPro
         }
 
         public TMP_FontAsset font { get { return m_fontAsset; } set { if (m_fontAsset == value) return; m_fontAsset = value; SetAllDirty(); } }
-        public virtual Material fontSharedMaterial { get { return m_sharedMaterial != null ? m_sharedMaterial : m_fontAsset != null ? m_fontAsset.material : null; } set { m_sharedMaterial = value; SetMaterialDirty(); } }
 
         public float fontSize { get { return m_fontSize; } set { if (m_fontSize == value) return; m_fontSize = value; if (!m_enableAutoSizing) m_fontSizeBase = value; SetAllDirty(); } }
         public float fontSizeMin { get { return m_fontSizeMin; } set { m_fontSizeMin = value; SetAllDirty(); } }
@@ -208,8 +204,6 @@ namespace TMPro
         public float minHeight { get { return 0f; } }
         public float flexibleWidth { get { return -1f; } }
         public float flexibleHeight { get { return -1f; } }
-
-        public Vector2 GetRenderedValues() { EnsureMesh(); return m_renderedSize; }
 
         public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { GenerateTextMesh(); }
 
@@ -470,7 +464,6 @@ namespace TMPro
             info.meshInfo[0] = new TMP_MeshInfo { vertices = vertices.ToArray(), colors32 = colors, vertexCount = vertices.Count };
 
             m_bounds = any ? new Bounds((min + max) * 0.5f, max - min) : new Bounds(Vector3.zero, Vector3.zero);
-            m_renderedSize = any ? new Vector2(max.x - min.x, max.y - min.y) : Vector2.zero;
             m_havePropertiesChanged = false;
             Dirty.Remove(this);
 

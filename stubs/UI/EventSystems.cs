@@ -15,7 +15,6 @@ namespace UnityEngine.EventSystems
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-    public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
     public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
@@ -81,8 +80,6 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton { Left = 0 }
 
-        public List<GameObject> hovered = new List<GameObject>();
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
             eligibleForClick = false;
@@ -103,7 +100,6 @@ namespace UnityEngine.EventSystems
         public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public GameObject pointerClick { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
         public bool eligibleForClick { get; set; }
         public int pointerId { get; set; }
@@ -226,7 +222,6 @@ namespace UnityEngine.EventSystems
         public virtual bool IsModuleSupported() { return true; }
         public virtual bool ShouldActivateModule() { return enabled && gameObject.activeInHierarchy; }
         public virtual void DeactivateModule() { }
-        public virtual bool IsPointerOverGameObject(int pointerId) { return false; }
 
         /// <summary>Selects the current selection again, or the EventSystem's first selected object.</summary>
         public virtual void ActivateModule()
@@ -290,7 +285,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public BaseInputModule currentInputModule { get { return m_CurrentInputModule; } }
         public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
         public bool alreadySelecting { get { return m_SelectionGuard; } }
@@ -364,11 +358,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return m_CurrentInputModule != null && m_CurrentInputModule.IsPointerOverGameObject(pointerId);
-        }
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -424,7 +413,6 @@ namespace UnityEngine.EventSystems
         private static readonly EventFunction<IPointerClickHandler> s_PointerClickHandler = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IBeginDragHandler> s_BeginDragHandler = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IEndDragHandler> s_EndDragHandler = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
-        private static readonly EventFunction<IUpdateSelectedHandler> s_UpdateSelectedHandler = (h, d) => h.OnUpdateSelected(d);
         private static readonly EventFunction<ISelectHandler> s_SelectHandler = (h, d) => h.OnSelect(d);
         private static readonly EventFunction<IDeselectHandler> s_DeselectHandler = (h, d) => h.OnDeselect(d);
         private static readonly EventFunction<IMoveHandler> s_MoveHandler = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
@@ -438,7 +426,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return s_PointerClickHandler; } }
         public static EventFunction<IBeginDragHandler> beginDragHandler { get { return s_BeginDragHandler; } }
         public static EventFunction<IEndDragHandler> endDragHandler { get { return s_EndDragHandler; } }
-        public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get { return s_UpdateSelectedHandler; } }
         public static EventFunction<ISelectHandler> selectHandler { get { return s_SelectHandler; } }
         public static EventFunction<IDeselectHandler> deselectHandler { get { return s_DeselectHandler; } }
         public static EventFunction<IMoveHandler> moveHandler { get { return s_MoveHandler; } }

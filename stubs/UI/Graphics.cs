@@ -92,30 +92,23 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>Base of everything drawn on a canvas: colour, material, raycast target.</summary>
+    /// <summary>Base of everything drawn on a canvas: colour, raycast target.</summary>
     [DisallowMultipleComponent]
     [RequireComponent(typeof(RectTransform))]
     [RequireComponent(typeof(CanvasRenderer))]
     public abstract class Graphic : UIBehaviour, ICanvasElement
     {
-        protected static Material s_DefaultUI;
         protected static Texture2D s_WhiteTexture;
 
-        [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;
 
         [NonSerialized] private CanvasRenderer m_CanvasRenderer;
         [NonSerialized] private RectTransform m_RectTransform;
 
-        /// <summary>Unity's built-in UI material; no material asset exists here, so this is null unless set.</summary>
-        public static Material defaultGraphicMaterial { get { return s_DefaultUI; } }
-
         public virtual Color color { get { return m_Color; } set { if (m_Color == value) return; m_Color = value; SetVerticesDirty(); } }
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 
-        public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
-        public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; SetMaterialDirty(); } }
         public virtual Texture mainTexture { get { return s_WhiteTexture; } }
 
         public RectTransform rectTransform
@@ -232,7 +225,6 @@ namespace UnityEngine.UI
     public class Mask : UIBehaviour, IMaterialModifier
     {
         public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
-        public Graphic graphic { get { return GetComponent<Graphic>(); } }
 
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
         {

@@ -27,7 +27,6 @@ namespace UnityEngine.UI
 
     public interface ILayoutGroup : ILayoutController { }
     public interface ILayoutSelfController : ILayoutController { }
-    public interface ILayoutIgnorer { bool ignoreLayout { get; } }
 
     /// <summary>
     /// A scroll view. The normalized positions are held (1 = top/left... as Unity: vertical 1 is the top) and kept

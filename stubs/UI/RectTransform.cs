@@ -105,32 +105,6 @@ namespace UnityEngine
                 return new Rect(-_pivot.x * w, -_pivot.y * h, w, h);
             }
         }
-
-        /// <summary>Corners in local space: bottom left, top left, top right, bottom right.</summary>
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4)
-            {
-                Debug.LogError("Calling GetLocalCorners with an array that is null or has less than 4 elements.");
-                return;
-            }
-            Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.x, r.y, 0f);
-            fourCornersArray[1] = new Vector3(r.x, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.y, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4)
-            {
-                Debug.LogError("Calling GetWorldCorners with an array that is null or has less than 4 elements.");
-                return;
-            }
-            GetLocalCorners(fourCornersArray);
-            for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-        }
     }
 
     /// <summary>Screen/rect conversions. Without a camera a screen point is the world point (overlay canvas).</summary>
@@ -169,23 +143,6 @@ namespace UnityEngine
         {
             if (cam == null) return new Vector2(worldPoint.x, worldPoint.y);
             return cam.WorldToScreenPoint(worldPoint);
-        }
-
-        public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
-        {
-            var rt = child as RectTransform;
-            if (rt == null) return new Bounds(Vector3.zero, Vector3.zero);
-            var corners = new Vector3[4];
-            rt.GetWorldCorners(corners);
-            Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
-            Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
-            foreach (Vector3 c in corners)
-            {
-                Vector3 p = root.InverseTransformPoint(c);
-                min = Vector3.Min(min, p);
-                max = Vector3.Max(max, p);
-            }
-            return new Bounds((min + max) * 0.5f, max - min);
         }
     }
 

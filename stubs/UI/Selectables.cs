@@ -122,16 +122,6 @@ namespace UnityEngine.UI
             };
         }
 
-        public static Selectable[] allSelectablesArray
-        {
-            get
-            {
-                var copy = new Selectable[s_SelectableCount];
-                Array.Copy(s_Selectables, copy, s_SelectableCount);
-                return copy;
-            }
-        }
-
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; OnSetProperty(); } }
 
         public bool interactable
