@@ -20,8 +20,6 @@ namespace UnityEngine.AddressableAssets
         public object Key { get; private set; }
         public Type Type { get; private set; }
 
-        public InvalidKeyException(object key) : this(key, typeof(object)) { }
-
         public InvalidKeyException(object key, Type type)
         {
             Key = key;
@@ -93,7 +91,6 @@ namespace UnityEngine.AddressableAssets
     {
         [SerializeField] private string m_AssetGUID = "";
         [SerializeField] private string m_SubObjectName;
-        [SerializeField] private string m_SubObjectType;
 
         private AsyncOperationHandle m_Operation;
 
@@ -106,12 +103,6 @@ namespace UnityEngine.AddressableAssets
 
         public virtual string AssetGUID { get { return m_AssetGUID ?? ""; } }
 
-        public virtual string SubObjectName
-        {
-            get { return m_SubObjectName; }
-            set { m_SubObjectName = value; }
-        }
-
         public virtual object RuntimeKey
         {
             get
@@ -119,22 +110,6 @@ namespace UnityEngine.AddressableAssets
                 if (m_AssetGUID == null) m_AssetGUID = "";
                 return string.IsNullOrEmpty(m_SubObjectName) ? m_AssetGUID : m_AssetGUID + "[" + m_SubObjectName + "]";
             }
-        }
-
-        public AsyncOperationHandle OperationHandle
-        {
-            get { return m_Operation; }
-            internal set { m_Operation = value; }
-        }
-
-        public bool IsDone { get { return m_Operation.IsDone; } }
-
-        public bool IsValid() { return m_Operation.IsValid(); }
-
-        /// <summary>The loaded asset, or null when this reference has not loaded it.</summary>
-        public virtual Object Asset
-        {
-            get { return m_Operation.IsValid() ? m_Operation.Result as Object : null; }
         }
 
         /// <summary>True for a GUID (as the inspector writes them) or a key the registry holds.</summary>

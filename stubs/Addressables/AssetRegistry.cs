@@ -102,9 +102,6 @@ namespace Stubs.Addressables
         /// <summary>How many Addressables references (loads and tracked instances) currently hold the object.</summary>
         public static int ReferenceCount(object assetOrInstance) { return ResourceManager.ReferenceCount(assetOrInstance); }
 
-        /// <summary>Operations still waiting to complete.</summary>
-        public static int PendingOperations { get { return ResourceManager.PendingCount; } }
-
         internal static void ClearAll() { Clear(); }
 
         internal static object NormalizeKey(object key)
@@ -125,11 +122,6 @@ namespace Stubs.Addressables
             if (keyOrName == null) return null;
             if (Scenes.TryGetValue(keyOrName, out SceneEntry entry)) return entry;
             return Scenes.Values.FirstOrDefault(e => e.Name == keyOrName);
-        }
-
-        internal static SceneEntry FindScene(int buildIndex)
-        {
-            return buildIndex < 0 ? null : Scenes.Values.FirstOrDefault(e => e.BuildIndex == buildIndex);
         }
 
         internal static string SceneNameFromKey(string key)

@@ -40,21 +40,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public bool IsDone { get { return !IsValid() || m_InternalOp.IsDone; } }
-        public AsyncOperationStatus Status { get { return InternalOp.Status; } }
-        public object Result { get { return InternalOp.Result; } }
-        public float PercentComplete { get { return InternalOp.PercentComplete; } }
-        public Exception OperationException { get { return InternalOp.OperationException; } }
-        public string DebugName { get { return IsValid() ? m_InternalOp.DebugName : "InvalidHandle"; } }
 
         public bool IsValid() { return m_InternalOp != null && m_InternalOp.Version == m_Version; }
-
-        public event Action<AsyncOperationHandle> Completed
-        {
-            add { InternalOp.AddCompleted(value, op => value(new AsyncOperationHandle(op))); }
-            remove { if (IsValid()) m_InternalOp.RemoveCompleted(value); }
-        }
-
-        public AsyncOperationHandle<T> Convert<T>() { return new AsyncOperationHandle<T>(InternalOp, m_Version); }
 
         object IEnumerator.Current { get { return null; } }
         bool IEnumerator.MoveNext() { return !IsDone; }
@@ -77,12 +64,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             m_Version = op == null ? 0 : op.Version;
         }
 
-        internal AsyncOperationHandle(ResourceOperation op, int version)
-        {
-            m_InternalOp = op;
-            m_Version = version;
-        }
-
         internal ResourceOperation InternalOp
         {
             get
@@ -93,10 +74,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public bool IsDone { get { return !IsValid() || m_InternalOp.IsDone; } }
-        public AsyncOperationStatus Status { get { return InternalOp.Status; } }
         public float PercentComplete { get { return InternalOp.PercentComplete; } }
-        public Exception OperationException { get { return InternalOp.OperationException; } }
-        public string DebugName { get { return IsValid() ? m_InternalOp.DebugName : "InvalidHandle"; } }
 
         public TObject Result
         {
@@ -108,12 +86,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public bool IsValid() { return m_InternalOp != null && m_InternalOp.Version == m_Version; }
-
-        public event Action<AsyncOperationHandle<TObject>> Completed
-        {
-            add { InternalOp.AddCompleted(value, op => value(new AsyncOperationHandle<TObject>(op))); }
-            remove { if (IsValid()) m_InternalOp.RemoveCompleted(value); }
-        }
 
         public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> handle)
         {

@@ -12,8 +12,6 @@ namespace Stubs.Addressables
     /// <summary>One asynchronous operation (a load, an instantiation or a scene load) shared by its handles.</summary>
     internal sealed class ResourceOperation
     {
-        private readonly List<KeyValuePair<Delegate, Action<ResourceOperation>>> _completed = new List<KeyValuePair<Delegate, Action<ResourceOperation>>>();
-
         internal int Version = 1;
         internal int ReferenceCount = 1;
         internal bool IsDone;
@@ -21,7 +19,6 @@ namespace Stubs.Addressables
         internal object Result;
         internal float PercentComplete;
         internal Exception OperationException;
-        internal string DebugName = "";
         internal int CreatedFrame = Time.frameCount;
         internal object CacheKey;
 
@@ -33,28 +30,6 @@ namespace Stubs.Addressables
 
         internal bool Released { get { return ReferenceCount <= 0; } }
 
-        internal void AddCompleted(Delegate original, Action<ResourceOperation> invoke)
-        {
-            if (IsDone)
-            {
-                Invoke(invoke);
-                return;
-            }
-            _completed.Add(new KeyValuePair<Delegate, Action<ResourceOperation>>(original, invoke));
-        }
-
-        internal void RemoveCompleted(Delegate original)
-        {
-            for (int i = _completed.Count - 1; i >= 0; i--)
-            {
-                if (Equals(_completed[i].Key, original))
-                {
-                    _completed.RemoveAt(i);
-                    return;
-                }
-            }
-        }
-
         internal void Complete(object result, Exception exception)
         {
             if (IsDone) return;
@@ -63,21 +38,6 @@ namespace Stubs.Addressables
             Status = exception == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
             PercentComplete = 1f;
             IsDone = true;
-            var callbacks = _completed.ToArray();
-            _completed.Clear();
-            foreach (var callback in callbacks) Invoke(callback.Value);
-        }
-
-        private void Invoke(Action<ResourceOperation> callback)
-        {
-            try
-            {
-                callback(this);
-            }
-            catch (Exception e)
-            {
-                EngineLoop.ReportException(e);
-            }
         }
     }
 
@@ -93,8 +53,6 @@ namespace Stubs.Addressables
             EngineLoop.OnReset += Reset;
             EngineLoop.BeforeUpdate += Tick;
         }
-
-        internal static int PendingCount { get { return Pending.Count; } }
 
         /// <summary>Touching the class installs its frame and reset hooks.</summary>
         internal static void Ensure() { }
@@ -141,9 +99,9 @@ namespace Stubs.Addressables
             Pending.Add(op);
         }
 
-        internal static ResourceOperation Failed(Exception exception, string debugName, bool log)
+        internal static ResourceOperation Failed(Exception exception, bool log)
         {
-            var op = new ResourceOperation { DebugName = debugName };
+            var op = new ResourceOperation();
             op.Complete(null, exception);
             if (log) Debug.LogError("OperationException : " + exception.GetType().FullName + ": " + exception.Message);
             return op;
@@ -160,12 +118,11 @@ namespace Stubs.Addressables
                 return cached;
             }
             Object asset = normalized == null ? null : AssetRegistry.Find(normalized, type);
-            string debugName = "Resource<" + type.Name + ">(" + normalized + ")";
             if (Object.ReferenceEquals(asset, null))
             {
-                return Failed(new InvalidKeyException(normalized, type), debugName, true);
+                return Failed(new InvalidKeyException(normalized, type), true);
             }
-            var op = new ResourceOperation { DebugName = debugName, CacheKey = cacheKey };
+            var op = new ResourceOperation { CacheKey = cacheKey };
             op.TryComplete = () =>
             {
                 op.Complete(asset, null);
@@ -181,13 +138,12 @@ namespace Stubs.Addressables
         internal static ResourceOperation Instantiate(object key, Transform parent, bool instantiateInWorldSpace, bool trackHandle)
         {
             ResourceOperation load = Load(key, typeof(GameObject));
-            string debugName = "InstantiatePrefab(" + AssetRegistry.NormalizeKey(key) + ")";
             if (load.IsDone && load.Status == AsyncOperationStatus.Failed)
             {
                 Release(load);
-                return Failed(load.OperationException, debugName, false);
+                return Failed(load.OperationException, false);
             }
-            var op = new ResourceOperation { DebugName = debugName };
+            var op = new ResourceOperation();
             op.TryComplete = () =>
             {
                 if (!load.IsDone) return false;
@@ -216,7 +172,7 @@ namespace Stubs.Addressables
         {
             object normalized = AssetRegistry.NormalizeKey(key);
             SceneRequest request = SceneRuntime.RequestLoad(normalized == null ? "" : normalized.ToString(), mode, activateOnLoad);
-            var op = new ResourceOperation { DebugName = "Scene(" + normalized + ")" };
+            var op = new ResourceOperation();
             op.TryComplete = () =>
             {
                 op.PercentComplete = request.Operation.progress;

@@ -25,30 +25,8 @@ namespace UnityEngine.SceneManagement
 
         internal SceneData Data { get { return SceneRuntime.Get(m_Handle); } }
 
-        public int handle { get { return m_Handle; } }
         public string name { get { return Data?.Name; } }
-        public string path { get { return Data?.Path ?? ""; } }
         public int buildIndex { get { return Data?.BuildIndex ?? -1; } }
-        public bool isLoaded { get { return Data != null && Data.IsLoaded; } }
-        public bool isDirty { get { return false; } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-
-        public bool IsValid() { return Data != null; }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var roots = new List<GameObject>();
-            GetRootGameObjects(roots);
-            return roots.ToArray();
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            SceneData data = Data;
-            if (data == null || !data.IsLoaded) return;
-            rootGameObjects.AddRange(EngineLoop.AllGameObjects.Where(g => EngineLoop.SceneOf(g) == data.Name && ReferenceEquals(g.transform.parent, null)));
-        }
 
         public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }
         public static bool operator !=(Scene lhs, Scene rhs) { return lhs.m_Handle != rhs.m_Handle; }
@@ -60,79 +38,21 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount { get { return SceneRuntime.LoadedScenes().Count; } }
-
         public static Scene GetActiveScene() { return new Scene(SceneRuntime.ActiveScene().Handle); }
-
-        public static Scene GetSceneAt(int index)
-        {
-            List<SceneData> loaded = SceneRuntime.LoadedScenes();
-            if (index < 0 || index >= loaded.Count) throw new ArgumentException("Invalid scene index");
-            return new Scene(loaded[index].Handle);
-        }
-
-        public static Scene GetSceneByName(string name)
-        {
-            SceneData data = SceneRuntime.LoadedScenes().FirstOrDefault(s => s.Name == name || s.Path == name);
-            return new Scene(data?.Handle ?? 0);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            SceneData data = scene.Data;
-            if (data == null || !data.IsLoaded) return false;
-            SceneRuntime.SetActive(data);
-            return true;
-        }
-
-        /// <summary>Loads the scene during the next frame (as Unity does).</summary>
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            SceneRuntime.RequestLoad(sceneName, mode, true);
-        }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadSceneAsync(sceneBuildIndex, mode);
-        }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             return SceneRuntime.RequestLoad(sceneName, mode, true).Operation;
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            AssetRegistry.SceneEntry entry = AssetRegistry.FindScene(sceneBuildIndex);
-            if (entry == null)
-            {
-                Debug.LogError("Scene with build index " + sceneBuildIndex + " couldn't be loaded because it has not been added to the build settings.");
-                return null;
-            }
-            return SceneRuntime.RequestLoad(entry.Name, mode, true).Operation;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return SceneRuntime.RequestUnload(SceneRuntime.LoadedScenes().FirstOrDefault(s => s.Name == sceneName || s.Path == sceneName));
-        }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            return SceneRuntime.RequestUnload(scene.Data);
-        }
-
         internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) { sceneLoaded?.Invoke(scene, mode); }
-        internal static void RaiseUnloaded(Scene scene) { sceneUnloaded?.Invoke(scene); }
         internal static void RaiseActiveChanged(Scene previous, Scene next) { activeSceneChanged?.Invoke(previous, next); }
 
         internal static void ClearEvents()
         {
             sceneLoaded = null;
-            sceneUnloaded = null;
             activeSceneChanged = null;
         }
     }
@@ -146,8 +66,6 @@ namespace UnityEngine.ResourceManagement.ResourceProviders
         private readonly SceneRequest m_Request;
 
         internal SceneInstance(SceneRequest request) { m_Request = request; }
-
-        public Scene Scene { get { return m_Request == null ? default : new Scene(m_Request.Scene.Handle); } }
 
         public AsyncOperation ActivateAsync()
         {
@@ -167,9 +85,7 @@ namespace Stubs.Addressables
     {
         internal int Handle;
         internal string Name;
-        internal string Path;
         internal int BuildIndex = -1;
-        internal bool IsLoaded;
     }
 
     internal sealed class SceneRequest
@@ -180,10 +96,9 @@ namespace Stubs.Addressables
         internal AsyncOperation Operation;
         internal int CreatedFrame;
         internal bool ReadyToActivate;
-        internal bool IsUnload;
     }
 
-    /// <summary>The scenes that are loaded, and the loads and unloads waiting for the next frame.</summary>
+    /// <summary>The scenes that are loaded, and the loads waiting for the next frame.</summary>
     internal static class SceneRuntime
     {
         private static readonly Dictionary<int, SceneData> All = new Dictionary<int, SceneData>();
@@ -201,9 +116,9 @@ namespace Stubs.Addressables
             return All.TryGetValue(handle, out SceneData data) ? data : null;
         }
 
-        private static SceneData Create(string name, string path, int buildIndex)
+        private static SceneData Create(string name, int buildIndex)
         {
-            var data = new SceneData { Handle = _nextHandle++, Name = name, Path = path, BuildIndex = buildIndex };
+            var data = new SceneData { Handle = _nextHandle++, Name = name, BuildIndex = buildIndex };
             All[data.Handle] = data;
             return data;
         }
@@ -215,25 +130,10 @@ namespace Stubs.Addressables
             SceneData active = Loaded.FirstOrDefault(s => s.Name == name);
             if (active == null)
             {
-                active = Create(name, "Assets/Scenes/" + name + ".unity", Loaded.Count == 0 && All.Count == 0 ? 0 : -1);
-                active.IsLoaded = true;
+                active = Create(name, Loaded.Count == 0 && All.Count == 0 ? 0 : -1);
                 Loaded.Add(active);
             }
             return active;
-        }
-
-        internal static List<SceneData> LoadedScenes()
-        {
-            ActiveScene();
-            return Loaded.ToList();
-        }
-
-        internal static void SetActive(SceneData data)
-        {
-            SceneData previous = ActiveScene();
-            if (ReferenceEquals(previous, data)) return;
-            EngineLoop.ActiveSceneName = data.Name;
-            SceneManager.RaiseActiveChanged(new Scene(previous.Handle), new Scene(data.Handle));
         }
 
         internal static SceneRequest RequestLoad(string keyOrName, LoadSceneMode mode, bool activateOnLoad)
@@ -242,10 +142,9 @@ namespace Stubs.Addressables
             ActiveScene();
             AssetRegistry.SceneEntry entry = AssetRegistry.FindScene(keyOrName);
             string name = entry?.Name ?? AssetRegistry.SceneNameFromKey(keyOrName ?? "");
-            string path = keyOrName != null && keyOrName.EndsWith(".unity", StringComparison.OrdinalIgnoreCase) ? keyOrName : "Assets/Scenes/" + name + ".unity";
             var request = new SceneRequest
             {
-                Scene = Create(name, path, entry?.BuildIndex ?? -1),
+                Scene = Create(name, entry?.BuildIndex ?? -1),
                 Build = entry?.Build,
                 Mode = mode,
                 Operation = new AsyncOperation { allowSceneActivation = activateOnLoad },
@@ -255,37 +154,12 @@ namespace Stubs.Addressables
             return request;
         }
 
-        internal static AsyncOperation RequestUnload(SceneData data)
-        {
-            ResourceManager.Ensure();
-            if (data == null || !data.IsLoaded)
-            {
-                Debug.LogError("Scene to unload is invalid");
-                return null;
-            }
-            if (LoadedScenes().Count <= 1)
-            {
-                Debug.LogError("Unloading the last loaded scene " + data.Name + ", is not supported. Please use SceneManager.LoadScene()/EditorSceneManager.OpenScene() to switch to another scene.");
-                return null;
-            }
-            var request = new SceneRequest { Scene = data, Operation = new AsyncOperation(), CreatedFrame = Time.frameCount, IsUnload = true };
-            Requests.Add(request);
-            return request.Operation;
-        }
-
-        /// <summary>Runs at the start of each frame: loads and unloads requested in an earlier frame happen now.</summary>
+        /// <summary>Runs at the start of each frame: loads requested in an earlier frame happen now.</summary>
         internal static void Tick()
         {
             foreach (SceneRequest request in Requests.ToArray())
             {
                 if (request.CreatedFrame >= Time.frameCount || !Requests.Contains(request)) continue;
-                if (request.IsUnload)
-                {
-                    Requests.Remove(request);
-                    Unload(request.Scene);
-                    request.Operation.Complete();
-                    continue;
-                }
                 if (!request.Operation.allowSceneActivation)
                 {
                     request.Operation.progress = 0.9f;
@@ -310,14 +184,10 @@ namespace Stubs.Addressables
                     .Distinct()
                     .ToList();
                 foreach (string name in names) EngineLoop.UnloadScene(name);
-                List<SceneData> unloaded = Loaded.ToList();
                 Loaded.Clear();
-                foreach (SceneData old in unloaded) old.IsLoaded = false;
-                foreach (SceneData old in unloaded) SceneManager.RaiseUnloaded(new Scene(old.Handle));
 
                 EngineLoop.ActiveSceneName = scene.Name;
                 Time.timeSinceLevelLoad = 0f;
-                scene.IsLoaded = true;
                 Loaded.Add(scene);
                 Build(request);
                 SceneManager.RaiseActiveChanged(new Scene(previous.Handle), new Scene(scene.Handle));
@@ -325,7 +195,6 @@ namespace Stubs.Addressables
             else
             {
                 ActiveScene();
-                scene.IsLoaded = true;
                 Loaded.Add(scene);
                 string active = EngineLoop.ActiveSceneName;
                 EngineLoop.ActiveSceneName = scene.Name;
@@ -352,21 +221,6 @@ namespace Stubs.Addressables
             {
                 EngineLoop.ReportException(e);
             }
-        }
-
-        private static void Unload(SceneData scene)
-        {
-            if (!scene.IsLoaded) return;
-            bool wasActive = ReferenceEquals(ActiveScene(), scene);
-            EngineLoop.UnloadScene(scene.Name);
-            scene.IsLoaded = false;
-            Loaded.Remove(scene);
-            if (wasActive && Loaded.Count > 0)
-            {
-                EngineLoop.ActiveSceneName = Loaded[0].Name;
-                SceneManager.RaiseActiveChanged(new Scene(scene.Handle), new Scene(Loaded[0].Handle));
-            }
-            SceneManager.RaiseUnloaded(new Scene(scene.Handle));
         }
 
         internal static void Reset()
