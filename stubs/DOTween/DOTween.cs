@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum AutoPlay { None, AutoPlaySequences, AutoPlayTweeners, All }
+    public enum AutoPlay { AutoPlaySequences, AutoPlayTweeners, All }
 
     public class DOTween
     {
@@ -55,44 +55,6 @@ namespace DG.Tweening
                 t.DoKill();
                 count++;
             }
-            return count;
-        }
-
-        /// <summary>Completes the tweens whose target or id is the given object; returns how many.</summary>
-        public static int Complete(object targetOrId, bool withCallbacks = false)
-        {
-            if (targetOrId == null) return 0;
-            int count = 0;
-            foreach (Tween t in TweenManager.Roots())
-            {
-                if (t.active && Matches(t, targetOrId) && t.DoComplete(withCallbacks)) count++;
-            }
-            return count;
-        }
-
-        /// <summary>True if a tween with the given target or id is running.</summary>
-        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
-        {
-            foreach (Tween t in TweenManager.Roots())
-            {
-                if (t.active && Matches(t, targetOrId) && (!alsoCheckIfIsPlaying || t.isPlaying)) return true;
-            }
-            return false;
-        }
-
-        /// <summary>How many tweens (not nested in a sequence) are alive.</summary>
-        public static int TotalActiveTweens()
-        {
-            int count = 0;
-            foreach (Tween t in TweenManager.Roots()) if (t.active) count++;
-            return count;
-        }
-
-        /// <summary>How many tweens (not nested in a sequence) are alive and playing.</summary>
-        public static int TotalPlayingTweens()
-        {
-            int count = 0;
-            foreach (Tween t in TweenManager.Roots()) if (t.active && t.isPlaying) count++;
             return count;
         }
 

@@ -13,11 +13,6 @@ namespace DG.Tweening
             return TweenFactory.Float(() => target.alpha, x => target.alpha = x, endValue, duration).SetTarget(target);
         }
 
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Graphic target, Color endValue, float duration)
-        {
-            return TweenFactory.Color(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
-        }
-
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this Graphic target, float endValue, float duration)
         {
             return TweenFactory.Alpha(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);

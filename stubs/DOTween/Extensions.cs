@@ -18,27 +18,10 @@ namespace DG.Tweening
             return Settable(t) && !t.isSequenced && !t.startupDone;
         }
 
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
-        {
-            if (Settable(t) && !t.isSequenced) t.autoKill = autoKillOnCompletion;
-            return t;
-        }
-
-        public static T SetId<T>(this T t, object objectId) where T : Tween
-        {
-            if (Settable(t)) t.id = objectId;
-            return t;
-        }
-
         public static T SetTarget<T>(this T t, object target) where T : Tween
         {
             if (Settable(t)) t.target = target;
             return t;
-        }
-
-        public static T SetLoops<T>(this T t, int loops) where T : Tween
-        {
-            return SetLoops(t, loops, t == null ? LoopType.Restart : t.loopType);
         }
 
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
@@ -46,83 +29,6 @@ namespace DG.Tweening
             if (!Unstarted(t)) return t;
             t.loops = loops < -1 ? -1 : (loops == 0 ? 1 : loops);
             t.loopType = loopType;
-            return t;
-        }
-
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween
-        {
-            if (Settable(t)) t.easeType = ease;
-            return t;
-        }
-
-        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
-        {
-            if (!Settable(t)) return t;
-            t.easeType = ease;
-            t.easeOvershootOrAmplitude = overshoot;
-            return t;
-        }
-
-        public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween
-        {
-            if (!Settable(t)) return t;
-            t.easeType = ease;
-            t.easeOvershootOrAmplitude = amplitude;
-            t.easePeriod = period;
-            return t;
-        }
-
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            if (!Unstarted(t)) return t;
-            t.delay = delay;
-            t.elapsedDelay = 0f;
-            t.delayComplete = delay <= 0f;
-            return t;
-        }
-
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
-        {
-            if (Unstarted(t)) t.isRelative = isRelative;
-            return t;
-        }
-
-        /// <summary>True makes the tween run on unscaled time (Time.timeScale ignored).</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            if (Settable(t)) t.isIndependentUpdate = isIndependentUpdate;
-            return t;
-        }
-
-        public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween
-        {
-            if (!Settable(t)) return t;
-            t.updateType = updateType;
-            t.isIndependentUpdate = isIndependentUpdate;
-            return t;
-        }
-
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (Settable(t)) t.onStart = action;
-            return t;
-        }
-
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (Settable(t)) t.onPlay = action;
-            return t;
-        }
-
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (Settable(t)) t.onUpdate = action;
-            return t;
-        }
-
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (Settable(t)) t.onStepComplete = action;
             return t;
         }
 
@@ -143,14 +49,6 @@ namespace DG.Tweening
         {
             if (s == null) return s;
             s.InsertTween(s.duration, t);
-            return s;
-        }
-
-        /// <summary>Adds the tween at the start of the sequence, pushing the rest later.</summary>
-        public static Sequence Prepend(this Sequence s, Tween t)
-        {
-            if (s == null) return s;
-            s.PrependTween(t);
             return s;
         }
 
@@ -176,24 +74,10 @@ namespace DG.Tweening
             return s;
         }
 
-        public static Sequence PrependInterval(this Sequence s, float interval)
-        {
-            if (s == null) return s;
-            s.ShiftForward(interval);
-            return s;
-        }
-
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
         {
             if (s == null) return s;
             s.InsertCallbackAt(s.duration, callback);
-            return s;
-        }
-
-        public static Sequence PrependCallback(this Sequence s, TweenCallback callback)
-        {
-            if (s == null) return s;
-            s.InsertCallbackAt(0f, callback, true);
             return s;
         }
 
@@ -247,40 +131,6 @@ namespace DG.Tweening
         public static void Complete(this Tween t, bool withCallbacks)
         {
             if (Controllable(t)) t.DoComplete(withCallbacks);
-        }
-
-        public static void Rewind(this Tween t, bool includeDelay = true)
-        {
-            if (Controllable(t)) t.DoRewind(includeDelay);
-        }
-
-        public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1f)
-        {
-            if (!Controllable(t)) return;
-            if (changeDelayTo >= 0f) t.delay = changeDelayTo;
-            t.DoRestart(includeDelay);
-        }
-
-        public static bool IsActive(this Tween t) { return t != null && t.active; }
-
-        public static bool IsPlaying(this Tween t) { return t != null && t.active && t.isPlaying; }
-
-        public static bool IsComplete(this Tween t) { return t != null && t.active && t.isComplete; }
-
-        public static float Duration(this Tween t, bool includeLoops = true)
-        {
-            if (t == null || !t.active) return 0f;
-            return includeLoops ? t.FullDuration : t.duration;
-        }
-
-        public static float Elapsed(this Tween t, bool includeLoops = true)
-        {
-            if (t == null || !t.active) return 0f;
-            if (includeLoops) return t.fullPosition;
-            int cycle;
-            float position;
-            t.SplitPosition(t.fullPosition, out cycle, out position);
-            return position;
         }
 
         /// <summary>A yield instruction that waits until the tween completes or is killed.</summary>

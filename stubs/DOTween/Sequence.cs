@@ -39,19 +39,14 @@ namespace DG.Tweening
             return false;
         }
 
-        private void AddItem(Item item, bool atStart)
+        private void AddItem(Item item)
         {
-            if (atStart)
-            {
-                _items.Insert(0, item);
-                return;
-            }
             int index = _items.Count;
             while (index > 0 && _items[index - 1].Position > item.Position) index--;
             _items.Insert(index, item);
         }
 
-        internal void InsertTween(float atPosition, Tween t, bool atStart = false)
+        internal void InsertTween(float atPosition, Tween t)
         {
             if (Locked("Insert")) return;
             if (t == null || !t.active || t.isSequenced || ReferenceEquals(t, this))
@@ -70,15 +65,15 @@ namespace DG.Tweening
             t.delayComplete = true;
             if (t.loops < 0) t.loops = 1;
             float end = atPosition + t.duration * t.loops;
-            AddItem(new Item { Position = atPosition, End = end, Tween = t }, atStart);
+            AddItem(new Item { Position = atPosition, End = end, Tween = t });
             if (end > duration) duration = end;
         }
 
-        internal void InsertCallbackAt(float atPosition, TweenCallback callback, bool atStart = false)
+        internal void InsertCallbackAt(float atPosition, TweenCallback callback)
         {
             if (Locked("InsertCallback")) return;
             if (callback == null) return;
-            AddItem(new Item { Position = atPosition, End = atPosition, Callback = callback }, atStart);
+            AddItem(new Item { Position = atPosition, End = atPosition, Callback = callback });
             if (atPosition > duration) duration = atPosition;
         }
 
@@ -86,28 +81,6 @@ namespace DG.Tweening
         {
             if (Locked("AppendInterval")) return;
             duration += interval;
-        }
-
-        /// <summary>Moves everything on the timeline later by the given time (the Prepend calls).</summary>
-        internal void ShiftForward(float by)
-        {
-            if (Locked("Prepend")) return;
-            foreach (Item item in _items)
-            {
-                item.Position += by;
-                item.End += by;
-            }
-            duration += by;
-            lastTweenInsertTime = 0f;
-        }
-
-        internal void PrependTween(Tween t)
-        {
-            if (t == null || !t.active || t.isSequenced) return;
-            float length = t.delay + t.duration * (t.loops < 0 ? 1 : t.loops);
-            ShiftForward(length);
-            InsertTween(0f, t, true);
-            lastTweenInsertTime = 0f;
         }
 
         internal override void KillNested()

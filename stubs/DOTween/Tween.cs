@@ -8,8 +8,6 @@ namespace DG.Tweening.Core
 {
     public abstract class ABSSequentiable
     {
-        internal float sequencedPosition;
-        internal float sequencedEndPosition;
         internal TweenCallback onStart;
     }
 }
@@ -24,7 +22,6 @@ namespace DG.Tweening
         public object target;
         public TweenCallback onPlay;
         public TweenCallback onPause;
-        public TweenCallback onRewind;
         public TweenCallback onUpdate;
         public TweenCallback onStepComplete;
         public TweenCallback onComplete;
@@ -37,7 +34,6 @@ namespace DG.Tweening
         internal float elapsedDelay;
         internal bool delayComplete = true;
         internal bool isIndependentUpdate;
-        internal UpdateType updateType = UpdateType.Normal;
         internal bool autoKill;
         internal bool isRelative;
         internal Ease easeType;
@@ -199,31 +195,6 @@ namespace DG.Tweening
         {
             active = false;
             isPlaying = false;
-        }
-
-        internal void DoRewind(bool includeDelay)
-        {
-            if (!active || isSequenced) return;
-            isPlaying = false;
-            if (includeDelay)
-            {
-                elapsedDelay = 0f;
-                delayComplete = delay <= 0f;
-            }
-            if (fullPosition > 0f || isComplete)
-            {
-                Goto(0f, UpdateMode.IgnoreOnUpdate);
-                isComplete = false;
-                ResetCycle();
-                TweenManager.Fire(onRewind);
-            }
-        }
-
-        internal void DoRestart(bool includeDelay)
-        {
-            if (!active || isSequenced) return;
-            DoRewind(includeDelay);
-            DoPlay();
         }
 
         internal virtual void ResetCycle() { }

@@ -2,7 +2,6 @@
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public delegate void TweenCallback<in T>(T value);
 
     public enum Ease
     {
@@ -18,18 +17,14 @@ namespace DG.Tweening
         InElastic, OutElastic, InOutElastic,
         InBack, OutBack, InOutBack,
         InBounce, OutBounce, InOutBounce,
-        Flash, InFlash, OutFlash, InOutFlash,
-        INTERNAL_Zero,
-        INTERNAL_Custom
+        INTERNAL_Zero
     }
 
     public enum LoopType { Restart, Yoyo, Incremental }
 
-    public enum UpdateType { Normal, Late, Fixed, Manual }
+    public enum RotateMode { Fast }
 
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-
-    public enum AxisConstraint { None = 0, X = 2, Y = 4, Z = 8, W = 16 }
+    public enum AxisConstraint { None = 0, X = 2, Y = 4, Z = 8 }
 }
 
 namespace DG.Tweening.Core
@@ -45,38 +40,30 @@ namespace DG.Tweening.Plugins.Options
 {
     public interface IPlugOptions
     {
-        void Reset();
     }
 
     public struct NoOptions : IPlugOptions
     {
-        public void Reset() { }
     }
 
     public struct FloatOptions : IPlugOptions
     {
         public bool snapping;
-        public void Reset() { snapping = false; }
     }
 
     public struct ColorOptions : IPlugOptions
     {
         public bool alphaOnly;
-        public void Reset() { alphaOnly = false; }
     }
 
     public struct VectorOptions : IPlugOptions
     {
         public AxisConstraint axisConstraint;
         public bool snapping;
-        public void Reset() { axisConstraint = AxisConstraint.None; snapping = false; }
     }
 
     public struct QuaternionOptions : IPlugOptions
     {
         public RotateMode rotateMode;
-        public AxisConstraint axisConstraint;
-        public UnityEngine.Vector3 up;
-        public void Reset() { rotateMode = RotateMode.Fast; axisConstraint = AxisConstraint.None; up = UnityEngine.Vector3.zero; }
     }
 }
