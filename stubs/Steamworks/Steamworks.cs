@@ -8,10 +8,6 @@ namespace Steamworks
         /// <summary>False: no Steam client is running.</summary>
         public static bool Init() { return false; }
 
-        public static bool IsSteamRunning() { return false; }
-
-        public static void RunCallbacks() { }
-
         public static void Shutdown() { }
     }
 
@@ -46,8 +42,7 @@ namespace Steamworks
 
     public enum EActivateGameOverlayToWebPageMode
     {
-        k_EActivateGameOverlayToWebPageMode_Default = 0,
-        k_EActivateGameOverlayToWebPageMode_Modal = 1
+        k_EActivateGameOverlayToWebPageMode_Default = 0
     }
 
     public static class SteamFriends
@@ -56,70 +51,33 @@ namespace Steamworks
         public static void ActivateGameOverlayToWebPage(string pchURL, EActivateGameOverlayToWebPageMode eMode = EActivateGameOverlayToWebPageMode.k_EActivateGameOverlayToWebPageMode_Default) { }
     }
 
-    public struct CSteamID : IEquatable<CSteamID>
-    {
-        public static readonly CSteamID Nil = new CSteamID();
-
-        public ulong m_SteamID;
-
-        public CSteamID(ulong ulSteamID) { m_SteamID = ulSteamID; }
-
-        public bool IsValid() { return m_SteamID != 0; }
-
-        public bool Equals(CSteamID other) { return m_SteamID == other.m_SteamID; }
-        public override bool Equals(object other) { return other is CSteamID id && Equals(id); }
-        public override int GetHashCode() { return m_SteamID.GetHashCode(); }
-        public override string ToString() { return m_SteamID.ToString(); }
-    }
-
     public struct GameOverlayActivated_t
     {
-        public const int k_iCallback = 331;
         public byte m_bActive;
-        public byte m_bUserInitiated;
-        public uint m_nAppID;
-    }
-
-    public abstract class Callback
-    {
-        public abstract bool IsGameServer { get; }
     }
 
     /// <summary>A registered Steam callback; without the client it is never called.</summary>
-    public sealed class Callback<T> : Callback, IDisposable
+    public sealed class Callback<T>
     {
         public delegate void DispatchDelegate(T param);
 
         private event DispatchDelegate m_Func;
-        private readonly bool m_bGameServer;
+        public static Callback<T> Create(DispatchDelegate func) { return new Callback<T>(func); }
 
-        public static Callback<T> Create(DispatchDelegate func) { return new Callback<T>(func, false); }
-
-        public static Callback<T> CreateGameServer(DispatchDelegate func) { return new Callback<T>(func, true); }
-
-        public Callback(DispatchDelegate func, bool bGameServer = false)
+        public Callback(DispatchDelegate func)
         {
-            m_bGameServer = bGameServer;
             Register(func);
         }
-
-        public override bool IsGameServer { get { return m_bGameServer; } }
-
-        public bool IsRegistered { get; private set; }
 
         public void Register(DispatchDelegate func)
         {
             if (func == null) throw new Exception("Callback function must not be null.");
             m_Func = func;
-            IsRegistered = true;
         }
 
         public void Unregister()
         {
             m_Func = null;
-            IsRegistered = false;
         }
-
-        public void Dispose() { Unregister(); }
     }
 }
