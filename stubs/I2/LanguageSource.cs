@@ -7,14 +7,9 @@ using Object = UnityEngine.Object;
 
 namespace I2.Loc
 {
-    public enum eTermType { Text, Font, Texture, AudioClip, GameObject, Sprite, Material, Child, Mesh, TextMeshPFont, Object, Video }
+    public enum eTermType { Text }
 
     public enum MissingTranslationAction { Empty, Fallback, ShowWarning, ShowTerm }
-
-    public interface ILanguageSource
-    {
-        LanguageSourceData SourceData { get; set; }
-    }
 
     [Serializable]
     public class LanguageData
@@ -24,12 +19,6 @@ namespace I2.Loc
         public byte Flags;
 
         public bool IsEnabled() { return (Flags & 1) == 0; }
-
-        public void SetEnabled(bool bEnabled)
-        {
-            if (bEnabled) Flags = (byte)(Flags & ~1);
-            else Flags = (byte)(Flags | 1);
-        }
     }
 
     /// <summary>One term and its translation in each language of its source (by language index).</summary>
@@ -38,7 +27,6 @@ namespace I2.Loc
     {
         public string Term = string.Empty;
         public eTermType TermType = eTermType.Text;
-        public string Description;
         public string[] Languages = new string[0];
         public byte[] Flags = new byte[0];
 
@@ -57,12 +45,6 @@ namespace I2.Loc
             }
             Languages[idx] = translation;
         }
-
-        public bool IsTerm(string name, bool allowCategoryMistmatch)
-        {
-            if (!allowCategoryMistmatch) return name == Term;
-            return name == Term || LanguageSourceData.GetKeyFromFullTerm(name) == LanguageSourceData.GetKeyFromFullTerm(Term);
-        }
     }
 
     /// <summary>The languages and terms of one source; the loaded sources are LocalizationManager.Sources.</summary>
@@ -74,10 +56,6 @@ namespace I2.Loc
         public List<Object> Assets = new List<Object>();
         public bool CaseInsensitiveTerms;
         public MissingTranslationAction OnMissingTranslation = MissingTranslationAction.Fallback;
-
-        [NonSerialized] public ILanguageSource owner;
-
-        public LanguageSource ownerObject { get { return owner as LanguageSource; } }
 
         /// <summary>Adds the source to the loaded ones and re-localizes everything (as a source does when it wakes).</summary>
         public void Awake()
@@ -142,17 +120,6 @@ namespace I2.Loc
             return mLanguages.Where(l => !skipDisabled || l.IsEnabled()).Select(l => l.Name).ToList();
         }
 
-        public List<string> GetLanguagesCode(bool allowRegions = true, bool skipDisabled = true)
-        {
-            return mLanguages.Where(l => !skipDisabled || l.IsEnabled()).Select(l => allowRegions || l.Code == null ? l.Code : l.Code.Split('-')[0]).Distinct().ToList();
-        }
-
-        public bool IsLanguageEnabled(string Language)
-        {
-            int idx = GetLanguageIndex(Language, false, false);
-            return idx >= 0 && mLanguages[idx].IsEnabled();
-        }
-
         /// <summary>Adds a term (or returns the existing one), with a slot for each language.</summary>
         public TermData AddTerm(string term)
         {
@@ -196,24 +163,6 @@ namespace I2.Loc
                 return mTerms.FirstOrDefault(d => string.Equals(GetKeyFromFullTerm(d.Term), key, comparison));
             }
             return null;
-        }
-
-        public bool ContainsTerm(string term) { return GetTermData(term) != null; }
-
-        public void RemoveTerm(string term)
-        {
-            TermData data = GetTermData(term);
-            if (data != null) mTerms.Remove(data);
-        }
-
-        public List<string> GetTermsList(string Category = null)
-        {
-            return mTerms.Select(t => t.Term).Where(t => Category == null || GetCategoryFromFullTerm(t) == Category).ToList();
-        }
-
-        public string GetTranslation(string term, string overrideLanguage = null, string overrideSpecialization = null, bool skipDisabled = false, bool allowCategoryMistmatch = false)
-        {
-            return TryGetTranslation(term, out string translation, overrideLanguage, overrideSpecialization, skipDisabled, allowCategoryMistmatch) ? translation : null;
         }
 
         /// <summary>The term's translation in the current (or given) language; a missing translation falls back as OnMissingTranslation says.</summary>
@@ -279,13 +228,6 @@ namespace I2.Loc
             return index < 0 ? FullTerm : FullTerm.Substring(index + 1);
         }
 
-        public static string GetCategoryFromFullTerm(string FullTerm, bool OnlyMainCategory = false)
-        {
-            if (FullTerm == null) return null;
-            int index = OnlyMainCategory ? FullTerm.IndexOf('/') : FullTerm.LastIndexOf('/');
-            return index < 0 ? "Default" : FullTerm.Substring(0, index);
-        }
-
         private static string BaseLanguage(string language)
         {
             int paren = language.IndexOf('(');
@@ -294,19 +236,12 @@ namespace I2.Loc
     }
 
     /// <summary>A component holding a language source; it is loaded while the component exists.</summary>
-    public class LanguageSource : MonoBehaviour, ILanguageSource
+    public class LanguageSource : MonoBehaviour
     {
         public LanguageSourceData mSource = new LanguageSourceData();
 
-        public LanguageSourceData SourceData
-        {
-            get { return mSource; }
-            set { mSource = value; }
-        }
-
         private void Awake()
         {
-            mSource.owner = this;
             mSource.Awake();
         }
 

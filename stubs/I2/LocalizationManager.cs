@@ -106,8 +106,6 @@ namespace I2.Loc
             Sources.Remove(Source);
         }
 
-        public static bool UpdateSources() { return Sources.Count > 0; }
-
         public static List<string> GetAllLanguages(bool SkipDisabled = true)
         {
             var languages = new List<string>();
@@ -119,24 +117,6 @@ namespace I2.Loc
                 }
             }
             return languages;
-        }
-
-        public static List<string> GetAllLanguagesCode(bool allowRegions = true, bool SkipDisabled = true)
-        {
-            var codes = new List<string>();
-            foreach (LanguageSourceData source in Sources)
-            {
-                foreach (string code in source.GetLanguagesCode(allowRegions, SkipDisabled))
-                {
-                    if (!codes.Contains(code)) codes.Add(code);
-                }
-            }
-            return codes;
-        }
-
-        public static bool HasLanguage(string Language, bool AllowDiscartingRegion = true, bool Initialize = true, bool SkipDisabled = true)
-        {
-            return Sources.Any(s => s.GetLanguageIndex(Language, AllowDiscartingRegion, SkipDisabled) >= 0);
         }
 
         /// <summary>The name of the loaded language that matches (exactly, or without its region), or null.</summary>
@@ -196,21 +176,6 @@ namespace I2.Loc
             }
             Translation = null;
             return false;
-        }
-
-        public static TermData GetTermData(string term)
-        {
-            foreach (LanguageSourceData source in Sources)
-            {
-                TermData data = source.GetTermData(term);
-                if (data != null) return data;
-            }
-            return null;
-        }
-
-        public static List<string> GetTermsList(string Category = null)
-        {
-            return Sources.SelectMany(s => s.GetTermsList(Category)).Distinct().ToList();
         }
 
         public static Object FindAsset(string value)

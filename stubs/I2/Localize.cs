@@ -14,17 +14,6 @@ namespace I2.Loc
         public bool mRTL_IgnoreArabicFix;
         public int mRTL_MaxLineLength;
         public bool mRTL_ConvertNumbers;
-        public bool m_DontLocalizeParameters;
-
-        public LocalizedString(LocalizedString str)
-        {
-            mTerm = str.mTerm;
-            mRTL_IgnoreArabicFix = str.mRTL_IgnoreArabicFix;
-            mRTL_MaxLineLength = str.mRTL_MaxLineLength;
-            mRTL_ConvertNumbers = str.mRTL_ConvertNumbers;
-            m_DontLocalizeParameters = str.m_DontLocalizeParameters;
-        }
-
         public static implicit operator string(LocalizedString s) { return s.ToString(); }
 
         public static implicit operator LocalizedString(string term) { return new LocalizedString { mTerm = term }; }
@@ -43,7 +32,6 @@ namespace I2.Loc
         public string mTermSecondary = string.Empty;
         [NonSerialized] public string FinalTerm;
         [NonSerialized] public string FinalSecondaryTerm;
-        public bool LocalizeOnAwake = true;
         public bool AlwaysForceLocalize;
 
         /// <summary>The component to localize; when unset, the TMP_Text or Image on this GameObject.</summary>
@@ -69,12 +57,6 @@ namespace I2.Loc
             set { SetTerm(value); }
         }
 
-        public string SecondaryTerm
-        {
-            get { return mTermSecondary; }
-            set { SetTerm(null, value); }
-        }
-
         private void OnEnable()
         {
             OnLocalize();
@@ -83,13 +65,6 @@ namespace I2.Loc
         public void SetTerm(string primary)
         {
             if (!string.IsNullOrEmpty(primary)) FinalTerm = mTerm = primary;
-            OnLocalize(true);
-        }
-
-        public void SetTerm(string primary, string secondary)
-        {
-            if (!string.IsNullOrEmpty(primary)) FinalTerm = mTerm = primary;
-            FinalSecondaryTerm = mTermSecondary = secondary;
             OnLocalize(true);
         }
 
