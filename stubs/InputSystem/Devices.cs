@@ -1,6 +1,5 @@
 // Stands in for the Input System's controls and devices (InputControl, InputDevice, Pointer, Mouse, Keyboard, Gamepad, Touchscreen, DualShock, XInput).
 using System;
-using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
@@ -13,11 +12,6 @@ namespace UnityEngine.InputSystem
         internal InputDevice _device;
         internal InputControl _parent;
 
-        public string name
-        {
-            get { return _name; }
-        }
-
         /// <summary>The name shown to the user; the name unless one was given.</summary>
         public string displayName
         {
@@ -28,11 +22,6 @@ namespace UnityEngine.InputSystem
         public InputDevice device
         {
             get { return _device; }
-        }
-
-        public InputControl parent
-        {
-            get { return _parent; }
         }
 
         public string path
@@ -52,11 +41,6 @@ namespace UnityEngine.InputSystem
         internal void SetName(string newName)
         {
             _name = newName ?? "";
-        }
-
-        internal void SetDisplayName(string newDisplayName)
-        {
-            _displayName = newDisplayName;
         }
 
         internal void Attach(InputDevice owner, string controlName)
@@ -102,8 +86,6 @@ namespace UnityEngine.InputSystem
     /// <summary>A device: added to the system, made current when used.</summary>
     public class InputDevice : InputControl
     {
-        public const int InvalidDeviceId = 0;
-
         public InputDevice()
         {
             _device = this;
@@ -113,11 +95,6 @@ namespace UnityEngine.InputSystem
         public int deviceId { get; internal set; }
 
         public bool added { get; internal set; }
-
-        public bool enabled
-        {
-            get { return added; }
-        }
 
         /// <summary>The time (Time.realtimeSinceStartup) of the last input this device gave.</summary>
         public double lastUpdateTime { get; internal set; }
@@ -304,7 +281,6 @@ namespace UnityEngine.InputSystem
     public class Gamepad : InputDevice
     {
         private static Gamepad _current;
-        private static readonly List<Gamepad> _all = new List<Gamepad>();
 
         /// <summary>The gamepad last added or used; null when none is connected.</summary>
         public static Gamepad current
@@ -317,35 +293,15 @@ namespace UnityEngine.InputSystem
             private set { _current = value; }
         }
 
-        /// <summary>Every gamepad currently added.</summary>
-        public static IReadOnlyList<Gamepad> all
-        {
-            get
-            {
-                InputRuntime.EnsureInitialized();
-                return _all.AsReadOnly();
-            }
-        }
-
         public override void MakeCurrent()
         {
             base.MakeCurrent();
             current = this;
         }
 
-        protected override void OnAdded()
-        {
-            base.OnAdded();
-            if (!_all.Contains(this))
-            {
-                _all.Add(this);
-            }
-        }
-
         protected override void OnRemoved()
         {
             base.OnRemoved();
-            _all.Remove(this);
             if (_current == this)
             {
                 _current = null;
@@ -355,7 +311,6 @@ namespace UnityEngine.InputSystem
         internal static void ResetStatics()
         {
             _current = null;
-            _all.Clear();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for the Input System's InputAction (phases, started/performed/canceled callbacks, values, per-frame flags).
+// Stands in for the Input System's InputAction (phases, started/performed/canceled callbacks, values).
 using System;
 using Stubs.Engine;
 
@@ -13,7 +13,6 @@ namespace UnityEngine.InputSystem
 
     public enum InputActionPhase
     {
-        Disabled,
         Waiting,
         Started,
         Performed,
@@ -36,21 +35,14 @@ namespace UnityEngine.InputSystem
             private readonly InputControl _control;
             private readonly object _value;
             private readonly double _time;
-            private readonly double _startTime;
 
-            internal CallbackContext(InputAction action, InputActionPhase phase, InputControl control, object value, double time, double startTime)
+            internal CallbackContext(InputAction action, InputActionPhase phase, InputControl control, object value, double time)
             {
                 _action = action;
                 _phase = phase;
                 _control = control;
                 _value = value;
                 _time = time;
-                _startTime = startTime;
-            }
-
-            public InputAction action
-            {
-                get { return _action; }
             }
 
             public InputActionPhase phase
@@ -58,60 +50,9 @@ namespace UnityEngine.InputSystem
                 get { return _phase; }
             }
 
-            public bool started
-            {
-                get { return _phase == InputActionPhase.Started; }
-            }
-
-            public bool performed
-            {
-                get { return _phase == InputActionPhase.Performed; }
-            }
-
-            public bool canceled
-            {
-                get { return _phase == InputActionPhase.Canceled; }
-            }
-
-            /// <summary>The control (or device) that gave the input; its <c>device</c> tells which device.</summary>
-            public InputControl control
-            {
-                get { return _control; }
-            }
-
-            public double time
-            {
-                get { return _time; }
-            }
-
-            public double startTime
-            {
-                get { return _startTime; }
-            }
-
-            public double duration
-            {
-                get { return _time - _startTime; }
-            }
-
-            public Type valueType
-            {
-                get { return _value?.GetType(); }
-            }
-
             public TValue ReadValue<TValue>() where TValue : struct
             {
                 return InputAction.ConvertValue<TValue>(_value, _action);
-            }
-
-            public object ReadValueAsObject()
-            {
-                return _value;
-            }
-
-            public bool ReadValueAsButton()
-            {
-                return InputAction.Magnitude(_value) >= InputAction.ButtonPressPoint;
             }
 
             public override string ToString()
@@ -132,10 +73,6 @@ namespace UnityEngine.InputSystem
         [NonSerialized] private InputActionPhase _phase = InputActionPhase.Waiting;
         [NonSerialized] private object _value;
         [NonSerialized] private InputControl _activeControl;
-        [NonSerialized] private double _startTime;
-        [NonSerialized] private int _pressedFrame = -1;
-        [NonSerialized] private int _releasedFrame = -1;
-        [NonSerialized] private int _performedFrame = -1;
 
         private Action<CallbackContext> _started;
         private Action<CallbackContext> _performed;
@@ -169,12 +106,6 @@ namespace UnityEngine.InputSystem
             get { return new Guid(m_Id); }
         }
 
-        public string expectedControlType
-        {
-            get { return m_ExpectedControlType; }
-            set { m_ExpectedControlType = value; }
-        }
-
         public InputActionMap actionMap
         {
             get { return _actionMap; }
@@ -185,31 +116,10 @@ namespace UnityEngine.InputSystem
             get { return _enabled; }
         }
 
-        public InputActionPhase phase
-        {
-            get { return _enabled ? _phase : InputActionPhase.Disabled; }
-        }
-
-        public bool inProgress
-        {
-            get { return IsInProgress(); }
-        }
-
         /// <summary>The control driving the action while it is in progress; null otherwise.</summary>
         public InputControl activeControl
         {
             get { return _activeControl; }
-        }
-
-        public Type activeValueType
-        {
-            get { return _value?.GetType(); }
-        }
-
-        /// <summary>True in the frame the action was performed.</summary>
-        public bool triggered
-        {
-            get { return WasPerformedThisFrame(); }
         }
 
         public event Action<CallbackContext> started
@@ -288,29 +198,9 @@ namespace UnityEngine.InputSystem
             return _enabled ? _value : null;
         }
 
-        public bool IsPressed()
-        {
-            return _enabled && IsInProgress() && Magnitude(_value) >= ButtonPressPoint;
-        }
-
         public bool IsInProgress()
         {
             return _enabled && (_phase == InputActionPhase.Started || _phase == InputActionPhase.Performed);
-        }
-
-        public bool WasPressedThisFrame()
-        {
-            return _pressedFrame == InputRuntime.CurrentFrame;
-        }
-
-        public bool WasReleasedThisFrame()
-        {
-            return _releasedFrame == InputRuntime.CurrentFrame;
-        }
-
-        public bool WasPerformedThisFrame()
-        {
-            return _performedFrame == InputRuntime.CurrentFrame;
         }
 
         public void Dispose()
@@ -347,27 +237,11 @@ namespace UnityEngine.InputSystem
             float threshold = m_Type == InputActionType.Button ? ButtonPressPoint : float.Epsilon;
             bool actuated = value != null && Magnitude(value) >= threshold;
             bool wasInProgress = IsInProgress();
-            int frame = InputRuntime.CurrentFrame;
 
             if (m_Type == InputActionType.PassThrough)
             {
-                bool wasPressed = Magnitude(_value) >= ButtonPressPoint;
-                bool pressed = Magnitude(value) >= ButtonPressPoint;
-                if (pressed && !wasPressed)
-                {
-                    _pressedFrame = frame;
-                }
-                else if (!pressed && wasPressed)
-                {
-                    _releasedFrame = frame;
-                }
                 _value = value;
                 _activeControl = control;
-                if (!wasInProgress)
-                {
-                    _startTime = Time.realtimeSinceStartup;
-                }
-                _performedFrame = frame;
                 Fire(InputActionPhase.Performed, InputActionPhase.Performed, control, value);
                 return;
             }
@@ -378,11 +252,6 @@ namespace UnityEngine.InputSystem
                 _activeControl = control;
                 if (!wasInProgress)
                 {
-                    _startTime = Time.realtimeSinceStartup;
-                    if (Magnitude(value) >= ButtonPressPoint)
-                    {
-                        _pressedFrame = frame;
-                    }
                     Fire(InputActionPhase.Started, InputActionPhase.Started, control, value);
                     if (!_enabled || !ReferenceEquals(_activeControl, control))
                     {
@@ -394,7 +263,6 @@ namespace UnityEngine.InputSystem
                     // A button already held does not perform again.
                     return;
                 }
-                _performedFrame = frame;
                 InputActionPhase after = m_Type == InputActionType.Value ? InputActionPhase.Started : InputActionPhase.Performed;
                 Fire(InputActionPhase.Performed, after, control, value);
                 return;
@@ -417,10 +285,6 @@ namespace UnityEngine.InputSystem
 
         private void Cancel(InputControl control, object releasedValue)
         {
-            if (Magnitude(_value) >= ButtonPressPoint)
-            {
-                _releasedFrame = InputRuntime.CurrentFrame;
-            }
             _value = null;
             Fire(InputActionPhase.Canceled, InputActionPhase.Waiting, control, releasedValue);
             if (_phase == InputActionPhase.Waiting)
@@ -436,7 +300,6 @@ namespace UnityEngine.InputSystem
             _phase = InputActionPhase.Waiting;
             _value = null;
             _activeControl = null;
-            _pressedFrame = _releasedFrame = _performedFrame = -1;
             _started = null;
             _performed = null;
             _canceled = null;
@@ -464,7 +327,7 @@ namespace UnityEngine.InputSystem
         private void Fire(InputActionPhase phase, InputActionPhase phaseAfter, InputControl control, object value)
         {
             _phase = phase;
-            var context = new CallbackContext(this, phase, control, value, Time.realtimeSinceStartup, _startTime);
+            var context = new CallbackContext(this, phase, control, value, Time.realtimeSinceStartup);
             InputActionChange change = phase == InputActionPhase.Started ? InputActionChange.ActionStarted
                 : phase == InputActionPhase.Performed ? InputActionChange.ActionPerformed
                 : InputActionChange.ActionCanceled;

@@ -1,4 +1,4 @@
-// Stands in for the Input System's InputActionMap, InputActionAsset, InputActionReference and the setup extensions (AddActionMap, AddAction).
+// Stands in for the Input System's InputActionMap, InputActionAsset and InputActionReference.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -49,38 +49,8 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        /// <summary>True while any of its actions is enabled.</summary>
-        public bool enabled
-        {
-            get
-            {
-                foreach (InputAction action in m_Actions)
-                {
-                    if (action.enabled)
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
-
         /// <summary>Raised after each started/performed/canceled of any of its actions.</summary>
         public event Action<InputAction.CallbackContext> actionTriggered;
-
-        /// <summary>The action with this name or id; throws KeyNotFoundException if there is none.</summary>
-        public InputAction this[string actionNameOrId]
-        {
-            get
-            {
-                InputAction action = FindAction(actionNameOrId);
-                if (action == null)
-                {
-                    throw new KeyNotFoundException("Cannot find action '" + actionNameOrId + "' in map '" + m_Name + "'");
-                }
-                return action;
-            }
-        }
 
         public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
         {
@@ -97,34 +67,6 @@ namespace UnityEngine.InputSystem
                 throw new ArgumentException("No action '" + actionNameOrId + "' in map '" + m_Name + "'", nameof(actionNameOrId));
             }
             return null;
-        }
-
-        public void Enable()
-        {
-            Relink();
-            if (AllEnabled())
-            {
-                return;
-            }
-            foreach (InputAction action in m_Actions)
-            {
-                action.EnableInternal();
-            }
-            InputSystem.NotifyActionChange(this, InputActionChange.ActionMapEnabled);
-        }
-
-        /// <summary>Disables every action (actions in progress are canceled).</summary>
-        public void Disable()
-        {
-            if (!enabled)
-            {
-                return;
-            }
-            foreach (InputAction action in m_Actions.ToArray())
-            {
-                action.DisableInternal();
-            }
-            InputSystem.NotifyActionChange(this, InputActionChange.ActionMapDisabled);
         }
 
         public void Dispose()
@@ -155,13 +97,6 @@ namespace UnityEngine.InputSystem
             InputAction.Invoke(actionTriggered, context);
         }
 
-        internal InputAction AddActionInternal(InputAction action)
-        {
-            m_Actions.Add(action);
-            action._actionMap = this;
-            return action;
-        }
-
         /// <summary>Re-points the actions at this map (after the serializer copied it).</summary>
         internal void Relink()
         {
@@ -169,22 +104,6 @@ namespace UnityEngine.InputSystem
             {
                 action._actionMap = this;
             }
-        }
-
-        private bool AllEnabled()
-        {
-            if (m_Actions.Count == 0)
-            {
-                return false;
-            }
-            foreach (InputAction action in m_Actions)
-            {
-                if (!action.enabled)
-                {
-                    return false;
-                }
-            }
-            return true;
         }
 
         internal static bool Matches(string name, Guid id, string nameOrId)
@@ -213,35 +132,6 @@ namespace UnityEngine.InputSystem
             {
                 Relink();
                 return m_ActionMaps.AsReadOnly();
-            }
-        }
-
-        public bool enabled
-        {
-            get
-            {
-                foreach (InputActionMap map in m_ActionMaps)
-                {
-                    if (map.enabled)
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
-
-        /// <summary>The action "map/action", or the first action of that name (or id) in any map; throws KeyNotFoundException if there is none.</summary>
-        public InputAction this[string actionNameOrId]
-        {
-            get
-            {
-                InputAction action = FindAction(actionNameOrId);
-                if (action == null)
-                {
-                    throw new KeyNotFoundException("Cannot find action '" + actionNameOrId + "' in '" + name + "'");
-                }
-                return action;
             }
         }
 
@@ -294,22 +184,6 @@ namespace UnityEngine.InputSystem
             return found;
         }
 
-        public void Enable()
-        {
-            foreach (InputActionMap map in actionMaps)
-            {
-                map.Enable();
-            }
-        }
-
-        public void Disable()
-        {
-            foreach (InputActionMap map in actionMaps)
-            {
-                map.Disable();
-            }
-        }
-
         public IEnumerator<InputAction> GetEnumerator()
         {
             foreach (InputActionMap map in actionMaps)
@@ -344,11 +218,6 @@ namespace UnityEngine.InputSystem
 
         [NonSerialized] private InputAction _action;
 
-        public InputActionAsset asset
-        {
-            get { return m_Asset; }
-        }
-
         public InputAction action
         {
             get
@@ -370,16 +239,6 @@ namespace UnityEngine.InputSystem
             name = action == null ? "" : action.ToString();
         }
 
-        public void Set(InputActionAsset asset, string mapName, string actionName)
-        {
-            if (asset == null)
-            {
-                throw new ArgumentNullException(nameof(asset));
-            }
-            InputActionMap map = asset.FindActionMap(mapName, true);
-            Set(map.FindAction(actionName, true));
-        }
-
         public static InputActionReference Create(InputAction action)
         {
             if (action == null)
@@ -391,11 +250,6 @@ namespace UnityEngine.InputSystem
             return reference;
         }
 
-        public InputAction ToInputAction()
-        {
-            return action;
-        }
-
         public static implicit operator InputAction(InputActionReference reference)
         {
             return ReferenceEquals(reference, null) ? null : reference.action;
@@ -404,54 +258,6 @@ namespace UnityEngine.InputSystem
         public override string ToString()
         {
             return action != null ? action.ToString() : base.ToString();
-        }
-    }
-
-    /// <summary>Building action maps and actions in code, as the Input System's extension methods do.</summary>
-    public static class InputActionSetupExtensions
-    {
-        public static InputActionMap AddActionMap(this InputActionAsset asset, string name)
-        {
-            if (asset == null)
-            {
-                throw new ArgumentNullException(nameof(asset));
-            }
-            if (asset.FindActionMap(name) != null)
-            {
-                throw new InvalidOperationException("An action map called '" + name + "' already exists in '" + asset.name + "'");
-            }
-            var map = new InputActionMap(name);
-            asset.AddActionMap(map);
-            return map;
-        }
-
-        public static void AddActionMap(this InputActionAsset asset, InputActionMap map)
-        {
-            if (asset == null)
-            {
-                throw new ArgumentNullException(nameof(asset));
-            }
-            if (map == null)
-            {
-                throw new ArgumentNullException(nameof(map));
-            }
-            asset.m_ActionMaps.Add(map);
-            map._asset = asset;
-        }
-
-        public static InputAction AddAction(this InputActionMap map, string name, InputActionType type = default, string binding = null,
-            string interactions = null, string processors = null, string groups = null, string expectedControlType = null)
-        {
-            if (map == null)
-            {
-                throw new ArgumentNullException(nameof(map));
-            }
-            if (map.FindAction(name) != null)
-            {
-                throw new InvalidOperationException("An action called '" + name + "' already exists in map '" + map.name + "'");
-            }
-            var action = new InputAction(name, type, binding, interactions, processors, expectedControlType);
-            return map.AddActionInternal(action);
         }
     }
 }

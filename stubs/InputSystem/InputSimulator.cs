@@ -112,16 +112,6 @@ namespace UnityEngine.InputSystem
             mouse.MakeCurrent();
         }
 
-        /// <summary>Sets a control's value (a Vector2Control's position, a DeltaControl's movement for this frame).</summary>
-        public static void Set<TValue>(InputControl<TValue> control, TValue value) where TValue : struct
-        {
-            if (control == null)
-            {
-                throw new ArgumentNullException(nameof(control));
-            }
-            control.WriteValue(value);
-        }
-
         private static InputControl ResolveSource(InputAction action, InputControl source)
         {
             if (source != null)

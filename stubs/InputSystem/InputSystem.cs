@@ -12,13 +12,6 @@ namespace UnityEngine.InputSystem
         Removed,
         Disconnected,
         Reconnected,
-        Enabled,
-        Disabled,
-        UsageChanged,
-        ConfigurationChanged,
-        SoftReset,
-        HardReset,
-        Destroyed,
     }
 
     /// <summary>What happened to an action or map, as passed to <see cref="InputSystem.onActionChange"/>.</summary>
@@ -26,13 +19,9 @@ namespace UnityEngine.InputSystem
     {
         ActionEnabled,
         ActionDisabled,
-        ActionMapEnabled,
-        ActionMapDisabled,
         ActionStarted,
         ActionPerformed,
         ActionCanceled,
-        BoundControlsAboutToChange,
-        BoundControlsChanged,
     }
 
     public static class InputSystem
@@ -50,18 +39,6 @@ namespace UnityEngine.InputSystem
         /// started/performed/canceled before the action's own callbacks run.
         /// </summary>
         public static event Action<object, InputActionChange> onActionChange;
-
-        /// <summary>Every device currently added.</summary>
-        public static IReadOnlyList<InputDevice> devices
-        {
-            get { return InputRuntime.Devices.AsReadOnly(); }
-        }
-
-        /// <summary>Devices that were disconnected and may come back.</summary>
-        public static IReadOnlyList<InputDevice> disconnectedDevices
-        {
-            get { return InputRuntime.DisconnectedDevices.AsReadOnly(); }
-        }
 
         /// <summary>Creates and adds a device of the given type (raises onDeviceChange Added).</summary>
         public static TDevice AddDevice<TDevice>(string name = null) where TDevice : InputDevice
@@ -93,18 +70,6 @@ namespace UnityEngine.InputSystem
                 throw new ArgumentNullException(nameof(device));
             }
             InputRuntime.RemoveDevice(device, false);
-        }
-
-        public static InputDevice GetDeviceById(int deviceId)
-        {
-            foreach (InputDevice device in InputRuntime.Devices)
-            {
-                if (device.deviceId == deviceId)
-                {
-                    return device;
-                }
-            }
-            return null;
         }
 
         internal static void NotifyDeviceChange(InputDevice device, InputDeviceChange change)
@@ -161,7 +126,6 @@ namespace UnityEngine.InputSystem
     internal static class InputRuntime
     {
         internal static readonly List<InputDevice> Devices = new List<InputDevice>();
-        internal static readonly List<InputDevice> DisconnectedDevices = new List<InputDevice>();
         private static readonly List<WeakReference<InputAction>> Actions = new List<WeakReference<InputAction>>();
         private static int _nextDeviceId = 1;
         private static int _updateIndex;
@@ -216,7 +180,6 @@ namespace UnityEngine.InputSystem
             {
                 device.deviceId = _nextDeviceId++;
             }
-            DisconnectedDevices.Remove(device);
             Devices.Add(device);
             device.added = true;
             device.OnAddedInternal();
@@ -240,7 +203,6 @@ namespace UnityEngine.InputSystem
             InputSystem.NotifyDeviceChange(device, InputDeviceChange.Removed);
             if (disconnected)
             {
-                DisconnectedDevices.Add(device);
                 InputSystem.NotifyDeviceChange(device, InputDeviceChange.Disconnected);
             }
         }
@@ -294,7 +256,6 @@ namespace UnityEngine.InputSystem
                 device.added = false;
             }
             Devices.Clear();
-            DisconnectedDevices.Clear();
             InputDevice.ResetCurrents();
             _inUpdate = false;
             AddDefaultDevices();

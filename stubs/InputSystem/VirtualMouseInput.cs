@@ -10,27 +10,8 @@ namespace UnityEngine.InputSystem.UI
     public class VirtualMouseInput : MonoBehaviour
     {
         [SerializeField] private RectTransform m_CursorTransform;
-        [SerializeField] private float m_CursorSpeed = 400f;
 
         private Mouse _virtualMouse;
-
-        public RectTransform cursorTransform
-        {
-            get { return m_CursorTransform; }
-            set { m_CursorTransform = value; }
-        }
-
-        public float cursorSpeed
-        {
-            get { return m_CursorSpeed; }
-            set { m_CursorSpeed = value; }
-        }
-
-        /// <summary>The software mouse while the component is enabled; null otherwise.</summary>
-        public Mouse virtualMouse
-        {
-            get { return _virtualMouse; }
-        }
 
         private void OnEnable()
         {
