@@ -5,17 +5,6 @@ namespace PixelCrushers
 {
     public static class CursorControl
     {
-        public static bool isCursorActive
-        {
-            get { return Cursor.visible && Cursor.lockState != CursorLockMode.Locked; }
-        }
-
-        public static void SetCursorActive(bool value)
-        {
-            ShowCursor(value);
-            LockCursor(!value);
-        }
-
         public static void ShowCursor(bool value)
         {
             Cursor.visible = value;

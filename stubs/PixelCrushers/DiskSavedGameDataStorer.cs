@@ -46,12 +46,6 @@ namespace PixelCrushers
         [Tooltip("The folder used when storeSaveFilesIn is CustomPath.")]
         public string customPath;
 
-        [Tooltip("Encrypt saved game files (held, not applied by this stand-in).")]
-        public bool encrypt;
-
-        [Tooltip("The password for encryption (held, not applied by this stand-in).")]
-        public string encryptionPassword = "My Password";
-
         public bool debug;
 
         protected List<SavedGameInfo> m_savedGameInfo = new List<SavedGameInfo>();

@@ -96,8 +96,6 @@ namespace PixelCrushers
             }
         }
 
-        public static bool hasInstance { get { return m_instance != null; } }
-
         /// <summary>The storer on the Save System's GameObject, else the first in the scene, else a new DiskSavedGameDataStorer.</summary>
         public static SavedGameDataStorer storer
         {
@@ -145,20 +143,11 @@ namespace PixelCrushers
             set { m_savedGameData = value; }
         }
 
-        /// <summary>The version number written into saved games.</summary>
-        public static int version
-        {
-            get { return m_version; }
-            set { m_version = value; }
-        }
-
         /// <summary>True from LoadFromSlot until that load has finished (the project's addition).</summary>
         public static bool FromLoadSlot { get; set; }
 
         /// <summary>True while a scene load started by the Save System runs.</summary>
         public static bool isLoadingScene { get { return m_isLoading; } }
-
-        public static IList<Saver> savers { get { return m_savers.AsReadOnly(); } }
 
         public static string currentSceneName { get { return SceneManager.GetActiveScene().name; } }
 
@@ -293,12 +282,6 @@ namespace PixelCrushers
             saveDataApplied?.Invoke();
         }
 
-        /// <summary>Applies currentSavedGameData to the savers.</summary>
-        public static void ApplySavedGameData()
-        {
-            ApplySavedGameData(currentSavedGameData);
-        }
-
         /// <summary>Tells every saver that the scene is about to change.</summary>
         public static void BeforeSceneChange()
         {
@@ -394,14 +377,6 @@ namespace PixelCrushers
             }
             FromLoadSlot = false;
             loadEnded?.Invoke();
-        }
-
-        /// <summary>Loads a saved game: its scene if it names one, then its data.</summary>
-        public static void LoadGame(SavedGameData savedGameData)
-        {
-            SaveSystem system = instance;
-            if (savedGameData == null || system == null) return;
-            system.StartCoroutine(LoadGameCoroutine(savedGameData));
         }
 
         private static IEnumerator LoadGameCoroutine(SavedGameData savedGameData)

@@ -45,17 +45,6 @@ namespace PixelCrushers
             set { m_sceneName = value; }
         }
 
-        /// <summary>The records by key (a copy; change data with SetData/DeleteData).</summary>
-        public Dictionary<string, SaveRecord> Dict
-        {
-            get
-            {
-                var dict = new Dictionary<string, SaveRecord>();
-                foreach (SaveRecord record in Records) dict[record.key] = record;
-                return dict;
-            }
-        }
-
         private List<SaveRecord> Records
         {
             get
@@ -73,8 +62,6 @@ namespace PixelCrushers
             }
             return null;
         }
-
-        public bool ContainsKey(string key) { return Find(key) != null; }
 
         /// <summary>The data saved under the key, or null if there is none.</summary>
         public string GetData(string key)
@@ -100,12 +87,6 @@ namespace PixelCrushers
         public void SetData(string key, string data) { SetData(key, SaveSystem.NoSceneIndex, data); }
 
         public void DeleteData(string key) { Records.RemoveAll(r => r != null && r.key == key); }
-
-        /// <summary>Removes the records that belong to a scene other than sceneIndex (records saved across scenes stay).</summary>
-        public void DeleteObsoleteSaveData(int sceneIndex)
-        {
-            Records.RemoveAll(r => r == null || (r.sceneIndex != SaveSystem.NoSceneIndex && r.sceneIndex != sceneIndex));
-        }
 
         public void OnBeforeSerialize()
         {

@@ -47,26 +47,10 @@ namespace PixelCrushers
             }
         }
 
-        public bool appendSaverTypeToKey
-        {
-            get { return m_appendSaverTypeToKey; }
-            set
-            {
-                m_appendSaverTypeToKey = value;
-                _internalKeyValue = null;
-            }
-        }
-
         public bool saveAcrossSceneChanges
         {
             get { return m_saveAcrossSceneChanges; }
             set { m_saveAcrossSceneChanges = value; }
-        }
-
-        public bool restoreStateOnStart
-        {
-            get { return m_restoreStateOnStart; }
-            set { m_restoreStateOnStart = value; }
         }
 
         private static string OmitCloneFromName(string s)
@@ -112,11 +96,6 @@ namespace PixelCrushers
 
         /// <summary>Called before SaveSystem changes scene.</summary>
         public virtual void OnBeforeSceneChange()
-        {
-        }
-
-        /// <summary>Called when the game restarts.</summary>
-        public virtual void OnRestartGame()
         {
         }
     }

@@ -35,9 +35,6 @@ namespace PixelCrushers
             EngineLoop.OnReset += () => monitorSelection = true;
         }
 
-        [Tooltip("The selectable to select when the panel opens.")]
-        public GameObject firstSelected;
-
         [Tooltip("How the panel starts.")]
         public StartState startState = StartState.GameObjectState;
 
@@ -96,11 +93,6 @@ namespace PixelCrushers
         {
             if (value) Open();
             else Close();
-        }
-
-        public virtual void Toggle()
-        {
-            SetOpen(!isOpen);
         }
     }
 }

@@ -34,16 +34,6 @@ namespace PixelCrushers
             get { return m_textMeshProUGUI != null ? m_textMeshProUGUI.gameObject : null; }
         }
 
-        public bool isActiveSelf
-        {
-            get { return gameObject != null && gameObject.activeSelf; }
-        }
-
-        public bool activeInHierarchy
-        {
-            get { return gameObject != null && gameObject.activeInHierarchy; }
-        }
-
         public string text
         {
             get { return m_textMeshProUGUI != null ? m_textMeshProUGUI.text : m_text; }
@@ -62,22 +52,6 @@ namespace PixelCrushers
                 m_color = value;
                 if (m_textMeshProUGUI != null) m_textMeshProUGUI.color = value;
             }
-        }
-
-        public bool enabled
-        {
-            get { return m_textMeshProUGUI != null && m_textMeshProUGUI.enabled; }
-            set { if (m_textMeshProUGUI != null) m_textMeshProUGUI.enabled = value; }
-        }
-
-        public void SetActive(bool value)
-        {
-            if (gameObject != null) gameObject.SetActive(value);
-        }
-
-        public static bool IsNull(UITextField textField)
-        {
-            return textField == null || textField.m_textMeshProUGUI == null;
         }
 
         public override string ToString() { return text; }
