@@ -46,11 +46,7 @@ namespace Language.Lua
 
         public LuaValue GetValue(string name) { return Wrap(m_table.Get(name)); }
 
-        public LuaValue GetValue(int index) { return Wrap(m_table.Get(index)); }
-
         public int Count { get { return m_table.Pairs.Count(); } }
-
-        public int Length { get { return m_table.Length; } }
 
         public override object Value { get { return this; } }
     }
@@ -70,16 +66,8 @@ namespace PixelCrushers.DialogueSystem
 
             internal Result(DynValue value) { m_value = value; }
 
-            internal DynValue dynValue { get { return m_value; } }
-
-            public LuaValue luaValue { get { return m_value == null ? null : LuaValue.Wrap(m_value); } }
-
             public bool hasReturnValue { get { return m_value != null && !m_value.IsNil() && !m_value.IsVoid(); } }
-            public bool HasReturnValue { get { return hasReturnValue; } }
 
-            public bool isString { get { return m_value != null && m_value.Type == DataType.String; } }
-            public bool isNumber { get { return m_value != null && m_value.Type == DataType.Number; } }
-            public bool isBool { get { return m_value != null && m_value.Type == DataType.Boolean; } }
             public bool isTable { get { return m_value != null && m_value.Type == DataType.Table; } }
 
             /// <summary>The value as text; "nil" for nil, as the library reports it; empty for no result.</summary>
@@ -123,10 +111,6 @@ namespace PixelCrushers.DialogueSystem
                 get { return isTable ? new LuaTableWrapper(new LuaTable(m_value.Table)) : new LuaTableWrapper(null); }
             }
 
-            public string AsString { get { return asString; } }
-            public bool AsBool { get { return asBool; } }
-            public float AsFloat { get { return asFloat; } }
-            public int AsInt { get { return asInt; } }
             public LuaTableWrapper AsTable { get { return asTable; } }
 
             public override string ToString() { return asString; }
@@ -408,8 +392,6 @@ namespace PixelCrushers.DialogueSystem
 
         public bool isValid { get { return luaTable != null; } }
 
-        public int Count { get { return isValid ? luaTable.Count : 0; } }
-
         /// <summary>Every key, as text (numeric keys too).</summary>
         public IEnumerable<string> Keys
         {
@@ -418,20 +400,6 @@ namespace PixelCrushers.DialogueSystem
                 if (!isValid) return new string[0];
                 return luaTable.m_table.Pairs.Select(p => Lua.ToLuaString(p.Key)).ToList();
             }
-        }
-
-        public IEnumerable<object> Values
-        {
-            get
-            {
-                if (!isValid) return new object[0];
-                return luaTable.m_table.Pairs.Select(p => Lua.ToClrObject(p.Value)).ToList();
-            }
-        }
-
-        public object this[string key]
-        {
-            get { return isValid ? Lua.ToClrObject(luaTable.m_table.Get(key)) : null; }
         }
     }
 

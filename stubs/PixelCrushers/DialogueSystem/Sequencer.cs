@@ -37,14 +37,9 @@ namespace PixelCrushers.DialogueSystem
 
         public Transform speaker;
         public Transform listener;
-        public string entrytag = string.Empty;
 
         /// <summary>Raised when every command of the playing sequences has finished (not when stopped).</summary>
         public event Action FinishedSequenceHandler;
-
-        public bool isPlaying { get { return m_isPlaying; } }
-
-        public void PlaySequence(string sequence) { PlaySequence(sequence, speaker, listener); }
 
         public void PlaySequence(string sequence, Transform speaker, Transform listener, bool informParticipants = false, bool destroyWhenDone = false)
         {
@@ -280,8 +275,6 @@ namespace PixelCrushers.DialogueSystem
         protected Sequencer sequencer { get; private set; }
         protected Transform speaker { get; private set; }
         protected Transform listener { get; private set; }
-        protected string[] parameters { get { return m_parameters; } }
-
         public bool isPlaying { get { return m_isPlaying; } }
 
         public void Initialize(Sequencer sequencer, Transform speaker, Transform listener, params string[] parameters)
@@ -300,8 +293,6 @@ namespace PixelCrushers.DialogueSystem
             Destroy(this);
         }
 
-        protected string[] GetParameters() { return m_parameters; }
-
         protected string GetParameter(int i, string defaultValue = null)
         {
             return i >= 0 && i < m_parameters.Length ? m_parameters[i] : defaultValue;
@@ -311,19 +302,6 @@ namespace PixelCrushers.DialogueSystem
         {
             float value;
             return float.TryParse(GetParameter(i), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
-        }
-
-        protected int GetParameterAsInt(int i, int defaultValue = 0)
-        {
-            int value;
-            return int.TryParse(GetParameter(i), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
-        }
-
-        protected bool GetParameterAsBool(int i, bool defaultValue = false)
-        {
-            string text = GetParameter(i);
-            if (string.IsNullOrEmpty(text)) return defaultValue;
-            return string.Equals(text, "true", StringComparison.OrdinalIgnoreCase) || text == "1";
         }
 
         /// <summary>"speaker", "listener", or the name of a GameObject (active or not).</summary>
