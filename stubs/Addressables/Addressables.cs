@@ -11,7 +11,6 @@ namespace UnityEngine.AddressableAssets
     public interface IKeyEvaluator
     {
         object RuntimeKey { get; }
-        bool RuntimeKeyIsValid();
     }
 
     /// <summary>Thrown into a handle (OperationException) when no asset is known under a key.</summary>

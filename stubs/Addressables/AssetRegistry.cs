@@ -83,15 +83,6 @@ namespace Stubs.Addressables
             return normalized != null && (Assets.ContainsKey(normalized) || (normalized is string s && Scenes.ContainsKey(s)));
         }
 
-        public static bool Unregister(object key)
-        {
-            object normalized = NormalizeKey(key);
-            if (normalized == null) return false;
-            bool removed = Assets.Remove(normalized);
-            if (normalized is string s) removed |= Scenes.Remove(s);
-            return removed;
-        }
-
         /// <summary>Removes every registered asset and scene (loaded handles stay as they are).</summary>
         public static void Clear()
         {

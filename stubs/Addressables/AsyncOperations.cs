@@ -18,12 +18,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal readonly ResourceOperation m_InternalOp;
         private readonly int m_Version;
 
-        internal AsyncOperationHandle(ResourceOperation op)
-        {
-            m_InternalOp = op;
-            m_Version = op == null ? 0 : op.Version;
-        }
-
         internal AsyncOperationHandle(ResourceOperation op, int version)
         {
             m_InternalOp = op;

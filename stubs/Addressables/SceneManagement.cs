@@ -28,8 +28,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return Data?.Name; } }
         public int buildIndex { get { return Data?.BuildIndex ?? -1; } }
 
-        public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }
-        public static bool operator !=(Scene lhs, Scene rhs) { return lhs.m_Handle != rhs.m_Handle; }
         public bool Equals(Scene other) { return m_Handle == other.m_Handle; }
         public override bool Equals(object other) { return other is Scene scene && Equals(scene); }
         public override int GetHashCode() { return m_Handle; }

@@ -1,7 +1,6 @@
 // Stand-in for I2.Loc.LocalizationManager: the loaded sources, the current language, term lookup and re-localizing on a language change.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Stubs.Engine;
 using UnityEngine;
 using Object = UnityEngine.Object;

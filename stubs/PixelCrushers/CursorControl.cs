@@ -10,11 +10,6 @@ namespace PixelCrushers
             Cursor.visible = value;
         }
 
-        public static void LockCursor(bool value)
-        {
-            Cursor.lockState = value ? CursorLockMode.Locked : CursorLockMode.None;
-        }
-
         /// <summary>Sets the cursor's lock mode as given (the project's addition).</summary>
         public static void SetLockModeCursor(CursorLockMode mode)
         {

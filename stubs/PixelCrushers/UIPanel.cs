@@ -88,11 +88,5 @@ namespace PixelCrushers
             gameObject.SetActive(false);
             onClosed?.Invoke();
         }
-
-        public virtual void SetOpen(bool value)
-        {
-            if (value) Open();
-            else Close();
-        }
     }
 }

@@ -35,14 +35,12 @@ namespace PixelCrushers.DialogueSystem
         public string Name { get; set; }
 
         public bool isPlayer { get { return characterType == CharacterType.PC; } }
-        public bool isNPC { get { return characterType == CharacterType.NPC; } }
     }
 
     /// <summary>Text after the Dialogue System's markup was processed ([var=x], [lua(...)], [em1], [f], [a], [nosubtitle]).</summary>
     public class FormattedText
     {
         public string text = string.Empty;
-        public bool italic;
         public int position = -1;
         public bool forceMenu;
         public bool forceAuto;
@@ -52,8 +50,6 @@ namespace PixelCrushers.DialogueSystem
         public int picConversant;
 
         public FormattedText() { }
-
-        public FormattedText(string text) { this.text = text ?? string.Empty; }
 
         private static readonly Regex VarTag = new Regex(@"\[var=([^\]]+)\]");
         private static readonly Regex LuaTag = new Regex(@"\[lua\((.*?)\)\]");
@@ -127,7 +123,6 @@ namespace PixelCrushers.DialogueSystem
         public string sequence;
         public string responseMenuSequence;
         public DialogueEntry dialogueEntry;
-        public string entrytag;
 
         public Subtitle(CharacterInfo speakerInfo, CharacterInfo listenerInfo, FormattedText formattedText, string sequence, string responseMenuSequence, DialogueEntry dialogueEntry)
         {
@@ -174,9 +169,6 @@ namespace PixelCrushers.DialogueSystem
         public bool hasNPCResponse { get { return npcResponses.Length > 0; } }
         public Response firstNPCResponse { get { return hasNPCResponse ? npcResponses[0] : null; } }
         public bool hasPCResponses { get { return pcResponses.Length > 0; } }
-        public bool hasAnyResponses { get { return hasNPCResponse || hasPCResponses; } }
-        public bool IsTerminal { get { return !hasAnyResponses; } }
-
         /// <summary>A single player response marked [a] (auto), which is chosen without showing a menu.</summary>
         public bool hasPCAutoResponse { get { return pcAutoResponse != null; } }
 
@@ -195,8 +187,6 @@ namespace PixelCrushers.DialogueSystem
         public Response response;
 
         public SelectedResponseEventArgs(Response response) { this.response = response; }
-
-        public DialogueEntry DestinationEntry { get { return response != null ? response.destinationEntry : null; } }
     }
 
     /// <summary>The data side of a conversation: builds each state from the database, running entry scripts and link conditions in Lua.</summary>
@@ -239,8 +229,6 @@ namespace PixelCrushers.DialogueSystem
         public CharacterInfo actorInfo { get; private set; }
 
         public CharacterInfo conversantInfo { get; private set; }
-
-        public int conversationID { get { return m_currentConversationID; } }
 
         /// <summary>The title of the conversation of the current entry.</summary>
         public string conversationTitle

@@ -25,13 +25,6 @@ namespace PixelCrushers.DialogueSystem
         public event EventHandler FinishedSubtitleHandler;
         public event EventHandler<SelectedResponseEventArgs> SelectedResponseHandler;
 
-        public IDialogueUI dialogueUI { get { return m_ui; } }
-        public Sequencer sequencer { get { return m_sequencer; } }
-        public Subtitle currentSubtitle { get { return m_subtitle; } }
-
-        /// <summary>True while a subtitle is shown and only the continue button moves the conversation on.</summary>
-        public bool isWaitingForContinue { get { return m_subtitleActive && m_waitForContinue; } }
-
         public void Initialize(IDialogueUI ui, Sequencer sequencer, DisplaySettings settings)
         {
             m_ui = ui;
@@ -150,12 +143,6 @@ namespace PixelCrushers.DialogueSystem
         public void HandleContinueButtonClick()
         {
             if (m_subtitleActive) FinishSubtitle();
-        }
-
-        /// <summary>The same as HandleContinueButtonClick, under the library's message name.</summary>
-        public void OnConversationContinue(IDialogueUI dialogueUI)
-        {
-            HandleContinueButtonClick();
         }
 
         private void FinishSubtitle()

@@ -19,7 +19,6 @@ namespace PixelCrushers.DialogueSystem
         public string title;
         public string value;
         public FieldType type = FieldType.Text;
-        public string typeString = string.Empty;
 
         public Field() { }
 
@@ -40,8 +39,6 @@ namespace PixelCrushers.DialogueSystem
             return null;
         }
 
-        public static bool FieldExists(List<Field> fields, string title) { return Lookup(fields, title) != null; }
-
         public static string LookupValue(List<Field> fields, string title)
         {
             Field field = Lookup(fields, title);
@@ -52,12 +49,6 @@ namespace PixelCrushers.DialogueSystem
         {
             int result;
             return int.TryParse(LookupValue(fields, title), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : 0;
-        }
-
-        public static float LookupFloat(List<Field> fields, string title)
-        {
-            float result;
-            return float.TryParse(LookupValue(fields, title), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0f;
         }
 
         public static bool LookupBool(List<Field> fields, string title)
@@ -79,11 +70,6 @@ namespace PixelCrushers.DialogueSystem
             }
         }
 
-        public static void SetValue(List<Field> fields, string title, int value)
-        {
-            SetValue(fields, title, value.ToString(CultureInfo.InvariantCulture), FieldType.Number);
-        }
-
         public static void SetValue(List<Field> fields, string title, bool value)
         {
             SetValue(fields, title, value ? "True" : "False", FieldType.Boolean);
@@ -103,16 +89,6 @@ namespace PixelCrushers.DialogueSystem
             set { Field.SetValue(fields, "Name", value); }
         }
 
-        public string Description
-        {
-            get { return LookupValue("Description"); }
-            set { Field.SetValue(fields, "Description", value); }
-        }
-
-        public bool FieldExists(string title) { return Field.FieldExists(fields, title); }
-
-        public bool IsFieldAssigned(string title) { return AssignedField(title) != null; }
-
         /// <summary>The field with this title if it holds a value, otherwise null.</summary>
         public Field AssignedField(string title)
         {
@@ -122,14 +98,12 @@ namespace PixelCrushers.DialogueSystem
 
         public string LookupValue(string title) { return Field.LookupValue(fields, title); }
         public int LookupInt(string title) { return Field.LookupInt(fields, title); }
-        public float LookupFloat(string title) { return Field.LookupFloat(fields, title); }
         public bool LookupBool(string title) { return Field.LookupBool(fields, title); }
     }
 
     [Serializable]
     public class Actor : Asset
     {
-        public Texture2D portrait;
         public Sprite spritePortrait;
 
         public bool IsPlayer
@@ -200,13 +174,9 @@ namespace PixelCrushers.DialogueSystem
         public int id;
         public List<Field> fields = new List<Field>();
         public int conversationID;
-        public bool isRoot;
         public bool isGroup;
-        public string nodeColor;
-        public bool delaySimStatus;
         /// <summary>"Block" (default) or "Passthrough": what a false condition does.</summary>
         public string falseConditionAction = "Block";
-        public ConditionPriority conditionPriority = ConditionPriority.Normal;
         public List<Link> outgoingLinks = new List<Link>();
         public string conditionsString = string.Empty;
         public string userScript = string.Empty;
@@ -224,12 +194,6 @@ namespace PixelCrushers.DialogueSystem
         public List<EBranchModifierCondition> branchModifierConditions = new List<EBranchModifierCondition>();
 
         public DialogueEntry() { }
-
-        public string Title
-        {
-            get { return Field.LookupValue(fields, "Title"); }
-            set { Field.SetValue(fields, "Title", value); }
-        }
 
         public int ActorID
         {
@@ -350,10 +314,6 @@ namespace PixelCrushers.DialogueSystem
     /// <summary>A dialogue database asset: actors, items, locations, variables and conversations.</summary>
     public class DialogueDatabase : ScriptableObject
     {
-        public string version = string.Empty;
-        public string author = string.Empty;
-        public string description = string.Empty;
-        public string globalUserScript = string.Empty;
         public EmphasisSetting[] emphasisSettings = new EmphasisSetting[]
         {
             new EmphasisSetting(Color.white, false, false, false),
@@ -368,11 +328,6 @@ namespace PixelCrushers.DialogueSystem
         public List<Conversation> conversations = new List<Conversation>();
 
         public Actor GetActor(int id) { return actors.Find(a => a != null && a.id == id); }
-        public Actor GetActor(string actorName) { return actors.Find(a => a != null && a.Name == actorName); }
-        public Item GetItem(int id) { return items.Find(i => i != null && i.id == id); }
-        public Item GetItem(string itemName) { return items.Find(i => i != null && i.Name == itemName); }
-        public Location GetLocation(int id) { return locations.Find(l => l != null && l.id == id); }
-        public Variable GetVariable(string variableName) { return variables.Find(v => v != null && v.Name == variableName); }
         public Conversation GetConversation(int conversationID) { return conversations.Find(c => c != null && c.id == conversationID); }
         public Conversation GetConversation(string conversationTitle) { return conversations.Find(c => c != null && c.Title == conversationTitle); }
 
@@ -396,17 +351,6 @@ namespace PixelCrushers.DialogueSystem
             AddMissing(locations, database.locations);
             AddMissing(variables, database.variables);
             AddMissing(conversations, database.conversations);
-        }
-
-        /// <summary>Removes another database's assets from this one.</summary>
-        public void Remove(DialogueDatabase database)
-        {
-            if (database == null) return;
-            actors.RemoveAll(a => database.actors.Contains(a));
-            items.RemoveAll(i => database.items.Contains(i));
-            locations.RemoveAll(l => database.locations.Contains(l));
-            variables.RemoveAll(v => database.variables.Contains(v));
-            conversations.RemoveAll(c => database.conversations.Contains(c));
         }
 
         public void Clear()

@@ -24,13 +24,11 @@ namespace PixelCrushers.DialogueSystem
     public class SubtitleSettings
     {
         public bool showNPCSubtitlesDuringLine = true;
-        public bool showNPCSubtitlesWithResponses = true;
         public bool showPCSubtitlesDuringLine = false;
         public bool skipPCSubtitleAfterResponseMenu = false;
         public float subtitleCharsPerSecond = 30f;
         public float minSubtitleSeconds = 2f;
         public ContinueButtonMode continueButton = ContinueButtonMode.Never;
-        public bool richTextEmphases = true;
     }
 
     [Serializable]
@@ -65,7 +63,7 @@ namespace PixelCrushers.DialogueSystem
     /// <summary>The Dialogue System's clock: realtime by default, so time scale does not stop conversations.</summary>
     public static class DialogueTime
     {
-        public enum TimeMode { Realtime, Gameplay }
+        public enum TimeMode { Realtime }
 
         public static TimeMode mode = TimeMode.Realtime;
 
@@ -237,8 +235,6 @@ namespace PixelCrushers.DialogueSystem
         public string lastConversationStarted { get; private set; }
 
         public void StartConversation(string title) { StartConversation(title, null, null, -1); }
-        public void StartConversation(string title, Transform actor) { StartConversation(title, actor, null, -1); }
-        public void StartConversation(string title, Transform actor, Transform conversant) { StartConversation(title, actor, conversant, -1); }
 
         /// <summary>Starts the conversation with this title at its START entry, or at initialDialogueEntryID when that is not -1.</summary>
         public void StartConversation(string title, Transform actor, Transform conversant, int initialDialogueEntryID)
@@ -372,15 +368,11 @@ namespace PixelCrushers.DialogueSystem
         }
 
         public static void StartConversation(string title) { if (hasInstance) instance.StartConversation(title); }
-        public static void StartConversation(string title, Transform actor) { if (hasInstance) instance.StartConversation(title, actor); }
-        public static void StartConversation(string title, Transform actor, Transform conversant) { if (hasInstance) instance.StartConversation(title, actor, conversant); }
 
         public static void StartConversation(string title, Transform actor, Transform conversant, int initialDialogueEntryID)
         {
             if (hasInstance) instance.StartConversation(title, actor, conversant, initialDialogueEntryID);
         }
-
-        public static void StopConversation() { if (hasInstance) instance.StopConversation(); }
 
         public static void StopAllConversations() { if (hasInstance) instance.StopAllConversations(); }
 

@@ -331,12 +331,6 @@ namespace PixelCrushers.DialogueSystem
             Close();
         }
 
-        public virtual void ClearText()
-        {
-            subtitleText.text = string.Empty;
-            portraitName.text = string.Empty;
-        }
-
         public virtual void ShowContinueButton()
         {
             if (continueButton != null) continueButton.gameObject.SetActive(true);

@@ -46,8 +46,6 @@ namespace Language.Lua
 
         public LuaValue GetValue(string name) { return Wrap(m_table.Get(name)); }
 
-        public int Count { get { return m_table.Pairs.Count(); } }
-
         public override object Value { get { return this; } }
     }
 }
@@ -81,17 +79,6 @@ namespace PixelCrushers.DialogueSystem
                     if (m_value == null) return false;
                     if (m_value.Type == DataType.Boolean) return m_value.Boolean;
                     return string.Equals(asString, "true", StringComparison.OrdinalIgnoreCase);
-                }
-            }
-
-            public float asFloat
-            {
-                get
-                {
-                    if (m_value == null) return 0f;
-                    if (m_value.Type == DataType.Number) return (float)m_value.Number;
-                    float f;
-                    return float.TryParse(asString, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0f;
                 }
             }
 
