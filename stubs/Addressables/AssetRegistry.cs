@@ -83,15 +83,6 @@ namespace Stubs.Addressables
             return normalized != null && (Assets.ContainsKey(normalized) || (normalized is string s && Scenes.ContainsKey(s)));
         }
 
-        public static bool Unregister(object key)
-        {
-            object normalized = NormalizeKey(key);
-            if (normalized == null) return false;
-            bool removed = Assets.Remove(normalized);
-            if (normalized is string s) removed |= Scenes.Remove(s);
-            return removed;
-        }
-
         /// <summary>Removes every registered asset and scene (loaded handles stay as they are).</summary>
         public static void Clear()
         {
@@ -101,9 +92,6 @@ namespace Stubs.Addressables
 
         /// <summary>How many Addressables references (loads and tracked instances) currently hold the object.</summary>
         public static int ReferenceCount(object assetOrInstance) { return ResourceManager.ReferenceCount(assetOrInstance); }
-
-        /// <summary>Operations still waiting to complete.</summary>
-        public static int PendingOperations { get { return ResourceManager.PendingCount; } }
 
         internal static void ClearAll() { Clear(); }
 
@@ -125,11 +113,6 @@ namespace Stubs.Addressables
             if (keyOrName == null) return null;
             if (Scenes.TryGetValue(keyOrName, out SceneEntry entry)) return entry;
             return Scenes.Values.FirstOrDefault(e => e.Name == keyOrName);
-        }
-
-        internal static SceneEntry FindScene(int buildIndex)
-        {
-            return buildIndex < 0 ? null : Scenes.Values.FirstOrDefault(e => e.BuildIndex == buildIndex);
         }
 
         internal static string SceneNameFromKey(string key)

@@ -5,25 +5,9 @@ namespace PixelCrushers
 {
     public static class CursorControl
     {
-        public static bool isCursorActive
-        {
-            get { return Cursor.visible && Cursor.lockState != CursorLockMode.Locked; }
-        }
-
-        public static void SetCursorActive(bool value)
-        {
-            ShowCursor(value);
-            LockCursor(!value);
-        }
-
         public static void ShowCursor(bool value)
         {
             Cursor.visible = value;
-        }
-
-        public static void LockCursor(bool value)
-        {
-            Cursor.lockState = value ? CursorLockMode.Locked : CursorLockMode.None;
         }
 
         /// <summary>Sets the cursor's lock mode as given (the project's addition).</summary>

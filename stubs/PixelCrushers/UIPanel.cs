@@ -35,9 +35,6 @@ namespace PixelCrushers
             EngineLoop.OnReset += () => monitorSelection = true;
         }
 
-        [Tooltip("The selectable to select when the panel opens.")]
-        public GameObject firstSelected;
-
         [Tooltip("How the panel starts.")]
         public StartState startState = StartState.GameObjectState;
 
@@ -90,17 +87,6 @@ namespace PixelCrushers
             onClose?.Invoke();
             gameObject.SetActive(false);
             onClosed?.Invoke();
-        }
-
-        public virtual void SetOpen(bool value)
-        {
-            if (value) Open();
-            else Close();
-        }
-
-        public virtual void Toggle()
-        {
-            SetOpen(!isOpen);
         }
     }
 }
