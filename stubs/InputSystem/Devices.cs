@@ -131,7 +131,6 @@ namespace UnityEngine.InputSystem
         {
             Pointer.current = null;
             Mouse.current = null;
-            Touchscreen.current = null;
             Keyboard.current = null;
             Gamepad.ResetStatics();
         }
@@ -218,34 +217,9 @@ namespace UnityEngine.InputSystem
         }
     }
 
+    /// <summary>Named by the game only in a type check; nothing makes one current.</summary>
     public class Touchscreen : Pointer
     {
-        private static Touchscreen _current;
-
-        public static new Touchscreen current
-        {
-            get
-            {
-                InputRuntime.EnsureInitialized();
-                return _current;
-            }
-            internal set { _current = value; }
-        }
-
-        public override void MakeCurrent()
-        {
-            base.MakeCurrent();
-            current = this;
-        }
-
-        protected override void OnRemoved()
-        {
-            base.OnRemoved();
-            if (_current == this)
-            {
-                _current = null;
-            }
-        }
     }
 
     public class Keyboard : InputDevice
