@@ -505,6 +505,7 @@ public class DialogueStarter : MonoBehaviour
 
     private void GiveRecipeResultBased(DrinkRecipe createdDrink, bool result)
     {
+        _statisticsTracker.AddServedCocktail(createdDrink);
         _activeCustomerData.DrinkID = createdDrink.ID;
         _currentCustomer.DrinkID = createdDrink.ID;
 

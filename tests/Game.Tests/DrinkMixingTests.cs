@@ -34,6 +34,10 @@ namespace Game.Tests
             Assert.Equal(3, _bar.Customer.CurrentAffection);
             Assert.Equal(3 + 2, _bar.Customer.ActionCount);
             Assert.Contains(_bar.Customer.CustomerID, _bar.Stats.TrackedStatistics.SavedCustomersFavouriteDrinkFound);
+            Statistics stats = _bar.Stats.TrackedStatistics;
+            Assert.Equal(new CocktailCount(MixingScene.RecipeId, 1), Assert.Single(stats.CocktailCounts));
+            Assert.Equal(MixingScene.RecipeId, stats.MostServedCocktail);
+            Assert.Equal((2f, 2f), (stats.ServedAlcohol, stats.ServedAlcoholTotal));
             Assert.Equal(MixingScene.RecipeId, _bar.ActiveData.DrinkID);
             Assert.Same(_bar.Glass, _bar.Slot.Sprite.sprite);
             Assert.Equal(1f, _bar.Slot.Sprite.color.a);
@@ -59,6 +63,7 @@ namespace Game.Tests
             Assert.Equal(0, _bar.Customer.CurrentAffection);
             Assert.Equal(1, _bar.Customer.ActionCount);
             Assert.True(_bar.ActiveData.RuinedDrink);
+            Assert.Equal(new CocktailCount(MixingScene.RecipeId, 1), Assert.Single(_bar.Stats.TrackedStatistics.CocktailCounts));
             Assert.Same(_bar.RuinedGlass, _bar.Slot.Sprite.sprite);
         }
 
