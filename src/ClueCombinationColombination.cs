@@ -37,9 +37,9 @@ public class ClueCombinationContainer : ScriptableObject
             {
                 if (!clueIdCombination.Contains(combinationId))
                 {
-                    // A match count of 1 or less does not count as partial.
+                    // The other ids still count, in any order; a match count of 1 or less does not count as partial.
                     fullMatch = false;
-                    break;
+                    continue;
                 }
                 correctMatches++;
             }

@@ -130,11 +130,11 @@ namespace Game.Tests
             Assert.Equal(new[] { 1 }, board.Saver.GetSavedClueEntryFromId(4).FailedConnectedClueIds);
             board.Connector.DisconnectPins();
 
-            ClickPin(board, "Knife");
             ClickPin(board, "Rope");
+            ClickPin(board, "Glove"); // not the combination's first ids
             Assert.Equal("Partial", line.material.name);
             Assert.True(board.Connector.Connecting);
-            ClickPin(board, "Glove");
+            ClickPin(board, "Knife");
             Assert.True(EngineLoop.RunUntil(() => unlocks == 1, 60));
             Assert.Equal("Correct", line.material.name);
             EngineLoop.RunSeconds(5f);
