@@ -234,13 +234,12 @@ namespace Game.Tests
             var letter = new Location { id = 1, Name = "Letter" };
             letter.fields.Add(new Field("HandoutReference", Stubs.Addressables.AssetRegistry.RegisterWithNewGuid(new Sprite { name = "LetterSprite" }), FieldType.Text));
             db.locations.Add(letter);
+            db.conversations[0].GetDialogueEntry(1).Sequence = "ShowHandout(Letter)";
             bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
-            HandoutLoader handouts = bar.AddHandoutLoader(out UnityEngine.UI.Image image);
+            bar.AddHandoutLoader(out UnityEngine.UI.Image image);
             bar.Start();
             TalkToBob(bar);
-
-            handouts.ShowHandout("Letter");
-            EngineLoop.RunSeconds(2.1f);
+            EngineLoop.RunSeconds(1.1f);
 
             Assert.True(image.gameObject.activeInHierarchy);
             Assert.Equal("LetterSprite", image.sprite.name);
