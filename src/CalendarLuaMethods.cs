@@ -145,6 +145,7 @@ public class CalendarLuaMethods : MonoBehaviour
     {
         int customerID = GetCustomerIdFromGUID(customerGUID);
         _customerEventStarter.RemoveEvent(customerID);
+        _calendarSaver.AllCalendarData.RemoveCustomerEventFromCurrentDay(customerID);
     }
 
     private void RemoveCustomerFromCurrentDay(string customerGUID)

@@ -101,15 +101,18 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             var scene = new DayScene();
             scene.AddCustomer(1, "Ann", ESeat.SeatOne);
             scene.AddCustomer(2, "Bob", ESeat.SeatTwo);
+            scene.AddCustomer(4, "Eve");
+            scene.AddConversation(4, ("Eve barges in anyway.", default));
             scene.AddConversation(1, ("Bob left town this morning.", default)).dialogueEntries[1].userScript =
-                $"RemoveCustomerFromCurrentCalendars(\"{scene.Database.Objects[2].AssetGUID}\")";
-            scene.AddCalendar(scene.Day((1, new EventInfo()), (2, new DayInfo())), scene.Day((2, new DayInfo())), scene.Day((2, new DayInfo())));
+                $"RemoveCustomerFromCurrentCalendars(\"{scene.Database.Objects[2].AssetGUID}\"); RemoveEventCustomerFromCurrentDay(\"{scene.Database.Objects[4].AssetGUID}\")";
+            scene.AddCalendar(scene.Day((1, new EventInfo()), (4, new EventInfo()), (2, new DayInfo())), scene.Day((2, new DayInfo())), scene.Day((2, new DayInfo())));
             scene.Load();
             Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
 
             DialogueManager.standardDialogueUI.OnContinue();
             Assert.True(EngineLoop.RunUntil(() => Inspector.Get<bool>(scene.Bell.GetComponent<GameObjectSelectable>(), "_isOccupied"), 60 * 30));
             Assert.Null(scene.Seats[1].LinkedCustomer);
+            Assert.DoesNotContain("\"EventCustomers\":[4]", scene.Saver.RecordData());
             Assert.Empty(scene.Saver.AllCalendarData.Calendars[0].Days[1].Customers);
             scene.RingBell();
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
