@@ -22,7 +22,7 @@ public class AdaptLogSizeToAspectRatio : MonoBehaviour
     private void Awake()
     {
         _referenceYSize = _selfTransform.sizeDelta.y;
-        _lastSeenRectSize = _matchTransform.rect.size.y;
+        _lastSeenRectSize = float.NaN;
     }
     
     void Update()
