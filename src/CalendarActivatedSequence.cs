@@ -24,6 +24,7 @@ public class CalendarActivatedSequence : MonoBehaviour
             yield return new WaitUntil(() => _calendarSaver.AllCalendarData != null);
             if (_calendarSaver.AllCalendarData.CurrentCalenderIndex == _calendarIndex) {
                 ActivateDayTutorial(_calendarSaver.AllCalendarData.CurrentDay);
+                _calendarSaver.AllCalendarData.OnNewDay += ActivateDayTutorial;
             }
         } else {
             //if this object is the pre-posed tutorial backup
