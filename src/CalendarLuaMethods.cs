@@ -109,8 +109,8 @@ public class CalendarLuaMethods : MonoBehaviour
 
     private void RemoveCustomerFromCalendar(CalendarData calendar, int customerID)
     {
-        // The loop bound is Count - 1, so the last day of each calendar is not visited.
-        for(int i = 0, count = calendar.Days.Count - 1; i < count; i++)
+        // The loop bound is Count, so every day of each calendar is visited.
+        for(int i = 0, count = calendar.Days.Count; i < count; i++)
         {
             RemoveCustomerFromDay(calendar.Days[i], customerID);
         }

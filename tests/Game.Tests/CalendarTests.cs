@@ -114,6 +114,7 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             Assert.Null(scene.Seats[1].LinkedCustomer);
             Assert.DoesNotContain("\"EventCustomers\":[4]", scene.Saver.RecordData());
             Assert.Empty(scene.Saver.AllCalendarData.Calendars[0].Days[1].Customers);
+            Assert.Empty(scene.Saver.AllCalendarData.Calendars[0].Days[2].Customers);
             scene.RingBell();
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
             scene.Load();
