@@ -24,6 +24,8 @@ public class CaseEndSequencer : CutscenePlayer
 
     private int _currentVideoIndex;
 
+    private int _pendingClipLoads;
+
     private const float FALLBACK_DELAY = 0.5f;
 
     //-------------------------------------------------
@@ -47,6 +49,7 @@ public class CaseEndSequencer : CutscenePlayer
             // Clips load in parallel and may finish in any order, so each one writes to its own
             // index.
             _videosToPlay = new List<VideoClip>(cutscenes.Count);
+            _pendingClipLoads = cutscenes.Count;
 
             // Prepopulate list to enable non-sequential filling
             for (int i = 0; i < cutscenes.Count; i++)
@@ -56,13 +59,14 @@ public class CaseEndSequencer : CutscenePlayer
             }
 
             // Wait for async clip loading
-            yield return new WaitUntil(() => VerifyClipListFilled());
+            yield return new WaitUntil(() => VerifyClipListFilled() || _pendingClipLoads <= 0);
+            _videosToPlay.RemoveAll(loadedClip => loadedClip == null);
 
             LoadingScreen.Close(this);
 
             yield return new WaitUntil(() => LoadingScreen.IsVisible == false);
 
-            // Reached only when the cutscene collection yields no entries.
+            // Reached when the cutscene collection yields no entries or no clip could be loaded.
             if (_videosToPlay.Count == 0)
             {
                 this.PostWarning("Attempted to play ending cutscene sequence, but no videos to play were found!");
@@ -179,6 +183,7 @@ public class CaseEndSequencer : CutscenePlayer
         yield return clipLoader;
 
         _videosToPlay[indexToAddAt] = clipLoader.Result;
+        _pendingClipLoads--;
     }
 
     #endregion

@@ -185,5 +185,16 @@ namespace Game.Tests
             EngineLoop.RunSeconds(3);
             Assert.False(scene.CutsceneCamera.transform.parent.Find("Fade").gameObject.activeSelf);
         }
+
+        [Fact]
+        public void AnEndingWhoseClipFailsToLoadStillLeadsToTheCaseEndPage()
+        {
+            DayScene scene = Case(2, 1, "Variable[\"BobConfessed\"] = true; ");
+            scene.AddEnding("Missing", new EndingCutsceneData.FlagGate { FlagToCheckAgainst = "BobConfessed" });
+            Inspector.Set(scene.Endings[0], "_cutscene", new UnityEngine.AddressableAssets.AssetReferenceT<VideoClip>(Stubs.Addressables.AssetRegistry.NewGuid()));
+            Accuse(scene);
+
+            Assert.True(EngineLoop.RunUntil(() => scene.CaseEndPage != null && scene.CaseEndPage.activeSelf && !LoadingScreen.IsOpen, 600));
+        }
     }
 }
