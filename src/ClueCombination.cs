@@ -42,6 +42,11 @@ public class ClueCombination : MonoBehaviour
 		_unlockedClues.OnClueUnlocked += OpenPopup;
 	}
 
+	private void OnDestroy()
+	{
+		_unlockedClues.OnClueUnlocked -= OpenPopup;
+	}
+
 	/// <summary>
 	/// The back button stays hidden until CompleteClueUnlock, so the player can't leave during the
 	/// popup.
