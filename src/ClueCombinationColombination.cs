@@ -29,6 +29,7 @@ public class ClueCombinationContainer : ScriptableObject
     /// <returns> returns -1 if no match was found</returns>
     public int ValidateCombination(List<int> clueIdCombination, out bool partialMatch)
     {
+        bool foundPartial = false;
         foreach (var combination in ClueCombinations)
         {
             bool fullMatch = true;
@@ -51,12 +52,11 @@ public class ClueCombinationContainer : ScriptableObject
             }
             else if (correctMatches > 1)
             {
-                partialMatch = true;
-                return -1;
+                foundPartial = true;
             }
         }
 
-        partialMatch = false;
+        partialMatch = foundPartial;
         return -1;
     }
 

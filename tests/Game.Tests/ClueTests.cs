@@ -151,6 +151,28 @@ namespace Game.Tests
             Assert.Equal(new[] { 7 }, board.Saver.GetSavedClueEntryFromId(1).CreatedClueIds);
             Assert.NotNull(board.Saver.GetSavedClueEntryFromId(7));
         }
+
+        [Fact]
+        public void AFullCombinationIsFoundEvenWhenAnEarlierOneOnlyPartlyMatches()
+        {
+            Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope"), glove = NewClue(3, "Glove"), motive = NewClue(7, "Motive"), weapon = NewClue(8, "Weapon");
+            Database(out AssetReferenceT<ClueDatabase> database, knife, rope, glove, motive, weapon);
+            Board board = BuildBoard(database, Combinations((7, new[] { 1, 2, 3 }), (8, new[] { 1, 2 })));
+            EngineLoop.RunFrames(2);
+            PixelCrushers.SaveSystem.ApplySavedGameData(SaveWith(data => data.UnlockedClues.ForEach(entry =>
+            {
+                entry.IsOnBoard = true;
+                entry.Position = new Vector2(entry.ClueId * 100f, 0f);
+            }), knife, rope, glove));
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated, 120));
+            board.Open.BeginSequence();
+            EngineLoop.RunSeconds(3f);
+
+            ClickPin(board, "Knife");
+            ClickPin(board, "Rope");
+            Assert.Equal("Correct", board.Connector.GetComponent<LineRenderer>().material.name);
+            Assert.True(EngineLoop.RunUntil(() => board.Unlocked.Value.Contains(weapon), 60));
+        }
     
         /// <summary>Builds the board for the suspects, applies a save with the clues and the met customers, and opens it.</summary>
         private static Board OpenBoard(int[] suspects, int[] met, System.Action<UnlockedClueData> edit, params Clue[] clues)
