@@ -236,9 +236,9 @@ public class ClueGridPopulator : MonoBehaviour
 			}
 		}
 
-		// The position is saved only when both coordinates are above zero, so cells in row 0 or
-		// column 0 are never saved.
-		if (newPoint.x > 0 && newPoint.y > 0 && _saveClueLocation && _saver != null)
+		// The position is saved only when both coordinates are zero or above, so a missing cell
+		// is never saved.
+		if (newPoint.x >= 0 && newPoint.y >= 0 && _saveClueLocation && _saver != null)
 		{
 			_saver.SetGridPositionForClue(clue, newPoint);
 		}
