@@ -104,6 +104,9 @@ public class ClueListPopulator : MonoBehaviour
             Destroy(child.gameObject);
         }
 
+        _spawnedClues = 0;
+        _amountOfHardClues = 0;
+
         foreach (var clue in _unlockedClues.Value)
         {
             if (!_saver.TryGetGridPositionForClue(clue, out _))
@@ -114,6 +117,11 @@ public class ClueListPopulator : MonoBehaviour
                     !considerPartOfCustomers && !customers.Contains(clue.LinkedCustomerId) ||
                     (considerPartOfCustomers && customers.Count == 0))
                 {
+                    if (clue.Type != EClueType.Notebook)
+                    {
+                        _amountOfHardClues++;
+                    }
+
                     AddClueToList(clue);
                 }
             }

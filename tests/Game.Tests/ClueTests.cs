@@ -202,6 +202,9 @@ namespace Game.Tests
 
             Filter(board, 2);
             Assert.Equal(new[] { "Rope" }, Titles(board.List));
+            Assert.True(EngineLoop.RunUntil(() => board.Populator.Populated, 60));
+            EngineLoop.RunFrames(5);
+            Assert.Same(Entry(board.List, "Rope"), EventSystem.current.currentSelectedGameObject.GetComponentInParent<ClueUI>().gameObject);
             Filter(board, 3);
             Assert.Equal(new[] { "Coin" }, Titles(board.List));
             Filter(board, 0);
