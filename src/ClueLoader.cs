@@ -82,6 +82,7 @@ public class ClueLoader : MonoBehaviour
     private IEnumerator LoadClues(DialogueDatabase database)
     {
         Dictionary<Item, AsyncOperationHandle<Clue>> clueLoadOperations = new Dictionary<Item, AsyncOperationHandle<Clue>>();
+        HashSet<string> requestedClueNames = new HashSet<string>();
         foreach (Item item in database.items)
         {
             // && binds tighter than ||, so Demo items load only on calendar index 0, while items
@@ -92,7 +93,7 @@ public class ClueLoader : MonoBehaviour
                 Field field = item.AssignedField(CLUE_REFERENCE_ITEM_FIELD_NAME);
                 // Items without a clue field and duplicate item names are both skipped with the
                 // same warning.
-                if (field == null || _loadedClues.ContainsKey(item.Name))
+                if (field == null || _loadedClues.ContainsKey(item.Name) || !requestedClueNames.Add(item.Name))
                 {
                     this.PostWarning("Failed to find a clue field on item {0}", item.Name);
                     continue;

@@ -49,6 +49,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TwoCaseItemsSharingANameStillFinishTheLoad()
+        {
+            Clue knife = NewClue(3, "Knife"), rope = NewClue(4, "Rope");
+            ClueDatabase database = Database(out _, knife, rope);
+            var dialogue = Inactive("Dialogue Manager");
+            Add<DialogueSystemController>(dialogue, "initialDatabase",
+                Dialogue(("Case0Knife", database.Objects[3].AssetGUID), ("Case0Knife", database.Objects[4].AssetGUID)));
+            var bar = Inactive("Bar");
+            var calendar = Add<CalendarSaver>(bar);
+            calendar.AllCalendarData = new AllCalendarData();
+            var loader = Add<ClueLoader>(bar, "_calendarSaver", calendar);
+            dialogue.SetActive(true);
+            bar.SetActive(true);
+            EngineLoop.RunFrames(3);
+
+            InitializeDay(calendar.AllCalendarData);
+            Assert.True(EngineLoop.RunUntil(() => loader.IsLoadFinished(), 60));
+            Assert.Same(knife, loader.GetLoadedClue("Case0Knife"));
+        }
+
+        [Fact]
         public void OpeningTheClueBoardShowsTheUnlockedCaseCluesInTheListAndClosingHidesIt()
         {
             Clue knife = NewClue(1, "Knife"), rope = NewClue(2, "Rope"), diary = NewClue(5, "Diary", EClueType.Notebook);
