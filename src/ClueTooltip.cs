@@ -14,12 +14,19 @@ public class ClueTooltip : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     {
         // Each parent Setup re-runs the tooltip's Setup with the same ClueData, keeping the two in
         // sync.
-        _parentClueUi.OnSetupComplete += _tooltipUi.Setup;
+        _parentClueUi.OnSetupComplete += SetupTooltip;
+    }
+
+    private void SetupTooltip(ClueData data)
+    {
+        bool wasActive = _tooltipUi.gameObject.activeSelf;
+        _tooltipUi.Setup(data);
+        _tooltipUi.gameObject.SetActive(wasActive);
     }
 
     private void OnDestroy()
     {
-        _parentClueUi.OnSetupComplete -= _tooltipUi.Setup;
+        _parentClueUi.OnSetupComplete -= SetupTooltip;
     }
 
     /// <summary>
