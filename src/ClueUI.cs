@@ -45,6 +45,7 @@ public class ClueUI : MonoBehaviour
     }
 
     private Color _baseColour = Color.white;
+    private Sprite _baseBackgroundSprite;
     public GiveClueButton GiveClueButton
     {
         get
@@ -92,6 +93,11 @@ public class ClueUI : MonoBehaviour
         // The authored image colour is kept so SetPreviouslyPresented can restore it after
         // greying.
         _baseColour = _bigImage.color;
+
+        if (_background != null)
+        {
+            _baseBackgroundSprite = _background.sprite;
+        }
     }
 
     private void Start()
@@ -262,6 +268,10 @@ public class ClueUI : MonoBehaviour
         if (isCombined && _background != null && _combinedClueBackgroundSprite != null)
         {
             _background.sprite = _combinedClueBackgroundSprite;
+        }
+        else if (_background != null)
+        {
+            _background.sprite = _baseBackgroundSprite;
         }
     }
 
