@@ -185,6 +185,7 @@ public class CursorDraggableAlongLine : CanHold
     public void ResetOnLine()
     {
         _hasDragStarted = false;
+        _thrownEndEvent = false;
 
         _currentPassedId = 0;
 
