@@ -58,13 +58,23 @@ public class CustomDiskSavedGameDataStorer : DiskSavedGameDataStorer
                     // The second field is read as day and the third as case, while the writer puts
                     // case second and day third; the constructor takes day before case, and the
                     // arguments here are passed case first.
-                    int dayDI = int.Parse(line[1]);
-                    int caseDI = int.Parse(line[2]);
-                    DateTime saveTime = DateTime.Parse(line[3]);
-                    string conversantIconGUID = line[4];
-                    string nameOverride = line[5];
+                    try
+                    {
+                        int dayDI = int.Parse(line[1]);
+                        int caseDI = int.Parse(line[2]);
+                        // A date written under another regional format reads as DateTime.MinValue, so the slot keeps its summary.
+                        DateTime.TryParse(line[3], out DateTime saveTime);
+                        string conversantIconGUID = line[4];
+                        string nameOverride = line[5];
 
-                    _saveGames.Add(new SaveGameInfo(sceneName, caseDI, dayDI, saveTime, conversantIconGUID, nameOverride));
+                        _saveGames.Add(new SaveGameInfo(sceneName, caseDI, dayDI, saveTime, conversantIconGUID, nameOverride));
+                    }
+                    catch (Exception)
+                    {
+                        // An unreadable line keeps its slot position as an empty entry.
+                        this.PostError($"Save System: {nameof(CustomDiskSavedGameDataStorer)} - Error reading line {safety} of file: {filename}");
+                        _saveGames.Add(new SaveGameInfo());
+                    }
 
                     safety++;
                 }

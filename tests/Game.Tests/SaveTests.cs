@@ -550,6 +550,21 @@ namespace Game.Tests
             Assert.True(Part(loadSlots[0], "_autoSaveIndicator"));
             Assert.Equal("0", Shown(loadSlots[0], "_caseNummer"));
         }
+
+        [Fact]
+        public void AnUnreadableSaveDateKeepsThatSlotAndTheNextOnes()
+        {
+            GoTo(BarScene);
+            BarSavers();
+            SaveNow(2);
+            SaveNow(3);
+            string[] lines = SaveInfoLines();
+            lines[2] = lines[2].Replace(lines[2].Split(';')[3], "31/31/2026 99:99:99");
+            File.WriteAllLines(Path.Combine(Application.persistentDataPath, "Saves/Full/saveinfo.dat"), lines);
+            _storer.LoadSavedGameInfoFromFile();
+
+            Assert.True(_storer.HasDataInSlot(2) && _storer.HasDataInSlot(3));
+        }
     
         [Fact]
         public void SavingToATakenSlotAsksFirstAndANoKeepsTheOldSave()
