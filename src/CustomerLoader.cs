@@ -101,7 +101,11 @@ public class CustomerLoader : MonoBehaviour
             Customer loadedCustomer = _customerLoadOperationHandles[customerId].Result;
             // Stores an instantiated copy, so loaded sprites and save data set at runtime stay off
             // the addressable asset, and the copy outlives the handle released below.
-            _customers.Add(customerId, Instantiate(loadedCustomer));
+            // A silent load started earlier may have added the customer meanwhile.
+            if (!_customers.ContainsKey(customerId))
+            {
+                _customers.Add(customerId, Instantiate(loadedCustomer));
+            }
 
             if (loadedCustomer.IsMultiConvo)
             {
@@ -161,8 +165,20 @@ public class CustomerLoader : MonoBehaviour
             yield break;
         }
 
+        if (_customerLoadOperationHandles.ContainsKey(customerId))
+        {
+            yield return _customerLoadOperationHandles[customerId];
+            yield return null;
+            yield break;
+        }
+
         AsyncOperationHandle<Customer> newCustomer = Addressables.LoadAssetAsync<Customer>(_customerDatabase.Objects[customerId].RuntimeKey);
         yield return newCustomer;
+        if (_customers.ContainsKey(customerId))
+        {
+            Addressables.Release(newCustomer);
+            yield break;
+        }
         Customer loadedCustomer = Instantiate(newCustomer.Result);
         _customers.Add(customerId, loadedCustomer);
         yield return LoadProfileSprite(_customers[customerId]);
