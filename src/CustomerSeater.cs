@@ -44,6 +44,7 @@ public class CustomerSeater : MonoBehaviour
     
     private AudioSource _ambienceSource;
     private AudioSource _barActivitySource;
+    private Coroutine _fadeRoutine;
     
     public List<Seat> CustomerSeats => _customerSeats;
 
@@ -115,20 +116,26 @@ public class CustomerSeater : MonoBehaviour
 
         if (_seatedCustomers >= _amountHighActivity && previousCustomers < _amountHighActivity)
         {
-            StartCoroutine(FadeTo(_highActivityBarAmbience));
+            StartFade(_highActivityBarAmbience);
         }
         else if (_seatedCustomers >= _amountMediumActivity && (previousCustomers < _amountMediumActivity || previousCustomers >= _amountHighActivity))
         {
-            StartCoroutine(FadeTo(_mediumActivityBarAmbience));
+            StartFade(_mediumActivityBarAmbience);
         }
         else if (_seatedCustomers >= _amountLowActivity && (previousCustomers < _amountLowActivity || previousCustomers >= _amountMediumActivity))
         {
-            StartCoroutine(FadeTo(_lowActivityBarAmbience));
+            StartFade(_lowActivityBarAmbience);
         }
         else if (_seatedCustomers < _amountLowActivity && previousCustomers >= _amountLowActivity)
         {
-            StartCoroutine(FadeTo(null));
+            StartFade(null);
         }
+    }
+
+    private void StartFade(AudioClipCollection newAmbience)
+    {
+        if (_fadeRoutine != null) StopCoroutine(_fadeRoutine);
+        _fadeRoutine = StartCoroutine(FadeTo(newAmbience));
     }
 
     /// <summary>
