@@ -10,7 +10,7 @@ using UnityEngine.Serialization;
 
 /// <summary>
 /// Plays the per-case cutscene when a new calendar starts, on its own overlay camera, loading the
-/// case database and clip through Addressables and releasing both once the video has started.
+/// case database and clip through Addressables and releasing both once the video has finished.
 /// </summary>
 public class CutsceneCasePlayer : CutscenePlayer
 {
@@ -32,6 +32,7 @@ public class CutsceneCasePlayer : CutscenePlayer
     private AssetReferenceT<CutsceneCaseDatabase> _cutsceneSceneDatabase;
     private CutsceneCaseDatabase _cutsceneCaseDatabase;
     private VideoClip _loadedVideoClip;
+    private bool _cutsceneRequested = false;
 
     private bool _shouldShowTransition = true;
     private bool _isStarting = false;
@@ -85,6 +86,7 @@ public class CutsceneCasePlayer : CutscenePlayer
     {
         //We start the transition before loading so the hiding doesn't stutter on the stuff we need to load
         //It also hides the loading from the player
+        _cutsceneRequested = false;
 
         if (_shouldShowTransition)
         {
@@ -99,11 +101,15 @@ public class CutsceneCasePlayer : CutscenePlayer
         yield return asyncCutsceneCaseDatabase;
         _cutsceneCaseDatabase = asyncCutsceneCaseDatabase.Result;
 
-        // An index past the database list only logs a warning; _isStarting stays true and the
-        // selector stays locked, and the loaded database is not released.
+        // An index past the database list logs a warning, releases the database and unlocks the
+        // selector.
         if (caseIndex >= _cutsceneCaseDatabase.CutscenesPerCase.Count)
         {
             this.PostWarning("There was no cutscene defined for this case index {0}", caseIndex);
+            Addressables.Release(_cutsceneCaseDatabase);
+            _cutsceneCaseDatabase = null;
+            _isStarting = false;
+            _gameObjectSelector.Lock(false);
             yield break;
         }
 
@@ -118,7 +124,7 @@ public class CutsceneCasePlayer : CutscenePlayer
         yield return asyncCutscene;
         _loadedVideoClip = asyncCutscene.Result;
 
-        if (!_shouldShowTransition)
+        if (!_shouldShowTransition || _cutsceneRequested)
         {
             //We wait to call this incase the end callback is registered AFTER this call
             StartCutscene();
@@ -127,14 +133,15 @@ public class CutsceneCasePlayer : CutscenePlayer
 
     private void StartCutscene()
     {
+        // The calendar may finish before the clip has loaded; LoadCutscene starts it once ready.
+        if (_loadedVideoClip == null)
+        {
+            _cutsceneRequested = true;
+            return;
+        }
+        _cutsceneRequested = false;
         _videoplayerCamera.gameObject.SetActive(true);
         StartVideo(_loadedVideoClip);
-        // Releasing right after StartVideo relies on the VideoPlayer already holding the clip;
-        // both fields are cleared so a later release cannot hit a stale handle.
-        Addressables.Release(_cutsceneCaseDatabase);
-        Addressables.Release(_loadedVideoClip);
-        _cutsceneCaseDatabase = null;
-        _loadedVideoClip = null;
     }
 
     /// <summary>
@@ -148,6 +155,15 @@ public class CutsceneCasePlayer : CutscenePlayer
         _isStarting = false;
 
         OnAfterFinished();
+
+        // The database and clip are released once the video is done; both fields are cleared so a
+        // later release cannot hit a stale handle.
+        if (_cutsceneCaseDatabase != null)
+            Addressables.Release(_cutsceneCaseDatabase);
+        if (_loadedVideoClip != null)
+            Addressables.Release(_loadedVideoClip);
+        _cutsceneCaseDatabase = null;
+        _loadedVideoClip = null;
 
         _gameObjectSelector.Lock(false);
 
