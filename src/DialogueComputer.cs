@@ -87,6 +87,7 @@ public class DialogueComputer : MonoBehaviour
 
     private void UnlockComputer()
     {
+        _gameObjectSelectable.OnInteract.RemoveListener(StartingConversation);
         _gameObjectSelectable.OnInteract.AddListener(StartingConversation);
         _gameObjectSelectable.Occupy(true);
 

@@ -200,6 +200,19 @@ namespace Game.Tests
             Assert.False(DialogueManager.isConversationActive);
             Assert.True(EngineLoop.RunUntil(() => !background.activeSelf, 600));
             Assert.False(bar.Selector.CheckLock(null));
+
+            // The computer-day event fires again (the next day): one interaction still runs one conversation.
+            bar.CalendarSaver.AllCalendarData.InitializeCurrentDay();
+            int starts = 0;
+            DialogueManager.instance.conversationStarted += t => starts++;
+            bar.Selector.SetSelected(computer.GetComponent<GameObjectSelectable>());
+            InputSimulator.Perform(bar.Interact);
+            Assert.True(EngineLoop.RunUntil(() => background.activeSelf, 600));
+            EngineLoop.RunSeconds(1f);
+            bar.Continue();
+            Assert.True(EngineLoop.RunUntil(() => !background.activeSelf, 600));
+            Assert.Equal(1, starts);
+            Assert.False(bar.Selector.CheckLock(null));
         }
 
         [Fact]
