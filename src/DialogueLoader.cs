@@ -106,6 +106,15 @@ public class DialogueLoader : MonoBehaviour
 
             if (!_customerCoroutines.ContainsKey(customer))
             {
+                if (_customerDialogues.ContainsKey(customer))
+                {
+                    if (_customerDialogues[customer] != null)
+                    {
+                        Addressables.Release(_customerDialogues[customer]);
+                    }
+                    _customerDialogues.Remove(customer);
+                    _customerLocalization.Remove(customer);
+                }
                 _customerCoroutines.Add(customer, StartCoroutine(LoadCustomerDialogueSetup(customer)));
             }
             return false;
