@@ -50,6 +50,7 @@ public class DialogueLog : MonoBehaviour
     private DialogueEntry _currentDialogueEntry;
     private Coroutine _queueClearingRoutine;
     private Coroutine _createCoroutine;
+    private AsyncOperationHandle<GameObject> _pendingEntryHandle;
     /// <summary>
     /// Cached when a conversation starts, so every entry in that conversation uses the same
     /// colouring and naming mode.
@@ -133,9 +134,8 @@ public class DialogueLog : MonoBehaviour
             // Add the previous dialogue entry to the log
             if (_currentDialogueEntry != null && !string.IsNullOrEmpty(_currentDialogueEntry.DialogueText))
             {
-                // The line being replaced is logged once the next state arrives. This call is not
-                // queued, so two quick state changes can spawn entries at the same time.
-                _createCoroutine = CoroutineAssistant.AssistCoroutine(CreateLogEntry(_currentDialogueEntry));
+                // The line being replaced is logged once the next state arrives, in queue order.
+                EnqueueNewDialogueEntry(_currentDialogueEntry);
             }
 
             // We're saving it so that we can grab the previously-rendered dialogue data from conversation state
@@ -185,9 +185,11 @@ public class DialogueLog : MonoBehaviour
     {
         // Instantiate the entry
         AsyncOperationHandle<GameObject> asyncDialogueEntryHandle = Addressables.InstantiateAsync(_dialogueLogEntry.RuntimeKey, _dialogueLog, instantiateInWorldSpace: false, trackHandle: true);
+        _pendingEntryHandle = asyncDialogueEntryHandle;
         // trackHandle lets the instance be freed later with Addressables.Release on its
         // GameObject.
         yield return asyncDialogueEntryHandle;
+        _pendingEntryHandle = default;
 
         // Setup the entry
         var dialogueLogEntry = asyncDialogueEntryHandle.Result.GetComponent<DialogueLogEntry>();
@@ -274,6 +276,12 @@ public class DialogueLog : MonoBehaviour
         {
             CoroutineAssistant.StopAssistedCoroutine(_createCoroutine);
             _createCoroutine = null;
+            if (_pendingEntryHandle.IsValid())
+            {
+                _pendingEntryHandle.Completed += h => Addressables.ReleaseInstance(h);
+                _pendingEntryHandle = default;
+            }
+            _dialogueLogScroll.movementType = ScrollRect.MovementType.Clamped;
         }
     }
 }

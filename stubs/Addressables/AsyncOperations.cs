@@ -69,6 +69,19 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public bool IsDone { get { return !IsValid() || m_InternalOp.IsDone; } }
         public float PercentComplete { get { return InternalOp.PercentComplete; } }
+        public AsyncOperationStatus Status { get { return InternalOp.Status; } }
+
+        /// <summary>Runs once the operation completes; at once when it already has.</summary>
+        public event Action<AsyncOperationHandle<TObject>> Completed
+        {
+            add
+            {
+                AsyncOperationHandle<TObject> handle = this;
+                if (IsDone) value(handle);
+                else InternalOp.OnCompleted += () => value(handle);
+            }
+            remove { }
+        }
 
         public TObject Result
         {

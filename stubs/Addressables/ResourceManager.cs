@@ -28,6 +28,9 @@ namespace Stubs.Addressables
         /// <summary>Runs when the last reference is released (destroys an instance, releases a dependency).</summary>
         internal Action OnReleased;
 
+        /// <summary>Runs once when the operation completes (the handles' Completed callbacks).</summary>
+        internal Action OnCompleted;
+
         internal bool Released { get { return ReferenceCount <= 0; } }
 
         internal void Complete(object result, Exception exception)
@@ -38,6 +41,9 @@ namespace Stubs.Addressables
             Status = exception == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
             PercentComplete = 1f;
             IsDone = true;
+            Action completed = OnCompleted;
+            OnCompleted = null;
+            completed?.Invoke();
         }
     }
 
