@@ -15,6 +15,7 @@ public class DialogueScrollbar : MonoBehaviour
     private ScrollRect _scrollRect;
 
     private Scrollbar _scrollbar;
+    private bool _readEveryFrame;
 
     private void Awake()
     {
@@ -45,7 +46,7 @@ public class DialogueScrollbar : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        if (!_scrollbarInput.action.enabled)
+        if (!_readEveryFrame || !_scrollbarInput.action.enabled)
         {
             return;
         }
@@ -66,18 +67,18 @@ public class DialogueScrollbar : MonoBehaviour
             // action is performed.
             if (_scrollRect)
             {
-                enabled = true;
+                _readEveryFrame = true;
             }
             else
             {
-                enabled = false;
+                _readEveryFrame = false;
                 _scrollbarInput.action.performed += MoveScrollbar;
             }
             _scrollbarInput.action.Enable();
         }
         else
         {
-            enabled = false;
+            _readEveryFrame = false;
             CleanScrollbar();
         }
     }
