@@ -39,6 +39,11 @@ public class DropdownInputTrigger : MonoBehaviour
 	{
 		_inputTrigger.action.Disable();
 	}
+
+	private void OnDestroy()
+	{
+		_inputTrigger.action.performed -= OpenDropdown;
+	}
 	
 	private void OpenDropdown(InputAction.CallbackContext context)
 	{
