@@ -24,6 +24,7 @@ public class FinishUpDay : MonoBehaviour
     private SwapMaterialOnSelected _swapMaterialOnSelected;
 
     private Coroutine _delayedEnabled;
+    private bool _dayEnding;
 
     private DayData _currentCalendarDayData => _calendarSaver.AllCalendarData.CurrentDayData;
 
@@ -67,6 +68,8 @@ public class FinishUpDay : MonoBehaviour
             return;
         }
 
+        // Once rung, the bell stays off for the rest of the day, also after each event conversation.
+        _dayEnding = true;
         List<int> eventCustomerToLoad = new List<int>();
         List<EventInfo> eventCustomerInfo = new List<EventInfo>();
 
@@ -86,6 +89,7 @@ public class FinishUpDay : MonoBehaviour
 
         if (eventCustomerToLoad.Count > 0)
         {
+            _gameObjectSelectable.Occupy(false);
             StartCoroutine(FadeAndStartEvents(eventCustomerToLoad, eventCustomerInfo));
         }
         else
@@ -151,7 +155,8 @@ public class FinishUpDay : MonoBehaviour
     {
         yield return new WaitForSeconds(1f);
 
-        _gameObjectSelectable.Occupy(true);
+        if (!_dayEnding)
+            _gameObjectSelectable.Occupy(true);
     }
 
     private void CleanUp()

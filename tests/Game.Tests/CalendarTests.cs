@@ -138,6 +138,8 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             Assert.Null(scene.ShownLine);
 
             scene.RingBell();
+            var bell = scene.Bell.GetComponent<GameObjectSelectable>();
+            Assert.False(Inspector.Get<bool>(bell, "_isOccupied"));
             Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
 
             Assert.Equal("Closing time, bartender.", scene.ShownLine);
@@ -146,6 +148,8 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             Assert.Equal(SceneLoader.DIALOGUESCENE_NAME, EngineLoop.ActiveSceneName);
 
             DialogueManager.standardDialogueUI.OnContinue();
+            Assert.True(EngineLoop.RunUntil(() => Inspector.Get<bool>(bell, "_isOccupied") || EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+            Assert.False(Inspector.Get<bool>(bell, "_isOccupied"));
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
         }
 
