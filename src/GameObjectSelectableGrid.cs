@@ -64,6 +64,11 @@ public class GameObjectSelectableGrid : MonoBehaviour
     /// <returns>The selectable at this position, or null if it couldn't be found</returns>
     public GameObjectSelectable GetSelectableForPosition(ref Vector2Int position)
     {
+        return GetSelectableForPosition(ref position, (_maxGridPosition.x + 1) * (_maxGridPosition.y + 1));
+    }
+
+    private GameObjectSelectable GetSelectableForPosition(ref Vector2Int position, int remainingAttempts)
+    {
 		GameObjectSelectable currentSelectable = _bottomLeftEntry;
 
         for (int i = 0; i < position.x; i++)
@@ -89,8 +94,10 @@ public class GameObjectSelectableGrid : MonoBehaviour
         if(currentSelectable.IsOccupied)
         {
             // This slot was occupied, get the next location, and search again
+            if (remainingAttempts <= 1)
+                return null;
             position = GetNextPosition(position);
-            return GetSelectableForPosition(ref position);
+            return GetSelectableForPosition(ref position, remainingAttempts - 1);
 		}
 
 		return currentSelectable;
