@@ -25,6 +25,7 @@ public class GameObjectSelectableOccupier : MonoBehaviour
     /// The currently attached SelectableGameObjectSelectable, can be the original
     /// </summary>
     private GameObjectSelectable _currentSelectableAttachment;
+    private bool _occupying;
 
     # region Properties & Initialisation
 
@@ -36,6 +37,7 @@ public class GameObjectSelectableOccupier : MonoBehaviour
         if (_originalSelectable != null)
         {
             _originalSelectable.Occupy(true);
+            _occupying = true;
 
             if (_disconnectOnInteract)
             {
@@ -64,6 +66,7 @@ public class GameObjectSelectableOccupier : MonoBehaviour
         }
         // The slot is freed before the events fire, so listeners already see it as unoccupied.
         _currentSelectableAttachment.Occupy(false);
+        _occupying = false;
         // When Unity is destroying this object, re-parenting is skipped because the hierarchy may
         // already be torn down.
         if (!fromDestroy)
@@ -130,8 +133,15 @@ public class GameObjectSelectableOccupier : MonoBehaviour
         // This fires before the field changes, so listeners receive the previous attachment as the
         // first argument.
         OnSelectableParentChanged?.Invoke(_currentSelectableAttachment, newCurrent);
+        // A connect without a disconnect first frees the slot this occupier still holds.
+        if (_occupying && _currentSelectableAttachment != null && _currentSelectableAttachment != newCurrent)
+        {
+            _currentSelectableAttachment.Occupy(false);
+            _currentSelectableAttachment.OnInteract.RemoveListener(Disconnect);
+        }
         _currentSelectableAttachment = newCurrent;
         _currentSelectableAttachment.Occupy(true);
+        _occupying = true;
         GameObjectSelector.SetSelected(_currentSelectableAttachment);
 
         // Attachment, occupancy and selection change at once. The flight and parenting follow in
