@@ -108,6 +108,10 @@ public class HandoutLoader : MonoBehaviour
             _handoutImage.color = _colourWhiteAlphaless;
             yield return Fade(_fadeInDuration, _colourWhiteAlphaless, _colourWhiteAlpha);
         }
+        else
+        {
+            _handoutImage.color = _colourWhiteAlpha;
+        }
     }
 
 	public void HideHandout()
