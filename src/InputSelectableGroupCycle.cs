@@ -21,6 +21,12 @@ public class InputSelectableGroupCycle : MonoBehaviour
 		_cycleInput.action.Enable();
 	}
 
+	private void OnDestroy()
+	{
+		if (_cycleInput != null && _cycleInput.action != null)
+			_cycleInput.action.performed -= InterpretInput;
+	}
+
 	// ------------
 	// Helpers
 	// ------------
