@@ -30,6 +30,7 @@ public class IntoxicationEffectSpawner : MonoBehaviour
     /// spawn completes.
     /// </summary>
     private Dictionary<Customer, ParticleEvents> _activeParticles = new Dictionary<Customer, ParticleEvents>();
+    private Dictionary<Customer, UnityAction<ParticleEvents>> _pendingSpawns = new Dictionary<Customer, UnityAction<ParticleEvents>>();
 
     private void Awake()
     {
@@ -64,6 +65,7 @@ public class IntoxicationEffectSpawner : MonoBehaviour
 
     private void DespawnCurrentlyActiveEffectForCustomer(Customer customer)
     {
+        _pendingSpawns.Remove(customer);
         if (_activeParticles.ContainsKey(customer))
         {
             _customerBasedEffects.EasedKillParticleObject(_activeParticles[customer]);
@@ -77,10 +79,18 @@ public class IntoxicationEffectSpawner : MonoBehaviour
         // stacking.
         DespawnCurrentlyActiveEffectForCustomer(customer);
 
-        // The entry is added in a callback once spawning finishes. If two changes overlap before
-        // it runs, Add throws on the duplicate key.
-        UnityAction<ParticleEvents> GetParticlesCallback = delegate (ParticleEvents particles) {
-            _activeParticles.Add(customer, particles);
+        // The entry is added in a callback once spawning finishes. A spawn that is no longer the
+        // latest one for this customer has its effect removed instead.
+        UnityAction<ParticleEvents> GetParticlesCallback = null;
+        GetParticlesCallback = delegate (ParticleEvents particles) {
+            UnityAction<ParticleEvents> latest;
+            if (!_pendingSpawns.TryGetValue(customer, out latest) || !ReferenceEquals(latest, GetParticlesCallback))
+            {
+                _customerBasedEffects.EasedKillParticleObject(particles);
+                return;
+            }
+            _pendingSpawns.Remove(customer);
+            _activeParticles[customer] = particles;
         };
 
         AssetReferenceGameObject particleToSpawn = null;
@@ -107,6 +117,7 @@ public class IntoxicationEffectSpawner : MonoBehaviour
             return;
         }
 
+        _pendingSpawns[customer] = GetParticlesCallback;
         StartCoroutine(_customerBasedEffects.SpawnEffect(particleToSpawn, _loopingEffectSpawnSlot, GetParticlesCallback));
 
         if (_alwaysPlayOneshotEffect)
