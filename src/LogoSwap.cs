@@ -16,6 +16,7 @@ public class LogoSwap : MonoBehaviour
 
     private Image _linkedImage = null;
     private Sprite _startingSprite = null;
+    private AsyncOperationHandle<Sprite> _loadedHandle;
 
     private void Awake()
     {
@@ -32,6 +33,11 @@ public class LogoSwap : MonoBehaviour
     private void OnDestroy()
     {
         SettingsManager.OnLanguageChanged -= SwapImage;
+
+        if (_loadedHandle.IsValid())
+        {
+            Addressables.Release(_loadedHandle);
+        }
     }
 
     void SwapImage()
@@ -60,8 +66,12 @@ public class LogoSwap : MonoBehaviour
 
         _linkedImage.sprite = spriteLoader.Result;
 
-        // The handle is released right after its Result is assigned to the Image.
-        Addressables.Release(spriteLoader);
+        // The handle is kept while its Result is shown, and the previously kept handle is released.
+        if (_loadedHandle.IsValid())
+        {
+            Addressables.Release(_loadedHandle);
+        }
+        _loadedHandle = spriteLoader;
 
         yield break;
     }
