@@ -40,6 +40,7 @@ public class MiniGameMixCompleteEffectSequencer : MonoBehaviour
         SetupSequenceStart();
 
         _effectSequence.AppendInterval(_delayBeforeCompletionEffect);
+        AppendCompletionEffect();
         _effectSequence.AppendCallback(() =>
         {
             _successfulEffect.Play();
