@@ -345,10 +345,13 @@ public class MiniGameSequencing : MonoBehaviour
     {
         if (_endMiniGameSequence != null)
         {
-            // Complete runs all remaining callbacks at once, including the one that calls
-            // CompleteMiniGame, and then it is called again here. The exact result depends on how
-            // DOTween handles a completed sequence.
-            _endMiniGameSequence.Complete();
+            // The sequence jumps to its end without running its internal callbacks, so
+            // CompleteMiniGame is called only once, here. The skip listener is removed and the
+            // sequence cleared so a further press does nothing.
+            Sequence endSequence = _endMiniGameSequence;
+            _endMiniGameSequence = null;
+            _skipButton.onClick.RemoveListener(SkipToEnd);
+            endSequence.Complete(false);
             CompleteMiniGame();
         }
     }

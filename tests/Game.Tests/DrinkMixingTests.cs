@@ -55,6 +55,7 @@ namespace Game.Tests
             _bar.Drag(1f, 10);
             Assert.True(EngineLoop.RunUntil(() => _bar.Slot.Sprite.sprite == _bar.RuinedGlass, 600));
             _bar.ClickSkip(); // skips the pour; the drink is still given once
+            _bar.ClickSkip(); // a second press serves nothing more
             Assert.True(EngineLoop.RunUntil(() => _bar.CurrentNode == MixingScene.WastedNode, 120));
             EngineLoop.RunSeconds(2);
 
