@@ -69,8 +69,9 @@ public class MiniGameSetup : MonoBehaviour
 
         _ui.Set(targetDrink, UILoadComplete);
 
-        // The handler is added on every Set call, so repeating Set without removing it makes one
-        // drag start the computer movement more than once.
+        // The handler is removed before being added, so repeating Set keeps a single subscription
+        // and one drag start begins the computer movement only once.
+        _cursorDraggable.OnDragStarted -= StartComputerControlledMovement;
         _cursorDraggable.OnDragStarted += StartComputerControlledMovement;
     }
 
@@ -108,8 +109,9 @@ public class MiniGameSetup : MonoBehaviour
         _miniGameActive = true;
         _waitTimeEnd = Time.time + _opponentInitialWaitTime;
 
-        // The velocity is worked out only once and then cached, so a later change to the chaser
-        // speed option has no effect until this object is created again.
+        // The velocity is worked out again on every start, so the current path and chaser speed
+        // option are always used.
+        _calculatedVelocity = -1f;
         if (_calculatedVelocity <= 0f)
         {
             // 100 is the average on the mixer. Anything higher will make the chaser faster.
