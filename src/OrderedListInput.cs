@@ -20,15 +20,16 @@ public class OrderedListInput : MonoBehaviour
 	public void OrderChildren(Func<Transform, Transform, bool> orderCalculation)
 	{
 		// Insertion-style sort on siblings: when a pair is out of order the child moves up and i
-		// steps back to recheck it; the i > 0 guard stops the loop rather than going below index
-		// 1.
+		// steps back to recheck it, but never below index 1.
 		for (int i = 1, length = _listParent.childCount; i < length && i > 0; ++i)
 		{
-			if (orderCalculation.Invoke(_listParent.GetChild(i), _listParent.GetChild(i - 1)))
+			// Equal neighbours stay as they are, so the sort always ends.
+			if (orderCalculation.Invoke(_listParent.GetChild(i), _listParent.GetChild(i - 1)) ||
+				!orderCalculation.Invoke(_listParent.GetChild(i - 1), _listParent.GetChild(i)))
 				continue;
 
 			_listParent.GetChild(i).SetSiblingIndex(i - 1);
-			i -= 2;
+			i = Math.Max(0, i - 2);
 		}
 	}
 
