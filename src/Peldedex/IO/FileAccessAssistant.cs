@@ -29,7 +29,7 @@ namespace Peldedex.IO
         /// <summary>
         /// A fixed culture keeps number formats the same across player locales.
         /// </summary>
-        private static CultureInfo _serializationCultureInfo = new CultureInfo("en-UK");
+        private static CultureInfo _serializationCultureInfo = new CultureInfo("en-GB");
         
         public static CultureInfo DefaultCultureInfo => _serializationCultureInfo;
         
