@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -11,6 +12,7 @@ namespace Peldedex.IO
     public abstract class PlatformFileAccess
     {
         protected CoroutineHelper _coroutineManager;
+        private readonly SynchronizationContext _mainThreadContext;
 
         public abstract void CreateDirectory(string path);
         public abstract void Write(string directory, string fileName, string data);
@@ -28,6 +30,7 @@ namespace Peldedex.IO
         public PlatformFileAccess()
         {
             _coroutineManager = new GameObject("File Access Coroutines").AddComponent<CoroutineHelper>();
+            _mainThreadContext = SynchronizationContext.Current;
         }
 
         /// <summary>
@@ -35,7 +38,8 @@ namespace Peldedex.IO
         /// </summary>
         ~PlatformFileAccess()
         {
-            Object.Destroy(_coroutineManager.gameObject);
+            CoroutineHelper helper = _coroutineManager;
+            _mainThreadContext?.Post(_ => { if (helper != null) Object.Destroy(helper.gameObject); }, null);
         }
     }
 }
