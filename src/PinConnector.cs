@@ -360,7 +360,7 @@ public class PinConnector : MonoBehaviour
     /// </summary>
     private void CheckConnection(InputAction.CallbackContext context)
     {
-        if (_potentialPin != null)
+        if (_potentialPin != null && !_activePinConnection.Contains(_potentialPin))
         {
             _activePinConnection.Add(_potentialPin);
         }
