@@ -110,9 +110,15 @@ public class ProfileGridPopulator : MonoBehaviour
 		int index = _customersOnGrid.Count - 1;
 		
 		// The slot comes from the list position. Example: size 6, index 8 gives page 1, entry 2,
-		// written on the grid whatever page is showing.
+		// written on the grid only when that page is showing.
 		int pageId = index / _grid.Size;
 		int entryId = index - (pageId * _grid.Size);
+
+		if (_nextPageButton != null && _previousPageButton != null)
+			SetPageButtons();
+
+		if (pageId != _currentPageId)
+			return;
 		
 		GridEntry entry = _grid.GetTransformForId(entryId).GetComponent<GridEntry>();
 

@@ -293,6 +293,10 @@ namespace Game.Tests
             UIInput.Click(Part(notebook, "Profiles/NextPage"));
             Assert.Equal(new[] { "Dan" }, Cards(notebook));
             Assert.False(Part(notebook, "Profiles/NextPage").activeSelf);
+            UIInput.Click(Part(notebook, "Profiles/PreviousPage"));
+            notebook.GetComponentInChildren<ProfileGridPopulator>().AddCustomerIdProfile(1); // lands on page 1
+            Assert.Equal(new[] { "Bob", "Cid" }, Cards(notebook));
+            UIInput.Click(Part(notebook, "Profiles/NextPage"));
 
             UIInput.Click(notebook.GetComponentsInChildren<ProfileUI>().First().gameObject);
             Assert.True(EngineLoop.RunUntil(() => notebook.ActiveTab == ENotebookTab.SpecificProfile, 60));
