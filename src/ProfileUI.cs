@@ -131,7 +131,7 @@ public class ProfileUI : MonoBehaviour
         {
             // Soft clues the player has not unlocked are left out, so notes stay in
             // unlock-filtered order.
-            Clue clue = unlockedClues.GetClue(id);
+            Clue clue = unlockedClues?.GetClue(id);
 
             if (clue != null)
             {
