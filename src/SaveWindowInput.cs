@@ -179,9 +179,14 @@ public class SaveWindowInput : MonoBehaviour
 		if (_cycleFilter != null)
 			_cycleFilter.action.performed -= CycleFilter;
 
-		// Leaves rename mode without restoring the disabled button triggers or focus.
+		// Leaves rename mode and restores the disabled button triggers, but not focus.
 		if (_slotBeingNameEdited != null)
 		{
+			foreach (UIButtonInputTrigger UIButtonInputTrigger in _triggersToDisableDuringRename)
+			{
+				UIButtonInputTrigger.Enable();
+			}
+
 			UnsubscribeAlternateRenameInputs();
 			_slotBeingNameEdited = null;
 		}
