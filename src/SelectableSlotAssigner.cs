@@ -44,6 +44,8 @@ public class SelectableSlotAssigner : MonoBehaviour
     public UnityEvent OnOccupierAccepted;
     public UnityEvent OnAcceptedOccupierLeft;
 
+    private readonly List<GameObject> _acceptedAssignees = new List<GameObject>();
+
     private void Start()
     {
         foreach (var slot in _slots)
@@ -73,13 +75,13 @@ public class SelectableSlotAssigner : MonoBehaviour
         // Pushed so that releasing the drag inside the trigger assigns a slot. The Pop on exit
         // must balance this push.
         dragComponent.OnDragStoppedStack.Push(AssignToNextSlot);
+        _acceptedAssignees.Add(assignee);
         OnOccupierAccepted?.Invoke();
     }
     private void StopListenToMouseDragRelease(GameObject assignee)
     {
-        // Validation runs again on exit. If the slots filled in between, nothing is popped and
-        // OnAcceptedOccupierLeft does not fire.
-        if (!ValidateOccupier(assignee, out var attachment))
+        // Only an occupier that was accepted on entry is popped, whatever the slots hold now.
+        if (!_acceptedAssignees.Remove(assignee))
         {
             return;
         }
