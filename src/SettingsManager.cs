@@ -140,8 +140,8 @@ public static class SettingsManager
             PlayerPrefs.SetInt(EDropdownOptions.LanguagePeldedex.ToString(), languageIndex);
         }
 
-        // Resolution and window mode each read the other's saved index, so an unsaved partner
-        // yields 0 from PlayerPrefs.GetInt.
+        // Resolution and window mode each read the other's saved index; an unsaved partner reads
+        // as -1, which keeps the current value.
         if (PlayerPrefs.HasKey(EDropdownOptions.Resolution.ToString()))
             DropdownSettingValueChanged(EDropdownOptions.Resolution, PlayerPrefs.GetInt(EDropdownOptions.Resolution.ToString()));
         if (PlayerPrefs.HasKey(EDropdownOptions.WindowMode.ToString()))
@@ -226,10 +226,10 @@ public static class SettingsManager
                 SetLanguage(value);
                 break;
             case EDropdownOptions.WindowMode:
-                SetResolutionAndWindowMode(PlayerPrefs.GetInt(EDropdownOptions.Resolution.ToString()), value);
+                SetResolutionAndWindowMode(PlayerPrefs.GetInt(EDropdownOptions.Resolution.ToString(), -1), value);
                 break;
             case EDropdownOptions.Resolution:
-                SetResolutionAndWindowMode(value, PlayerPrefs.GetInt(EDropdownOptions.WindowMode.ToString()));
+                SetResolutionAndWindowMode(value, PlayerPrefs.GetInt(EDropdownOptions.WindowMode.ToString(), -1));
                 break;
             case EDropdownOptions.TestSpeed:
                 SetTextSpeed(value);

@@ -204,6 +204,18 @@ namespace Game.Tests
             Restart();
             Assert.Equal((1280, 720, FullScreenMode.FullScreenWindow), (Screen.width, Screen.height, Screen.fullScreenMode));
         }
+
+        [Fact]
+        public void ChoosingAWindowModeWithNoSavedResolutionKeepsTheCurrentResolution()
+        {
+            Boot();
+            UISettingDropdown mode = Dropdown(EDropdownOptions.WindowMode, 1, Enum.GetNames(typeof(FullScreenMode)));
+            EngineLoop.RunFrame();
+
+            Choose(mode, "Windowed");
+
+            Assert.Equal((1920, 1080, FullScreenMode.Windowed), (Screen.width, Screen.height, Screen.fullScreenMode));
+        }
     
         [Fact]
         public void ResetPutsEachSettingBackToItsDefaultAndAppliesIt()
