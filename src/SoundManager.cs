@@ -157,8 +157,12 @@ public class SoundManager : MonoBehaviour
 
     private void CleanupMusicClip(AudioClip clip)
     {
-        // Matching is by clip reference. A null clip never matches a loaded entry unless that
-        // entry's load has not finished yet.
+        // Matching is by clip reference. A null clip is ignored, so entries still loading are
+        // never matched.
+        if (clip == null)
+        {
+            return;
+        }
         LoadedAudioClip wantedLoadedClip = _loadedMusic.Find((loadedClip) => loadedClip.Clip == clip);
         if (wantedLoadedClip == null)
         {
@@ -222,7 +226,7 @@ public class SoundManager : MonoBehaviour
 
             StartCoroutine(LoadAndFillClip(clipReference, musicClip));
         }
-        else if (musicClip.Clip == _audioSourceMusic.clip)
+        else if (musicClip.Clip != null && musicClip.Clip == _audioSourceMusic.clip)
         {
             if (_runningMusicChangeRoutine != null)
             {
@@ -341,6 +345,11 @@ public class SoundManager : MonoBehaviour
         }
 
         yield return new WaitUntil(() => !source.isPlaying);
+        // Already cleaned up through CleanUpAudioSource, or the source now holds another sound.
+        if (source.clip == null || source.clip != loadedAudioClip.Clip)
+        {
+            yield break;
+        }
         CleanUpLoadedAudioClip(source, loadedAudioClip);
         source.clip = null;
         // A disabled source counts as free in GetFreeAudioSource, so this returns it to the pool.
@@ -423,7 +432,11 @@ public class SoundManager : MonoBehaviour
         targetVolume = DecibelSafeClamp(targetVolume);
 
         float elapsed = 0;
-        // A duration of 0 or less skips the loop, so the parameter keeps its current value.
+        // A duration of 0 or less skips the loop, so the parameter is set to the target directly.
+        if (duration <= 0)
+        {
+            audioMixer.SetFloat(volumeParameterName, Mathf.Log10(targetVolume) * DECIBEL_CONVERSION);
+        }
         while (elapsed < duration)
         {
             elapsed += Time.deltaTime;

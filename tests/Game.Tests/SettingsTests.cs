@@ -340,6 +340,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AskingForTheSameTrackAgainWhileItLoadsStillPlaysIt()
+        {
+            Boot();
+            GameObject go = Inactive("MusicPlayer");
+            MusicPlayer player = go.AddComponent<MusicPlayer>();
+            Inspector.Set(player, "_musicClips", new TrackEnumToMusicTrack { [ETrack.Menu] = Track("Menu") });
+            go.SetActive(true);
+            EngineLoop.RunFrame();
+            player.SetMusic(ETrack.Menu);
+            AudioSource music = Inspector.Get<AudioSource>(SoundManager.Instance, "_audioSourceMusic");
+            EngineLoop.RunSeconds(2.5f);
+            Assert.Equal(("Menu", true), (music.clip?.name, music.isPlaying));
+        }
+
+        [Fact]
         public void SoundEffectPlaysOnItsGroupThenFreesItsPooledSourceAndReleasesTheClip()
         {
             Boot();
