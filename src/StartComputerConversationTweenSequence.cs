@@ -37,8 +37,8 @@ public class StartComputerConversationTweenSequence : TransitionSequence
     public void StartSequence(TweenCallback startConversationCallback)
     {
         // A sequence still playing blocks a second click, so the walk sound and fade cannot stack
-        // up; the field is cleared only on completion.
-        if (_barSeatSequence != null)
+        // up; the field is cleared on completion, and a killed sequence no longer blocks.
+        if (_barSeatSequence != null && _barSeatSequence.IsActive())
         {
             return;
         }

@@ -102,6 +102,12 @@ namespace DG.Tweening
             return true;
         }
 
+        /// <summary>True while the tween exists and has not been killed.</summary>
+        public static bool IsActive(this Tween t)
+        {
+            return t != null && t.active;
+        }
+
         public static T Play<T>(this T t) where T : Tween
         {
             if (Controllable(t)) t.DoPlay();
