@@ -79,7 +79,7 @@ public class StartConversationTweenSequence : TransitionSequence
 
         _barSeatSequence = DOTween.Sequence();
 
-        _barSeatSequence.Pause().OnComplete(ClearBarSeatSequence);
+        _barSeatSequence.Pause().OnComplete(ClearBarSeatSequence).OnKill(ClearBarSeatSequence);
 
         if (seatedSprite != null)
         {

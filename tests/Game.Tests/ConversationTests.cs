@@ -65,6 +65,21 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void AfterTheTweensAreKilledMidWalkTheCustomerCanBeSpokenToAgain()
+        {
+            BarScene bar = BarWithBob(out _);
+            bar.Talk(bar.Seats[0]);
+            DG.Tweening.DOTween.KillAll(false);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "Hello there.", 600));
+            bar.Continue();
+            bar.Choose("Goodbye");
+            EngineLoop.RunSeconds(3f);
+
+            bar.Talk(bar.Seats[0]);
+            Assert.True(EngineLoop.RunUntil(() => DialogueManager.isConversationActive, 600));
+        }
+
+        [Fact]
         public void ChoosingAResponseSpendsAnActionAndMarksTheChoiceVisitedWhenTheMenuComesBack()
         {
             BarScene bar = BarWithBob(out Customer bob);
