@@ -87,18 +87,18 @@ public class StatisticsUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Each text object is shown opposite to its image, so solved shows the unsolved text object
-    /// and hides the solved one. This also raises the case-completed event.
+    /// Each text object is shown together with its image, so solved shows the solved text object
+    /// and hides the unsolved one. This also raises the case-completed event.
     /// </summary>
     private void SetSolvedData(int amountCorrect)
     {
         bool solved = amountCorrect == StatisticsTracker.CORRECT;
 
         _solvedObject.SetActive(solved);
-        _solvedTextObject.SetActive(!solved);
+        _solvedTextObject.SetActive(solved);
 
         _unsolvedObject.SetActive(!solved);
-        _unsolvedTextObject.SetActive(solved);
+        _unsolvedTextObject.SetActive(!solved);
 
         _guiltyObject.SetActive(solved);
 

@@ -133,6 +133,8 @@ namespace Game.Tests
             Assert.False(DialogueManager.isConversationActive);
             Assert.Equal(solved, scene.CaseEndPage.transform.Find("_guiltyObject").gameObject.activeSelf);
             Assert.Equal(!solved, scene.CaseEndPage.transform.Find("_unsolvedObject").gameObject.activeSelf);
+            Assert.Equal(solved, Page("_solvedTextObject").activeSelf);
+            Assert.Equal(!solved, Page("_unsolvedTextObject").activeSelf);
             Assert.Equal(solved ? "Headline/BobCaught" : "Headline/KillerWalksFree", Inspector.Get<I2.Loc.Localize>(scene.Headlines, "_headline").mTerm);
             Assert.Equal(new[] { "Case0Title", "WhoKilledAnn" }, new[] { "_title", "_suspectQuestion" }.Select(Term));
             Assert.Equal(solved, scene.Tracker.TrackedStatistics.SuccessfulCases.Contains(0));
