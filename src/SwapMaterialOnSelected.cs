@@ -46,6 +46,8 @@ public class SwapMaterialOnSelected : MonoBehaviour
 
     private GameObjectSelectableOccupier _parentManager;
 
+    private GameObjectSelectable _currentSelectable;
+
     private void Start()
     {
         _target = GetComponent<SpriteRenderer>();
@@ -90,6 +92,7 @@ public class SwapMaterialOnSelected : MonoBehaviour
             newParent.OnSelectionChangedNonInteractable.AddListener(UpdateMaterialNonInteractable);
             newParent.OnOccupyChanged.AddListener(UpdateMaterialOccupiedChanged);
         }
+        _currentSelectable = newParent;
         // Every re-link resets to the default, dropping any selected look carried over from the
         // previous slot.
         SetDefaultMaterial();
@@ -159,6 +162,12 @@ public class SwapMaterialOnSelected : MonoBehaviour
         if (_parentManager)
         {
             _parentManager.OnSelectableParentChanged.RemoveListener(LinkEvents);
+        }
+        if (_currentSelectable != null)
+        {
+            _currentSelectable.OnSelectionChanged.RemoveListener(UpdateMaterial);
+            _currentSelectable.OnSelectionChangedNonInteractable.RemoveListener(UpdateMaterialNonInteractable);
+            _currentSelectable.OnOccupyChanged.RemoveListener(UpdateMaterialOccupiedChanged);
         }
     }
 }
