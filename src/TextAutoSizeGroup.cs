@@ -46,6 +46,11 @@ public class TextAutoSizeGroup : MonoBehaviour
         RegenerateTextSizes();
     }
 
+    private void OnDestroy()
+    {
+        TMPro_EventManager.TEXT_CHANGED_EVENT.Remove(RegenerateSizesIfNecessary);
+    }
+
     /// <summary>
     /// The text becomes both a reference and a follower.
     /// </summary>
