@@ -24,6 +24,8 @@ public class TextChanger : MonoBehaviour
 
     private TMP_Text _currentText;
     private TMP_FontAsset _startingFont;
+    private TMP_FontAsset _appliedDyslexiaFont;
+    private bool _isDyslexiaFontApplied;
     private float _startingFontSize = 24f;
 
     private Localize _linkedLocalize;
@@ -68,12 +70,21 @@ public class TextChanger : MonoBehaviour
     {
         if (_shouldChangeFont && value)
         {
+            // A font set by localisation since the last swap becomes the font to restore.
+            if (!_isDyslexiaFontApplied || _currentText.font != _appliedDyslexiaFont)
+            {
+                _startingFont = _currentText.font;
+            }
+
             // If the language has no dyslexia font, this sets the font to null.
-            _currentText.font = _accessabilityFonts.GetDyslexiaFont();
+            _appliedDyslexiaFont = _accessabilityFonts.GetDyslexiaFont();
+            _currentText.font = _appliedDyslexiaFont;
+            _isDyslexiaFontApplied = true;
         }
-        else
+        else if (_shouldChangeFont && _isDyslexiaFontApplied)
         {
             _currentText.font = _startingFont;
+            _isDyslexiaFontApplied = false;
         }
     }
 
