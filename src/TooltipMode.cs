@@ -21,6 +21,7 @@ public class TooltipMode : MonoBehaviour
     [SerializeField] private string _frontSentSortingLayer = "MiniGameOverlay";
     [SerializeField] private GameObject _blackoutCanvas;
     List<GameObject> _toolTips = new List<GameObject>();
+    HashSet<Canvas> _addedCanvases = new HashSet<Canvas>();
     int _currentIndex = 0;
 
     private void Awake()
@@ -110,6 +111,7 @@ public class TooltipMode : MonoBehaviour
             // A Canvas is added when missing so the tooltip can override sorting. Hiding destroys
             // it again.
             canvas = tooltipObject.AddComponent<Canvas>();
+            _addedCanvases.Add(canvas);
         }
         SendCanvasToFront(canvas);
         
@@ -126,10 +128,10 @@ public class TooltipMode : MonoBehaviour
 
     private void HideToolTip(GameObject tooltipObject)
     {
-        if (tooltipObject.TryGetComponent<Canvas>(out var canvas))
+        if (tooltipObject.TryGetComponent<Canvas>(out var canvas) && _addedCanvases.Remove(canvas))
         {
-            // Destroy is deferred to the end of the frame.
-            Destroy(canvas);
+            // Removed at once, so a Show in the same frame adds a fresh Canvas.
+            DestroyImmediate(canvas);
         }
 
         if (tooltipObject.TryGetComponent<UIElementShowTooltip>(out var uiTooltip))

@@ -62,6 +62,12 @@ namespace UnityEngine
             EngineLoop.QueueDestroy(obj, t);
         }
 
+        /// <summary>Destroys at once, not at the end of the frame.</summary>
+        public static void DestroyImmediate(Object obj)
+        {
+            if (IsAlive(obj) && !(obj is Transform)) EngineLoop.DestroyNow(obj);
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
