@@ -35,12 +35,19 @@ public class TutorialSelectableHighlight : MonoBehaviour
     {
         // The selectable sets its default material later, so the original is captured once it
         // appears.
-        yield return new WaitUntil(() => _selectableToHighlight.DefaultMaterial != null);
+        yield return new WaitUntil(() => _selectableToHighlight.DefaultMaterial != null
+            && _selectableToHighlight.DefaultMaterial != _highlightMaterial);
         _baseMaterial = _selectableToHighlight.DefaultMaterial;
     }
 
     private void ActivateHighlight()
     {
+        // The base is taken here too, in case the section opens before the coroutine captured it.
+        if (_baseMaterial == null && _selectableToHighlight.DefaultMaterial != _highlightMaterial)
+        {
+            _baseMaterial = _selectableToHighlight.DefaultMaterial;
+        }
+
         _selectableToHighlight.DefaultMaterial = _highlightMaterial;
 
         if (_selectableToHighlight.TryGetComponent(out SpriteRenderer sprite))
@@ -57,8 +64,11 @@ public class TutorialSelectableHighlight : MonoBehaviour
 
     private void DisableHighlight()
     {
-        // If the section is left before the base material was captured, this sets null.
-        _selectableToHighlight.DefaultMaterial = _baseMaterial;
+        // Before any base is captured there is nothing to restore.
+        if (_baseMaterial != null)
+        {
+            _selectableToHighlight.DefaultMaterial = _baseMaterial;
+        }
 
         if (_selectableToHighlight.TryGetComponent(out SpriteRenderer sprite))
         {
