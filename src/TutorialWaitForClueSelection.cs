@@ -60,8 +60,8 @@ public class TutorialWaitForClueSelection : MonoBehaviour
         _linkedSection.OnSectionEntered -= EnableRaycastAndStartListening;
         _linkedSection.OnSectionLeft -= SendObjectsBackAndUnsubscribe;
 
-        // LinkCreatePopUp subscribes this static event and nothing else removes it, so it stays
-        // set until destroy.
+        // LinkCreatePopUp subscribes this static event; it is also removed here in case the object
+        // goes away before the step ends.
         UIPopUpWindow.OnPopUpButtonsCreated -= MakeConfirmButtonFront;
 
         if (_notebookClues != null)
@@ -169,8 +169,8 @@ public class TutorialWaitForClueSelection : MonoBehaviour
         if (_cluePopulator.TryGetComponent(out ClueUISelection clueUISelection))
         {
             _giveClueButton = clueUISelection.ClueToolTip.GiveClueButton;
-            // Each press adds another subscription, so repeated presses can call LinkCreatePopUp
-            // more than once.
+            // Removed first, so repeated presses keep a single subscription.
+            _giveClueButton.GetComponent<UIButton>().OnPressed -= LinkCreatePopUp;
             _giveClueButton.GetComponent<UIButton>().OnPressed += LinkCreatePopUp;
             MakeGameObjectFront(_giveClueButton.gameObject);
 
@@ -220,8 +220,8 @@ public class TutorialWaitForClueSelection : MonoBehaviour
 
     private void GaveClue(Clue givenClue)
     {
-        // Only the main clue ends the step; giving the fallback clue does not.
-        if (givenClue.Id == _clueIDToUse)
+        // Either the main clue or the fallback clue ends the step.
+        if (givenClue.Id == _clueIDToUse || givenClue.Id == _fallbackClueID)
         {
             SendObjectsBackAndUnsubscribe();
             _linkedSection.WantToLeave();
@@ -292,10 +292,18 @@ public class TutorialWaitForClueSelection : MonoBehaviour
             return;
         }
 
+        UIPopUpWindow.OnPopUpButtonsCreated -= MakeConfirmButtonFront;
+
+        if (_clueUiSelection)
+        {
+            _clueUiSelection.OnInputOverridePressed -= ShowClueInfo;
+        }
+
         // Unsubscribe and remove this canvas and raycast
         if (_linkedButton)
         {
             CleanGameObjectFront(_linkedButton.gameObject);
+            _linkedButton.OnPressed -= ShowClueInfo;
             // Depends on _notebookClues having been found; when the populator has no NotebookClues
             // it is still null here.
             _notebookClues.OnClueGiven -= GaveClue;
@@ -304,6 +312,7 @@ public class TutorialWaitForClueSelection : MonoBehaviour
         if (_giveClueButton)
         {
             CleanGameObjectFront(_giveClueButton.gameObject);
+            _giveClueButton.GetComponent<UIButton>().OnPressed -= LinkCreatePopUp;
         }
 
         if (_confirmButton)
@@ -318,6 +327,7 @@ public class TutorialWaitForClueSelection : MonoBehaviour
     /// <param name="button"></param>
     private void LinkCreatePopUp(UIButton button)
     {
+        UIPopUpWindow.OnPopUpButtonsCreated -= MakeConfirmButtonFront;
         UIPopUpWindow.OnPopUpButtonsCreated += MakeConfirmButtonFront;
     }
 
