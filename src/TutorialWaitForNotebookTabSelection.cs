@@ -68,6 +68,13 @@ public class TutorialWaitForNotebookTabSelection : MonoBehaviour
             return;
         }
 
+        // Listen for tab changes, once only, each time the section is entered
+        if (_notebook != null)
+        {
+            _notebook.OnActiveTabChange -= ChangedTab;
+            _notebook.OnActiveTabChange += ChangedTab;
+        }
+
         // Enable the raycaster on the tab button so it can be clicked
         GameObject tabButton = _linkedButton.gameObject;
 
