@@ -57,8 +57,8 @@ public class TutorialWaitForSceneObjectPress : MonoBehaviour
 
     private void StopListening()
     {
-        // Mirrors the StartListening guard; with no selectable linked there is nothing to remove.
-        if (_linkedSection.CanGoPast() || _selectableToAwait == null)
+        // With no selectable linked there is nothing to remove.
+        if (_selectableToAwait == null)
         {
             return;
         }
