@@ -15,6 +15,8 @@ public class TutorialWaitForTopBarUIButtonPress : MonoBehaviour
     [SerializeField]
     private TutorialSection _linkedSection;
 
+    private GraphicRaycaster _addedRaycaster;
+
     private void Awake()
     {
         _linkedSection.OnSectionEntered += EnableRaycastAndStartListening;
@@ -69,11 +71,11 @@ public class TutorialWaitForTopBarUIButtonPress : MonoBehaviour
         if (active)
         {
             // A raycaster is added only if missing, so the button can receive clicks during this
-            // step; leaving destroys whatever raycaster is on the object, including one that was
-            // already there.
+            // step; leaving destroys only the raycaster added here, keeping one that was already
+            // there.
             if (!objectToEnable.TryGetComponent<GraphicRaycaster>(out GraphicRaycaster raycaster))
             {
-                objectToEnable.AddComponent<GraphicRaycaster>();
+                _addedRaycaster = objectToEnable.AddComponent<GraphicRaycaster>();
             }
 
             if (!objectToEnable.TryGetComponent(out Button button))
@@ -89,9 +91,10 @@ public class TutorialWaitForTopBarUIButtonPress : MonoBehaviour
 
         // Destroy is deferred to the end of the frame, so the raycaster still exists for the rest
         // of this frame.
-        if (objectToEnable.TryGetComponent<GraphicRaycaster>(out GraphicRaycaster removalRaycaster))
+        if (_addedRaycaster != null)
         {
-            Destroy(removalRaycaster);
+            Destroy(_addedRaycaster);
+            _addedRaycaster = null;
         }
 
         if (!objectToEnable.TryGetComponent(out Button otherButton))
