@@ -34,6 +34,14 @@ public class TweenMove : MonoBehaviour
         }
     }
 
+    private void Awake()
+    {
+        if (_moveTransform != null)
+        {
+            SetTarget(_moveTransform);
+        }
+    }
+
     public void SetDuration(float duration)
     {
         _movementDuration = duration;
@@ -55,6 +63,7 @@ public class TweenMove : MonoBehaviour
         {
             SetTarget(transform);
         }
+        _movementTween?.Kill();
         if (_local)
         {
             _movementTween = _moveTransform.DOLocalMove(_targetPosition.localPosition, _movementDuration);
@@ -66,7 +75,8 @@ public class TweenMove : MonoBehaviour
         _movementTween.OnComplete(ThrowEventOnMovementComplete);
         // A tween that is replaced or stopped before finishing raises the cancelled event instead
         // of the complete event.
-        _movementTween.OnKill(ThrowEventOnMovementKill);
+        Tweener tween = _movementTween;
+        _movementTween.OnKill(() => { if (_movementTween == tween) ThrowEventOnMovementKill(); });
         _movementTween.Play();
     }
 
@@ -75,6 +85,7 @@ public class TweenMove : MonoBehaviour
     /// </summary>
     public void Return()
     {
+        _movementTween?.Kill();
         if (_local)
         {
             _movementTween = _moveTransform.DOLocalMove(_startPosition, _movementDuration);
@@ -84,7 +95,8 @@ public class TweenMove : MonoBehaviour
             _movementTween = _moveTransform.DOMove(_startPosition, _movementDuration);
         }
         _movementTween.OnComplete(ThrowEventOnMovementComplete);
-        _movementTween.OnKill(ThrowEventOnMovementKill);
+        Tweener tween = _movementTween;
+        _movementTween.OnKill(() => { if (_movementTween == tween) ThrowEventOnMovementKill(); });
         _movementTween.Play();
     }
 
