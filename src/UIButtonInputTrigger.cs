@@ -104,6 +104,7 @@ public class UIButtonInputTrigger : MonoBehaviour
 
     private void EnableInputListener()
     {
+        _inputTriggerAction.performed -= TriggerButton;
         _inputTriggerAction.performed += TriggerButton;
         _inputTriggerAction.Enable();
         OnActivityChanged?.Invoke(true);
