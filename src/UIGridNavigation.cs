@@ -36,9 +36,9 @@ public class UIGridNavigation : MonoBehaviour
 
             if (firstAttachedEntry.Attached == true)
             {
-                // Clearing the flag lets the next grid update select again after the slot-0
+                // Setting the flag stops the next grid update from selecting again after the slot-0
                 // attachment is selected here.
-                _selectedFirst = false;
+                _selectedFirst = true;
                 EventSystem.current.SetSelectedGameObject(firstAttachedEntry.Attachment.gameObject);
             }
         }
