@@ -23,6 +23,8 @@ public class UINotification : MonoBehaviour
     [SerializeField] private Localize _localizedText;
     [SerializeField] private Image _image;
 
+    private AsyncOperationHandle<GameObject> _assetHandle;
+
     //Static
     private static Queue<NotificationEntry> _notificationQueue = new Queue<NotificationEntry>();
     private static bool _notificationOpen = false;
@@ -42,6 +44,11 @@ public class UINotification : MonoBehaviour
     private void OnDestroy()
     {
         _notificationOpen = false;
+
+        if (_assetHandle.IsValid())
+        {
+            Addressables.Release(_assetHandle);
+        }
     }
 
 
@@ -81,9 +88,15 @@ public class UINotification : MonoBehaviour
             // Waits until the load finishes before instantiating.
             yield return entry.Handle;
 
-            InstantiateNotification(entry);
-
-            Addressables.Release(entry.Handle);
+            if (entry.Handle.Status == AsyncOperationStatus.Succeeded && entry.Handle.Result != null)
+            {
+                InstantiateNotification(entry);
+            }
+            else
+            {
+                Log.PostError("UINotification > the notification prefab could not be loaded");
+                Addressables.Release(entry.Handle);
+            }
         }
 
         _openCoroutine = null;
@@ -106,6 +119,7 @@ public class UINotification : MonoBehaviour
             var note = new_note.GetComponent<UINotification>();
             if (note != null)
             {
+                note._assetHandle = entry.Handle;
                 note._localizedText.SetTerm(entry.LocText.mTerm);
                 
                 // A null icon keeps the prefab's own sprite.
@@ -119,11 +133,13 @@ public class UINotification : MonoBehaviour
                 Log.PostWarning("UINotification > Attempted to instantiate a prefab without UINotification " +
                     "script! destroying it.");
                 GameObject.Destroy(new_note);
+                Addressables.Release(entry.Handle);
             }
         }
         else
         {
             Log.PostError("no notification canvas could be found, the notification was not instantiated");
+            Addressables.Release(entry.Handle);
         }
     }
 
