@@ -19,6 +19,7 @@ public class UIPulseColour : MonoBehaviour
     [SerializeField] private float _pulseInterruptEaseOutTime = 0.5f;
 
     private Coroutine _runningPulseRoutine = null;
+    private int _easeOutGeneration = 0;
     private List<Color> _originalColours = new List<Color>();
 
     private void Awake()
@@ -52,6 +53,7 @@ public class UIPulseColour : MonoBehaviour
         StopCoroutine(_runningPulseRoutine);
         // Eases out from the pulse colour, not from the current colour, so stopping mid-pulse can
         // jump first.
+        ++_easeOutGeneration;
         _runningPulseRoutine = CoroutineAssistant.AssistCoroutine(EaseOutRoutine());
     }
 
@@ -63,6 +65,7 @@ public class UIPulseColour : MonoBehaviour
         }
 
         StopCoroutine(_runningPulseRoutine);
+        ++_easeOutGeneration;
         _runningPulseRoutine = null;
 
         for (int i = 0; i < _imagesToPulse.Count; ++i)
@@ -115,6 +118,7 @@ public class UIPulseColour : MonoBehaviour
     private System.Collections.IEnumerator EaseOutRoutine()
     {
         // glow down
+        int generation = _easeOutGeneration;
         float elapsed = Time.deltaTime;
         while (elapsed <= _pulseInterruptEaseOutTime)
         {
@@ -124,6 +128,10 @@ public class UIPulseColour : MonoBehaviour
             }
 
             yield return null;
+            if (generation != _easeOutGeneration)
+            {
+                yield break;
+            }
             elapsed += Time.deltaTime;
         }
 
