@@ -35,7 +35,7 @@ public class UIPushable : MonoBehaviour
             _targetPosition = _startPosition;
         }
 
-        _targetPosition = _startPosition + direction;
+        _targetPosition += direction;
 
         if (addFullDuration)
         {
