@@ -42,8 +42,8 @@ public class UIRewardSpawner : MonoBehaviour
     private List<UIPushable>            _currentlyActiveRewards = new List<UIPushable>();
 
     /// <summary>
-    /// This is shared by all pop-ups and is reset on every unlock. A notebook clue's profile link
-    /// therefore belongs to the most recent unlock, not to the pop-up that was clicked.
+    /// This is set when a notebook pop-up is clicked, so the profile link belongs to the pop-up
+    /// that was clicked.
     /// </summary>
     private int _customerClueID = -1;
     private void Start()
@@ -59,7 +59,6 @@ public class UIRewardSpawner : MonoBehaviour
 
     private void OnClueUnlocked(Clue clue)
     {
-        _customerClueID = -1;
 
         // Clue types other than Case and Notebook get no pop-up.
         switch (clue.Type)
@@ -71,8 +70,8 @@ public class UIRewardSpawner : MonoBehaviour
             }
             case EClueType.Notebook:
             {
-                SpawnClueReward(clue, OnSoftClueClicked);
-                _customerClueID = clue.LinkedCustomerId;
+                int customerId = clue.LinkedCustomerId;
+                SpawnClueReward(clue, () => { _customerClueID = customerId; OnSoftClueClicked(); });
                 break;
             }
         }
