@@ -21,6 +21,7 @@ public class UISpawnEffect : MonoBehaviour
     private UnityEvent<GameObject>          _onObjectSpawned;
 
     private Coroutine       _ongoingSpawnRoutine;
+    private AsyncOperationHandle<GameObject> _pendingInstantiate;
     RectTransform           _rectTransform;
     GameObject              _spawnedEffect;
     Camera                  _mainCamera;
@@ -40,6 +41,16 @@ public class UISpawnEffect : MonoBehaviour
         {
             StopCoroutine(_ongoingSpawnRoutine);
             _ongoingSpawnRoutine = null;
+
+            // The instantiation keeps running after the coroutine stops; release its instance once done.
+            if (_pendingInstantiate.IsValid())
+            {
+                _pendingInstantiate.Completed += op =>
+                {
+                    if (op.Status == AsyncOperationStatus.Succeeded && op.Result != null)
+                        Addressables.Release(op.Result);
+                };
+            }
         }
 
         if (_spawnedEffect != null)
@@ -98,6 +109,7 @@ public class UISpawnEffect : MonoBehaviour
     {
         // With a null parent, the effect lives outside the canvas hierarchy.
         AsyncOperationHandle<GameObject> instantiateOperation = _effectToSpawn.InstantiateAsync(null, false);
+        _pendingInstantiate = instantiateOperation;
         yield return instantiateOperation;
 
         _spawnedEffect = instantiateOperation.Result;
