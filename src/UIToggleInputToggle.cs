@@ -81,6 +81,7 @@ public class UIToggleInputToggle : MonoBehaviour
 
     private void EnableInputListener()
     {
+        _inputTriggerAction.performed -= TriggerButton;
         _inputTriggerAction.performed += TriggerButton;
         OnActivityChanged?.Invoke(true);
     }
