@@ -71,6 +71,12 @@ public class UIWindowStack: MonoBehaviour
 		yield return windowOp;
 		
 		var window = windowOp.Result;
+		if (window == null)
+		{
+			Log.PostWarning("The window could not be instantiated, aborting");
+			_modifyingStack = false;
+			yield break;
+		}
 		UIWindow windowComp = window.GetComponent<UIWindow>();
 		if (windowComp != null)
 		{

@@ -84,6 +84,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWindowThatFailsToInstantiateDoesNotBlockTheNextOpen()
+        {
+            UIWindowStack stack = MainCanvas();
+            UIWindow.Open(new AssetReferenceT<GameObject>(AssetRegistry.NewGuid()));
+            EngineLoop.RunFrames(10);
+            UIWindow.Open(Prefab(new GameObject("Menu", typeof(UIWindow))));
+            Assert.True(EngineLoop.RunUntil(() => stack.TopWindow != null && !stack.HasOperation(), 60));
+        }
+
+        [Fact]
         public void OpenCloseButtonClosesItsWindowOnlyWhenOnTopAndABusyStackDropsRequests()
         {
             UIWindowStack stack = MainCanvas();
