@@ -59,7 +59,8 @@ public class VirtualMouseEventSystem : MonoBehaviour
                 Disable();
                 break;
             case EDeviceType.Gamepad:
-                Enable();
+                if (_amountOfWindowsOpen <= 0)
+                    Enable();
                 break;
             case EDeviceType.Touch:
                 break;
