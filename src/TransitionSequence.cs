@@ -38,8 +38,8 @@ public class TransitionSequence : MonoBehaviour
     public virtual bool StartSequence()
     {
         // Returns false while a sequence is still running, which callers use as a guard against
-        // starting twice.
-        if (_sequence != null)
+        // starting twice; a sequence killed before it completed no longer blocks.
+        if (_sequence != null && _sequence.IsActive())
         {
             return false;
         }
