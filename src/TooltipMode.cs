@@ -31,6 +31,14 @@ public class TooltipMode : MonoBehaviour
         _startTooltipModeInput.action.Enable();
     }
 
+    private void OnDestroy()
+    {
+        _startTooltipModeInput.action.performed -= StartTooltipMode;
+        _exitTooltipModeInput.action.performed -= LeaveTooltipMode;
+        _prevTooltipModeInput.action.performed -= PrevTooltip;
+        _nextTooltipModeInput.action.performed -= NextToolTip;
+    }
+
     private void StartTooltipMode(InputAction.CallbackContext obj)
     {
         _toolTips.Clear();
