@@ -76,6 +76,12 @@ public class ClueCombination : MonoBehaviour
 		AsyncOperationHandle<GameObject> popupLoadOp = Addressables.InstantiateAsync(_clueCombinationPopup.RuntimeKey, _popupParent, false, true);
 		yield return popupLoadOp;
 
+		if (popupLoadOp.Result == null)
+		{
+			_selectableInputOverrider.CanUseSelectableInput = true;
+			yield break;
+		}
+
 		// The popup prefab must carry both ClueUI and CombineCluesSequence.
 		SetupPopup(popupLoadOp.Result, unlockedClue);
 	}
