@@ -18,6 +18,8 @@ public class TutorialWaitForDialogueUIButtonPress : MonoBehaviour
 
     #endregion
 
+    private GraphicRaycaster _addedRaycaster;
+
     #region -MonoBehaviour Methods-
 
     private void Awake()
@@ -92,7 +94,7 @@ public class TutorialWaitForDialogueUIButtonPress : MonoBehaviour
             if (!targetObject.TryGetComponent<GraphicRaycaster>(out GraphicRaycaster graphicRaycaster))
             {
                 // No Canvas is added here, so the button is not sent to the front.
-                targetObject.AddComponent<GraphicRaycaster>();
+                _addedRaycaster = targetObject.AddComponent<GraphicRaycaster>();
             }
 
             // Subscribe to the button
@@ -108,10 +110,11 @@ public class TutorialWaitForDialogueUIButtonPress : MonoBehaviour
         }
         else
         {
-            // Disable the raycaster
-            if (targetObject.TryGetComponent(out GraphicRaycaster graphicRaycaster))
+            // Only the raycaster added here is removed; one that was already there stays.
+            if (_addedRaycaster != null)
             {
-                Destroy(graphicRaycaster);
+                Destroy(_addedRaycaster);
+                _addedRaycaster = null;
             }
 
             // Unsubscribe to the button
