@@ -22,6 +22,8 @@ public class TutorialWaitForNotebookTabSelection : MonoBehaviour
 
     // Our tab button
     private UIButton _linkedButton = null;
+    private Canvas _addedCanvas = null;
+    private GraphicRaycaster _addedRaycaster = null;
 
     // Don't know why this is limited to only be on the notebook, but it is a component on it
     private Notebook _notebook = null;
@@ -85,6 +87,7 @@ public class TutorialWaitForNotebookTabSelection : MonoBehaviour
         if (!tabButton.TryGetComponent<Canvas>(out Canvas clueCanvas))
         {
             clueCanvas = tabButton.AddComponent<Canvas>();
+            _addedCanvas = clueCanvas;
         }
 
         _linkedSection.SendCanvasToFront(clueCanvas);
@@ -92,7 +95,7 @@ public class TutorialWaitForNotebookTabSelection : MonoBehaviour
         // Enable it's raycast
         if (!tabButton.TryGetComponent<GraphicRaycaster>(out GraphicRaycaster graphicRaycaster))
         {
-            tabButton.AddComponent<GraphicRaycaster>();
+            _addedRaycaster = tabButton.AddComponent<GraphicRaycaster>();
         }
     }
 
@@ -167,16 +170,17 @@ public class TutorialWaitForNotebookTabSelection : MonoBehaviour
         {
             GameObject tabButton = _linkedButton.gameObject;
 
-            // Disable the raycaster
-            if (tabButton.TryGetComponent(out GraphicRaycaster graphicRaycaster))
+            // Only the raycaster and canvas added here are removed; ones already there stay.
+            if (_addedRaycaster != null)
             {
-                Destroy(graphicRaycaster);
+                Destroy(_addedRaycaster);
+                _addedRaycaster = null;
             }
 
-            // Disable the canvas
-            if (tabButton.TryGetComponent(out Canvas clueCanvas))
+            if (_addedCanvas != null)
             {
-                Destroy(clueCanvas);
+                Destroy(_addedCanvas);
+                _addedCanvas = null;
             }
         }
 
