@@ -22,6 +22,8 @@ public class TutorialWaitForNotebookTabClick : MonoBehaviour
 
     // Our tab button
     private UIButton _linkedButton = null;
+    private Canvas _addedCanvas = null;
+    private GraphicRaycaster _addedRaycaster = null;
 
     #endregion
 
@@ -77,6 +79,7 @@ public class TutorialWaitForNotebookTabClick : MonoBehaviour
         if (!tabButton.TryGetComponent<Canvas>(out Canvas clueCanvas))
         {
             clueCanvas = tabButton.AddComponent<Canvas>();
+            _addedCanvas = clueCanvas;
         }
 
         _linkedSection.SendCanvasToFront(clueCanvas);
@@ -84,7 +87,7 @@ public class TutorialWaitForNotebookTabClick : MonoBehaviour
         // Enable it's raycast
         if (!tabButton.TryGetComponent<GraphicRaycaster>(out GraphicRaycaster graphicRaycaster))
         {
-            tabButton.AddComponent<GraphicRaycaster>();
+            _addedRaycaster = tabButton.AddComponent<GraphicRaycaster>();
         }
     }
 
@@ -149,16 +152,17 @@ public class TutorialWaitForNotebookTabClick : MonoBehaviour
         {
             GameObject tabButton = _linkedButton.gameObject;
 
-            // Disable the raycaster
-            if (tabButton.TryGetComponent(out GraphicRaycaster graphicRaycaster))
+            // Only the raycaster and canvas added here are removed; ones already there stay.
+            if (_addedRaycaster != null)
             {
-                Destroy(graphicRaycaster);
+                Destroy(_addedRaycaster);
+                _addedRaycaster = null;
             }
 
-            // Disable the canvas
-            if (tabButton.TryGetComponent(out Canvas clueCanvas))
+            if (_addedCanvas != null)
             {
-                Destroy(clueCanvas);
+                Destroy(_addedCanvas);
+                _addedCanvas = null;
             }
 
             // Removing the listener is needed because each entry adds ClickedButton again.
