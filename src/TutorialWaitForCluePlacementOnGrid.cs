@@ -110,21 +110,19 @@ public class TutorialWaitForCluePlacementOnGrid : MonoBehaviour
             // Add the canvas
             if (!clueToPlace.TryGetComponent<Canvas>(out Canvas clueCanvas))
             {
-                // A Canvas added here is destroyed again on leave, together with one that was
-                // already there.
+                // Only a Canvas added here is destroyed again on leave.
                 clueCanvas = clueToPlace.AddComponent<Canvas>();
+                _clueCanvases.Add(clueCanvas);
             }
 
             // Add the raycaster
             if (!clueToPlace.TryGetComponent<GraphicRaycaster>(out GraphicRaycaster graphicRaycaster))
             {
                 graphicRaycaster = clueToPlace.AddComponent<GraphicRaycaster>();
+                _clueRaycasters.Add(graphicRaycaster);
             }
 
-            // Both lists are filled in step, so cleanup removes exactly what this pass touched.
-            _clueCanvases.Add(clueCanvas);
             _linkedSection.SendCanvasToFront(clueCanvas);
-            _clueRaycasters.Add(graphicRaycaster);
         }
 
         // Listen to the clue sibling place event
