@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Issues 26 and 27, the dialogue's side: the functions DialogueLuaFunctions and
+    /// The dialogue's side of Lua: the functions DialogueLuaFunctions and
     /// DialogueSaveLuaMethods register with Lua, called from Bob's conversation in the bar.
     /// </summary>
     public class DialogueLuaTests : EngineTest
