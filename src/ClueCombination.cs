@@ -42,6 +42,11 @@ public class ClueCombination : MonoBehaviour
 		_unlockedClues.OnClueUnlocked += OpenPopup;
 	}
 
+	private void OnDestroy()
+	{
+		_unlockedClues.OnClueUnlocked -= OpenPopup;
+	}
+
 	/// <summary>
 	/// The back button stays hidden until CompleteClueUnlock, so the player can't leave during the
 	/// popup.
@@ -70,6 +75,12 @@ public class ClueCombination : MonoBehaviour
 		// trackHandle lets the instance be released through Addressables.
 		AsyncOperationHandle<GameObject> popupLoadOp = Addressables.InstantiateAsync(_clueCombinationPopup.RuntimeKey, _popupParent, false, true);
 		yield return popupLoadOp;
+
+		if (popupLoadOp.Result == null)
+		{
+			_selectableInputOverrider.CanUseSelectableInput = true;
+			yield break;
+		}
 
 		// The popup prefab must carry both ClueUI and CombineCluesSequence.
 		SetupPopup(popupLoadOp.Result, unlockedClue);

@@ -22,6 +22,8 @@ public class TutorialWaitForNotebookTabSelection : MonoBehaviour
 
     // Our tab button
     private UIButton _linkedButton = null;
+    private Canvas _addedCanvas = null;
+    private GraphicRaycaster _addedRaycaster = null;
 
     // Don't know why this is limited to only be on the notebook, but it is a component on it
     private Notebook _notebook = null;
@@ -68,6 +70,13 @@ public class TutorialWaitForNotebookTabSelection : MonoBehaviour
             return;
         }
 
+        // Listen for tab changes, once only, each time the section is entered
+        if (_notebook != null)
+        {
+            _notebook.OnActiveTabChange -= ChangedTab;
+            _notebook.OnActiveTabChange += ChangedTab;
+        }
+
         // Enable the raycaster on the tab button so it can be clicked
         GameObject tabButton = _linkedButton.gameObject;
 
@@ -78,6 +87,7 @@ public class TutorialWaitForNotebookTabSelection : MonoBehaviour
         if (!tabButton.TryGetComponent<Canvas>(out Canvas clueCanvas))
         {
             clueCanvas = tabButton.AddComponent<Canvas>();
+            _addedCanvas = clueCanvas;
         }
 
         _linkedSection.SendCanvasToFront(clueCanvas);
@@ -85,7 +95,7 @@ public class TutorialWaitForNotebookTabSelection : MonoBehaviour
         // Enable it's raycast
         if (!tabButton.TryGetComponent<GraphicRaycaster>(out GraphicRaycaster graphicRaycaster))
         {
-            tabButton.AddComponent<GraphicRaycaster>();
+            _addedRaycaster = tabButton.AddComponent<GraphicRaycaster>();
         }
     }
 
@@ -160,16 +170,17 @@ public class TutorialWaitForNotebookTabSelection : MonoBehaviour
         {
             GameObject tabButton = _linkedButton.gameObject;
 
-            // Disable the raycaster
-            if (tabButton.TryGetComponent(out GraphicRaycaster graphicRaycaster))
+            // Only the raycaster and canvas added here are removed; ones already there stay.
+            if (_addedRaycaster != null)
             {
-                Destroy(graphicRaycaster);
+                Destroy(_addedRaycaster);
+                _addedRaycaster = null;
             }
 
-            // Disable the canvas
-            if (tabButton.TryGetComponent(out Canvas clueCanvas))
+            if (_addedCanvas != null)
             {
-                Destroy(clueCanvas);
+                Destroy(_addedCanvas);
+                _addedCanvas = null;
             }
         }
 

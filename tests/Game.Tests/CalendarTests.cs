@@ -114,6 +114,7 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             Assert.Null(scene.Seats[1].LinkedCustomer);
             Assert.DoesNotContain("\"EventCustomers\":[4]", scene.Saver.RecordData());
             Assert.Empty(scene.Saver.AllCalendarData.Calendars[0].Days[1].Customers);
+            Assert.Empty(scene.Saver.AllCalendarData.Calendars[0].Days[2].Customers);
             scene.RingBell();
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
             scene.Load();
@@ -137,6 +138,8 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             Assert.Null(scene.ShownLine);
 
             scene.RingBell();
+            var bell = scene.Bell.GetComponent<GameObjectSelectable>();
+            Assert.False(Inspector.Get<bool>(bell, "_isOccupied"));
             Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
 
             Assert.Equal("Closing time, bartender.", scene.ShownLine);
@@ -145,6 +148,8 @@ Assert.True(EngineLoop.RunUntil(() => scene.ShownLine != null, 600));
             Assert.Equal(SceneLoader.DIALOGUESCENE_NAME, EngineLoop.ActiveSceneName);
 
             DialogueManager.standardDialogueUI.OnContinue();
+            Assert.True(EngineLoop.RunUntil(() => Inspector.Get<bool>(bell, "_isOccupied") || EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
+            Assert.False(Inspector.Get<bool>(bell, "_isOccupied"));
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveSceneName == SceneLoader.HOMESCENE_NAME, 600));
         }
 

@@ -133,6 +133,8 @@ namespace Game.Tests
             Assert.False(DialogueManager.isConversationActive);
             Assert.Equal(solved, scene.CaseEndPage.transform.Find("_guiltyObject").gameObject.activeSelf);
             Assert.Equal(!solved, scene.CaseEndPage.transform.Find("_unsolvedObject").gameObject.activeSelf);
+            Assert.Equal(solved, Page("_solvedTextObject").activeSelf);
+            Assert.Equal(!solved, Page("_unsolvedTextObject").activeSelf);
             Assert.Equal(solved ? "Headline/BobCaught" : "Headline/KillerWalksFree", Inspector.Get<I2.Loc.Localize>(scene.Headlines, "_headline").mTerm);
             Assert.Equal(new[] { "Case0Title", "WhoKilledAnn" }, new[] { "_title", "_suspectQuestion" }.Select(Term));
             Assert.Equal(solved, scene.Tracker.TrackedStatistics.SuccessfulCases.Contains(0));
@@ -184,6 +186,17 @@ namespace Game.Tests
                 .Select(field => Inspector.Get<I2.Loc.Localize>(scene.Headlines, field).mTerm));
             EngineLoop.RunSeconds(3);
             Assert.False(scene.CutsceneCamera.transform.parent.Find("Fade").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void AnEndingWhoseClipFailsToLoadStillLeadsToTheCaseEndPage()
+        {
+            DayScene scene = Case(2, 1, "Variable[\"BobConfessed\"] = true; ");
+            scene.AddEnding("Missing", new EndingCutsceneData.FlagGate { FlagToCheckAgainst = "BobConfessed" });
+            Inspector.Set(scene.Endings[0], "_cutscene", new UnityEngine.AddressableAssets.AssetReferenceT<VideoClip>(Stubs.Addressables.AssetRegistry.NewGuid()));
+            Accuse(scene);
+
+            Assert.True(EngineLoop.RunUntil(() => scene.CaseEndPage != null && scene.CaseEndPage.activeSelf && !LoadingScreen.IsOpen, 600));
         }
     }
 }

@@ -65,6 +65,21 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void AfterTheTweensAreKilledMidWalkTheCustomerCanBeSpokenToAgain()
+        {
+            BarScene bar = BarWithBob(out _);
+            bar.Talk(bar.Seats[0]);
+            DG.Tweening.DOTween.KillAll(false);
+            Assert.True(EngineLoop.RunUntil(() => bar.SubtitleText == "Hello there.", 600));
+            bar.Continue();
+            bar.Choose("Goodbye");
+            EngineLoop.RunSeconds(3f);
+
+            bar.Talk(bar.Seats[0]);
+            Assert.True(EngineLoop.RunUntil(() => DialogueManager.isConversationActive, 600));
+        }
+
+        [Fact]
         public void ChoosingAResponseSpendsAnActionAndMarksTheChoiceVisitedWhenTheMenuComesBack()
         {
             BarScene bar = BarWithBob(out Customer bob);
@@ -199,6 +214,19 @@ namespace Game.Tests
             bar.Continue();
             Assert.False(DialogueManager.isConversationActive);
             Assert.True(EngineLoop.RunUntil(() => !background.activeSelf, 600));
+            Assert.False(bar.Selector.CheckLock(null));
+
+            // The computer-day event fires again (the next day): one interaction still runs one conversation.
+            bar.CalendarSaver.AllCalendarData.InitializeCurrentDay();
+            int starts = 0;
+            DialogueManager.instance.conversationStarted += t => starts++;
+            bar.Selector.SetSelected(computer.GetComponent<GameObjectSelectable>());
+            InputSimulator.Perform(bar.Interact);
+            Assert.True(EngineLoop.RunUntil(() => background.activeSelf, 600));
+            EngineLoop.RunSeconds(1f);
+            bar.Continue();
+            Assert.True(EngineLoop.RunUntil(() => !background.activeSelf, 600));
+            Assert.Equal(1, starts);
             Assert.False(bar.Selector.CheckLock(null));
         }
 

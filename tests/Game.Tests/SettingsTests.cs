@@ -204,6 +204,18 @@ namespace Game.Tests
             Restart();
             Assert.Equal((1280, 720, FullScreenMode.FullScreenWindow), (Screen.width, Screen.height, Screen.fullScreenMode));
         }
+
+        [Fact]
+        public void ChoosingAWindowModeWithNoSavedResolutionKeepsTheCurrentResolution()
+        {
+            Boot();
+            UISettingDropdown mode = Dropdown(EDropdownOptions.WindowMode, 1, Enum.GetNames(typeof(FullScreenMode)));
+            EngineLoop.RunFrame();
+
+            Choose(mode, "Windowed");
+
+            Assert.Equal((1920, 1080, FullScreenMode.Windowed), (Screen.width, Screen.height, Screen.fullScreenMode));
+        }
     
         [Fact]
         public void ResetPutsEachSettingBackToItsDefaultAndAppliesIt()
@@ -325,6 +337,21 @@ namespace Game.Tests
             EngineLoop.RunSeconds(1.5f);
             Assert.False(music.isPlaying);
             Assert.Null(music.clip);
+        }
+
+        [Fact]
+        public void AskingForTheSameTrackAgainWhileItLoadsStillPlaysIt()
+        {
+            Boot();
+            GameObject go = Inactive("MusicPlayer");
+            MusicPlayer player = go.AddComponent<MusicPlayer>();
+            Inspector.Set(player, "_musicClips", new TrackEnumToMusicTrack { [ETrack.Menu] = Track("Menu") });
+            go.SetActive(true);
+            EngineLoop.RunFrame();
+            player.SetMusic(ETrack.Menu);
+            AudioSource music = Inspector.Get<AudioSource>(SoundManager.Instance, "_audioSourceMusic");
+            EngineLoop.RunSeconds(2.5f);
+            Assert.Equal(("Menu", true), (music.clip?.name, music.isPlaying));
         }
 
         [Fact]
