@@ -278,7 +278,7 @@ public class DialogueLog : MonoBehaviour
             _createCoroutine = null;
             if (_pendingEntryHandle.IsValid())
             {
-                _pendingEntryHandle.Completed += h => Addressables.ReleaseInstance(h);
+                _pendingEntryHandle.Completed += h => Addressables.Release(h);
                 _pendingEntryHandle = default;
             }
             _dialogueLogScroll.movementType = ScrollRect.MovementType.Clamped;

@@ -72,13 +72,6 @@ namespace UnityEngine.AddressableAssets
             ResourceManager.Release(handle.InternalOp);
         }
 
-        /// <summary>Releases an instantiation's handle: its instance is destroyed and its prefab released.</summary>
-        public static bool ReleaseInstance(AsyncOperationHandle handle)
-        {
-            ResourceManager.Release(handle.InternalOp);
-            return true;
-        }
-
         /// <summary>Destroys an instance made by InstantiateAsync (with trackHandle) and releases its prefab; false if unknown.</summary>
         public static bool ReleaseInstance(GameObject instance)
         {
