@@ -137,10 +137,10 @@ public class ModifierUIResponseButton : StandardUIResponseButton
                     switch (condition)
                     {
                         case CustomEnum.EBranchModifierCondition.Angry:
-                            shouldLock = customer.BadMood;
+                            shouldLock = !customer.BadMood;
                             break;
                         case CustomEnum.EBranchModifierCondition.NotAngry:
-                            shouldLock = !customer.BadMood;
+                            shouldLock = customer.BadMood;
                             break;
                         // Tier conditions lock while the customer is below the tier, e.g.
                         // affection tier 1 locks TierTwo and TierThree but not TierOne.
@@ -154,9 +154,8 @@ public class ModifierUIResponseButton : StandardUIResponseButton
                             shouldLock = customer.CurrentAffectionTier < AFFECTION_THIRD_TIER;
                             break;
                         case CustomEnum.EBranchModifierCondition.NotTierThree:
-                            // Unlike the other tiers this is exact: it locks whenever the tier is
-                            // exactly something other than three.
-                            shouldLock = customer.CurrentAffectionTier != AFFECTION_THIRD_TIER;
+                            // Unlike the other tiers this is exact: it locks only at tier three.
+                            shouldLock = customer.CurrentAffectionTier == AFFECTION_THIRD_TIER;
                             break;
                         case CustomEnum.EBranchModifierCondition.Sober:
                             shouldLock = customer.GetIntoxicationTierFor(customer.CurrentAlcoholLevel) != 0;

@@ -4,6 +4,7 @@ using PixelCrushers.DialogueSystem;
 using Stubs.Engine;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -82,7 +83,19 @@ namespace Game.Tests
         [Fact]
         public void ChoosingAResponseSpendsAnActionAndMarksTheChoiceVisitedWhenTheMenuComesBack()
         {
-            BarScene bar = BarWithBob(out Customer bob);
+            BarScene bar = BarScene.Build();
+            DialogueDatabase db = BobDialogue();
+            db.conversations[0].dialogueEntries.Find(e => e.id == 2).branchModifierConditions.AddRange(new[] { EBranchModifierCondition.Angry, EBranchModifierCondition.NotTierThree });
+            bar.AddCustomer(1, "Bob", ESeat.SeatOne, db);
+            bar.Start();
+            Customer bob = bar.CustomerLoader.Customers[1];
+            // The visited choice shows its conditions, each locked while Bob does not meet it.
+            var template = (ModifierUIResponseButton)bar.Menu.buttonTemplate;
+            Inspector.Set(Inspector.Get<DialogueCustomerDetails>(template, "_customerDetails"), "_currentCustomer", bob);
+            var icons = Inspector.Get<BranchModifierToSpriteDictionaryWrapper>(template, "_modifiersToSprites").BranchModifiersToSprites;
+            icons[EBranchModifierCondition.Angry] = icons[EBranchModifierCondition.NotTierThree] = new BranchInfo();
+            GameObject icon = Inspector.Get<Image>(template, "_imageTemplate").gameObject;
+            icon.AddComponent<UIElementShowTooltip>().GetComponent<Selectable>().interactable = false;
             TalkToBob(bar);
             bar.Continue();
 
@@ -98,6 +111,8 @@ namespace Game.Tests
             Assert.Equal(Color.grey, asked.label.color);
             Assert.False(Inspector.Get<GameObject>(asked, "_newIndicator").activeSelf);
             Assert.Equal(asked.defaultColor, goodbye.label.color);
+            Transform shown = Inspector.Get<Image>(asked, "_imageTemplate").transform.parent;
+            Assert.Equal(new[] { true, false }, new[] { 1, 2 }.Select(i => shown.GetChild(i).GetComponent<Selectable>().interactable));
 
             // The same node again is free: CostAction charges a node once.
             bar.Choose("Ask about the night");
