@@ -17,8 +17,9 @@ public class OpenNotebookButton : UIWindowOpenCloseButton
         }
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
 	{
+        base.OnDestroy();
         // Removing a handler that was never added is harmless, so no tab check is needed here.
         DialogueEntryHelper.OnHasGiveClueOption -= EnableClueOption;
     }

@@ -56,7 +56,7 @@ public class UIWindowOpenButton : MonoBehaviour
         AssignPreparedPrefab(windowPrepareOp.Result);
     }
 
-    private void OnDestroy()
+    protected virtual void OnDestroy()
     {
         if(_prepare && _preparedPrefabReference != null)
         {

@@ -84,8 +84,9 @@ public class UIWindowOpenCloseButton : UIWindowOpenButton
     /// <summary>
     /// Removes both listeners in case the button is destroyed while its window is open.
     /// </summary>
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         if(_mainWindowStack != null)
         {
             _mainWindowStack.OnWindowOpened -= WindowOpened;

@@ -98,7 +98,8 @@ namespace Game.Tests
         {
             UIWindowStack stack = MainCanvas();
             var otherRef = Prefab(new GameObject("Notebook", typeof(UIWindow)));
-            var toggle = Button<UIWindowOpenCloseButton>("Toggle", ("_windowReference", Prefab(new GameObject("Settings", typeof(UIWindow)))));
+            var settingsPrefab = new GameObject("Settings", typeof(UIWindow));
+            var toggle = Button<UIWindowOpenCloseButton>("Toggle", ("_windowReference", Prefab(settingsPrefab)));
 
             Click(toggle);
             Assert.True(EngineLoop.RunUntil(() => stack.TopWindow != null && !stack.HasOperation(), 60));
@@ -119,6 +120,11 @@ namespace Game.Tests
             Click(toggle);
             Assert.True(EngineLoop.RunUntil(() => own == null, 60));
             Assert.Null(stack.TopWindow);
+
+            // Destroying the button releases the prefab it preloaded.
+            UnityEngine.Object.Destroy(toggle.gameObject);
+            EngineLoop.RunFrame();
+            Assert.Equal(0, AssetRegistry.ReferenceCount(settingsPrefab));
         }
 
         [Fact]
