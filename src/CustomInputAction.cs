@@ -34,9 +34,9 @@ public struct CustomInputAction
     {
         if (ActionMap == EInputActionMap.Invalid || InputActionEnum == EInputAction.Invalid)
         {
-            return true;
+            return false;
         }
 
-        return false;
+        return true;
     }
 }
