@@ -40,8 +40,8 @@ public class StatItem : ScriptableObject, IEventListener<StatUpdateEvent>
         EventRegister.EventStartListening(this);
         OnStatChanged += SetStat;
      
-        _achievement = new SteamAchievement(_id, out _valueReached);
         _id = _steamId;
+        _achievement = new SteamAchievement(_id, out _valueReached);
     }
 
     /// <summary>
