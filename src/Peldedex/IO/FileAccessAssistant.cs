@@ -139,15 +139,11 @@ namespace Peldedex.IO
 
         public static string ByteArrayToString(byte[] data)
         {
-            // Expects the length-prefixed layout written by BinaryWriter.Write(string). That
-            // layout differs from the raw bytes StringToByteArray returns.
+            // Reads the raw bytes that StringToByteArray returns.
             if (data == null)
                 return null;
 
-            var m = new MemoryStream(data);
-            var result = new BinaryReader(m).ReadString();
-            m.Close();
-            return result;
+            return Encoding.Default.GetString(data);
         }
 
         public static byte[] StringToByteArray(string data)
